@@ -1,0 +1,550 @@
+using System.ComponentModel;
+namespace DialogEditor
+{
+    using CommonTools;
+    using DotNetLib;
+    using global::MapEditor2;
+    using Localization;
+    using System;
+    using System.ComponentModel;
+    using System.Drawing;
+    using System.Windows.Forms;
+
+    [DesignerCategory("Form")]
+    internal partial class DialogEditorF : Form
+    {
+        // Methods
+        public DialogEditorF(EditorController _controller)
+        {
+            // The controller must be set before __DialogEditorF runs, because that method
+            // subscribes to controller events.
+            this.controller = _controller;
+            // InitializeComponent must run first: __DialogEditorF adds the list controls to
+            // grpSlots and grpMessages and uses ttMain and imageList1, which are created there.
+            this.InitializeComponent();
+            this.__DialogEditorF();
+            // Localization runs last so it also reaches the list controls added by
+            // __DialogEditorF; design-time texts like "#dlgName" are keys, not display text.
+            EditorLocManager.Get.LocalizeForm(this, this.ttMain);
+        }
+
+        /// <summary>
+        /// Disposing the container frees the image list and tooltip created with it; the other
+        /// controls are disposed by the base class as children of the form.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                IContainer container = this.components;
+                if (container != null)
+                {
+                    container.Dispose();
+                }
+            }
+            base.Dispose(disposing);
+        }
+
+        /// <summary>
+        /// Closing is cancelled and the form only hidden, so the instance and its controller
+        /// subscriptions outlive a close and the same form can be shown again.
+        /// </summary>
+        private void DialogEditorF_Closing(object sender, CancelEventArgs e)
+        {
+            e.Cancel = true;
+            base.Hide();
+        }
+
+        private void DialogSelectedIndexChanged(object sender, EventArgs e)
+        {
+            // With MultiSelect off at most one item is selected; when the selection is cleared the
+            // count is 0 and the controller is not told.
+            if (lstDialogs.SelectedIndices.Count > 0)
+            {
+                this.controller.SelectDialog(this.lstDialogs.SelectedIndices[0]);
+            }
+        }
+
+        private void form_TaskName_FocusGained(object sender, EventArgs e)
+        {
+            // Stores the name as it was when the box gained focus.
+            this.initTaskNameText = this.edDialogName.Text;
+            Color black = Color.Black;
+            this.edDialogName.ForeColor = black;
+        }
+
+        private void form_TaskName_FocusLost(object sender, EventArgs e)
+        {
+        }
+
+        /// <summary>
+        /// Builds the slot and line lists in code and wires every event; running it twice would
+        /// subscribe each handler twice and fire every action twice.
+        /// </summary>
+        private void __DialogEditorF()
+        {
+            this.initTaskNameText = "";
+            // The slot list is built with 3 as an extra argument and has up/down turned off, so
+            // slot order cannot be changed here, while lines can be moved.
+            this.lstSlots = new ListViewControl(this.ttMain, 3);
+            this.lstMessages = new ListViewControl(this.ttMain);
+            this.lstSlots.Images = this.imageList1;
+            this.lstSlots.EnableUpDown = false;
+            this.lstSlots.OnItemAdd += new ListViewControlEvent(this.OnSlotItemAdd);
+            this.lstSlots.OnItemEdit += new ListViewControlEvent(this.OnSlotItemEdit);
+            this.lstSlots.OnItemRemove += new ListViewControlEvent(this.OnSlotItemRemove);
+            this.lstMessages.Images = this.imageList1;
+            this.lstMessages.OnItemUp += new ListViewControlEvent(this.OnMessageUp);
+            this.lstMessages.OnItemDown += new ListViewControlEvent(this.OnMessageDown);
+            this.lstMessages.OnItemAdd += new ListViewControlEvent(this.OnMessageAdd);
+            this.lstMessages.OnItemEdit += new ListViewControlEvent(this.OnMessageEdit);
+            this.lstMessages.OnItemRemove += new ListViewControlEvent(this.OnMessageRemove);
+            this.grpSlots.Controls.Add(this.lstSlots);
+            this.grpMessages.Controls.Add(this.lstMessages);
+            // The form redraws only through these controller events; handlers below ask the
+            // controller to change data and never touch the lists directly.
+            this.controller.OnDialogListChanged += new ControllerEvent(this.OnDialogListChanged);
+            this.controller.OnActiveDialogChanged += new ControllerEvent(this.OnActiveDialogChanged);
+            this.controller.OnSlotListChanged += new ControllerEvent(this.OnSlotListChanged);
+            this.controller.OnMessageListChanged += new ControllerEvent(this.OnMessageListChanged);
+            this.controller.OnDialogNameChanged += new ControllerEvent(this.OnDialogNameChanged);
+            this.btTaskAdd.Click += new EventHandler(this.OnDialogAdd);
+            this.btTaskRemove.Click += new EventHandler(this.OnDialogRemove);
+            this.btTaskCut.Click += new EventHandler(this.OnDialogCut);
+            this.btTaskCopy.Click += new EventHandler(this.OnDialogCopy);
+            this.btTaskPaste.Click += new EventHandler(this.OnDialogPaste);
+            this.edDialogName.GotFocus += new EventHandler(this.form_TaskName_FocusGained);
+            this.edDialogName.LostFocus += new EventHandler(this.form_TaskName_FocusLost);
+            this.edDialogName.KeyPress += new KeyPressEventHandler(this.form_TaskName_KeyPress);
+            this.edDialogName.TextChanged += new EventHandler(this.form_TaskName_TextChanged);
+            this.btApplyTaskName.Click += new EventHandler(this.form_TaskNameApply);
+            this.lstDialogs.SelectedIndexChanged += new EventHandler(this.DialogSelectedIndexChanged);
+        }
+
+        private void InitializeComponent()
+        {
+            this.components = new Container();
+            System.Resources.ResourceManager resources = new System.Resources.ResourceManager(typeof(DialogEditorF));
+            this.groupBox2 = new GroupBox();
+            this.lstDialogs = new ListView();
+            this.columnHeader1 = new ColumnHeader();
+            this.imageList1 = new ImageList(this.components);
+            this.btTaskPaste = new Button();
+            this.btTaskCut = new Button();
+            this.btTaskCopy = new Button();
+            this.btTaskRemove = new Button();
+            this.btTaskAdd = new Button();
+            this.mnMain = new MainMenu();
+            this.menuItem1 = new MenuItem();
+            this.mFileSave = new MenuItem();
+            this.menuItem9 = new MenuItem();
+            this.mFileClose = new MenuItem();
+            this.menuItem3 = new MenuItem();
+            this.mnLocReload = new MenuItem();
+            this.menuItem5 = new MenuItem();
+            this.menuItem16 = new MenuItem();
+            this.menuItem17 = new MenuItem();
+            this.menuItem2 = new MenuItem();
+            this.ttMain = new ToolTip(this.components);
+            this.btApplyTaskName = new Button();
+            this.splitter1 = new Splitter();
+            this.grpAllProperties = new GroupBox();
+            this.grpMessages = new GroupBox();
+            this.grpSlots = new GroupBox();
+            this.pTaskProperty = new Panel();
+            this.edDialogName = new TextBox();
+            this.label2 = new Label();
+            this.groupBox2.SuspendLayout();
+            this.grpAllProperties.SuspendLayout();
+            this.pTaskProperty.SuspendLayout();
+            base.SuspendLayout();
+            // 
+            // groupBox2
+            // 
+            this.groupBox2.Controls.Add(this.lstDialogs);
+            this.groupBox2.Controls.Add(this.btTaskPaste);
+            this.groupBox2.Controls.Add(this.btTaskCut);
+            this.groupBox2.Controls.Add(this.btTaskCopy);
+            this.groupBox2.Controls.Add(this.btTaskRemove);
+            this.groupBox2.Controls.Add(this.btTaskAdd);
+            this.groupBox2.Dock = DockStyle.Left;
+            this.groupBox2.Location = new Point(0, 0);
+            this.groupBox2.Name = "groupBox2";
+            this.groupBox2.Size = new Size(280, 553);
+            this.groupBox2.TabIndex = 12;
+            this.groupBox2.TabStop = false;
+            this.groupBox2.Text = "#dlgDialogList";
+            // 
+            // lstDialogs
+            // 
+            this.lstDialogs.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
+            this.lstDialogs.Columns.AddRange(new ColumnHeader[] { this.columnHeader1 });
+            this.lstDialogs.HeaderStyle = ColumnHeaderStyle.None;
+            this.lstDialogs.HideSelection = false;
+            this.lstDialogs.Location = new Point(5, 20);
+            this.lstDialogs.MultiSelect = false;
+            this.lstDialogs.Name = "lstDialogs";
+            this.lstDialogs.Size = new Size(270, 490);
+            this.lstDialogs.SmallImageList = this.imageList1;
+            this.lstDialogs.TabIndex = 11;
+            this.lstDialogs.View = View.Details;
+            // 
+            // columnHeader1
+            // 
+            this.columnHeader1.Width = 220;
+            // 
+            // imageList1
+            // 
+            this.imageList1.ColorDepth = ColorDepth.Depth32Bit;
+            this.imageList1.ImageSize = new Size(24, 24);
+            this.imageList1.ImageStream = (ImageListStreamer)resources.GetObject("imageList1.ImageStream");
+            this.imageList1.TransparentColor = Color.Transparent;
+            // 
+            // btTaskPaste
+            // 
+            this.btTaskPaste.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
+            this.btTaskPaste.FlatStyle = FlatStyle.Flat;
+            this.btTaskPaste.Image = (Image)resources.GetObject("btTaskPaste.Image");
+            this.btTaskPaste.Location = new Point(75, 515);
+            this.btTaskPaste.Name = "btTaskPaste";
+            this.btTaskPaste.Size = new Size(32, 32);
+            this.btTaskPaste.TabIndex = 10;
+            this.ttMain.SetToolTip(this.btTaskPaste, "#dlgPasteDialogHint");
+            // 
+            // btTaskCut
+            // 
+            this.btTaskCut.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
+            this.btTaskCut.FlatStyle = FlatStyle.Flat;
+            this.btTaskCut.Image = (Image)resources.GetObject("btTaskCut.Image");
+            this.btTaskCut.Location = new Point(5, 515);
+            this.btTaskCut.Name = "btTaskCut";
+            this.btTaskCut.Size = new Size(32, 32);
+            this.btTaskCut.TabIndex = 9;
+            this.ttMain.SetToolTip(this.btTaskCut, "#dlgCutDialogHint");
+            // 
+            // btTaskCopy
+            // 
+            this.btTaskCopy.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
+            this.btTaskCopy.FlatStyle = FlatStyle.Flat;
+            this.btTaskCopy.Image = (Image)resources.GetObject("btTaskCopy.Image");
+            this.btTaskCopy.Location = new Point(40, 515);
+            this.btTaskCopy.Name = "btTaskCopy";
+            this.btTaskCopy.Size = new Size(32, 32);
+            this.btTaskCopy.TabIndex = 8;
+            this.ttMain.SetToolTip(this.btTaskCopy, "#dlgCopyDialogHint");
+            // 
+            // btTaskRemove
+            // 
+            this.btTaskRemove.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
+            this.btTaskRemove.FlatStyle = FlatStyle.Flat;
+            this.btTaskRemove.Image = (Image)resources.GetObject("btTaskRemove.Image");
+            this.btTaskRemove.Location = new Point(240, 515);
+            this.btTaskRemove.Name = "btTaskRemove";
+            this.btTaskRemove.Size = new Size(32, 32);
+            this.btTaskRemove.TabIndex = 2;
+            this.ttMain.SetToolTip(this.btTaskRemove, "#dlgDeleteDialogHint");
+            // 
+            // btTaskAdd
+            // 
+            this.btTaskAdd.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
+            this.btTaskAdd.FlatStyle = FlatStyle.Flat;
+            this.btTaskAdd.Image = (Image)resources.GetObject("btTaskAdd.Image");
+            this.btTaskAdd.Location = new Point(205, 515);
+            this.btTaskAdd.Name = "btTaskAdd";
+            this.btTaskAdd.Size = new Size(32, 32);
+            this.btTaskAdd.TabIndex = 1;
+            this.ttMain.SetToolTip(this.btTaskAdd, "#dlgAddDialogHint");
+            // 
+            // mnMain
+            // 
+            this.mnMain.MenuItems.AddRange(new MenuItem[] { this.menuItem1, this.menuItem3, this.menuItem5 });
+            // 
+            // menuItem1
+            // 
+            this.menuItem1.Index = 0;
+            this.menuItem1.MenuItems.AddRange(new MenuItem[] { this.mFileSave, this.menuItem9, this.mFileClose });
+            this.menuItem1.Text = "#menuFile";
+            // 
+            // mFileSave
+            // 
+            this.mFileSave.Index = 0;
+            this.mFileSave.Text = "#menuSave";
+            // 
+            // menuItem9
+            // 
+            this.menuItem9.Index = 1;
+            this.menuItem9.Text = "-";
+            // 
+            // mFileClose
+            // 
+            this.mFileClose.Index = 2;
+            this.mFileClose.Text = "#menuClose";
+            // 
+            // menuItem3
+            // 
+            this.menuItem3.Index = 1;
+            this.menuItem3.MenuItems.AddRange(new MenuItem[] { this.mnLocReload });
+            this.menuItem3.Text = "#menuLocalization";
+            // 
+            // mnLocReload
+            // 
+            this.mnLocReload.Index = 0;
+            this.mnLocReload.Text = "#menuReload";
+            this.mnLocReload.Click += new EventHandler(this.mnLocReload_Click);
+            // 
+            // menuItem5
+            // 
+            this.menuItem5.Index = 2;
+            this.menuItem5.MenuItems.AddRange(new MenuItem[] { this.menuItem16, this.menuItem17, this.menuItem2 });
+            this.menuItem5.Text = "#menuModule";
+            // 
+            // menuItem16
+            // 
+            this.menuItem16.Index = 0;
+            this.menuItem16.Shortcut = Shortcut.F5;
+            this.menuItem16.Text = "#menuMapEditor";
+            this.menuItem16.Click += new EventHandler(this.OnMainFrameShow);
+            // 
+            // menuItem17
+            // 
+            this.menuItem17.Index = 1;
+            this.menuItem17.Shortcut = Shortcut.F6;
+            this.menuItem17.Text = "#menuTriggerEditor";
+            this.menuItem17.Click += new EventHandler(this.OnTriggersShow);
+            // 
+            // menuItem2
+            // 
+            this.menuItem2.Checked = true;
+            this.menuItem2.Index = 2;
+            this.menuItem2.Shortcut = Shortcut.F7;
+            this.menuItem2.Text = "#menuDialogEditor";
+            // 
+            // btApplyTaskName
+            // 
+            this.btApplyTaskName.FlatStyle = FlatStyle.Flat;
+            this.btApplyTaskName.Image = (Image)resources.GetObject("btApplyTaskName.Image");
+            this.btApplyTaskName.Location = new Point(225, 0);
+            this.btApplyTaskName.Name = "btApplyTaskName";
+            this.btApplyTaskName.Size = new Size(30, 20);
+            this.btApplyTaskName.TabIndex = 19;
+            this.ttMain.SetToolTip(this.btApplyTaskName, "#edApply");
+            // 
+            // splitter1
+            // 
+            this.splitter1.Location = new Point(280, 0);
+            this.splitter1.Name = "splitter1";
+            this.splitter1.Size = new Size(3, 553);
+            this.splitter1.TabIndex = 13;
+            this.splitter1.TabStop = false;
+            // 
+            // grpAllProperties
+            // 
+            this.grpAllProperties.Controls.Add(this.grpMessages);
+            this.grpAllProperties.Controls.Add(this.grpSlots);
+            this.grpAllProperties.Controls.Add(this.pTaskProperty);
+            this.grpAllProperties.Dock = DockStyle.Fill;
+            this.grpAllProperties.Location = new Point(283, 0);
+            this.grpAllProperties.Name = "grpAllProperties";
+            this.grpAllProperties.Size = new Size(509, 553);
+            this.grpAllProperties.TabIndex = 14;
+            this.grpAllProperties.TabStop = false;
+            this.grpAllProperties.Text = "#dlgDialog";
+            // 
+            // grpMessages
+            // 
+            this.grpMessages.Dock = DockStyle.Fill;
+            this.grpMessages.Location = new Point(3, 270);
+            this.grpMessages.Name = "grpMessages";
+            this.grpMessages.Size = new Size(503, 280);
+            this.grpMessages.TabIndex = 13;
+            this.grpMessages.TabStop = false;
+            this.grpMessages.Text = "#dlgCues";
+            // 
+            // grpSlots
+            // 
+            this.grpSlots.Dock = DockStyle.Top;
+            this.grpSlots.Location = new Point(3, 40);
+            this.grpSlots.Name = "grpSlots";
+            this.grpSlots.Size = new Size(503, 230);
+            this.grpSlots.TabIndex = 12;
+            this.grpSlots.TabStop = false;
+            this.grpSlots.Text = "#dlgActors";
+            // 
+            // pTaskProperty
+            // 
+            this.pTaskProperty.Controls.Add(this.btApplyTaskName);
+            this.pTaskProperty.Controls.Add(this.edDialogName);
+            this.pTaskProperty.Controls.Add(this.label2);
+            this.pTaskProperty.Dock = DockStyle.Top;
+            this.pTaskProperty.Location = new Point(3, 16);
+            this.pTaskProperty.Name = "pTaskProperty";
+            this.pTaskProperty.Size = new Size(503, 24);
+            this.pTaskProperty.TabIndex = 9;
+            // 
+            // edDialogName
+            // 
+            this.edDialogName.Location = new Point(45, 0);
+            this.edDialogName.Name = "edDialogName";
+            this.edDialogName.Size = new Size(180, 20);
+            this.edDialogName.TabIndex = 13;
+            this.edDialogName.Text = "edDialogName";
+            // 
+            // label2
+            // 
+            this.label2.Location = new Point(5, 5);
+            this.label2.Name = "label2";
+            this.label2.Size = new Size(80, 20);
+            this.label2.TabIndex = 11;
+            this.label2.Text = "#dlgName";
+            // 
+            // DialogEditorF
+            // 
+            this.AutoScaleBaseSize = new Size(5, 13);
+            this.ClientSize = new Size(792, 553);
+            base.Controls.Add(this.grpAllProperties);
+            base.Controls.Add(this.splitter1);
+            base.Controls.Add(this.groupBox2);
+            base.Icon = (Icon)resources.GetObject("$this.Icon");
+            base.Menu = this.mnMain;
+            base.Name = "DialogEditorF";
+            this.Text = "DialogEditorF";
+            base.Closing += new CancelEventHandler(this.DialogEditorF_Closing);
+            this.groupBox2.ResumeLayout(false);
+            this.grpAllProperties.ResumeLayout(false);
+            this.pTaskProperty.ResumeLayout(false);
+            base.ResumeLayout(false);
+        }
+
+        private void mnLocReload_Click(object sender, EventArgs e)
+        {
+            EditorLocManager.Get.Reload();
+        }
+
+        private void OnDialogAdd(object sender, EventArgs e)
+        {
+            this.controller.AddDialog();
+        }
+
+        private void OnDialogCopy(object sender, EventArgs e)
+        {
+            this.controller.CopyToClipboard();
+        }
+
+        private void OnDialogCut(object sender, EventArgs e)
+        {
+            this.controller.CutToClipboard();
+        }
+
+        private void OnDialogPaste(object sender, EventArgs e)
+        {
+            this.controller.PasteFromClipboard();
+        }
+
+        private void OnDialogRemove(object sender, EventArgs e)
+        {
+            this.controller.RemoveDialog();
+        }
+
+        private void OnMainFrameShow(object sender, EventArgs e)
+        {
+            MapEditor.Get.ShowMainForm();
+        }
+
+        /// <summary>
+        /// Each line handler needs a selected conversation and a selected row; a negative index
+        /// means nothing is selected and the call is skipped.
+        /// </summary>
+        private void OnMessageDown(ListViewControl sender, ListViewItemEventArgs e)
+        {
+            if (this.controller.GetSelectedDialog() != null)
+            {
+                int selectedIndex = this.lstMessages.GetSelectedIndex();
+                if (selectedIndex >= 0)
+                {
+                    this.controller.DownMessage(selectedIndex);
+                }
+            }
+        }
+
+        private void OnMessageRemove(ListViewControl sender, ListViewItemEventArgs e)
+        {
+            if (this.controller.GetSelectedDialog() != null)
+            {
+                int selectedIndex = this.lstMessages.GetSelectedIndex();
+                if (selectedIndex >= 0)
+                {
+                    this.controller.DeleteMessage(selectedIndex);
+                }
+            }
+        }
+
+        private void OnMessageUp(ListViewControl sender, ListViewItemEventArgs e)
+        {
+            if (this.controller.GetSelectedDialog() != null)
+            {
+                int selectedIndex = this.lstMessages.GetSelectedIndex();
+                if (selectedIndex >= 0)
+                {
+                    this.controller.UpMessage(selectedIndex);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Line icons are refreshed only when DeleteSlot reports success, since the lines shown
+        /// depend on the slots.
+        /// </summary>
+        private void OnSlotItemRemove(ListViewControl sender, ListViewItemEventArgs e)
+        {
+            if (this.controller.GetSelectedDialog() != null)
+            {
+                int selectedIndex = this.lstSlots.GetSelectedIndex();
+                if ((selectedIndex >= 0) && this.controller.DeleteSlot(selectedIndex))
+                {
+                    this.UpdateMessageIcons();
+                }
+            }
+        }
+
+        private void OnTriggersShow(object sender, EventArgs e)
+        {
+            MapEditor.Get.ShowTriggers();
+        }
+
+        // Fields
+        private EditorController controller;
+        private IContainer components;
+        public GroupBox grpAllProperties;
+        public GroupBox grpMessages;
+        public GroupBox grpSlots;
+        private GroupBox groupBox2;
+        private string initTaskNameText;
+        private ListViewControl lstMessages;
+        private ListViewControl lstSlots;
+        private Splitter splitter1;
+        private ToolTip ttMain;
+        public Button btApplyTaskName;
+        public Button btTaskAdd;
+        public Button btTaskCopy;
+        public Button btTaskCut;
+        public Button btTaskPaste;
+        public Button btTaskRemove;
+        private ColumnHeader columnHeader1;
+        public TextBox edDialogName;
+        private ImageList imageList1;
+        private Label label2;
+        private ListView lstDialogs;
+        public MenuItem mFileClose;
+        public MenuItem mFileSave;
+        private MainMenu mnMain;
+        private MenuItem mnLocReload;
+        private MenuItem menuItem1;
+        private MenuItem menuItem16;
+        private MenuItem menuItem17;
+        private MenuItem menuItem2;
+        private MenuItem menuItem3;
+        private MenuItem menuItem5;
+        private MenuItem menuItem9;
+        private Panel pTaskProperty;
+    }
+}

@@ -1,0 +1,133 @@
+using System;
+
+using System.IO;
+using System.Windows.Forms;
+using System.Drawing;
+
+namespace MapEditor2
+{
+    /// <summary>
+    /// Base class for list of resourcies (Units, Texts, Spells, etc).
+    /// </summary>
+    abstract partial class BaseResourceList : IDisposable
+    {
+        // private data
+        unsafe protected std.NativeList* list;
+        private ImageList bigImages;
+        private ImageList smallImages;
+
+        // public methods
+        public unsafe BaseResourceList()
+        {
+            // create list
+            list = (std.NativeList*)Module1.new_cppmem(16u);
+            // Offsets 4, 8 and 12 are zeroed so the list starts empty and GetInfoCount returns 0
+            // before anything is added.
+            if (list != null)
+            {
+                *(int*)((byte*)list + 4) = 0;
+                *(int*)((byte*)list + 8) = 0;
+                *(int*)((byte*)list + 12) = 0;
+            }
+
+            // create images
+            bigImages = new ImageList();
+            bigImages.ColorDepth = ColorDepth.Depth24Bit;
+            bigImages.ImageSize = new System.Drawing.Size(48, 48);
+            smallImages = new ImageList();
+            smallImages.ColorDepth = ColorDepth.Depth24Bit;
+            smallImages.ImageSize = new System.Drawing.Size(16, 16);
+
+            // add 'No Image' picture
+            string prefix = new String(Module1.ctstr((std.NativeString*)Module1.getGameType()));
+            string noImageFile = String.Format("{0}_NoImage.bmp", prefix);
+            // When the file is absent no picture is added, so image indices start at 0 with the
+            // first real resource instead of the placeholder.
+            if (File.Exists(noImageFile))
+            {
+                Image noImage = Image.FromFile(noImageFile);
+                AddImage(noImage);
+            }
+
+            // setup localization
+            Localization.EditorLocManager.Get.OnAfterManagerReload += new Localization.LocManagerEvent(Localize);
+        }
+
+        public abstract bool Init();
+
+        public virtual unsafe void Dispose()
+        {
+            std.NativeList* i = list;
+            if (i != null)
+            {
+                // Iterators are invalidated before the storage at offset 4 is freed; after that
+                // the fields are zeroed and the list itself is released.
+                Module1.invalidate_iterators(i);
+                std.NativeList* j = list;
+                if (j != null)
+                {
+                    void* k = *(void**)((byte*)j + 4);
+                    if (k != null)
+                    {
+                        Module1.delete_cppmem(k);
+                    }
+                    *(int*)((byte*)j + 4) = 0;
+                    *(int*)((byte*)j + 8) = 0;
+                    *(int*)((byte*)j + 12) = 0;
+                    Module1.delete_cppmem(j);
+                }
+                // Cleared so a second Dispose call finds null and does nothing.
+                list = (std.NativeList*)0;
+            }
+        }
+
+        unsafe public int GetInfoCount()
+        {
+            // Offset 4 holds the start pointer and offset 8 the end pointer of a native array of
+            // 4-byte entries; a zero start means no storage yet, so the count is 0.
+            uint num = (uint)*(int*)((byte*)list + 4);
+            int result;
+            if (num == 0U)
+            {
+                result = 0;
+            }
+            else
+            {
+                // Bytes between end and start divided by 4, e.g. start 1000 and end 1012 give 3
+                // entries.
+                result = (*(int*)((byte*)list + 8) - (int)num) >> 2;
+            }
+            return result;
+        }
+
+        public ImageList GetBigImages()
+        {
+            return bigImages;
+        }
+
+        public ImageList GetSmallImages()
+        {
+            return smallImages;
+        }
+
+        unsafe public Image GetBigImage(ResourceInfo* info)
+        {
+            return bigImages.Images[info->image];
+        }
+
+        unsafe public Image GetSmallImage(ResourceInfo* info)
+        {
+            return smallImages.Images[info->image];
+        }
+
+        // protected methods
+        protected int AddImage(Image img)
+        {
+            // The same image goes into both lists so one index selects the matching big and small
+            // picture; the return value is that shared index.
+            bigImages.Images.Add(img);
+            smallImages.Images.Add(img);
+            return bigImages.Images.Count - 1;
+        }
+    }
+}

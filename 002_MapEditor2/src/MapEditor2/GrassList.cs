@@ -1,0 +1,49 @@
+using System;
+using Native;
+using TXML;
+
+namespace MapEditor2
+{
+	internal class GrassList : IDisposable
+	{
+		private static GrassList grassList = new GrassList();
+
+		private unsafe Document *doc;
+
+		public static GrassList Get
+		{
+			get
+			{
+				return grassList;
+			}
+		}
+
+		public unsafe GrassList()
+		{
+			Document *ptr = (Document *)Module1.@new(32u);
+			Document *created;
+			// If fjn throws, the raw 32-byte block is freed and the exception rethrown. A failed
+			// allocation leaves created null.
+			try
+			{
+				created = (ptr != null) ? Module1.fjn(ptr) : null;
+			}
+			catch
+			{
+				Module1.delete((void *)ptr);
+				throw;
+			}
+			doc = created;
+			Module1.fjm(doc, (NativeString *)((byte *)Module1.dzv() + 168), 2, false);
+		}
+
+		public unsafe virtual void Dispose()
+		{
+			if (doc != null)
+			{
+				Module1.fjc(doc);
+				Module1.delete((void *)doc);
+			}
+		}
+	}
+}

@@ -1,0 +1,973 @@
+using System;
+using System.IO;
+using System.Drawing;
+using System.Runtime.InteropServices;
+using FormUtils;
+using StdLib;
+using Logic;
+using Logic.Extention;
+using DataStorage;
+using Base;
+using FormUtils;
+using Math3d;
+using DotNetLib;
+
+using TriggerEditor;
+using DialogEditor;
+
+namespace MapEditor2 {
+
+// event handler types
+delegate void NotifyEvent();
+delegate void BorderChangedEvent(int i1);
+unsafe delegate void LayerChangedEvent(StdLib.MapLayer* i1);
+delegate void MapScaleChangedEvent(int i1);
+delegate void TerrainBrushChangedEvent(int i1);
+delegate void ToolItemChangedEvent(int i1, int i2);
+delegate void FractionChangedEvent(int i1);
+delegate void DifficultyChangedEvent(int i1);
+delegate void ShowItemsChangedEvent([MarshalAs(UnmanagedType.U1)] bool i1);
+unsafe delegate void NameChangedEvent(std.NativeString* i1, std.NativeString* i2);
+
+///////////////////////////////////////////////////////////////////////////////////////////
+// class MapEditor
+//
+// Stores global state of the program, manages all basic operations with a map document.
+//
+partial class MapEditor : IDisposable {
+
+	/// <summary>
+	/// The single instance is created when the type is first used, and Get always returns that same
+	/// object.
+	/// </summary>
+	private static MapEditor g_MapEditor = new MapEditor();
+
+	public static MapEditor Get {
+		get {
+			return g_MapEditor;
+		}
+	}
+
+	//////////////////////////////////////////////////////////////////////
+	// event handlers for various notifications
+
+	// raised when app is about to close
+	public event NotifyEvent OnAppClose;
+	// raised when new empty map is created
+	public event NotifyEvent OnNewMap;
+	// raised when map size is changed
+	public event NotifyEvent OnMapResized;
+	// raised when map data is loaded from the disk
+	public event NotifyEvent OnMapLoaded;
+	// raised when map data is saved to the disk
+	public event NotifyEvent OnMapSaved;
+	// raised when document modified flag is changed
+	public event NotifyEvent OnModifiedChanged;
+	// raised when document needrebuild flag is changed
+	public event NotifyEvent OnNeedRebuildChanged;
+	// raised before current map scale is changed
+	public event NotifyEvent OnBeforeMapScaleChanged;
+	// raised after current map scale is changed
+	public event NotifyEvent OnAfterMapScaleChanged;
+	// raised after AddAction, ExecuteAction, Undo, Redo, ClearUndo
+	public event NotifyEvent OnUndoChanged;
+	// raised when triggered zone parameters are changed
+	public event NotifyEvent OnTriggerZoneChanged;
+	// raised when triggers are changed
+	public event NotifyEvent OnTriggersChanged;
+	// raised when user area changed
+	public event NotifyEvent OnUAZoneChanged;
+	// raised when user areas changed
+	public event NotifyEvent OnUAsChanged;
+	// raised when functions changed
+	public event NotifyEvent OnFunctionsChanged;
+	// raised when fraction properties changed
+	public event NotifyEvent OnFractionPropertiesChanged;
+	// raised when current border changed
+	public event BorderChangedEvent OnBorderChanged;
+	// raised when current drawing (map) layer changed
+	public event LayerChangedEvent OnLayerChanged;
+	// raised when current map scale changed
+	public event MapScaleChangedEvent OnMapScaleChanged;
+	// raised when curent terrain brush changed
+	public event TerrainBrushChangedEvent OnTerrainBrushChanged;
+	// raised when value of item in toolbar changed (tool is id, item is value)
+	public event ToolItemChangedEvent OnToolItemChanged;
+	// raised when curently seleceted fraction changed
+	public event FractionChangedEvent OnFractionChanged;
+	// raised when curently seleceted difficulty changed
+	public event DifficultyChangedEvent OnDifficultyChanged;
+	// raised when visibility of locations changed
+	public event ShowItemsChangedEvent OnShowNamesChanged;
+	public event ShowItemsChangedEvent OnShowLocNamesChanged;
+	public event ShowItemsChangedEvent OnShowDeployChanged;
+	// raised when unit name changed in resources (1 name is currently selected)
+	public event NameChangedEvent OnUnitNameChanged;
+	// raised when building name changed in resources
+	public event NameChangedEvent OnBuildingNameChanged;
+	// raised when location name changed
+	public event NameChangedEvent OnLocationNameChanged;
+	// raised when user area name changed
+	public event NameChangedEvent OnUserAreaNameChanged;
+	// raised when game dialog name changed
+	public event NameChangedEvent OnGameDialogNameChanged;
+
+	//////////////////////////////////////////////////////////////////////////////
+	// edit operations
+
+	// Run script editor
+	public void ShowTriggers() {
+
+		triggerEditor.OpenEditor();
+	}
+
+	// Run dialogs editor
+	public void ShowDialogs() {
+
+		dialogEditor.OpenEditor();
+	}
+
+	// returns configuration object corrensponding to user/local settings
+	public AppConfig UserCfg {
+		get {
+			return userConfig;
+		}
+	}
+
+	// returns configuration object corrensponding to technical program settings
+	public AppConfig ProgCfg {
+		get {
+			return programConfig;
+		}
+	}
+
+	public unsafe FormUtils.MRUList* AppMRUList {
+		get {
+			return appMRUList;
+		}
+	}
+
+	public void ActivateMainForm() {
+
+		if (pMainF != null)
+			pMainF.Activate();
+	}
+
+	public void ShowMainForm() {
+
+		pMainF.BringToFront();
+	}
+
+	public unsafe void ReLoadMap(std.gj* loadResults) {
+		// The read-only flag is read before LoadMapData runs, so Reset gets the silent mode the
+		// document had before this load.
+		bool SilentMode = Module1.GameDocData()->docReadOnly != 0;
+
+		// PostMapLoad runs after the data is in place. The trigger and dialog editors then receive
+		// pointers into the document's own triggers and dialogs.
+		Module1.GameDocData()->LoadMapData(*loadResults);
+		Module1.GameDocData()->PostMapLoad();
+
+		triggerEditor.OnLoadDocument(&Module1.GameDocData()->triggers);
+		dialogEditor.OnLoadDocument(&Module1.GameDocData()->dialogs);
+
+		// validate curent values
+		ValidateMapData();
+
+		pPaletteF.UpdateFractionList();
+
+		// Reset runs while visual updates are locked, so the map view redraws once instead of
+		// after every step.
+		MapView.Get.LockVisualUpdates();
+		Reset(SilentMode);
+		MapView.Get.UnlockVisualUpdates();
+
+		// These notifications come after Reset, so listeners see the reset editor state and the
+		// new map together.
+		if (OnMapLoaded != null)
+			OnMapLoaded();
+
+		if (OnFractionPropertiesChanged != null)
+			OnFractionPropertiesChanged();
+
+		if (OnFunctionsChanged != null)
+			OnFunctionsChanged();
+
+		if (OnTriggersChanged != null)
+			OnTriggersChanged();
+
+		if (OnUAsChanged != null)
+			OnUAsChanged();
+
+		// The user-area zone is cleared last, after every listener has reacted to the load.
+		ClearUAZone();
+	}
+
+	public unsafe void Save([MarshalAs(UnmanagedType.U1)] bool isMessageBox)
+	{
+		// The file is written first. The triggers and dialogs held by the editors are then copied
+		// back into the document. The copy happens whatever ExecuteSave reports.
+		atnSave.ExecuteSave(null, null, isMessageBox);
+
+		Module1.GameDocData()->triggers.Copy(triggerEditor.Triggers);
+		Module1.GameDocData()->dialogs.Copy(dialogEditor.Dialogs);
+	}
+
+	public unsafe void SaveAs() {
+
+		// Same order as Save: write first, then copy the editor triggers and dialogs into the
+		// document.
+		atnSave.ExecuteSaveAs(null, null);
+
+		Module1.GameDocData()->triggers.Copy(triggerEditor.Triggers);
+		Module1.GameDocData()->dialogs.Copy(dialogEditor.Dialogs);
+	}
+
+	public int CheckSave(string caption, string text) {
+
+		// Turns the boolean result into 1 when CheckMapSave returns true and 0 otherwise.
+		return atnSave.CheckMapSave(caption, text) ? 1 : 0;
+	}
+
+	public int CheckSave() {
+
+		return atnSave.CheckMapSave();
+	}
+
+	public void FireSave() {
+
+		if (OnMapSaved != null)
+			OnMapSaved();
+	}
+
+	public void ChangeFractions() {
+
+		// The palette, listeners and map are refreshed only when the dialog reports a change. The
+		// user-area zone is cleared in either case.
+		if (FractionsF.ChangeFractions(pMainF)) {
+
+			pPaletteF.UpdateFractionList();
+
+			if (OnFractionPropertiesChanged != null)
+				OnFractionPropertiesChanged();
+
+			// Units are redrawn only while unit display is enabled. Buildings are always redrawn.
+			if (canShowUnits)
+				MapView.Get.UpdateAllUnits(false);
+
+			MapView.Get.UpdateAllBuildings();
+		}
+
+		ClearUAZone();
+	}
+
+	public PaletteF Palette {
+		set {
+			pPaletteF = value;
+		}
+	}
+
+	public unsafe StdLib.MapLayer* CurrentLayer {
+		get {
+			return currentLayer;
+		}
+		set {
+			SetCurrentLayer(value);
+		}
+	}
+
+	/// <summary>
+	/// scaleInfo holds two entries, so scale must be 0 or 1. Any other value throws
+	/// IndexOutOfRangeException.
+	/// </summary>
+	public MapScaleInfo GetScaleInfo(int scale) {
+
+		return scaleInfo[scale];
+	}
+
+	public MapScaleInfo CurrentScaleInfo {
+		get {
+			return scaleInfo[currentScaleId];
+		}
+	}
+
+	public int CurrentScaleId {
+		get {
+			return currentScaleId;
+		}
+	}
+
+	public int CurrentTerrainBrush {
+		get {
+			return currentBrush;
+		}
+		set {
+			// Setting the same brush does nothing: no event is raised and the user-area zone is
+			// kept.
+			if (currentBrush != value) {
+
+				currentBrush = value;
+
+				if (OnTerrainBrushChanged != null)
+					OnTerrainBrushChanged(value);
+
+				ClearUAZone();
+			}
+		}
+	}
+
+	public int CurrentFraction {
+		get {
+			return fraction;
+		}
+		set {
+			// Same rule as the brush: an unchanged faction raises no event and leaves the
+			// user-area zone alone.
+			if (fraction != value) {
+
+				fraction = value;
+
+				if (OnFractionChanged != null)
+					OnFractionChanged(value);
+
+				ClearUAZone();
+			}
+		}
+	}
+
+	public unsafe int Difficulty {
+		get {
+			return difficulty;
+		}
+		set {
+			// There is no equality check here. The unit view is updated once with the old
+			// difficulty and once with the new one, and the event fires even when the value is
+			// unchanged.
+			UpdateUnitView(true);
+			difficulty = value;
+
+			// The document id is set to the difficulty value, so each difficulty maps to its own
+			// document id.
+			Module1.SetDocumentId(Module1.GameDocData(), value);
+
+			if (OnDifficultyChanged != null)
+				OnDifficultyChanged(difficulty);
+
+			UpdateUnitView(true);
+			ClearUAZone();
+		}
+	}
+
+	public int BorderMode {
+		get {
+			return borderMode;
+		}
+	}
+
+	public bool ShowNames {
+		get {
+			return showNames;
+		}
+	}
+
+	public bool ShowLocNames {
+		get {
+			return showLocNames;
+		}
+	}
+
+	public bool ForceShowDeploy {
+		get {
+			return forceShowDeploy;
+		}
+		set {
+			// The event fires only on a real change of the flag.
+			if (forceShowDeploy != value) {
+
+				forceShowDeploy = value;
+
+				if (OnShowDeployChanged != null)
+					OnShowDeployChanged(value);
+			}
+		}
+	}
+
+	public void SetToolItem(int tool_id, int item_id) {
+
+		// tool_id indexes toolItemValue directly. An id outside the array throws, and an unchanged
+		// value raises no event.
+		if (toolItemValue[tool_id] != item_id) {
+
+			toolItemValue[tool_id] = item_id;
+
+			if (OnToolItemChanged != null)
+				OnToolItemChanged(tool_id, item_id);
+		}
+	}
+
+	public int GetToolItem(int tool_id)
+	{
+		return toolItemValue[tool_id];
+	}
+
+	public unsafe void DoUnitNameChanged(std.NativeString* oldName, std.NativeString* newName) {
+
+		if (OnUnitNameChanged != null)
+			OnUnitNameChanged(oldName, newName);
+	}
+
+	public unsafe void DoBuildingNameChanged(std.NativeString* oldName, std.NativeString* newName) {
+
+		if (OnBuildingNameChanged != null)
+			OnBuildingNameChanged(oldName, newName);
+	}
+
+	public unsafe void DoLocationNameChanged(std.NativeString* oldName, std.NativeString* newName) {
+
+		if (OnLocationNameChanged != null)
+			OnLocationNameChanged(oldName, newName);
+	}
+
+	public unsafe void DoUserAreaNameChanged(std.NativeString* oldName, std.NativeString* newName) {
+
+		if (OnUserAreaNameChanged != null)
+			OnUserAreaNameChanged(oldName, newName);
+	}
+
+	public unsafe void DoGameDialogNameChanged(std.NativeString* oldName, std.NativeString* newName) {
+
+		if (OnGameDialogNameChanged != null)
+			OnGameDialogNameChanged(oldName, newName);
+	}
+
+	public void DoUpdateCaptions() {
+
+		pMainF.UpdateCaption();
+		triggerEditor.UpdateCaption();
+		dialogEditor.UpdateCaption();
+	}
+
+	public unsafe void DoModifiedChanged() {
+
+		Module1.UpdateUndoSavePoint(undoStack);
+
+		if (OnModifiedChanged != null)
+			OnModifiedChanged();
+
+		ClearUAZone();
+	}
+
+	public unsafe void DoNeedRebuildChanged() {
+
+		Module1.UpdateUndoCleanState(undoStack);
+
+		if (OnNeedRebuildChanged != null)
+			OnNeedRebuildChanged();
+
+		ClearUAZone();
+	}
+
+	public void NotifyToolItems() {
+
+		// Ids 0 to 8 are reported, so toolItemValue must hold at least nine entries. The user-area
+		// zone is cleared even when nobody is subscribed.
+		if (OnToolItemChanged != null)
+			for (int i = 0; i < 9; i++)
+				OnToolItemChanged(i, toolItemValue[i]);
+
+		ClearUAZone();
+	}
+
+	// unit move action advises us to update unit views
+	unsafe void UnitsMouseDown(Index* hex_pos, Index* prev_hex_pos) {
+	}
+
+	public unsafe string GetUnitInfo(GameUnitInfo* unit) {
+
+		return GetUnitInfo(&unit->common.name, (CommonUnitInfo*)unit);
+	}
+
+	public bool CanShowUnits() {
+
+		return canShowUnits;
+	}
+
+	public unsafe void ChangeProperties(EditorUnitInfo* props)
+	{
+		// create properties change action
+		ActionUnitProps *acUnits = (ActionUnitProps*)Module1.@new((uint)sizeof(ActionUnitProps));
+		acUnits = Module1.ConstructActionUnitProps(acUnits, props);
+
+		// The action is pushed onto the undo stack before it executes, and the undo stack then
+		// holds it.
+		undoStack->Add((EditorAction*)acUnits);
+		((EditorAction*)acUnits)->Execute();
+
+		if (OnUndoChanged != null)
+			OnUndoChanged();
+	}
+
+	public unsafe void ChangeProperties(ZoneListPairB* props)
+	{
+		// create properties change action
+		ActionLocationProps *act = (ActionLocationProps*)Module1.@new((uint)sizeof(ActionLocationProps));
+		act = Module1.ConstructActionLocationProps(act, props);
+
+		undoStack->Add((EditorAction*)act);
+		((EditorAction*)act)->Execute();
+
+		if (OnUndoChanged != null)
+			OnUndoChanged();
+	}
+
+	public unsafe void ChangeProperties(ZoneListPairA* props)
+	{
+		// create properties change action
+		ActionBuildingProps *act = (ActionBuildingProps*)Module1.@new((uint)sizeof(ActionBuildingProps));
+		act = Module1.ConstructActionBuildingProps(act, props);
+
+		undoStack->Add((EditorAction*)act);
+		((EditorAction*)act)->Execute();
+
+		if (OnUndoChanged != null)
+			OnUndoChanged();
+	}
+
+	public unsafe void RemoveBuilding(Index *hex_pos,
+		[MarshalAs(UnmanagedType.U1)] bool full_map_update)
+	{
+		// When no building is found at the hex, nothing is recorded and no event is raised.
+		Settlement *bld = Module1.FindSettlement(Module1.GameDocData(), hex_pos);
+
+		if (bld != null) {
+
+			// create erase action
+			ActionEraseBuilding *act = (ActionEraseBuilding*)Module1.@new((uint)sizeof(ActionEraseBuilding));
+			act = Module1.ConstructActionEraseBuilding(act, bld);
+
+			undoStack->Add((EditorAction*)act);
+			((EditorAction*)act)->Execute();
+
+			if (OnUndoChanged != null)
+				OnUndoChanged();
+		}
+	}
+
+	public unsafe void RemoveLocation(Index *hex_pos,
+		[MarshalAs(UnmanagedType.U1)] bool full_map_update)
+	{
+		// When no location is found at the hex, nothing is recorded and no event is raised.
+		AltLocation *loc = Module1.FindAltLocation(Module1.GameDocData(), hex_pos);
+
+		if (loc != null) {
+
+			// create erase action
+			ActionEraseLocation *act = (ActionEraseLocation*)Module1.@new((uint)sizeof(ActionEraseLocation));
+			act = Module1.ConstructActionEraseLocation(act, loc);
+
+			undoStack->Add((EditorAction*)act);
+			((EditorAction*)act)->Execute();
+
+			if (OnUndoChanged != null)
+				OnUndoChanged();
+		}
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	public unsafe bool IsUnitBufferExists()
+	{
+		return Convert.ToBoolean(unitCopyBuffer != null);
+	}
+
+	public unsafe EditorUnitInfo* GetBufferedUnit()
+	{
+		return unitCopyBuffer;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	public unsafe bool IsLocationBufferExists()
+	{
+		return Convert.ToBoolean(locCopyBuffer != null);
+	}
+
+	public unsafe AltLocation* GetBufferedLocation()
+	{
+		return locCopyBuffer;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	public unsafe bool IsBirdBufferExists()
+	{
+		return Convert.ToBoolean(birdCopyBuffer != null);
+	}
+
+	public unsafe EditorUnitInfo* GetBufferedBird()
+	{
+		return birdCopyBuffer;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	public unsafe bool IsBuildingBufferExists() {
+		return Convert.ToBoolean(buildingCopyBuffer != null);
+	}
+
+	public unsafe Settlement* GetBufferedBuilding() {
+		return buildingCopyBuffer;
+	}
+
+	public void FireTriggersChanged() {
+
+		if (OnTriggersChanged != null)
+			OnTriggersChanged();
+	}
+
+	public void FireFunctionsChanged() {
+
+		if (OnFunctionsChanged != null)
+			OnFunctionsChanged();
+	}
+
+	public void FireUAsChanged() {
+
+		if (OnUAsChanged != null)
+			OnUAsChanged();
+	}
+
+	// Run random map generation
+	[return: MarshalAs(UnmanagedType.U1)]
+	public unsafe bool RunGenerator([MarshalAs(UnmanagedType.U1)] bool isDefault, [MarshalAs(UnmanagedType.U1)] bool autoclose, bool *run_in_game)
+	{
+		return GenerateProcessF.GenerateMap(isDefault, autoclose, run_in_game);
+	}
+
+	// Run single-player game
+	public void Execute() {
+
+		RunGameF.ShowRunDialog();
+	}
+
+	public bool ShowLocText {
+		get {
+			return showLocText;
+		}
+		set {
+			showLocText = value;
+		}
+	}
+
+	public bool ShowStartupDialog {
+		get {
+			return showStartupDialog;
+		}
+		set {
+			showStartupDialog = value;
+		}
+	}
+
+	/// <summary>
+	/// The action is only recorded, not executed. The caller must already have applied the change
+	/// it describes.
+	/// </summary>
+	public unsafe void AddAction(EditorAction *action)
+	{
+		undoStack->Add(action);
+
+		if (OnUndoChanged != null)
+			OnUndoChanged();
+	}
+
+	/// <summary>
+	/// Same as AddAction, but the action is applied right after it is recorded.
+	/// </summary>
+	public unsafe void AddAndExecuteAction(EditorAction *action)
+	{
+		undoStack->Add(action);
+		action->Execute();
+
+		if (OnUndoChanged != null)
+			OnUndoChanged();
+	}
+
+	public unsafe void ClearActions()
+	{
+		Module1.ResetUndoStack(undoStack);
+
+		if (OnUndoChanged != null)
+			OnUndoChanged();
+	}
+
+	public unsafe void UndoAction()
+	{
+		// Listeners are notified only when the stack reports that something was undone.
+		if (undoStack->Undo() == true) {
+
+			if (OnUndoChanged != null)
+				OnUndoChanged();
+		}
+	}
+
+	public unsafe void RedoAction()
+	{
+		// Listeners are notified only when the stack reports that something was redone.
+		if (undoStack->Redo() == true) {
+
+			if (OnUndoChanged != null)
+				OnUndoChanged();
+		}
+	}
+
+	public unsafe int	 GetMaxUndoCount()
+	{
+		return undoStack->maxSize;
+	}
+
+	public unsafe void SetMaxUndoCount(int count)
+	{
+		// The new limit is applied through Module1. GetMaxUndoCount reads it back from maxSize.
+		Module1.SetUndoCount(undoStack, count);
+	}
+
+	public unsafe void FillGameDialogNames(std.CommandBase* dialogNames)
+	{
+		dialogEditor.FillGameDialogNames(dialogNames);
+	}
+
+	// returns pointer to units stored in resources
+	public unsafe DocResource_UnitCollection* GetUnitsResources() {
+		return resUnits;
+	}
+
+	// returns pointer to deploy stored in resources
+	public unsafe DocResource_DeployCollection* GetDeployResources() {
+		return resDeploy;
+	}
+
+	// returns pointer to buildings stored in resources
+	public unsafe DocResource_BuildingCollection* GetBuildingsResources() {
+		return resBuildings;
+	}
+
+	// returns pointer to terrain stored in resources
+	public unsafe DocResource_TerrainCollection* GetTerrainResources() {
+		return resTerrain;
+	}
+
+	public unsafe DocResource_ExtraTerrainCollection* GetExtraTerrainResources()
+	{
+		return resExtraTerrain;
+	}
+
+	// returns pointer to locations stored in resources
+	public unsafe DocResource_LocationCollection* GetLocationsResources() {
+		return resLocations;
+	}
+
+	// returns pointer to user areas stored in resources
+	public unsafe DocResource_UAZoneCollection* GetUAZonesResources() {
+		return resUAZones;
+	}
+
+	// returns pointer to sounds stored in resources
+	public unsafe DocResource_SoundCollection* GetSoundsResources() {
+		return resSounds;
+	}
+
+	public unsafe ExtraParams* GetExtraParameters()
+	{
+		return extraParams;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	public bool IsSilentMode() {
+		return silentMode;
+	}
+	public unsafe void DocResourceSelected(DocResource *resource) {
+
+		// The layer is set through the CurrentLayer setter before the tree node and palette are
+		// selected.
+		CurrentLayer = &resource->drLayer;
+
+		pMainF.SelectResourceNode(&resource->drNode);
+		pPaletteF.SelectResource(resource->drIndex);
+	}
+
+	public unsafe void DocResourceNodeSelected(DocResourceNode *resourceNode) {
+
+		CurrentLayer = &resourceNode->drLayer;
+		pMainF.SelectResourceNode(resourceNode);
+	}
+
+	public MainF GetMainF()
+	{
+		return pMainF;
+	}
+			
+	public void HideStartupFrame() {
+
+		if (startupF != null)
+			startupF.Hide();
+	}
+
+	unsafe EditorUnitInfo* unitCopyBuffer;
+	unsafe EditorUnitInfo* birdCopyBuffer;
+	unsafe Settlement* buildingCopyBuffer;
+	unsafe AltLocation* locCopyBuffer;
+
+	unsafe void ResetTerrainResources(std.NativeString* presetName)
+	{
+		// The preset file is reloaded, and the resource tree and terrain palette rebuilt, only
+		// when CompareStrings returns true for the given name and the current preset.
+		if (Module1.CompareStrings(presetName, &resTerrain->terrainResources.strPresetName))
+		{
+			resTerrain->LoadPresetResFile(presetName);
+			DocResourceRepository.Get.LoadTree();
+			pPaletteF.UpdateTerrainList();
+		}
+	}
+
+	unsafe Settlement *BuildingClone(Settlement *building)
+	{
+		// Allocates raw memory and copy-constructs the building into it. The caller owns the
+		// returned copy.
+		Settlement* result = (Settlement*)Module1.@new((uint)sizeof(Settlement));
+		result = Module1.ConstructSettlement(result, building);
+
+		return result;
+	}
+
+	unsafe AltLocation *LocClone(AltLocation *loc)
+	{
+		// Allocates raw memory and copy-constructs the location into it. The caller owns the
+		// returned copy.
+		AltLocation* result = (AltLocation*)Module1.@new((uint)sizeof(AltLocation));
+		result = Module1.ConstructAltLocation(result, loc);
+		
+		return result;
+	}
+
+	private void InitScaleTable() {
+
+		// Scale 0 is full size with coefficient 1.0. Scale 1 halves the scale-0 sizes: hex 56x49
+		// becomes 28x24, row distance 42 becomes 21, and name offset 16,38 becomes 8,19. The font
+		// size stays at 8 for both scales.
+		scaleInfo = new MapScaleInfo[2];
+
+		scaleInfo[0] = new MapScaleInfo();
+		scaleInfo[0].hexSize = new Size(56, 49);
+		scaleInfo[0].structureSize = new Size(32, 32);
+		scaleInfo[0].unitSize = new Size(32, 32);
+		scaleInfo[0].hexRowDist = 42;
+		scaleInfo[0].scaleCoeff = 1.0f;
+		scaleInfo[0].riverWidth = 14;
+		scaleInfo[0].roadWidth = 10;
+		scaleInfo[0].impasableWidth = 3;
+		scaleInfo[0].fontSize = 8.0f;
+		scaleInfo[0].nameOffs = new Point(16, 38);
+
+		scaleInfo[1] = new MapScaleInfo();
+		scaleInfo[1].hexSize = new Size(28, 24);
+		scaleInfo[1].structureSize = new Size(16, 16);
+		scaleInfo[1].unitSize = new Size(16, 16);
+		scaleInfo[1].hexRowDist = 21;
+		scaleInfo[1].scaleCoeff = 0.5f;
+		scaleInfo[1].riverWidth = 7;
+		scaleInfo[1].roadWidth = 5;
+		scaleInfo[1].impasableWidth = 2;
+		scaleInfo[1].fontSize = 8.0f;
+		scaleInfo[1].nameOffs = new Point(8, 19);
+
+		for (int i = 0; i < scaleInfo.Length; i++) {
+
+			MapScaleInfo info = scaleInfo[i];
+
+			// Image names are keyed by hex width, so scale 0 looks for files ending in _56.bmp and
+			// scale 1 for files ending in _28.bmp.
+			string mh_mask = string.Format("DataTools/MapEditor2/Terrain/_Mask_{0}.bmp", info.hexSize.Width);
+			string mh_markerGreen = string.Format("DataTools/MapEditor2/Terrain/_MarkerGreen_{0}.bmp", info.hexSize.Width);
+			string mh_deploy = string.Format("DataTools/MapEditor2/Terrain/_Deploy_{0}.bmp", info.hexSize.Width);
+
+			// A missing file falls back to a 1x1 bitmap, so every marker is non-null for drawing
+			// and for the MakeTransparent calls below.
+			if (File.Exists(mh_mask))
+				info.selectionMask = Image.FromFile(mh_mask);
+			else
+				info.selectionMask = new Bitmap(1, 1);
+
+			if (File.Exists(mh_mask))
+				info.markerRed = Image.FromFile(mh_mask);
+			else
+				info.markerRed = new Bitmap(1, 1);
+
+			if (File.Exists(mh_markerGreen))
+				info.markerGreen = Image.FromFile(mh_markerGreen);
+			else
+				info.markerGreen = new Bitmap(1, 1);
+
+			if (File.Exists(mh_deploy))
+				info.deploy = Image.FromFile(mh_deploy);
+			else
+				info.deploy = new Bitmap(1, 1);
+
+			// make all markers transparent
+			info.markerRed.MakeTransparent(System.Drawing.Color.White);
+			info.markerGreen.MakeTransparent(System.Drawing.Color.White);
+			// The deploy image uses black as its transparent key. The red and green markers use
+			// white.
+			info.deploy.MakeTransparent(System.Drawing.Color.Black);
+		}
+	}
+
+	AppConfig userConfig;
+	AppConfig programConfig;
+	unsafe FormUtils.MRUList *appMRUList;
+
+	MainF pMainF;
+	PaletteF pPaletteF;
+	ActionSave atnSave;
+	MapEditStartupF startupF;
+	/// <summary>
+	/// Pointers start as null until they are set up elsewhere in the class.
+	/// </summary>
+	unsafe StdLib.MapLayer *currentLayer = null;
+	int currentScaleId;
+	int currentBrush;
+	int borderMode;
+	int fraction;
+	bool showNames;
+	bool showLocNames;
+	bool showLocText;
+	bool drawing;
+	bool showStartupDialog;
+	bool forceShowDeploy;
+	bool silentMode;
+	bool canShowUnits;
+	int difficulty;
+	int prevDifficulty;
+	/// <summary>
+	/// Indexed by tool id. NotifyToolItems reads entries 0 to 8.
+	/// </summary>
+	int[] toolItemValue;
+	MapScaleInfo[] scaleInfo;
+	unsafe UndoStack *undoStack = null;
+	unsafe ExtraParams* extraParams = null;
+
+	unsafe ActionDrawTerrain *terrainDrawAction = null;
+	unsafe ActionExtTerrain *riverDrawAction = null;
+	unsafe ActionExtTerrain *roadDrawAction = null;
+	unsafe ActionExtTerrain *impassableDrawAction = null;
+	unsafe ActionDeploy *deployDrawAction = null;
+
+	// Data Resources
+	unsafe DocResource_UnitCollection *resUnits;
+	unsafe DocResource_DeployCollection *resDeploy;
+	unsafe DocResource_BuildingCollection *resBuildings;
+	unsafe DocResource_TerrainCollection *resTerrain;
+	unsafe DocResource_ExtraTerrainCollection *resExtraTerrain;
+	unsafe DocResource_LocationCollection *resLocations;
+	unsafe DocResource_UAZoneCollection *resUAZones;
+	unsafe DocResource_SoundCollection *resSounds;
+
+	TriggerEditor.TriggerEditorSystem triggerEditor;
+	DialogEditor.DialogEditorSystem dialogEditor;
+}
+}   // namespace MapEditor2

@@ -1,0 +1,19 @@
+using MapEditor2;
+
+namespace MapEditor2.p
+{
+	/// <summary>
+	/// Holds a raw unit resource pointer; the resource must outlive this tag.
+	/// </summary>
+	class TriggerUnitResourceTag
+	{
+		unsafe public TriggerUnitResourceTag(DocResource_Unit* res)
+		{
+			unitRes = res;
+		}
+
+		unsafe public DocResource_Unit* unitRes = null;
+	};
+
+
+}

@@ -1,0 +1,832 @@
+using System;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using GameDialogs;
+using MapEditor2;
+using TriggerSystem;
+using TXML;
+
+internal sealed partial class Module1
+{
+    /// <summary>
+    /// Walks a range of 32-byte change items and runs fhk on the string field at offset 4 of each.
+    /// The storage itself is not freed here. An empty range (first == last) does nothing.
+    /// </summary>
+    internal static unsafe void DestroyChangeItemRange(std.ChangeItemVectorBase* vector, ChangeItem* first, ChangeItem* last)
+    {
+        for (ChangeItem* item = first; item != last; item = (ChangeItem*)((byte*)item + 32))
+        {
+            fhk((std.NativeString*)((byte*)item + 4));
+        }
+    }
+
+    internal static unsafe void DeallocateChangeItem(std.ChangeItemAllocator* allocator, ChangeItem* item, uint count)
+    {
+        @delete((void*)item);
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool AreEqual(std.rj* left, std.rj* right)
+    {
+        return *(int*)left != *(int*)right;
+    }
+
+    internal static unsafe HistoryEntry* CopyHistoryEntries(std.HistoryEntryVectorBase* vector, std.rk first, std.rk last, HistoryEntry* dest)
+    {
+        return eup(first, last, dest, (std.HistoryEntryAllocator*)vector);
+    }
+
+    /// <summary>
+    /// Copies from the end toward the front, so dest is one past the end of the target range. This
+    /// keeps an overlapping copy correct when the target lies after the source, for example when
+    /// items are shifted right to open a gap.
+    /// </summary>
+    internal static unsafe ChangeItem* MoveBackwardChangeItems(ChangeItem* first, ChangeItem* last, ChangeItem* dest)
+    {
+        ChangeItem* target = dest;
+        ChangeItem* source = last;
+        while (source != first)
+        {
+            // Both pointers step back before the copy, so the item at last is never read.
+            source = (ChangeItem*)((byte*)source - 32);
+            target = (ChangeItem*)((byte*)target - 32);
+            *(int*)target = *(int*)source;
+            fho((std.NativeString*)((byte*)target + 4), (std.NativeString*)((byte*)source + 4));
+        }
+        // The result is the first item written, which is dest minus the source range length.
+        return target;
+    }
+
+    /// <summary>
+    /// The copy runs only when item is non-null. A null item still counts as constructed, so
+    /// nothing is deleted for it.
+    /// </summary>
+    internal static unsafe void ConstructChangeItem(std.ChangeItemAllocator* allocator, ChangeItem* item, ChangeItem* value)
+    {
+        bool constructed = false;
+        try
+        {
+            if (item != null)
+            {
+                *(int*)item = *(int*)value;
+                fhm((std.NativeString*)((byte*)item + 4), (std.NativeString*)((byte*)value + 4));
+            }
+            constructed = true;
+        }
+        finally
+        {
+            // This is reached only if the copy threw before the flag was set. The storage at item
+            // is then released, so the caller must not release it again.
+            if (!constructed)
+            {
+                @delete((void*)item, (void*)item);
+            }
+        }
+    }
+
+    internal static unsafe void DestroyChangeItem(std.ChangeItemAllocator* allocator, ChangeItem* item)
+    {
+        fhk((std.NativeString*)((byte*)item + 4));
+    }
+
+    internal static unsafe void DestroyHistoryEntry(std.HistoryEntryAllocator* allocator, HistoryEntry* entry)
+    {
+        // The change-item storage of a history entry begins at offset 20.
+        ReleaseChangeItems((std.ChangeItemVectorBase*)((byte*)entry + 20));
+    }
+
+    /// <summary>
+    /// Copies from the front, so this is only correct for overlap when dest lies at or before
+    /// first. The result is one past the last item written.
+    /// </summary>
+    internal static unsafe ChangeItem* MoveChangeItems(ChangeItem* first, ChangeItem* last, ChangeItem* dest)
+    {
+        ChangeItem* target = dest;
+        for (ChangeItem* source = first; source != last; source = (ChangeItem*)((byte*)source + 32))
+        {
+            *(int*)target = *(int*)source;
+            fho((std.NativeString*)((byte*)target + 4), (std.NativeString*)((byte*)source + 4));
+            target = (ChangeItem*)((byte*)target + 32);
+        }
+        return target;
+    }
+
+    /// <summary>
+    /// The value is written only when the property exists, is exactly of type string, currently
+    /// holds a non-null value, and that value compares unequal. A property that is null now is
+    /// never set by this method.
+    /// </summary>
+    internal static void SetStringProperty(object obj, string propName, string newValue)
+    {
+        PropertyInfo property = obj.GetType().GetProperty(propName);
+        if ((object)property != null && property.PropertyType.Equals(typeof(string)))
+        {
+            string current = property.GetValue(obj, null) as string;
+            // CompareTo is a culture-sensitive comparison, so strings that differ only in ways the
+            // culture treats as equal count as unchanged.
+            if (current != null && current.CompareTo(newValue) != 0)
+            {
+                property.SetValue(obj, newValue, null);
+            }
+        }
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool AreEqualIterators(std.iz* left, std.iz* right)
+    {
+        return *(int*)left != *(int*)right;
+    }
+
+    internal static unsafe sbyte* GetNodeValueStart(std.sb._Node* node)
+    {
+        return (sbyte*)((byte*)node + 21);
+    }
+
+    internal static unsafe std.sb._Node** GetNodeParentLink(std.sb._Node* node)
+    {
+        return (std.sb._Node**)node;
+    }
+
+    internal static unsafe std.sb._Node** GetNodeRightLink(std.sb._Node* node)
+    {
+        return (std.sb._Node**)((byte*)node + 8);
+    }
+
+    internal static unsafe std.sb._Node** GetTreeHead(std.rx* tree)
+    {
+        // Reads a pointer stored at offset 4 of the tree and returns the address 4 bytes into what
+        // it points to.
+        return (std.sb._Node**)(*(byte**)((byte*)tree + 4) + 4);
+    }
+
+    internal static unsafe sbyte* GetNodeIsNil(std.sb._Node* node)
+    {
+        return (sbyte*)((byte*)node + 20);
+    }
+
+    internal static unsafe std.sb._Node** GetNodeLeftLink(std.sb._Node* node)
+    {
+        return (std.sb._Node**)((byte*)node + 4);
+    }
+
+    internal static unsafe void DeallocateTreeNode(std.sc* allocator, std.sb._Node* node, uint count)
+    {
+        @delete((void*)node);
+    }
+
+    /// <summary>
+    /// Recurses into the link at offset 8 and walks the link at offset 0 in a loop, so recursion
+    /// depth grows with one side of the tree only. The walk stops at a node whose byte at offset 21
+    /// is nonzero, and that node is not deleted.
+    /// </summary>
+    internal static unsafe void DestroyTree(std.rx* tree, std.sb._Node* rootNode)
+    {
+        std.sb._Node* node = rootNode;
+        while (*(sbyte*)((byte*)node + 21) == 0)
+        {
+            DestroyTree(tree, *(std.sb._Node**)((byte*)node + 8));
+            // The next link is read before the node is deleted, because the node's memory cannot
+            // be touched after @delete.
+            std.sb._Node* next = *(std.sb._Node**)node;
+            @delete((void*)node);
+            node = next;
+        }
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool AreEqualKeys(std.kv* left, std.kv* right)
+    {
+        return *(int*)left != *(int*)right;
+    }
+
+    internal static unsafe void DestroyParsedTex(ParsedTex* tex)
+    {
+        fhk((std.NativeString*)tex);
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool AreEqualStates(std.sd* left, std.sd* right)
+    {
+        return *(int*)left != *(int*)right;
+    }
+
+    /// <summary>
+    /// Clears the three pointers without freeing anything. Use this only on storage that owns no
+    /// buffer, or the buffer is lost. The file is returned so the call can be chained.
+    /// </summary>
+    internal static unsafe TuvFile* ResetTuvFile(TuvFile* file)
+    {
+        *(int*)((byte*)file + 4) = 0;
+        *(int*)((byte*)file + 8) = 0;
+        *(int*)((byte*)file + 12) = 0;
+        return file;
+    }
+
+    /// <summary>
+    /// The buffer is deleted only when non-null, and all three pointers are then zeroed. A second
+    /// call therefore finds a null buffer and does nothing.
+    /// </summary>
+    internal static unsafe void ReleaseTuvFile(TuvFile* file)
+    {
+        void* buffer = *(void**)((byte*)file + 4);
+        if (buffer != null)
+        {
+            @delete(buffer);
+        }
+        *(int*)((byte*)file + 4) = 0;
+        *(int*)((byte*)file + 8) = 0;
+        *(int*)((byte*)file + 12) = 0;
+    }
+
+    /// <summary>
+    /// The byte distance is shifted right by 4, which means 16-byte items. For example, begin + 48
+    /// gives 3. A null begin counts as empty.
+    /// </summary>
+    internal static unsafe uint GetTuvItemCount(std.qb* vector)
+    {
+        byte* begin = *(byte**)((byte*)vector + 4);
+        if (begin == null)
+        {
+            return 0u;
+        }
+        return (uint)((int)(*(byte**)((byte*)vector + 8) - begin) >> 4);
+    }
+
+    internal static unsafe void DeallocateTuvItem(std.NativeSlot* allocator, TuvItem* item, uint count)
+    {
+        @delete((void*)item);
+    }
+
+    internal static unsafe TuvItem* InsertTuvItemRange(std.qb* vector, std.se first, std.se last, TuvItem* dest)
+    {
+        return ezh(first, last, dest, (std.NativeSlot*)vector);
+    }
+
+    /// <summary>
+    /// Forward copy, so it is correct for overlap only when dest is at or before first.
+    /// </summary>
+    internal static unsafe TuvItem* MoveTuvItemsForward(TuvItem* first, TuvItem* last, TuvItem* dest)
+    {
+        TuvItem* target = dest;
+        for (TuvItem* source = first; source != last; source = (TuvItem*)((byte*)source + 16))
+        {
+            *(int*)target = *(int*)source;
+            *(int*)((byte*)target + 4) = *(int*)((byte*)source + 4);
+            *(int*)((byte*)target + 8) = *(int*)((byte*)source + 8);
+            *(int*)((byte*)target + 12) = *(int*)((byte*)source + 12);
+            target = (TuvItem*)((byte*)target + 16);
+        }
+        return target;
+    }
+
+    /// <summary>
+    /// Writes the same four ints into each 16-byte item in [first, last).
+    /// </summary>
+    internal static unsafe void FillTuvItems(TuvItem* first, TuvItem* last, TuvItem* value)
+    {
+        for (TuvItem* item = first; item != last; item = (TuvItem*)((byte*)item + 16))
+        {
+            *(int*)item = *(int*)value;
+            *(int*)((byte*)item + 4) = *(int*)((byte*)value + 4);
+            *(int*)((byte*)item + 8) = *(int*)((byte*)value + 8);
+            *(int*)((byte*)item + 12) = *(int*)((byte*)value + 12);
+        }
+    }
+
+    /// <summary>
+    /// Same backward order as the change-item version, applied to plain 16-byte records. The tag
+    /// parameters are not read.
+    /// </summary>
+    internal static unsafe TuvItem* MoveTuvItemsBackward(TuvItem* first, TuvItem* last, TuvItem* dest, std.random_access_iterator_tag destCategory, std._Undefined_move_tag moveTag, std._Range_checked_iterator_tag checkedTag)
+    {
+        TuvItem* target = dest;
+        TuvItem* source = last;
+        while (source != first)
+        {
+            source = (TuvItem*)((byte*)source - 16);
+            target = (TuvItem*)((byte*)target - 16);
+            *(int*)target = *(int*)source;
+            *(int*)((byte*)target + 4) = *(int*)((byte*)source + 4);
+            *(int*)((byte*)target + 8) = *(int*)((byte*)source + 8);
+            *(int*)((byte*)target + 12) = *(int*)((byte*)source + 12);
+        }
+        return target;
+    }
+
+    internal static unsafe void ConstructTuvItem(std.NativeSlot* allocator, TuvItem* item, TuvItem* value)
+    {
+        bool constructed = false;
+        try
+        {
+            if (item != null)
+            {
+                *(int*)item = *(int*)value;
+                *(int*)((byte*)item + 4) = *(int*)((byte*)value + 4);
+                *(int*)((byte*)item + 8) = *(int*)((byte*)value + 8);
+                *(int*)((byte*)item + 12) = *(int*)((byte*)value + 12);
+            }
+            constructed = true;
+        }
+        finally
+        {
+            if (!constructed)
+            {
+                @delete((void*)item, (void*)item);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Copies into the cut scene at offset 344 of the mission, the same place CopyMissionType
+    /// fills. The strings are at offsets 4 and 32.
+    /// </summary>
+    internal static unsafe void CopyMissionCutScene(MissionType* mission, MissionCompleteCutScene* data)
+    {
+        MissionCompleteCutScene* cutScene = (MissionCompleteCutScene*)((byte*)mission + 344);
+        *(byte*)cutScene = *(byte*)data;
+        fho((std.NativeString*)((byte*)cutScene + 4), (std.NativeString*)((byte*)data + 4));
+        fho((std.NativeString*)((byte*)cutScene + 32), (std.NativeString*)((byte*)data + 32));
+    }
+
+    /// <summary>
+    /// Layout by offset: two ints, then three 60-byte victory records at 8, 68 and 128, then a
+    /// string at 188. These are followed by 32-byte dialog and message records at 216, 248, 280 and
+    /// 312, and the cut scene at 344. Changing any record size moves every offset after it.
+    /// </summary>
+    internal static unsafe MissionType* CopyMissionType(MissionType* target, MissionType* source)
+    {
+        *(int*)target = *(int*)source;
+        *(int*)((byte*)target + 4) = *(int*)((byte*)source + 4);
+        CopyVictoryType((VictoryType*)((byte*)target + 8), (VictoryType*)((byte*)source + 8));
+        CopyVictoryType((VictoryType*)((byte*)target + 68), (VictoryType*)((byte*)source + 68));
+        CopyVictoryType((VictoryType*)((byte*)target + 128), (VictoryType*)((byte*)source + 128));
+        fho((std.NativeString*)((byte*)target + 188), (std.NativeString*)((byte*)source + 188));
+
+        MissionCompleteDialog* sourceDialog = (MissionCompleteDialog*)((byte*)source + 216);
+        MissionCompleteDialog* targetDialog = (MissionCompleteDialog*)((byte*)target + 216);
+        *(byte*)targetDialog = *(byte*)sourceDialog;
+        fho((std.NativeString*)((byte*)targetDialog + 4), (std.NativeString*)((byte*)sourceDialog + 4));
+
+        MissionCompleteMessage* sourceMessage = (MissionCompleteMessage*)((byte*)source + 248);
+        MissionCompleteMessage* targetMessage = (MissionCompleteMessage*)((byte*)target + 248);
+        *(byte*)targetMessage = *(byte*)sourceMessage;
+        fho((std.NativeString*)((byte*)targetMessage + 4), (std.NativeString*)((byte*)sourceMessage + 4));
+
+        sourceDialog = (MissionCompleteDialog*)((byte*)source + 280);
+        targetDialog = (MissionCompleteDialog*)((byte*)target + 280);
+        *(byte*)targetDialog = *(byte*)sourceDialog;
+        fho((std.NativeString*)((byte*)targetDialog + 4), (std.NativeString*)((byte*)sourceDialog + 4));
+
+        sourceMessage = (MissionCompleteMessage*)((byte*)source + 312);
+        targetMessage = (MissionCompleteMessage*)((byte*)target + 312);
+        *(byte*)targetMessage = *(byte*)sourceMessage;
+        fho((std.NativeString*)((byte*)targetMessage + 4), (std.NativeString*)((byte*)sourceMessage + 4));
+
+        MissionCompleteCutScene* sourceCutScene = (MissionCompleteCutScene*)((byte*)source + 344);
+        MissionCompleteCutScene* targetCutScene = (MissionCompleteCutScene*)((byte*)target + 344);
+        *(byte*)targetCutScene = *(byte*)sourceCutScene;
+        fho((std.NativeString*)((byte*)targetCutScene + 4), (std.NativeString*)((byte*)sourceCutScene + 4));
+        fho((std.NativeString*)((byte*)targetCutScene + 32), (std.NativeString*)((byte*)sourceCutScene + 32));
+        return target;
+    }
+
+    internal static unsafe void DestroyMissionCompleteDialog(MissionCompleteDialog* dialog)
+    {
+        fhk((std.NativeString*)((byte*)dialog + 4));
+    }
+
+    internal static unsafe void DestroyMissionCompleteMessage(MissionCompleteMessage* message)
+    {
+        fhk((std.NativeString*)((byte*)message + 4));
+    }
+
+    /// <summary>
+    /// Copies two ints, then hands the sub-objects at offset 8 and the reward at 24 (at its own
+    /// offsets 4 and 20) to cqx, leaving out the bytes in between.
+    /// </summary>
+    internal static unsafe VictoryType* CopyVictoryType(VictoryType* target, VictoryType* source)
+    {
+        *(int*)target = *(int*)source;
+        *(int*)((byte*)target + 4) = *(int*)((byte*)source + 4);
+        cqx((std.CommandBase*)((byte*)target + 8), (std.CommandBase*)((byte*)source + 8));
+        VictoryReward* sourceReward = (VictoryReward*)((byte*)source + 24);
+        VictoryReward* targetReward = (VictoryReward*)((byte*)target + 24);
+        *(int*)targetReward = *(int*)sourceReward;
+        cqx((std.CommandBase*)((byte*)targetReward + 4), (std.CommandBase*)((byte*)sourceReward + 4));
+        cqx((std.CommandBase*)((byte*)targetReward + 20), (std.CommandBase*)((byte*)sourceReward + 20));
+        return target;
+    }
+
+    internal static unsafe void ReleaseBuffer(std.sj* vector)
+    {
+        void* buffer = *(void**)((byte*)vector + 4);
+        if (buffer != null)
+        {
+            @delete(buffer);
+        }
+        *(int*)((byte*)vector + 4) = 0;
+        *(int*)((byte*)vector + 8) = 0;
+        *(int*)((byte*)vector + 12) = 0;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool AreEqualSpans(std.ss* left, std.ss* right)
+    {
+        return *(int*)left != *(int*)right;
+    }
+
+    /// <summary>
+    /// 60-byte records, so a 180-byte span gives 3.
+    /// </summary>
+    internal static unsafe uint GetCategoryInfoCount(std.sp* vector)
+    {
+        byte* begin = *(byte**)((byte*)vector + 4);
+        if (begin == null)
+        {
+            return 0u;
+        }
+        return (uint)((int)(*(byte**)((byte*)vector + 8) - begin) / 60);
+    }
+
+    internal static unsafe void DeallocateCategoryInfo(std.st* allocator, ParamEditorInfo.CategoryInfo* info, uint count)
+    {
+        @delete((void*)info);
+    }
+
+    internal static unsafe ParamEditorInfo.CategoryInfo* InsertCategoryInfoRange(std.sp* vector, std.sq first, std.sq last, ParamEditorInfo.CategoryInfo* dest)
+    {
+        return fan(first, last, dest, (std.st*)vector);
+    }
+
+    /// <summary>
+    /// Assigns the same value into every existing record. The strings go through fho, so the
+    /// targets must already be constructed.
+    /// </summary>
+    internal static unsafe void FillCategoryInfos(ParamEditorInfo.CategoryInfo* first, ParamEditorInfo.CategoryInfo* last, ParamEditorInfo.CategoryInfo* value)
+    {
+        for (ParamEditorInfo.CategoryInfo* info = first; info != last; info = (ParamEditorInfo.CategoryInfo*)((byte*)info + 60))
+        {
+            fho((std.NativeString*)info, (std.NativeString*)value);
+            fho((std.NativeString*)((byte*)info + 28), (std.NativeString*)((byte*)value + 28));
+            *(int*)((byte*)info + 56) = *(int*)((byte*)value + 56);
+        }
+    }
+
+    /// <summary>
+    /// Backward copy of 60-byte records: two strings at offsets 0 and 28, then an int at offset 56.
+    /// </summary>
+    internal static unsafe ParamEditorInfo.CategoryInfo* MoveCategoryInfosBackward(ParamEditorInfo.CategoryInfo* first, ParamEditorInfo.CategoryInfo* last, ParamEditorInfo.CategoryInfo* dest, std.random_access_iterator_tag destCategory, std._Undefined_move_tag moveTag, std._Range_checked_iterator_tag checkedTag)
+    {
+        ParamEditorInfo.CategoryInfo* target = dest;
+        ParamEditorInfo.CategoryInfo* source = last;
+        while (source != first)
+        {
+            source = (ParamEditorInfo.CategoryInfo*)((byte*)source - 60);
+            target = (ParamEditorInfo.CategoryInfo*)((byte*)target - 60);
+            fho((std.NativeString*)target, (std.NativeString*)source);
+            fho((std.NativeString*)((byte*)target + 28), (std.NativeString*)((byte*)source + 28));
+            *(int*)((byte*)target + 56) = *(int*)((byte*)source + 56);
+        }
+        return target;
+    }
+
+    internal static unsafe std.cv* GetFractionsStorage(Logic.ScenarioFractions* fractions)
+    {
+        return (std.cv*)((byte*)fractions + 4);
+    }
+
+    internal static unsafe Logic.ScenarioFractions* GetScenarioFractions(Logic.Scenario* scenario)
+    {
+        return (Logic.ScenarioFractions*)((byte*)scenario + 4);
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool IsEmptyQueue(std.ConfigNameBase* queue)
+    {
+        // Only the int at offset 8 is tested for zero.
+        return *(int*)((byte*)queue + 8) == 0;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool IsEmptyStack(std.ConfigPathBase* stack)
+    {
+        return *(int*)((byte*)stack + 8) == 0;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool AreEqualNodes(std.sn* left, std.sn* right)
+    {
+        return *(int*)left != *(int*)right;
+    }
+
+    /// <summary>
+    /// A null otherName always gives false. Otherwise the characters are compared one by one, and
+    /// the result is true only when both strings reach the terminator at the same position. For
+    /// example, "ab" against "abc" gives false.
+    /// </summary>
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool NameEquals(TXMLItem* item, sbyte* otherName)
+    {
+        if (otherName == null)
+        {
+            return false;
+        }
+        sbyte* name = fhl((std.NativeString*)((byte*)item + 4));
+        sbyte* other = otherName;
+        while (*name == *other)
+        {
+            if (*name == 0)
+            {
+                return true;
+            }
+            name++;
+            other++;
+        }
+        return false;
+    }
+
+    /// <summary>
+    /// Follows the same rules as the managed overload. The native string is turned into a managed
+    /// string before the comparison, even when the write is then skipped.
+    /// </summary>
+    internal static unsafe void SetStringProperty(object obj, string propName, std.NativeString* newValue)
+    {
+        PropertyInfo property = obj.GetType().GetProperty(propName);
+        if ((object)property != null && property.PropertyType.Equals(typeof(string)))
+        {
+            string current = property.GetValue(obj, null) as string;
+            string value = new string(fhl(newValue));
+            if (current != null && current.CompareTo(value) != 0)
+            {
+                property.SetValue(obj, value, null);
+            }
+        }
+    }
+
+    internal static unsafe void ReleaseTaskStorage(std.sm* storage)
+    {
+        void* buffer = *(void**)((byte*)storage + 4);
+        if (buffer != null)
+        {
+            @delete(buffer);
+        }
+        *(int*)((byte*)storage + 4) = 0;
+        *(int*)((byte*)storage + 8) = 0;
+        *(int*)((byte*)storage + 12) = 0;
+    }
+
+    /// <summary>
+    /// The three pointers are cleared first, so the record is left empty even when the method
+    /// returns false.
+    /// </summary>
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool AllocateTaskGroups(std.sm* storage, uint capacity)
+    {
+        *(int*)((byte*)storage + 4) = 0;
+        *(int*)((byte*)storage + 8) = 0;
+        *(int*)((byte*)storage + 12) = 0;
+        // A capacity of zero allocates nothing and reports false.
+        if (capacity == 0u)
+        {
+            return false;
+        }
+        // The limit is 1073741823, which is 0x3FFFFFFF. With 4-byte entries, 1073741823 * 4 =
+        // 4294967292, which still fits in 32 bits. Any larger capacity would make the end pointer
+        // wrap, so fbm is called first.
+        if (1073741823u < capacity)
+        {
+            fbm();
+        }
+        // Begin and last both start at the buffer, which means no elements yet. The end pointer
+        // marks the capacity, for example 10 entries gives buffer + 40.
+        TaskGroup** groups = fbn((std.NativeValue*)storage, capacity);
+        *(TaskGroup***)((byte*)storage + 4) = groups;
+        *(TaskGroup***)((byte*)storage + 8) = groups;
+        *(byte**)((byte*)storage + 12) = (byte*)groups + capacity * 4u;
+        return true;
+    }
+
+    internal static unsafe void ReleaseTaskGroups(std.sm* storage)
+    {
+        void* buffer = *(void**)((byte*)storage + 4);
+        if (buffer != null)
+        {
+            @delete(buffer);
+        }
+        *(int*)((byte*)storage + 4) = 0;
+        *(int*)((byte*)storage + 8) = 0;
+        *(int*)((byte*)storage + 12) = 0;
+    }
+
+    internal static unsafe uint GetItemCount(std.ListBase* list)
+    {
+        byte* begin = *(byte**)((byte*)list + 4);
+        if (begin == null)
+        {
+            return 0u;
+        }
+        // Also 60-byte records, the same stride that DestroyDialogs walks.
+        return (uint)((int)(*(byte**)((byte*)list + 8) - begin) / 60);
+    }
+
+    internal static unsafe uint GetEntryCount(std.tr* vector)
+    {
+        byte* begin = *(byte**)((byte*)vector + 4);
+        if (begin == null)
+        {
+            return 0u;
+        }
+        // A right shift by 5 means 32-byte entries, so 96 bytes gives 3.
+        return (uint)((int)(*(byte**)((byte*)vector + 8) - begin) >> 5);
+    }
+
+    internal static unsafe uint GetSlotCount(std.tq* vector)
+    {
+        byte* begin = *(byte**)((byte*)vector + 4);
+        if (begin == null)
+        {
+            return 0u;
+        }
+        // 56-byte slots, so 112 bytes gives 2.
+        return (uint)((int)(*(byte**)((byte*)vector + 8) - begin) / 56);
+    }
+
+    internal static unsafe void DestroyDialogMessages(std.tr* vector, DialogMessage* first, DialogMessage* last)
+    {
+        for (DialogMessage* message = first; message != last; message = (DialogMessage*)((byte*)message + 32))
+        {
+            fhk((std.NativeString*)((byte*)message + 4));
+        }
+    }
+
+    internal static unsafe void DestroyDialogs(std.ListBase* list, Dialog* first, Dialog* last)
+    {
+        for (Dialog* dialog = first; dialog != last; dialog = (Dialog*)((byte*)dialog + 60))
+        {
+            fwy(dialog);
+        }
+    }
+
+    internal static unsafe void DestroyDialogMessage(DialogMessage* message)
+    {
+        fhk((std.NativeString*)((byte*)message + 4));
+    }
+
+    internal static unsafe void ReleaseDialogSlots(std.tq* vector)
+    {
+        DialogSlot* begin = *(DialogSlot**)((byte*)vector + 4);
+        if (begin != null)
+        {
+            // The slots in [begin, last) are handled by fcb before the block is freed, because
+            // their strings live inside that block.
+            fcb(vector, begin, *(DialogSlot**)((byte*)vector + 8));
+            @delete(*(void**)((byte*)vector + 4));
+        }
+        *(int*)((byte*)vector + 4) = 0;
+        *(int*)((byte*)vector + 8) = 0;
+        *(int*)((byte*)vector + 12) = 0;
+    }
+
+    internal static unsafe void DeallocateDialogSlot(std.NativeBlockOne* allocator, DialogSlot* slot, uint count)
+    {
+        @delete((void*)slot);
+    }
+
+    internal static unsafe void DeallocateDialogMessage(std.NativeBlockTwo* allocator, DialogMessage* message, uint count)
+    {
+        @delete((void*)message);
+    }
+
+    internal static unsafe void DeallocateDialog(std.tw* allocator, Dialog* dialog, uint count)
+    {
+        @delete((void*)dialog);
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool AllocateDialogSlots(std.tq* vector, uint capacity)
+    {
+        *(int*)((byte*)vector + 4) = 0;
+        *(int*)((byte*)vector + 8) = 0;
+        *(int*)((byte*)vector + 12) = 0;
+        if (capacity == 0u)
+        {
+            return false;
+        }
+        // 76695844 * 56 = 4294967264, the largest multiple of the 56-byte slot size that fits in
+        // 32 bits, so the end pointer cannot wrap.
+        if (76695844u < capacity)
+        {
+            fcs();
+        }
+        DialogSlot* slots = fcu((std.NativeBlockOne*)vector, capacity);
+        *(DialogSlot**)((byte*)vector + 4) = slots;
+        *(DialogSlot**)((byte*)vector + 8) = slots;
+        *(byte**)((byte*)vector + 12) = (byte*)slots + capacity * 56u;
+        return true;
+    }
+
+    internal static unsafe void ClearDialogSlots(std.tq* vector)
+    {
+        DialogSlot* begin = *(DialogSlot**)((byte*)vector + 4);
+        if (begin != null)
+        {
+            fcb(vector, begin, *(DialogSlot**)((byte*)vector + 8));
+            @delete(*(void**)((byte*)vector + 4));
+        }
+        *(int*)((byte*)vector + 4) = 0;
+        *(int*)((byte*)vector + 8) = 0;
+        *(int*)((byte*)vector + 12) = 0;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool AllocateDialogMessages(std.tr* vector, uint capacity)
+    {
+        *(int*)((byte*)vector + 4) = 0;
+        *(int*)((byte*)vector + 8) = 0;
+        *(int*)((byte*)vector + 12) = 0;
+        if (capacity == 0u)
+        {
+            return false;
+        }
+        // 134217727 * 32 = 4294967264, the largest multiple of the 32-byte message size that fits
+        // in 32 bits.
+        if (134217727u < capacity)
+        {
+            fcw();
+        }
+        DialogMessage* messages = fcy((std.NativeBlockTwo*)vector, capacity);
+        *(DialogMessage**)((byte*)vector + 4) = messages;
+        *(DialogMessage**)((byte*)vector + 8) = messages;
+        *(byte**)((byte*)vector + 12) = (byte*)messages + capacity * 32u;
+        return true;
+    }
+
+    internal static unsafe void ReleaseDialogMessages(std.tr* vector)
+    {
+        DialogMessage* begin = *(DialogMessage**)((byte*)vector + 4);
+        if (begin != null)
+        {
+            DialogMessage* end = *(DialogMessage**)((byte*)vector + 8);
+            // Each message's string is destroyed before the block that holds the messages is
+            // freed.
+            for (DialogMessage* message = begin; message != end; message = (DialogMessage*)((byte*)message + 32))
+            {
+                fhk((std.NativeString*)((byte*)message + 4));
+            }
+            @delete(*(void**)((byte*)vector + 4));
+        }
+        *(int*)((byte*)vector + 4) = 0;
+        *(int*)((byte*)vector + 8) = 0;
+        *(int*)((byte*)vector + 12) = 0;
+    }
+
+    internal static unsafe DialogSlot* MoveDialogSlotsForward(DialogSlot* first, DialogSlot* last, DialogSlot* dest)
+    {
+        DialogSlot* target = dest;
+        for (DialogSlot* source = first; source != last; source = (DialogSlot*)((byte*)source + 56))
+        {
+            fho((std.NativeString*)target, (std.NativeString*)source);
+            fho((std.NativeString*)((byte*)target + 28), (std.NativeString*)((byte*)source + 28));
+            target = (DialogSlot*)((byte*)target + 56);
+        }
+        return target;
+    }
+
+    internal static unsafe DialogMessage* MoveDialogMessagesForward(DialogMessage* first, DialogMessage* last, DialogMessage* dest)
+    {
+        DialogMessage* target = dest;
+        for (DialogMessage* source = first; source != last; source = (DialogMessage*)((byte*)source + 32))
+        {
+            *(int*)target = *(int*)source;
+            fho((std.NativeString*)((byte*)target + 4), (std.NativeString*)((byte*)source + 4));
+            target = (DialogMessage*)((byte*)target + 32);
+        }
+        return target;
+    }
+
+    internal static unsafe void FillDialogSlots(DialogSlot* first, DialogSlot* last, DialogSlot* value)
+    {
+        for (DialogSlot* slot = first; slot != last; slot = (DialogSlot*)((byte*)slot + 56))
+        {
+            fho((std.NativeString*)slot, (std.NativeString*)value);
+            fho((std.NativeString*)((byte*)slot + 28), (std.NativeString*)((byte*)value + 28));
+        }
+    }
+
+    /// <summary>
+    /// Backward copy of 56-byte slots, each holding strings at offsets 0 and 28.
+    /// </summary>
+    internal static unsafe DialogSlot* MoveDialogSlotsBackward(DialogSlot* first, DialogSlot* last, DialogSlot* dest)
+    {
+        DialogSlot* target = dest;
+        DialogSlot* source = last;
+        while (source != first)
+        {
+            source = (DialogSlot*)((byte*)source - 56);
+            target = (DialogSlot*)((byte*)target - 56);
+            fho((std.NativeString*)target, (std.NativeString*)source);
+            fho((std.NativeString*)((byte*)target + 28), (std.NativeString*)((byte*)source + 28));
+        }
+        return target;
+    }
+}

@@ -1,0 +1,1046 @@
+using System;
+using System.Runtime.InteropServices;
+
+internal partial class Module1
+{
+	/// <summary>
+	/// Native vector header layout assumed throughout: offset 4 holds the first element, offset 8
+	/// one past the last, offset 12 the end of capacity. Zeroing all three marks the buffer as
+	/// empty and unallocated.
+	/// </summary>
+	internal static unsafe std.CommandBase* ResetPointers(std.CommandBase* self)
+	{
+		*(int*)((long)self + 4L) = 0;
+		*(int*)((long)self + 8L) = 0;
+		*(int*)((long)self + 12L) = 0;
+		return self;
+	}
+
+	internal static unsafe void DisposeBuffer(std.CommandBase* self)
+	{
+		FreeEntries28(self);
+	}
+
+	internal static unsafe std.bn* GetBeginPointer(std.CommandBase* self, std.bn* result)
+	{
+		*(int*)result = *(int*)((long)self + 4L);
+		return result;
+	}
+
+	internal static unsafe std.bn* GetEndPointer(std.CommandBase* self, std.bn* result)
+	{
+		*(int*)result = *(int*)((long)self + 8L);
+		return result;
+	}
+
+	internal static unsafe uint CountEntries28(std.CommandBase* self)
+	{
+		uint num = (uint)(*(int*)((long)self + 4L));
+		// A null first pointer means nothing was ever allocated, so the count is zero without
+		// reading the end pointer. Otherwise the byte span is divided by the 28-byte entry size,
+		// e.g. a span of 84 bytes gives 3 entries.
+		return (uint)((num != 0U) ? ((*(int*)((long)self + 8L) - (int)num) / 28) : 0);
+	}
+
+	internal static unsafe void ClearAndFreeBuffer(std.cx* self)
+	{
+		uint num = (uint)(*(int*)((long)self + 4L));
+		if (num != 0U)
+		{
+			std._Nonscalar_ptr_iterator_tag tag = default(std._Nonscalar_ptr_iterator_tag);
+			std._Nonscalar_ptr_iterator_tag tagCopy = tag;
+			// Each element is destroyed before the block is released, because every 16-byte
+			// element owns its own buffer of 28-byte entries.
+			Module1.FreeRangeBuffers((std.CommandBase*)num, (std.CommandBase*)(*(int*)((long)self + 8L)), (std.NativeBlockV*)self, tagCopy);
+			// The block is released through the first pointer, which is reread from the header and
+			// not taken from num.
+			Module1.delete((void*)(*(int*)((long)self + 4L)));
+		}
+		*(int*)((long)self + 4L) = 0;
+		*(int*)((long)self + 8L) = 0;
+		*(int*)((long)self + 12L) = 0;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static unsafe bool NotEqualCb(std.cb* self, std.cb* _Right)
+	{
+		return *(int*)self != *(int*)_Right;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static unsafe bool AllocateEntries28(std.CommandBase* self, uint _Capacity)
+	{
+		*(int*)((long)self + 4L) = 0;
+		*(int*)((long)self + 8L) = 0;
+		*(int*)((long)self + 12L) = 0;
+		bool result;
+		// A zero capacity leaves the header zeroed and returns false, and nothing is allocated.
+		if (_Capacity == 0U)
+		{
+			result = false;
+		}
+		else
+		{
+			// 153391689 is the largest count whose size in 28-byte entries still fits in 32 bits
+			// (153391689 * 28 = 4294967292). Larger requests go to chi before anything is
+			// allocated.
+			if (153391689U < _Capacity)
+			{
+				Module1.chi();
+			}
+			std.NativeString* entries = Module1.chk((std.NativeBlockA*)self, _Capacity);
+			*(int*)((long)self + 4L) = (int)entries;
+			*(int*)((long)self + 8L) = (int)entries;
+			*(int*)((long)self + 12L) = (int)((long)(_Capacity * 28U) + (long)entries);
+			result = true;
+		}
+		return result;
+	}
+
+	internal static unsafe void DestroyRange28(std.CommandBase* self, std.NativeString* _First, std.NativeString* _Last)
+	{
+		std.NativeString* ptr = _First;
+		if (_First != _Last)
+		{
+			do
+			{
+				Module1.fhk(ptr);
+				ptr = (std.NativeString*)((long)ptr + 28L);
+			}
+			while (ptr != _Last);
+		}
+	}
+
+	internal static unsafe void FreeEntries28(std.CommandBase* self)
+	{
+		// Entries are destroyed in order from first to last before the storage is deleted. The
+		// header is zeroed even when nothing was allocated, so calling this twice does nothing
+		// more.
+		uint num = (uint)(*(int*)((long)self + 4L));
+		if (num != 0U)
+		{
+			std.NativeString* ptr = (std.NativeString*)(*(int*)((long)self + 8L));
+			std.NativeString* current = (std.NativeString*)num;
+			if (current != ptr)
+			{
+				do
+				{
+					Module1.fhk(current);
+					current = (std.NativeString*)((long)current + 28L);
+				}
+				while (current != ptr);
+			}
+			Module1.delete((void*)(*(int*)((long)self + 4L)));
+		}
+		*(int*)((long)self + 4L) = 0;
+		*(int*)((long)self + 8L) = 0;
+		*(int*)((long)self + 12L) = 0;
+	}
+
+	internal static unsafe void DeallocateEntries28(std.NativeBlockA* self, std.NativeString* _Ptr, uint count)
+	{
+		Module1.delete((void*)_Ptr);
+	}
+
+	internal static unsafe uint CountEntries16(std.cx* self)
+	{
+		uint num = (uint)(*(int*)((long)self + 4L));
+		return (uint)((num != 0U) ? ((int)((*(int*)((long)self + 8L) - (int)num) >> 4)) : 0);
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static unsafe bool AllocateEntries16(std.cx* self, uint _Capacity)
+	{
+		*(int*)((long)self + 4L) = 0;
+		*(int*)((long)self + 8L) = 0;
+		*(int*)((long)self + 12L) = 0;
+		bool result;
+		if (_Capacity == 0U)
+		{
+			result = false;
+		}
+		else
+		{
+			// 268435455 is the largest count of 16-byte entries whose byte size fits in 32 bits.
+			if (268435455U < _Capacity)
+			{
+				Module1.chp();
+			}
+			std.CommandBase* entries = Module1.chr((std.NativeBlockV*)self, _Capacity);
+			*(int*)((long)self + 4L) = (int)entries;
+			*(int*)((long)self + 8L) = (int)entries;
+			*(int*)((long)self + 12L) = (int)((long)(_Capacity * 16U) + (long)entries);
+			result = true;
+		}
+		return result;
+	}
+
+	internal static unsafe void AssignRange16(std.cx* self, std.CommandBase* _First, std.CommandBase* _Last)
+	{
+		std._Nonscalar_ptr_iterator_tag tag = default(std._Nonscalar_ptr_iterator_tag);
+		std._Nonscalar_ptr_iterator_tag tagCopy = tag;
+		Module1.FreeRangeBuffers(_First, _Last, (std.NativeBlockV*)self, tagCopy);
+	}
+
+	internal static unsafe void ClearAndFreeBuffer16(std.cx* self)
+	{
+		uint num = (uint)(*(int*)((long)self + 4L));
+		if (num != 0U)
+		{
+			std._Nonscalar_ptr_iterator_tag tag = default(std._Nonscalar_ptr_iterator_tag);
+			std._Nonscalar_ptr_iterator_tag tagCopy = tag;
+			Module1.FreeRangeBuffers((std.CommandBase*)num, (std.CommandBase*)(*(int*)((long)self + 8L)), (std.NativeBlockV*)self, tagCopy);
+			Module1.delete((void*)(*(int*)((long)self + 4L)));
+		}
+		*(int*)((long)self + 4L) = 0;
+		*(int*)((long)self + 8L) = 0;
+		*(int*)((long)self + 12L) = 0;
+	}
+
+	internal static unsafe void DeallocateEntries16(std.NativeBlockV* self, std.CommandBase* _Ptr, uint count)
+	{
+		Module1.delete((void*)_Ptr);
+	}
+
+	internal static unsafe std.NativeString* GetPointerValue(std.cb* self)
+	{
+		return (std.NativeString*)(*(int*)self);
+	}
+
+	internal static unsafe std.cb* AdvancePointer28(std.cb* self)
+	{
+		std.cb* ptr = self;
+		*(int*)ptr += 28;
+		return self;
+	}
+
+	/// <summary>
+	/// Walks 16-byte elements that are themselves vector headers. For each one it destroys the
+	/// 28-byte entries, frees the block and zeroes the header, so a range that is processed twice
+	/// finds empty headers.
+	/// </summary>
+	internal static unsafe void FreeRangeBuffers(std.CommandBase* _First, std.CommandBase* _Last, std.NativeBlockV* _Al, std._Nonscalar_ptr_iterator_tag tag)
+	{
+		if (_First != _Last)
+		{
+			do
+			{
+				uint num = (uint)(*(int*)((long)_First + 4L));
+				if (num != 0U)
+				{
+					std.NativeString* ptr = (std.NativeString*)(*(int*)((long)_First + 8L));
+					std.NativeString* current = (std.NativeString*)num;
+					if (current != ptr)
+					{
+						do
+						{
+							Module1.fhk(current);
+							current = (std.NativeString*)((long)current + 28L);
+						}
+						while (current != ptr);
+					}
+					Module1.delete((void*)(*(int*)((long)_First + 4L)));
+				}
+				*(int*)((long)_First + 4L) = 0;
+				*(int*)((long)_First + 8L) = 0;
+				*(int*)((long)_First + 12L) = 0;
+				_First = (std.CommandBase*)((long)_First + 16L);
+			}
+			while (_First != _Last);
+		}
+	}
+
+	internal static unsafe uint CountEntries4(std.ej* self)
+	{
+		uint num = (uint)(*(int*)((long)self + 4L));
+		return (uint)((num != 0U) ? ((int)((*(int*)((long)self + 8L) - (int)num) >> 2)) : 0);
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static unsafe bool AllocateEntries4(std.ej* self, uint _Capacity)
+	{
+		*(int*)((long)self + 4L) = 0;
+		*(int*)((long)self + 8L) = 0;
+		*(int*)((long)self + 12L) = 0;
+		bool result;
+		if (_Capacity == 0U)
+		{
+			result = false;
+		}
+		else
+		{
+			// 1073741823 is the largest count of 4-byte entries whose byte size fits in 32 bits.
+			if (1073741823U < _Capacity)
+			{
+				Module1.chx();
+			}
+			int* ptr = Module1.chy((std.NativeBlockE*)self, _Capacity);
+			*(int*)((long)self + 4L) = (int)ptr;
+			*(int*)((long)self + 8L) = (int)ptr;
+			*(int*)((long)self + 12L) = (int)((long)(_Capacity * 4U) + (long)ptr);
+			result = true;
+		}
+		return result;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static unsafe bool NotEqualCc(std.cc* self, std.cc* _Right)
+	{
+		return *(int*)self != *(int*)_Right;
+	}
+
+	internal static unsafe void ConstructEntry28(std.NativeBlockA* self, std.NativeString* _Ptr, std.NativeString* _Val)
+	{
+		void* value = (void*)_Ptr;
+		bool flag = false;
+		// The flag is set only after construction returns. If fhm throws, the finally block calls
+		// the placement delete, which does nothing, so the exception passes on with no memory
+		// released here.
+		try
+		{
+			// A null target skips construction but still counts as success.
+			if (_Ptr != null)
+			{
+				Module1.fhm(_Ptr, _Val);
+			}
+			flag = true;
+		}
+		finally
+		{
+			if (!flag)
+			{
+				Module1.delete((void*)_Ptr, value);
+			}
+		}
+	}
+
+	internal static unsafe void ConstructEntry16(std.NativeBlockV* self, std.CommandBase* _Ptr, std.CommandBase* _Val)
+	{
+		void* value = (void*)_Ptr;
+		bool flag = false;
+		try
+		{
+			if (_Ptr != null)
+			{
+				Module1.cgy(_Ptr, _Val);
+			}
+			flag = true;
+		}
+		finally
+		{
+			if (!flag)
+			{
+				Module1.delete((void*)_Ptr, value);
+			}
+		}
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static unsafe bool NotEqualCd(std.cd* self, std.cd* _Right)
+	{
+		return *(int*)self != *(int*)_Right;
+	}
+
+	internal static unsafe void ClearAndFreeBuffer4(std.ej* self)
+	{
+		uint num = (uint)(*(int*)((long)self + 4L));
+		// Elements are plain 4-byte values, so the block is freed without destroying anything
+		// first.
+		if (num != 0U)
+		{
+			Module1.delete((void*)num);
+		}
+		*(int*)((long)self + 4L) = 0;
+		*(int*)((long)self + 8L) = 0;
+		*(int*)((long)self + 12L) = 0;
+	}
+
+	internal static unsafe std.cb* GetBeginPointer(std.CommandBase* self, std.cb* result)
+	{
+		*(int*)result = *(int*)((long)self + 4L);
+		return result;
+	}
+
+	internal static unsafe std.cb* GetEndPointer(std.CommandBase* self, std.cb* result)
+	{
+		*(int*)result = *(int*)((long)self + 8L);
+		return result;
+	}
+
+	/// <summary>
+	/// Placement-delete counterpart; the memory belongs to the caller, so nothing is freed.
+	/// </summary>
+	internal static unsafe void delete(void* pointer, void* place)
+	{
+	}
+
+	internal static unsafe string ToStringFromEntry(std.NativeString* s)
+	{
+		return new string(fhl(s));
+	}
+
+	internal static unsafe Base.Index* CopyIndex(Base.Index* self, Base.Index* i)
+	{
+		*(int*)self = *(int*)i;
+		*(int*)((long)self + 4L) = *(int*)((long)i + 4L);
+		return self;
+	}
+
+	internal static unsafe void ClearAndFreeBuffer4Fr(std.IndexVector* self)
+	{
+		uint num = (uint)(*(int*)((long)self + 4L));
+		if (num != 0U)
+		{
+			Module1.delete((void*)num);
+		}
+		*(int*)((long)self + 4L) = 0;
+		*(int*)((long)self + 8L) = 0;
+		*(int*)((long)self + 12L) = 0;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static unsafe bool IsEmptyEntries28(std.CommandBase* self)
+	{
+		uint num = (uint)(*(int*)((long)self + 4L));
+		// The vector counts as empty when it was never allocated or when first and last are equal.
+		return num == 0U || (*(int*)((long)self + 8L) - (int)num) / 28 == 0;
+	}
+
+	internal static unsafe std.NativeString* GetEntryAt28(std.CommandBase* self, uint _Pos)
+	{
+		// No bounds check is made; _Pos must be below CountEntries28. The address is the base plus
+		// _Pos times 28, e.g. position 2 is base + 56.
+		return (std.NativeString*)((int)(_Pos * 28U) + *(int*)((long)self + 4L));
+	}
+
+	internal static unsafe uint CountEntries4Fn(std.fn* self)
+	{
+		uint num = (uint)(*(int*)((long)self + 4L));
+		return (uint)((num != 0U) ? ((int)((*(int*)((long)self + 8L) - (int)num) >> 2)) : 0);
+	}
+
+	internal static unsafe uint CountEntries4Fl(std.UidVectorBase* self)
+	{
+		uint num = (uint)(*(int*)((long)self + 4L));
+		return (uint)((num != 0U) ? ((int)((*(int*)((long)self + 8L) - (int)num) >> 2)) : 0);
+	}
+
+	internal static unsafe uint CountEntries4Fm(std.UidListBase* self)
+	{
+		uint num = (uint)(*(int*)((long)self + 4L));
+		return (uint)((num != 0U) ? ((int)((*(int*)((long)self + 8L) - (int)num) >> 2)) : 0);
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static unsafe bool NotEqualFw(std.fw* self, std.fw* _Right)
+	{
+		return *(int*)self != *(int*)_Right;
+	}
+
+	internal static unsafe uint CountEntries4Fr(std.IndexVector* self)
+	{
+		uint num = (uint)(*(int*)((long)self + 4L));
+		return (uint)((num != 0U) ? ((int)((*(int*)((long)self + 8L) - (int)num) >> 2)) : 0);
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static unsafe bool AllocateEntries4Fr(std.IndexVector* self, uint _Capacity)
+	{
+		*(int*)((long)self + 4L) = 0;
+		*(int*)((long)self + 8L) = 0;
+		*(int*)((long)self + 12L) = 0;
+		bool result;
+		if (_Capacity == 0U)
+		{
+			result = false;
+		}
+		else
+		{
+			// Same 4-byte limit as AllocateEntries4.
+			if (1073741823U < _Capacity)
+			{
+				Module1.cjo();
+			}
+			int* ptr = Module1.cjq((std.NativeBlockF*)self, _Capacity);
+			*(int*)((long)self + 4L) = (int)ptr;
+			*(int*)((long)self + 8L) = (int)ptr;
+			*(int*)((long)self + 12L) = (int)((long)(_Capacity * 4U) + (long)ptr);
+			result = true;
+		}
+		return result;
+	}
+
+	internal static unsafe void ClearAndFreeBuffer4Fr2(std.IndexVector* self)
+	{
+		uint num = (uint)(*(int*)((long)self + 4L));
+		if (num != 0U)
+		{
+			Module1.delete((void*)num);
+		}
+		*(int*)((long)self + 4L) = 0;
+		*(int*)((long)self + 8L) = 0;
+		*(int*)((long)self + 12L) = 0;
+	}
+
+	internal static unsafe int* FillInts(std.IndexVector* self, int* _Ptr, uint _Count, int* _Val)
+	{
+		uint num = _Count;
+		int* ptr = _Ptr;
+		if (0U < _Count)
+		{
+			do
+			{
+				*ptr = *_Val;
+				num -= 1U;
+				ptr = (int*)((long)ptr + 4L);
+			}
+			while (num > 0U);
+		}
+		// The end pointer is computed from _Count and not from the loop pointer. With a zero count
+		// it equals _Ptr.
+		return (int*)((long)(_Count * 4U) + (long)_Ptr);
+	}
+
+	internal static unsafe std.fw* AdvanceInt(std.fw* self)
+	{
+		std.fw* ptr = self;
+		*(int*)ptr += 4;
+		return self;
+	}
+
+	internal static unsafe void DeallocateInts(std.NativeBlockF* self, int* _Ptr, uint count)
+	{
+		Module1.delete((void*)_Ptr);
+	}
+
+	internal static unsafe int* MoveInts(std.IndexVector* self, int* _First, int* _Last, int* _Ptr)
+	{
+		// Element count is the byte distance divided by 4, and the copy runs as one memmove_s.
+		// This is correct even when the ranges overlap, and the return value is the end of the
+		// destination.
+		uint num = (uint)((long)_Last - (long)_First >> 2);
+		int byteCount = (int)num * 4;
+		long end = byteCount + (long)_Ptr;
+		if (num != 0U)
+		{
+			memmove_s((void*)_Ptr, (uint)byteCount, (void*)_First, (uint)byteCount);
+		}
+		return (int*)end;
+	}
+
+	internal static unsafe int* MoveIntsBackward(int* _First, int* _Last, int* _Dest)
+	{
+		// Copies into the block that ends at _Dest, so the return value is its new start, e.g. 3
+		// ints ending at 1012 start at 1000. memmove_s allows the source and destination to
+		// overlap.
+		int num = (int)((long)_Last - (long)_First >> 2);
+		int byteCount = num * 4;
+		int* ptr = (int*)((long)_Dest - (long)byteCount);
+		if (num > 0)
+		{
+			memmove_s((void*)ptr, (uint)byteCount, (void*)_First, (uint)byteCount);
+		}
+		return ptr;
+	}
+
+	/// <summary>
+	/// Copies from back to front, one 28-byte entry at a time, so an overlapping destination that
+	/// lies above the source is not overwritten before it is read.
+	/// </summary>
+	internal static unsafe std.NativeString* MoveEntriesBackward28(std.NativeString* _First, std.NativeString* _Last, std.NativeString* _Dest)
+	{
+		std.NativeString* ptr = _Dest;
+		std.NativeString* source = _Last;
+		if (_First != _Last)
+		{
+			do
+			{
+				source = (std.NativeString*)((long)source - 28L);
+				ptr = (std.NativeString*)((long)ptr - 28L);
+				Module1.fhu(ptr, source);
+			}
+			while (source != _First);
+		}
+		return ptr;
+	}
+
+	internal static unsafe string ToStringFromBytes(sbyte* s)
+	{
+		return new string(s);
+	}
+
+	internal static unsafe uint CountEntries4Ge(std.ge* self)
+	{
+		uint num = (uint)(*(int*)((long)self + 4L));
+		return (uint)((num != 0U) ? ((int)((*(int*)((long)self + 8L) - (int)num) >> 2)) : 0);
+	}
+
+	internal static unsafe int CountChildNodes(TXML.Node* self)
+	{
+		uint num = (uint)(*(int*)((long)self + 36L));
+		// This child list sits at offsets 36 and 40 inside the node and not in the usual 4 and 8
+		// slots.
+		return (num != 0U) ? ((int)((*(int*)((long)self + 40L) - (int)num) >> 2)) : 0;
+	}
+
+	internal static unsafe Logic.Extention.Map* GetDocumentMap(MapEditor2.MapDocument* self)
+	{
+		return (Logic.Extention.Map*)(*(int*)((long)self + 372L));
+	}
+
+	internal static unsafe MapEditor2.MapInfo* GetDocumentInfo(MapEditor2.MapDocument* self)
+	{
+		return (MapEditor2.MapInfo*)((long)self + 4L);
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static unsafe bool HasDocumentChanges(MapEditor2.MapDocument* self)
+	{
+		// Either of the two flag bytes at 333 and 334 being nonzero counts as a change.
+		return *(sbyte*)((long)self + 333L) != 0 || *(sbyte*)((long)self + 334L) != 0;
+	}
+
+	internal static unsafe Logic.Scenario* GetDocumentScenario(MapEditor2.MapDocument* self)
+	{
+		return (Logic.Scenario*)((long)self + 396L);
+	}
+
+	internal static unsafe std.NativeString* GetDocumentName(MapEditor2.MapDocument* self)
+	{
+		return (std.NativeString*)((long)self + 344L);
+	}
+
+	internal static unsafe MapEditor2.IconInfo* GetResourceIcon(MapEditor2.DocResourceNode* self)
+	{
+		return (MapEditor2.IconInfo*)((long)self + 36L);
+	}
+
+	internal static unsafe int CountResources(MapEditor2.DocResourceCollection* self)
+	{
+		uint num = (uint)(*(int*)((long)self + 184L));
+		// The resource list header sits at offsets 184 and 188 of the collection, and its entries
+		// are 4 bytes each.
+		return (num != 0U) ? ((int)((*(int*)((long)self + 188L) - (int)num) >> 2)) : 0;
+	}
+
+	internal static unsafe int GetResourceId(MapEditor2.DocResource* self)
+	{
+		return *(int*)((long)self + 52L);
+	}
+
+	internal static unsafe void ReleaseNodeGl(MapEditor2.ZoneListPairA* self)
+	{
+		Module1.fiz((TXML.Node*)((long)self + 4L));
+	}
+
+	internal static unsafe void* DestroyNodeGk(MapEditor2.ZoneListPairB* self, uint flags)
+	{
+		Module1.fiz((TXML.Node*)((long)self + 4L));
+		// Bit 0 of flags asks for the object itself to be freed after its node is released.
+		// Without that bit the object is only cleaned up in place.
+		if ((flags & 1U) != 0U)
+		{
+			Module1.delete((void*)self);
+		}
+		return (void*)self;
+	}
+
+	internal static unsafe void ReleaseNodeGk(MapEditor2.ZoneListPairB* self)
+	{
+		Module1.fiz((TXML.Node*)((long)self + 4L));
+	}
+
+	internal static unsafe uint CountEntries4Gh(std.NativeList* self)
+	{
+		uint num = (uint)(*(int*)((long)self + 4L));
+		return (uint)((num != 0U) ? ((int)((*(int*)((long)self + 8L) - (int)num) >> 2)) : 0);
+	}
+
+	internal static unsafe void ClearAndFreePerks(std.gu* self)
+	{
+		Module1.ClearAndFreePerksBuffer(self);
+	}
+
+	internal static unsafe uint CountEntries4Gt(std.ResourceVectorBase* self)
+	{
+		uint num = (uint)(*(int*)((long)self + 4L));
+		return (uint)((num != 0U) ? ((int)((*(int*)((long)self + 8L) - (int)num) >> 2)) : 0);
+	}
+
+	internal static unsafe std.gj* InitEmptyLoadResults(std.gj* self)
+	{
+		*(int*)((long)self + 4L) = 0;
+		*(int*)((long)self + 8L) = 0;
+		*(int*)((long)self + 12L) = 0;
+		return self;
+	}
+
+	internal static unsafe void ClearLoadResults(std.gj* self)
+	{
+		Module1.FreeLoadResults(self);
+	}
+
+	internal static unsafe std.gv* GetLoadResultsBegin(std.gj* self, std.gv* result)
+	{
+		*(int*)result = *(int*)((long)self + 4L);
+		return result;
+	}
+
+	internal static unsafe std.gv* GetLoadResultsEnd(std.gj* self, std.gv* result)
+	{
+		*(int*)result = *(int*)((long)self + 8L);
+		return result;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static unsafe bool IsLoadResultsEmpty(std.gj* self)
+	{
+		uint num = (uint)(*(int*)((long)self + 4L));
+		// Load-result entries are 32 bytes (shift by 5).
+		return num == 0U || (*(int*)((long)self + 8L) - (int)num) >> 5 == 0;
+	}
+
+	internal static unsafe MapEditor2.MapLoadResultInfo* GetLoadResultPointer(std.gw* self)
+	{
+		return (MapEditor2.MapLoadResultInfo*)(*(int*)self);
+	}
+
+	internal static unsafe std.gw* AdvanceLoadResult(std.gw* self)
+	{
+		// Moves the iterator forward by one 32-byte load result.
+		std.gw* ptr = self;
+		*(int*)ptr += 32;
+		return self;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static unsafe bool NotEqualGw(std.gw* self, std.gw* _Right)
+	{
+		return *(int*)self != *(int*)_Right;
+	}
+
+	internal static unsafe uint CountPerks(std.gu* self)
+	{
+		uint num = (uint)(*(int*)((long)self + 4L));
+		// Perk entries are 84 bytes, so the byte span is divided by 84.
+		return (uint)((num != 0U) ? ((*(int*)((long)self + 8L) - (int)num) / 84) : 0);
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static unsafe bool AllocatePerks(std.gu* self, uint _Capacity)
+	{
+		*(int*)((long)self + 4L) = 0;
+		*(int*)((long)self + 8L) = 0;
+		*(int*)((long)self + 12L) = 0;
+		bool result;
+		if (_Capacity == 0U)
+		{
+			result = false;
+		}
+		else
+		{
+			// 51130563 is the largest count of 84-byte perk entries whose byte size fits in 32
+			// bits (51130563 * 84 = 4294967292).
+			if (51130563U < _Capacity)
+			{
+				Module1.clx();
+			}
+			MapEditor2.PerkProperty* perkProperty = Module1.clz((std.gx*)self, _Capacity);
+			*(int*)((long)self + 4L) = (int)perkProperty;
+			*(int*)((long)self + 8L) = (int)perkProperty;
+			*(int*)((long)self + 12L) = (int)((long)(_Capacity * 84U) + (long)perkProperty);
+			result = true;
+		}
+		return result;
+	}
+
+	internal static unsafe void ClearAndFreePerksBuffer(std.gu* self)
+	{
+		uint num = (uint)(*(int*)((long)self + 4L));
+		if (num != 0U)
+		{
+			std._Nonscalar_ptr_iterator_tag tag = default(std._Nonscalar_ptr_iterator_tag);
+			std._Nonscalar_ptr_iterator_tag tagCopy = tag;
+			Module1.cmf((MapEditor2.PerkProperty*)num, (MapEditor2.PerkProperty*)(*(int*)((long)self + 8L)), (std.gx*)self, tagCopy);
+			Module1.delete((void*)(*(int*)((long)self + 4L)));
+		}
+		*(int*)((long)self + 4L) = 0;
+		*(int*)((long)self + 8L) = 0;
+		*(int*)((long)self + 12L) = 0;
+	}
+
+	internal static unsafe uint CountLoadResults(std.gj* self)
+	{
+		uint num = (uint)(*(int*)((long)self + 4L));
+		return (uint)((num != 0U) ? ((int)((*(int*)((long)self + 8L) - (int)num) >> 5)) : 0);
+	}
+
+	internal static unsafe void FreeLoadResults(std.gj* self)
+	{
+		uint num = (uint)(*(int*)((long)self + 4L));
+		if (num != 0U)
+		{
+			MapEditor2.MapLoadResultInfo* ptr = (MapEditor2.MapLoadResultInfo*)(*(int*)((long)self + 8L));
+			MapEditor2.MapLoadResultInfo* first = (MapEditor2.MapLoadResultInfo*)num;
+			MapEditor2.MapLoadResultInfo* current = first;
+			if (first != ptr)
+			{
+				do
+				{
+					// Only the string at offset 4 of each 32-byte load result is destroyed, so the
+					// other fields are assumed to need no cleanup.
+					Module1.fhk((std.NativeString*)((long)current + 4L));
+					current = (MapEditor2.MapLoadResultInfo*)((long)current + 32L);
+				}
+				while (current != ptr);
+			}
+			Module1.delete((void*)(*(int*)((long)self + 4L)));
+		}
+		*(int*)((long)self + 4L) = 0;
+		*(int*)((long)self + 8L) = 0;
+		*(int*)((long)self + 12L) = 0;
+	}
+
+	internal static unsafe void AssignPerkRange(std.gu* self, MapEditor2.PerkProperty* _First, MapEditor2.PerkProperty* _Last)
+	{
+		std._Nonscalar_ptr_iterator_tag tag = default(std._Nonscalar_ptr_iterator_tag);
+		std._Nonscalar_ptr_iterator_tag tagCopy = tag;
+		Module1.cmf(_First, _Last, (std.gx*)self, tagCopy);
+	}
+
+	internal static unsafe void DeallocatePerks(std.gx* self, MapEditor2.PerkProperty* _Ptr, uint count)
+	{
+		Module1.delete((void*)_Ptr);
+	}
+
+	internal static unsafe void DestroyLoadResultRange(std.gj* self, MapEditor2.MapLoadResultInfo* _First, MapEditor2.MapLoadResultInfo* _Last)
+	{
+		MapEditor2.MapLoadResultInfo* ptr = _First;
+		if (_First != _Last)
+		{
+			do
+			{
+				Module1.fhk((std.NativeString*)((long)ptr + 4L));
+				ptr = (MapEditor2.MapLoadResultInfo*)((long)ptr + 32L);
+			}
+			while (ptr != _Last);
+		}
+	}
+
+	internal static unsafe void DeallocateLoadResults(std.gz* self, MapEditor2.MapLoadResultInfo* _Ptr, uint count)
+	{
+		Module1.delete((void*)_Ptr);
+	}
+
+	internal static unsafe void DestroyLoadResult(std.gz* self, MapEditor2.MapLoadResultInfo* _Ptr)
+	{
+		Module1.fhk((std.NativeString*)((long)_Ptr + 4L));
+	}
+
+	internal static unsafe void DestroyLoadResultEntry(MapEditor2.MapLoadResultInfo* self)
+	{
+		Module1.fhk((std.NativeString*)((long)self + 4L));
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static unsafe bool NotEqualGr(std.gr* self, std.gr* _Right)
+	{
+		return *(int*)self != *(int*)_Right;
+	}
+
+	internal static unsafe System.Drawing.Color ToDrawingColor(StdLib.Color* color)
+	{
+		// The native colour is read as one 32-bit ARGB value; its byte order must match FromArgb,
+		// which places alpha in the high byte.
+		return System.Drawing.Color.FromArgb(*(int*)color);
+	}
+
+	internal static unsafe TXML.IValue** FillValues(std.ge* self, TXML.IValue** _Ptr, uint _Count, TXML.IValue** _Val)
+	{
+		uint num = _Count;
+		TXML.IValue** ptr = _Ptr;
+		if (0U < _Count)
+		{
+			do
+			{
+				*(int*)ptr = *(int*)_Val;
+				num -= 1U;
+				ptr = (TXML.IValue**)((long)ptr + 4L);
+			}
+			while (num > 0U);
+		}
+		return (TXML.IValue**)((long)(_Count * 4U) + (long)_Ptr);
+	}
+
+	internal static unsafe void DeallocateValues(std.ac* self, TXML.IValue** _Ptr, uint count)
+	{
+		Module1.delete((void*)_Ptr);
+	}
+
+	internal static unsafe TXML.IValue** MoveValues(std.ge* self, TXML.IValue** _First, TXML.IValue** _Last, TXML.IValue** _Ptr)
+	{
+		uint num = (uint)((long)_Last - (long)_First >> 2);
+		int byteCount = (int)num * 4;
+		long end = byteCount + (long)_Ptr;
+		if (num != 0U)
+		{
+			memmove_s((void*)_Ptr, (uint)byteCount, (void*)_First, (uint)byteCount);
+		}
+		return (TXML.IValue**)end;
+	}
+
+	internal static unsafe TXML.IValue** MoveValuesBackward(TXML.IValue** _First, TXML.IValue** _Last, TXML.IValue** _Dest)
+	{
+		int num = (int)((long)_Last - (long)_First >> 2);
+		int byteCount = num * 4;
+		TXML.IValue** ptr = (TXML.IValue**)((long)_Dest - (long)byteCount);
+		if (num > 0)
+		{
+			memmove_s((void*)ptr, (uint)byteCount, (void*)_First, (uint)byteCount);
+		}
+		return ptr;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static unsafe bool IndexNotEquals(Base.Index* self, Base.Index* i)
+	{
+		// Two indices are equal only if both 4-byte components match, so this returns true when
+		// either component differs.
+		return *(int*)i != *(int*)self || *(int*)((long)i + 4L) != *(int*)((long)self + 4L);
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static unsafe bool IndexEquals(Base.Index* self, Base.Index* i)
+	{
+		return *(int*)i == *(int*)self && *(int*)((long)i + 4L) == *(int*)((long)self + 4L);
+	}
+
+	internal static unsafe Base.Index* SetIndex(Base.Index* self, int sx, int sy)
+	{
+		*(int*)self = sx;
+		*(int*)((long)self + 4L) = sy;
+		return self;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static unsafe bool NotEqualHn(std.hn* self, std.hn* _Right)
+	{
+		return *(int*)self != *(int*)_Right;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static unsafe bool NotEqualHp(std.hp* self, std.hp* _Right)
+	{
+		return *(int*)self != *(int*)_Right;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static unsafe bool NotEqualEt(std.et* self, std.et* _Right)
+	{
+		return *(int*)self != *(int*)_Right;
+	}
+
+	internal static unsafe Logic.Extention.PresetManager* CreatePresetManager()
+	{
+		return Module1.fju();
+	}
+
+	internal static unsafe MapEditor2.AreaOutline* GetDocumentAreaOutline(MapEditor2.MapDocument* self)
+	{
+		return (MapEditor2.AreaOutline*)((long)self + 464L);
+	}
+
+	internal static unsafe int GetResourceField48(MapEditor2.DocResource* self)
+	{
+		return *(int*)((long)self + 48L);
+	}
+
+	internal static unsafe std.NativeString* GetResourceField56(MapEditor2.DocResource* self)
+	{
+		return (std.NativeString*)((long)self + 56L);
+	}
+
+	internal static unsafe std.IndexVector* GetUnitCollectionList(MapEditor2.DocResource_UnitCollection* self)
+	{
+		return (std.IndexVector*)((long)self + 212L);
+	}
+
+	internal static unsafe std.NativeString* GetUnitsFilterValue(MapEditor2.UnitsFilter* self)
+	{
+		return (std.NativeString*)((long)self + 4L);
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static unsafe bool UnitsFilterMatches(MapEditor2.UnitsFilter* self, MapEditor2.DocResource_Unit* item)
+	{
+		// The filter's own value is not used. The item's string at offset 56 is checked against
+		// the value returned by dhv.
+		return Module1.dlg(Module1.dhv(), (std.NativeString*)((long)item + 56L));
+	}
+
+	internal static unsafe std.NativeString* GetBirdsFilterValue(MapEditor2.BirdsFilter* self)
+	{
+		return (std.NativeString*)((long)self + 4L);
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static unsafe bool BirdsFilterMatches(MapEditor2.BirdsFilter* self, MapEditor2.DocResource_Unit* item)
+	{
+		return Module1.dlh(Module1.dhv(), (std.NativeString*)((long)item + 56L));
+	}
+
+	internal static unsafe std.NativeString* GetUnitsTrueFilterValue(MapEditor2.UnitsTrueFilter* self)
+	{
+		return (std.NativeString*)((long)self + 4L);
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static unsafe bool UnitsTrueFilterMatches(MapEditor2.UnitsTrueFilter* self, MapEditor2.DocResource_Unit* item)
+	{
+		// Every unit passes this filter.
+		return true;
+	}
+
+	internal static unsafe uint CountEntries184(std.cv* self)
+	{
+		uint num = (uint)(*(int*)((long)self + 4L));
+		// Entries of this vector are 184 bytes each.
+		return (uint)((num != 0U) ? ((*(int*)((long)self + 8L) - (int)num) / 184) : 0);
+	}
+
+	internal static unsafe uint CountEntries16Cz(std.cz* self)
+	{
+		uint num = (uint)(*(int*)((long)self + 4L));
+		return (uint)((num != 0U) ? ((int)((*(int*)((long)self + 8L) - (int)num) >> 4)) : 0);
+	}
+
+	internal static unsafe int* MoveIntsForward(int* _First, int* _Last, int* _Dest)
+	{
+		int num = (int)((long)_Last - (long)_First >> 2);
+		int byteCount = num * 4;
+		long end = byteCount + (long)_Dest;
+		if (num > 0)
+		{
+			memmove_s((void*)_Dest, (uint)byteCount, (void*)_First, (uint)byteCount);
+		}
+		return (int*)end;
+	}
+
+	internal static unsafe void ClearAndFreeBufferIa(std.ia* self)
+	{
+		uint num = (uint)(*(int*)((long)self + 4L));
+		if (num != 0U)
+		{
+			Module1.delete((void*)num);
+		}
+		*(int*)((long)self + 4L) = 0;
+		*(int*)((long)self + 8L) = 0;
+		*(int*)((long)self + 12L) = 0;
+	}
+
+	internal static unsafe uint CountEntries4Ia(std.ia* self)
+	{
+		uint num = (uint)(*(int*)((long)self + 4L));
+		return (uint)((num != 0U) ? ((int)((*(int*)((long)self + 8L) - (int)num) >> 2)) : 0);
+	}
+}
