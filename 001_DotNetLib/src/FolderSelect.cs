@@ -93,7 +93,7 @@ namespace DotNetLib
 					_RelativeBaseFolder=Path.GetFullPath(value);
 				
 				if (_RelativeBaseFolder.Length>0)
-					if (_RelativeBaseFolder[_RelativeBaseFolder.Length-1]=='\\') 
+					if (_RelativeBaseFolder[_RelativeBaseFolder.Length-1]==Path.DirectorySeparatorChar) 
 						_RelativeBaseFolder=_RelativeBaseFolder.Substring(0,_RelativeBaseFolder.Length-1);
 
 			}

@@ -14,11 +14,11 @@ internal partial class Module1
     	if (0u < _Count)
     		do
     			{	// copy value to uninitialized array
-    			*_Next = *_Val;
+    			*(int*)_Next = *(int*)_Val;
     			_Cnt = _Cnt - 1u;
-    			_Next = _Next + 1;
+    			_Next = (MapEditor2.MultiSelectReserveItem**)((int*)_Next + 1);
     			} while (0u < _Cnt);
-    	return (_Ptr + _Count);
+    	return (MapEditor2.MultiSelectReserveItem**)((int*)_Ptr + _Count);
     	}
 
     internal static 
@@ -620,9 +620,9 @@ internal partial class Module1
     		dev();
     		// result too long
     	uint* _Ptr = deq((std.UintAllocator*)a, _Capacity);
-    	*(uint**)((nint)a + 4) = _Ptr;
-    	*(uint**)((nint)a + 8) = _Ptr;
-    	*(uint**)((nint)a + 12) = _Ptr + _Capacity;
+    	*(int*)((nint)a + 4) = (int)_Ptr;
+    	*(int*)((nint)a + 8) = (int)_Ptr;
+    	*(int*)((nint)a + 12) = (int)(_Ptr + _Capacity);
     		// allocated _Ptr array, then set end
     	return (true);
     	}

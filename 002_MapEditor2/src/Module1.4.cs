@@ -124,7 +124,7 @@ internal partial class Module1
         uint first = (uint)(*(int*)((nint)self + 4));
         if (first != 0u)
         {
-            end = *(MapEditor2.FractionTemplateProxy**)((nint)self + 8);
+            end = (MapEditor2.FractionTemplateProxy*)*(int*)((nint)self + 8);
             start = (MapEditor2.FractionTemplateProxy*)first;
             cursor = start;
             if ((nint)start != (nint)end)
@@ -137,7 +137,7 @@ internal partial class Module1
             }
 
             // Storage is freed only after every element's string has been destroyed.
-            delete(*(MapEditor2.FractionTemplateProxy**)((nint)self + 4));
+            delete(*(int*)((nint)self + 4));
         }
 
         *(int*)((nint)self + 4) = 0;
@@ -409,7 +409,7 @@ internal partial class Module1
         uint first = (uint)(*(int*)((nint)self + 4));
         if (first != 0u)
         {
-            end = *(std.NamedItem**)((nint)self + 8);
+            end = (std.NamedItem*)*(int*)((nint)self + 8);
             start = (std.NamedItem*)first;
             cursor = start;
             if ((nint)start != (nint)end)
@@ -421,7 +421,7 @@ internal partial class Module1
                 } while ((nint)cursor != (nint)end);
             }
 
-            delete(*(std.NamedItem**)((nint)self + 4));
+            delete(*(int*)((nint)self + 4));
         }
 
         *(int*)((nint)self + 4) = 0;
@@ -568,7 +568,7 @@ internal partial class Module1
 
     internal static unsafe std.StringMapNodes._Node* GetIteratorNode(std.StringMap.const_iterator* self)
     {
-        return *(std.StringMapNodes._Node**)(self);
+        return (std.StringMapNodes._Node*)*(int*)(self);
     }
 
     internal static unsafe sbyte* GetNodeColor(std.StringMapNodes._Node* _Pnode)
@@ -616,10 +616,10 @@ internal partial class Module1
             // loop. Recursion depth therefore follows right links only.
             do
             {
-                EraseMapSubtree(self, *(std.StringMapNodes._Node**)((nint)next + 8));
+                EraseMapSubtree(self, (std.StringMapNodes._Node*)*(int*)((nint)next + 8));
                 // The left child must be read before the node is deleted, because the node's
                 // memory is gone after delete.
-                next = *(std.StringMapNodes._Node**)(next);
+                next = (std.StringMapNodes._Node*)*(int*)(next);
                 // The entry's string is destroyed before its node is freed. Skipping this would
                 // leak the string's heap buffer.
                 DestroyMapEntry((std.MapEntry*)((nint)_Rootnode + 12));
@@ -738,12 +738,12 @@ internal partial class Module1
     {
         if ((nint)self != (nint)_Right)
         {
-            int* rightFirst = *(int**)((nint)_Right + 4);
+            int* rightFirst = (int*)*(int*)((nint)_Right + 4);
             int* rightLast = null;
             int rightCount = 0;
             if (rightFirst != null)
             {
-                rightLast = *(int**)((nint)_Right + 8);
+                rightLast = (int*)*(int*)((nint)_Right + 8);
                 rightCount = (int)((nint)rightLast - (nint)rightFirst >> 2);
             }
 
@@ -754,23 +754,23 @@ internal partial class Module1
             }
             else
             {
-                int* first = *(int**)((nint)self + 4);
-                int size = first == null ? 0 : (int)((nint)(*(int**)((nint)self + 8)) - (nint)first >> 2);
+                int* first = (int*)*(int*)((nint)self + 4);
+                int size = first == null ? 0 : (int)((nint)(*(int*)((nint)self + 8)) - (nint)first >> 2);
                 // The source fits within self's current size. It is copied over the front, and
                 // last is moved back so the extra old elements drop off. For example, with size 5
                 // and source count 3, last becomes first + 12 bytes.
                 if ((uint)rightCount <= (uint)size)
                 {
                     MoveIntsForward(rightFirst, rightLast, first);
-                    int* rightStart = *(int**)((nint)_Right + 4);
+                    int* rightStart = (int*)*(int*)((nint)_Right + 4);
                     // The source count is read again, so last is set from the element count rather
                     // than from a byte span.
-                    int copied = rightStart == null ? 0 : (int)((nint)(*(int**)((nint)_Right + 8)) - (nint)rightStart >> 2);
-                    *(int**)((nint)self + 8) = (int*)((nint)(*(int**)((nint)self + 4)) + copied * 4);
+                    int copied = rightStart == null ? 0 : (int)((nint)(*(int*)((nint)_Right + 8)) - (nint)rightStart >> 2);
+                    *(int*)((nint)self + 8) = (int)((nint)(*(int*)((nint)self + 4)) + copied * 4);
                 }
                 else
                 {
-                    int capacity = first == null ? 0 : (int)((nint)(*(int**)((nint)self + 12)) - (nint)first >> 2);
+                    int capacity = first == null ? 0 : (int)((nint)(*(int*)((nint)self + 12)) - (nint)first >> 2);
                     // The source fits within the capacity but not the size. The first part
                     // overwrites the live elements, and the rest is appended at last.
                     if ((uint)rightCount <= (uint)capacity)
@@ -780,7 +780,7 @@ internal partial class Module1
                         // that is appended.
                         int* middle = (int*)((nint)rightFirst + (nint)(CountEntries4Fr(self) * 4u));
                         MoveIntsForward(rightFirst, middle, first);
-                        *(int**)((nint)self + 8) = CopyInts(self, middle, *(int**)((nint)_Right + 8), *(int**)((nint)self + 8));
+                        *(int*)((nint)self + 8) = (int)CopyInts(self, middle, (int*)*(int*)((nint)_Right + 8), (int*)*(int*)((nint)self + 8));
                     }
                     else
                     {
@@ -791,7 +791,7 @@ internal partial class Module1
                             delete(first);
 
                         if (AllocateEntries4Fr(self, CountEntries4Fr(_Right)))
-                            *(int**)((nint)self + 8) = CopyInts(self, *(int**)((nint)_Right + 4), *(int**)((nint)_Right + 8), *(int**)((nint)self + 4));
+                            *(int*)((nint)self + 8) = (int)CopyInts(self, (int*)*(int*)((nint)_Right + 4), (int*)*(int*)((nint)_Right + 8), (int*)*(int*)((nint)self + 4));
                     }
                 }
             }
@@ -838,8 +838,8 @@ internal partial class Module1
         // first and last both start at the new storage, so the vector is empty. End is set to
         // storage + capacity * 44. For example, a capacity of 10 puts end 440 bytes past storage.
         MapEditor2.AttackInfo* storage = AllocateAttackInfos((std.AttackInfoAllocator*)(self), _Capacity);
-        *(MapEditor2.AttackInfo**)((nint)self + 4) = storage;
-        *(MapEditor2.AttackInfo**)((nint)self + 8) = storage;
+        *(int*)((nint)self + 4) = (int)storage;
+        *(int*)((nint)self + 8) = (int)storage;
         *(int*)((nint)self + 12) = (int)((int)_Capacity * 44 + (nint)storage);
         return true;
     }
@@ -870,7 +870,7 @@ internal partial class Module1
         uint first = (uint)(*(int*)((nint)self + 4));
         if (first != 0u)
         {
-            end = *(MapEditor2.AttackInfo**)((nint)self + 8);
+            end = (MapEditor2.AttackInfo*)*(int*)((nint)self + 8);
             start = (MapEditor2.AttackInfo*)first;
             cursor = start;
             if ((nint)start != (nint)end)
@@ -882,7 +882,7 @@ internal partial class Module1
                 } while ((nint)cursor != (nint)end);
             }
 
-            delete(*(MapEditor2.AttackInfo**)((nint)self + 4));
+            delete(*(int*)((nint)self + 4));
         }
 
         *(int*)((nint)self + 4) = 0;

@@ -156,7 +156,7 @@ internal sealed partial class Module1
     {
         // Reads a pointer stored at offset 4 of the tree and returns the address 4 bytes into what
         // it points to.
-        return (std.sb._Node**)(*(byte**)((byte*)tree + 4) + 4);
+        return (std.sb._Node**)((byte*)*(int*)((byte*)tree + 4) + 4);
     }
 
     internal static unsafe sbyte* GetNodeIsNil(std.sb._Node* node)
@@ -184,10 +184,10 @@ internal sealed partial class Module1
         std.sb._Node* node = rootNode;
         while (*(sbyte*)((byte*)node + 21) == 0)
         {
-            DestroyTree(tree, *(std.sb._Node**)((byte*)node + 8));
+            DestroyTree(tree, (std.sb._Node*)*(int*)((byte*)node + 8));
             // The next link is read before the node is deleted, because the node's memory cannot
             // be touched after @delete.
-            std.sb._Node* next = *(std.sb._Node**)node;
+            std.sb._Node* next = (std.sb._Node*)*(int*)node;
             @delete((void*)node);
             node = next;
         }
@@ -228,7 +228,7 @@ internal sealed partial class Module1
     /// </summary>
     internal static unsafe void ReleaseTuvFile(TuvFile* file)
     {
-        void* buffer = *(void**)((byte*)file + 4);
+        void* buffer = (void*)*(int*)((byte*)file + 4);
         if (buffer != null)
         {
             @delete(buffer);
@@ -244,12 +244,12 @@ internal sealed partial class Module1
     /// </summary>
     internal static unsafe uint GetTuvItemCount(std.qb* vector)
     {
-        byte* begin = *(byte**)((byte*)vector + 4);
+        byte* begin = (byte*)*(int*)((byte*)vector + 4);
         if (begin == null)
         {
             return 0u;
         }
-        return (uint)((int)(*(byte**)((byte*)vector + 8) - begin) >> 4);
+        return (uint)((int)((byte*)*(int*)((byte*)vector + 8) - begin) >> 4);
     }
 
     internal static unsafe void DeallocateTuvItem(std.NativeSlot* allocator, TuvItem* item, uint count)
@@ -419,7 +419,7 @@ internal sealed partial class Module1
 
     internal static unsafe void ReleaseBuffer(std.sj* vector)
     {
-        void* buffer = *(void**)((byte*)vector + 4);
+        void* buffer = (void*)*(int*)((byte*)vector + 4);
         if (buffer != null)
         {
             @delete(buffer);
@@ -440,12 +440,12 @@ internal sealed partial class Module1
     /// </summary>
     internal static unsafe uint GetCategoryInfoCount(std.sp* vector)
     {
-        byte* begin = *(byte**)((byte*)vector + 4);
+        byte* begin = (byte*)*(int*)((byte*)vector + 4);
         if (begin == null)
         {
             return 0u;
         }
-        return (uint)((int)(*(byte**)((byte*)vector + 8) - begin) / 60);
+        return (uint)((int)((byte*)*(int*)((byte*)vector + 8) - begin) / 60);
     }
 
     internal static unsafe void DeallocateCategoryInfo(std.st* allocator, ParamEditorInfo.CategoryInfo* info, uint count)
@@ -565,7 +565,7 @@ internal sealed partial class Module1
 
     internal static unsafe void ReleaseTaskStorage(std.sm* storage)
     {
-        void* buffer = *(void**)((byte*)storage + 4);
+        void* buffer = (void*)*(int*)((byte*)storage + 4);
         if (buffer != null)
         {
             @delete(buffer);
@@ -600,15 +600,15 @@ internal sealed partial class Module1
         // Begin and last both start at the buffer, which means no elements yet. The end pointer
         // marks the capacity, for example 10 entries gives buffer + 40.
         TaskGroup** groups = fbn((std.NativeValue*)storage, capacity);
-        *(TaskGroup***)((byte*)storage + 4) = groups;
-        *(TaskGroup***)((byte*)storage + 8) = groups;
-        *(byte**)((byte*)storage + 12) = (byte*)groups + capacity * 4u;
+        *(int*)((byte*)storage + 4) = (int)groups;
+        *(int*)((byte*)storage + 8) = (int)groups;
+        *(int*)((byte*)storage + 12) = (int)((byte*)groups + capacity * 4u);
         return true;
     }
 
     internal static unsafe void ReleaseTaskGroups(std.sm* storage)
     {
-        void* buffer = *(void**)((byte*)storage + 4);
+        void* buffer = (void*)*(int*)((byte*)storage + 4);
         if (buffer != null)
         {
             @delete(buffer);
@@ -620,35 +620,35 @@ internal sealed partial class Module1
 
     internal static unsafe uint GetItemCount(std.ListBase* list)
     {
-        byte* begin = *(byte**)((byte*)list + 4);
+        byte* begin = (byte*)*(int*)((byte*)list + 4);
         if (begin == null)
         {
             return 0u;
         }
         // Also 60-byte records, the same stride that DestroyDialogs walks.
-        return (uint)((int)(*(byte**)((byte*)list + 8) - begin) / 60);
+        return (uint)((int)((byte*)*(int*)((byte*)list + 8) - begin) / 60);
     }
 
     internal static unsafe uint GetEntryCount(std.tr* vector)
     {
-        byte* begin = *(byte**)((byte*)vector + 4);
+        byte* begin = (byte*)*(int*)((byte*)vector + 4);
         if (begin == null)
         {
             return 0u;
         }
         // A right shift by 5 means 32-byte entries, so 96 bytes gives 3.
-        return (uint)((int)(*(byte**)((byte*)vector + 8) - begin) >> 5);
+        return (uint)((int)((byte*)*(int*)((byte*)vector + 8) - begin) >> 5);
     }
 
     internal static unsafe uint GetSlotCount(std.tq* vector)
     {
-        byte* begin = *(byte**)((byte*)vector + 4);
+        byte* begin = (byte*)*(int*)((byte*)vector + 4);
         if (begin == null)
         {
             return 0u;
         }
         // 56-byte slots, so 112 bytes gives 2.
-        return (uint)((int)(*(byte**)((byte*)vector + 8) - begin) / 56);
+        return (uint)((int)((byte*)*(int*)((byte*)vector + 8) - begin) / 56);
     }
 
     internal static unsafe void DestroyDialogMessages(std.tr* vector, DialogMessage* first, DialogMessage* last)
@@ -674,13 +674,13 @@ internal sealed partial class Module1
 
     internal static unsafe void ReleaseDialogSlots(std.tq* vector)
     {
-        DialogSlot* begin = *(DialogSlot**)((byte*)vector + 4);
+        DialogSlot* begin = (DialogSlot*)*(int*)((byte*)vector + 4);
         if (begin != null)
         {
             // The slots in [begin, last) are handled by fcb before the block is freed, because
             // their strings live inside that block.
-            fcb(vector, begin, *(DialogSlot**)((byte*)vector + 8));
-            @delete(*(void**)((byte*)vector + 4));
+            fcb(vector, begin, (DialogSlot*)*(int*)((byte*)vector + 8));
+            @delete(*(int*)((byte*)vector + 4));
         }
         *(int*)((byte*)vector + 4) = 0;
         *(int*)((byte*)vector + 8) = 0;
@@ -719,19 +719,19 @@ internal sealed partial class Module1
             fcs();
         }
         DialogSlot* slots = fcu((std.NativeBlockOne*)vector, capacity);
-        *(DialogSlot**)((byte*)vector + 4) = slots;
-        *(DialogSlot**)((byte*)vector + 8) = slots;
-        *(byte**)((byte*)vector + 12) = (byte*)slots + capacity * 56u;
+        *(int*)((byte*)vector + 4) = (int)slots;
+        *(int*)((byte*)vector + 8) = (int)slots;
+        *(int*)((byte*)vector + 12) = (int)((byte*)slots + capacity * 56u);
         return true;
     }
 
     internal static unsafe void ClearDialogSlots(std.tq* vector)
     {
-        DialogSlot* begin = *(DialogSlot**)((byte*)vector + 4);
+        DialogSlot* begin = (DialogSlot*)*(int*)((byte*)vector + 4);
         if (begin != null)
         {
-            fcb(vector, begin, *(DialogSlot**)((byte*)vector + 8));
-            @delete(*(void**)((byte*)vector + 4));
+            fcb(vector, begin, (DialogSlot*)*(int*)((byte*)vector + 8));
+            @delete(*(int*)((byte*)vector + 4));
         }
         *(int*)((byte*)vector + 4) = 0;
         *(int*)((byte*)vector + 8) = 0;
@@ -755,25 +755,25 @@ internal sealed partial class Module1
             fcw();
         }
         DialogMessage* messages = fcy((std.NativeBlockTwo*)vector, capacity);
-        *(DialogMessage**)((byte*)vector + 4) = messages;
-        *(DialogMessage**)((byte*)vector + 8) = messages;
-        *(byte**)((byte*)vector + 12) = (byte*)messages + capacity * 32u;
+        *(int*)((byte*)vector + 4) = (int)messages;
+        *(int*)((byte*)vector + 8) = (int)messages;
+        *(int*)((byte*)vector + 12) = (int)((byte*)messages + capacity * 32u);
         return true;
     }
 
     internal static unsafe void ReleaseDialogMessages(std.tr* vector)
     {
-        DialogMessage* begin = *(DialogMessage**)((byte*)vector + 4);
+        DialogMessage* begin = (DialogMessage*)*(int*)((byte*)vector + 4);
         if (begin != null)
         {
-            DialogMessage* end = *(DialogMessage**)((byte*)vector + 8);
+            DialogMessage* end = (DialogMessage*)*(int*)((byte*)vector + 8);
             // Each message's string is destroyed before the block that holds the messages is
             // freed.
             for (DialogMessage* message = begin; message != end; message = (DialogMessage*)((byte*)message + 32))
             {
                 fhk((std.NativeString*)((byte*)message + 4));
             }
-            @delete(*(void**)((byte*)vector + 4));
+            @delete(*(int*)((byte*)vector + 4));
         }
         *(int*)((byte*)vector + 4) = 0;
         *(int*)((byte*)vector + 8) = 0;

@@ -6,8 +6,11 @@ namespace Base
     #region VCBridge
     //-----------------------------------------------------
     [StructLayout( LayoutKind.Sequential, Size = 8 )]
-    unsafe struct Index
+    public unsafe struct Index
     {
+        public int x;
+        public int y;
+
         /// <summary>
         /// Copies the 8-byte Index as two 4-byte words matching its fixed layout.
         /// </summary>

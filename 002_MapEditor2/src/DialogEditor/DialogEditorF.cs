@@ -6,12 +6,13 @@ namespace DialogEditor
     using global::MapEditor2;
     using Localization;
     using System;
+    using System.Collections;
     using System.ComponentModel;
     using System.Drawing;
     using System.Windows.Forms;
 
     [DesignerCategory("Form")]
-    internal partial class DialogEditorF : Form
+    internal unsafe partial class DialogEditorF : Form
     {
         // Methods
         public DialogEditorF(EditorController _controller)
@@ -504,6 +505,208 @@ namespace DialogEditor
                     this.UpdateMessageIcons();
                 }
             }
+        }
+
+        /// <summary>
+        /// Rebuilds the dialog list from the controller; the active dialog is selected by
+        /// OnActiveDialogChanged, which the controller fires next.
+        /// </summary>
+        private unsafe void OnDialogListChanged()
+        {
+            GameDialogs.DialogsList* list = this.controller.GetDialogList();
+            this.lstDialogs.BeginUpdate();
+            this.lstDialogs.Items.Clear();
+            for (int i = 0; i < list->count; i++)
+            {
+                this.lstDialogs.Items.Add(new ListViewItem(new string(list->dialogs[i].nameID.c_str()), 0));
+            }
+            this.lstDialogs.EndUpdate();
+        }
+
+        private unsafe void OnActiveDialogChanged()
+        {
+            int index = this.controller.GetSelectedDialogIndex();
+            bool selected = this.controller.GetSelectedDialog() != null;
+            if (selected && !this.lstDialogs.Items[index].Selected)
+            {
+                this.lstDialogs.Items[index].Selected = true;
+                this.lstDialogs.Items[index].EnsureVisible();
+            }
+            this.grpAllProperties.Enabled = selected;
+            this.btTaskRemove.Enabled = selected;
+            this.btTaskCut.Enabled = selected;
+            this.btTaskCopy.Enabled = selected;
+            this.btTaskPaste.Enabled = this.controller.CanPaste();
+        }
+
+        private unsafe void OnDialogNameChanged()
+        {
+            GameDialogs.Dialog* dialog = this.controller.GetSelectedDialog();
+            string name = dialog != null ? new string(dialog->nameID.c_str()) : "";
+            this.edDialogName.Text = name;
+            this.initTaskNameText = name;
+            this.edDialogName.ForeColor = Color.Black;
+            if (dialog != null)
+            {
+                this.lstDialogs.Items[this.controller.GetSelectedDialogIndex()].Text = name;
+            }
+        }
+
+        private unsafe void OnSlotListChanged()
+        {
+            GameDialogs.Dialog* dialog = this.controller.GetSelectedDialog();
+            ArrayList items = new ArrayList();
+            for (int i = 0; dialog != null && i < dialog->SlotCount; i++)
+            {
+                items.Add(new ListViewItem(SlotText(dialog, i), i));
+            }
+            this.lstSlots.Items = items;
+        }
+
+        private unsafe void OnMessageListChanged()
+        {
+            this.UpdateMessageIcons();
+        }
+
+        private unsafe string SlotText(GameDialogs.Dialog* dialog, int index)
+        {
+            GameDialogs.DialogSlot* slot = dialog->Slot(index);
+            if (slot == null)
+            {
+                return "";
+            }
+            return new string(slot->name.c_str()) + " (" + new string(slot->unitName.c_str()) + ")";
+        }
+
+        /// <summary>
+        /// Refills the lines, each with the icon and name of its speaking slot; the selected line
+        /// stays selected (it follows a line moved up or down).
+        /// </summary>
+        private unsafe void UpdateMessageIcons()
+        {
+            GameDialogs.Dialog* dialog = this.controller.GetSelectedDialog();
+            int selected = this.controller.focusMessage >= 0 ? this.controller.focusMessage : this.lstMessages.GetSelectedIndex();
+            this.controller.focusMessage = -1;
+            ArrayList items = new ArrayList();
+            for (int i = 0; dialog != null && i < dialog->MessageCount; i++)
+            {
+                GameDialogs.DialogMessage* message = dialog->Message(i);
+                ListViewItem item = new ListViewItem(SlotText(dialog, message->slot) + ": " + new string(message->text.c_str()), message->slot);
+                item.Selected = i == selected;
+                items.Add(item);
+            }
+            this.lstMessages.Items = items;
+        }
+
+        private unsafe void OnSlotItemAdd(ListViewControl sender, ListViewItemEventArgs e)
+        {
+            string name = "";
+            string unit = "";
+            if (this.controller.GetSelectedDialog() != null && this.EditSlot(ref name, ref unit))
+            {
+                this.controller.AddSlot(name, unit);
+            }
+        }
+
+        private unsafe void OnSlotItemEdit(ListViewControl sender, ListViewItemEventArgs e)
+        {
+            GameDialogs.Dialog* dialog = this.controller.GetSelectedDialog();
+            int index = this.lstSlots.GetSelectedIndex();
+            if (dialog != null && index >= 0)
+            {
+                string name = new string(dialog->Slot(index)->name.c_str());
+                string unit = new string(dialog->Slot(index)->unitName.c_str());
+                if (this.EditSlot(ref name, ref unit))
+                {
+                    this.controller.EditSlot(index, name, unit);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Asks for the slot name, then for the unit shown for it.
+        /// </summary>
+        private bool EditSlot(ref string name, ref string unit)
+        {
+            NameEditData data = new NameEditData();
+            data.caption = "#dlgActors";
+            data.title = "#dlgName";
+            data.value = name;
+            if (!NameEditF.Show(this, data))
+            {
+                return false;
+            }
+            name = data.value;
+            data = new NameEditData();
+            data.caption = "#dlgActors";
+            data.title = "#dlgActorUnit";
+            data.value = unit;
+            if (!NameEditF.Show(this, data))
+            {
+                return false;
+            }
+            unit = data.value;
+            return true;
+        }
+
+        private unsafe void OnMessageAdd(ListViewControl sender, ListViewItemEventArgs e)
+        {
+            GameDialogs.Dialog* dialog = this.controller.GetSelectedDialog();
+            if (dialog != null && dialog->SlotCount > 0)
+            {
+                string key = LocKeySelectF.SelectKey(this, "");
+                if (key != null)
+                {
+                    this.controller.AddMessage(Math.Max(0, this.lstSlots.GetSelectedIndex()), key);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Picks a new text key for the line; a slot selected in the slot list becomes its
+        /// speaker (lines are added the same way, spoken by the selected slot or slot 0).
+        /// </summary>
+        private unsafe void OnMessageEdit(ListViewControl sender, ListViewItemEventArgs e)
+        {
+            GameDialogs.Dialog* dialog = this.controller.GetSelectedDialog();
+            int index = this.lstMessages.GetSelectedIndex();
+            if (dialog != null && index >= 0)
+            {
+                GameDialogs.DialogMessage* message = dialog->Message(index);
+                string key = LocKeySelectF.SelectKey(this, new string(message->text.c_str()));
+                if (key != null)
+                {
+                    int slot = this.lstSlots.GetSelectedIndex();
+                    this.controller.EditMessage(index, slot >= 0 ? slot : message->slot, key);
+                }
+            }
+        }
+
+        private void form_TaskName_KeyPress(object sender, KeyPressEventArgs e)
+        {
+            if (e.KeyChar == (char)13)
+            {
+                this.form_TaskNameApply(sender, e);
+                e.Handled = true;
+            }
+        }
+
+        /// <summary>
+        /// An edited name shows red while another dialog already has it.
+        /// </summary>
+        private unsafe void form_TaskName_TextChanged(object sender, EventArgs e)
+        {
+            NativeString* name = Module1.NewNativeString(this.edDialogName.Text);
+            bool used = this.edDialogName.Text != this.initTaskNameText && GameDialogs.DialogsList.IndexOf(this.controller.GetDialogList(), name) != null;
+            TriggerEditor.TriggerEditorSystem.FreeString(name);
+            this.edDialogName.ForeColor = used ? Color.Red : Color.Black;
+        }
+
+        private unsafe void form_TaskNameApply(object sender, EventArgs e)
+        {
+            NativeString* name = Module1.NewNativeString(this.edDialogName.Text);
+            this.controller.OnDialogNameChanging(name);
+            TriggerEditor.TriggerEditorSystem.FreeString(name);
         }
 
         private void OnTriggersShow(object sender, EventArgs e)

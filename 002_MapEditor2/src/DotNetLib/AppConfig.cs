@@ -42,5 +42,40 @@ namespace DotNetLib
         {
             return Module1.GetRoot(doc);
         }
+        // Form bounds and state are kept in the config file: <root><Forms><Name x= y= w= h= state= /></Forms></root>.
+        bool loaded;
+
+        unsafe TXML.Node* FormNode(string name)
+        {
+            if (!loaded)
+                TXML.Document.Load(doc, cfgFilename);
+            loaded = true;
+            return TXML.Node.GetOrAddChild(TXML.Node.GetOrAddChild(GetRoot(), "Forms"), name);
+        }
+
+        // Returns false when the form was never saved (it keeps its own place then).
+        public unsafe bool LoadForm(System.Windows.Forms.Form form)
+        {
+            TXML.Node* n = FormNode(form.Name);
+            if (TXML.Node.GetAttr(n, "w") == null)
+                return false;
+            form.StartPosition = System.Windows.Forms.FormStartPosition.Manual;
+            form.Bounds = new System.Drawing.Rectangle(int.Parse(TXML.Node.GetAttr(n, "x")), int.Parse(TXML.Node.GetAttr(n, "y")), int.Parse(TXML.Node.GetAttr(n, "w")), int.Parse(TXML.Node.GetAttr(n, "h")));
+            if (TXML.Node.GetAttr(n, "state") == "Maximized")
+                form.WindowState = System.Windows.Forms.FormWindowState.Maximized;
+            return true;
+        }
+
+        public unsafe void SaveForm(System.Windows.Forms.Form form)
+        {
+            TXML.Node* n = FormNode(form.Name);
+            System.Drawing.Rectangle r = form.WindowState == System.Windows.Forms.FormWindowState.Normal ? form.Bounds : form.RestoreBounds;
+            TXML.Node.SetAttr(n, "x", r.X.ToString());
+            TXML.Node.SetAttr(n, "y", r.Y.ToString());
+            TXML.Node.SetAttr(n, "w", r.Width.ToString());
+            TXML.Node.SetAttr(n, "h", r.Height.ToString());
+            TXML.Node.SetAttr(n, "state", form.WindowState == System.Windows.Forms.FormWindowState.Maximized ? "Maximized" : "Normal");
+            TXML.Document.Save(doc, cfgFilename);
+        }
     }
 }

@@ -300,4 +300,11 @@ namespace DotNetLib
 
 		#endregion
 	}
+
+	public delegate void ListViewControlEvent(ListViewControl sender, ListViewItemEventArgs e);
+
+	public class ListViewItemEventArgs : EventArgs
+	{
+		public ListViewItem item;
+	}
 }

@@ -100,6 +100,70 @@ namespace MapEditor2
             return result;
         }
 
+        // Record index (position in the list), or null when out of range.
+        unsafe public ResourceInfo* GetInfo(int index)
+        {
+            if (index < 0 || index >= GetInfoCount())
+                return null;
+            return (ResourceInfo*)((int*)*(int*)((byte*)list + 4))[index];
+        }
+
+        // Index of the record with this name, -1 when there is none.
+        unsafe public int FindByName(std.NativeString* name)
+        {
+            int count = GetInfoCount();
+            for (int i = 0; i < count; i++)
+                if (Module1.fhn((std.NativeString*)GetInfo(i), name))
+                    return i;
+            return -1;
+        }
+
+        // Index of the record with this name, -1 when there is none.
+        unsafe public int FindByName(string name)
+        {
+            int count = GetInfoCount();
+            for (int i = 0; i < count; i++)
+                if (new string(Module1.fhl((std.NativeString*)GetInfo(i))) == name)
+                    return i;
+            return -1;
+        }
+
+        // Re-reads the localized names ("#<name>_name") and descriptions ("#<name>_desc"); a key
+        // with no entry leaves the text empty, so callers fall back to the name.
+        protected unsafe void Localize()
+        {
+            int count = GetInfoCount();
+            for (int i = 0; i < count; i++)
+            {
+                ResourceInfo* info = GetInfo(i);
+                string name = new string(Module1.fhl(&info->name));
+                Module1.AssignString(&info->locName, Localization.EditorLocManager.Get.GetLocalized("#" + name + "_name", false, true));
+                Module1.AssignString(&info->desc, Localization.EditorLocManager.Get.GetLocalized("#" + name + "_desc", false, true));
+            }
+        }
+
+        // Adds a record of `size` bytes (>= 88; the tail is zeroed) for a game data row: name and
+        // image file (loaded when it exists, else the 'No Image' picture or -1).
+        protected unsafe ResourceInfo* AddInfo(string name, string imageFile, uint size)
+        {
+            ResourceInfo* info = (ResourceInfo*)Module1.@new(size);
+            for (uint k = 84; k < size; k++)
+                ((byte*)info)[k] = 0;
+            Module1.fhm(&info->name);
+            Module1.fhm(&info->locName);
+            Module1.fhm(&info->desc);
+            Module1.AssignString(&info->name, name);
+            info->image = bigImages.Images.Count > 0 ? 0 : -1;
+            if (!String.IsNullOrEmpty(imageFile))
+            {
+                string file = Path.Combine("DataTools/MapEditor2/Engine", imageFile);
+                if (File.Exists(file))
+                    info->image = AddImage(Image.FromFile(file));
+            }
+            ((RawVector*)list)->Push((int)info);
+            return info;
+        }
+
         public ImageList GetBigImages()
         {
             return bigImages;

@@ -23,6 +23,23 @@ namespace MapEditor2
 			_Init();
 		}
 
+		// Offers every unit type of the resources (tag: index in the unit collection); the same
+		// type may be picked more than once.
+		private unsafe void _Init()
+		{
+			SetDublicateEnabled(true);
+			SetRemoveFromAll(false);
+			SetImages(DocResourceRepository.Get.GetSmallImages());
+			DocResource_UnitCollection* units = MapEditor.Get.GetUnitsResources();
+			int count = units->Array->Count(4);
+			for (int i = 0; i < count; i++)
+			{
+				DocResource_Unit* unit = units->View(i);
+				AddItem(new string(Module1.fhl(&unit->Name)), unit->ImageIndex, i);
+			}
+			RefreshAllView();
+		}
+
 		/// <summary>
 		/// Clean up any resources being used.
 		/// </summary>

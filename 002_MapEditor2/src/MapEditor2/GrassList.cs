@@ -37,6 +37,22 @@ namespace MapEditor2
 			Module1.fjm(doc, (NativeString *)((byte *)Module1.dzv() + 168), 2, false);
 		}
 
+		public unsafe string[] Names()
+		{
+			return Names(doc);
+		}
+
+		// "name" attributes of the root's children (the entries of a list file).
+		internal static unsafe string[] Names(Document *doc)
+		{
+			Node *root = doc->root;
+			int count = root == null ? 0 : Node.ChildCount(root);
+			string[] names = new string[count];
+			for (int i = 0; i < count; i++)
+				names[i] = Node.GetAttr(Node.ChildAt(root, i), "name");
+			return names;
+		}
+
 		public unsafe virtual void Dispose()
 		{
 			if (doc != null)

@@ -20,12 +20,12 @@ namespace MapEditor2
 		private System.Windows.Forms.GroupBox gbPerks;
 		private System.Windows.Forms.ListView lvUnitPerks;
 		private System.Windows.Forms.Button bNext;
-		private unsafe Native.LevelList* m;
+		private unsafe std.LevelList* m;
 		/// <summary>
 		/// Native lists allocated in __Init; selPerks is freed and replaced on every level change.
 		/// </summary>
-		private unsafe Native.CommandBase* havePerks;
-		private unsafe Native.CommandBase* addedPerks;
+		private unsafe CommandBase* havePerks;
+		private unsafe CommandBase* addedPerks;
 		private Int32 curLevel;
 		private System.Windows.Forms.ImageList allImgs;
 		/// <summary>
@@ -35,7 +35,7 @@ namespace MapEditor2
 		private int perksCount;
 		private System.Windows.Forms.GroupBox gbDesc;
 		private System.Windows.Forms.TextBox tbDesc;
-		private unsafe Native.CommandBase* selPerks;
+		private unsafe CommandBase* selPerks;
 		private System.Windows.Forms.Button bSel2;
 		private System.Windows.Forms.Button bSel3;
 		private System.Windows.Forms.Label lSel1;
@@ -545,4 +545,95 @@ namespace MapEditor2
 		}
 	}
 
+
+	public unsafe partial class LevelUpF
+	{
+		// Perks the unit has before the first level-up (not owned).
+		private CommandBase* unitPerks;
+
+		/// <summary>
+		/// Walks through the level-up table m of a unit that starts with the perks unitPerks: at
+		/// each level the user picks one of the offered perks or spells.
+		/// </summary>
+		public static void ShowLevelUp(std.LevelList* m, CommandBase* unitPerks, Form owner)
+		{
+			if (m == null)
+				return;
+			using (LevelUpF f = new LevelUpF())
+			{
+				f.m = m;
+				f.unitPerks = unitPerks;
+				f.GoToLevel();
+				f.ShowDialog(owner);
+			}
+		}
+
+		// havePerks = the unit's perks + the ones picked on the levels so far; shown in lvUnitPerks.
+		private void UpdateHavePerks()
+		{
+			Module1.FreeEntries28(havePerks);
+			for (uint i = 0; unitPerks != null && i < unitPerks->size(); i++)
+				Module1.StringVector_push(havePerks, unitPerks->_First + i);
+			for (uint i = 0; i < addedPerks->size(); i++)
+				Module1.StringVector_push(havePerks, addedPerks->_First + i);
+
+			lvUnitPerks.BeginUpdate();
+			lvUnitPerks.Items.Clear();
+			for (uint i = 0; i < havePerks->size(); i++)
+			{
+				NativeString* perk = havePerks->_First + i;
+				int idx = PerkList.Get.FindByName(perk);
+				int image = -1;
+				NativeString* name = perk;
+				if (idx >= 0)
+				{
+					PerkInfo* pi = PerkList.Get.GetInfo(idx);
+					image = pi->image;
+					if (!Module1.IsEmpty(&pi->locName))
+						name = &pi->locName;
+				}
+				else if ((idx = SpellList.Get.FindByName(perk)) >= 0)
+				{
+					SpellInfo* si = SpellList.Get.GetInfo(idx);
+					image = si->image < 0 ? -1 : perksCount + si->image;
+					if (!Module1.IsEmpty(&si->locName))
+						name = &si->locName;
+				}
+				ListViewItem item = new ListViewItem(new string(Module1.CStr(name)), image);
+				item.Tag = new string(Module1.CStr(perk));
+				lvUnitPerks.Items.Add(item);
+			}
+			lvUnitPerks.EndUpdate();
+		}
+
+		// Takes the chosen entry and goes to the next level.
+		private void OnNext(object sender, System.EventArgs e)
+		{
+			if (selPerks == null || selIdx < 0 || (uint)selIdx >= selPerks->size())
+				return;
+			Module1.StringVector_push(addedPerks, selPerks->_First + selIdx);
+			curLevel++;
+			GoToLevel();
+		}
+
+		// Back one level, dropping the entry picked there.
+		private void OnPrev(object sender, System.EventArgs e)
+		{
+			if (curLevel <= 0)
+				return;
+			curLevel--;
+			Module1.StringVector_erase(addedPerks, (int)addedPerks->size() - 1);
+			GoToLevel();
+		}
+
+		// Description of the perk or spell double-clicked in the unit's list.
+		private void OnPerkDesc(object sender, System.EventArgs e)
+		{
+			if (lvUnitPerks.SelectedItems.Count == 0)
+				return;
+			string name = (string)lvUnitPerks.SelectedItems[0].Tag;
+			if (!PerkDescF.ShowPerk(name, this))
+				SpellInfoF.ShowSpell(name, this);
+		}
+	}
 }

@@ -213,6 +213,39 @@ namespace MapEditor2
 
         #endregion // VCBridge
 
+        // Fills the list with every key of the localization table (kept in keyList too).
+        private unsafe void FillKeys()
+        {
+            keyList = (std.CommandBase*)Module1.@new( 16u );
+            *(int*)((byte*)keyList + 4) = *(int*)((byte*)keyList + 8) = *(int*)((byte*)keyList + 12) = 0;
+            string[] keys = Localization.EditorLocManager.Get.GetKeys();
+            std.NativeString* s = (std.NativeString*)Module1.@new( 28u );
+            Module1.fhm( s );
+            foreach( string key in keys )
+            {
+                Module1.AssignString( s, key );
+                Module1.StringVector_push( keyList, s );
+            }
+            Module1.fhk( s );
+            Module1.delete( s );
+            lbKeys.Items.AddRange( keys );
+        }
+
+        /// <summary>
+        /// Lets the user pick a localization key; returns it, or null when cancelled.
+        /// </summary>
+        public static string SelectKey( IWin32Window owner, string current )
+        {
+            using( LocKeySelectF f = new LocKeySelectF() )
+            {
+                f.FillKeys();
+                f.lbKeys.SelectedIndex = f.lbKeys.Items.IndexOf( current == null ? "" : current.TrimStart( '#' ) );
+                if( f.ShowDialog( owner ) != DialogResult.OK )
+                    return null;
+                return (string)f.lbKeys.SelectedItem;
+            }
+        }
+
         private void OnSelectedIndexChanged(object sender, System.EventArgs e)
 		{
             unsafe

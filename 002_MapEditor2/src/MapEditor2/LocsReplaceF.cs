@@ -201,4 +201,152 @@ namespace MapEditor2
 		#endregion
 
 	}
+
+	// The other half of LocsReplaceF: objects of the map whose type the resources do not know
+	// (buildings, locations, ground and air units) get a new type or are removed.
+	public unsafe partial class LocsReplaceF
+	{
+		private static string[] Names(RawVector* v)
+		{
+			int count = v->Count(4);
+			string[] names = new string[count];
+			for (int i = 0; i < count; i++)
+				names[i] = new string(Module1.fhl(&((DocResource*)v->At(i))->Name));
+			return names;
+		}
+
+		// Replacement choices per kind: no change, remove, then the known types.
+		private void __LocsReplaceF()
+		{
+			sNoChange = Localization.EditorLocManager.Get.LocalizeEditorUI("#locsNoChange");
+			sRemove = Localization.EditorLocManager.Get.LocalizeEditorUI("#locsRemove");
+			buildings = Names(MapEditor.Get.GetBuildingsResources()->Array);
+			locs = Names(MapEditor.Get.GetLocationsResources()->Array);
+			DocResource_UnitCollection* units = MapEditor.Get.GetUnitsResources();
+			System.Collections.Generic.List<string> ground = new System.Collections.Generic.List<string>(), air = new System.Collections.Generic.List<string>();
+			for (int i = 0; i < units->Array->Count(4); i++)
+				(units->View(i)->isAir != 0 ? air : ground).Add(new string(Module1.fhl(&units->View(i)->Name)));
+			this.units = ground.ToArray();
+			birds = air.ToArray();
+			wrongBs = (std.UidVectorBase*)NewVector();
+			wrongLocs = (std.UidListBase*)NewVector();
+			wrongGround = (std.UidArrayBase*)NewVector();
+			wrongFly = (std.UidArrayBase*)NewVector();
+		}
+
+		private static RawVector* NewVector()
+		{
+			RawVector* v = (RawVector*)Module1.@new(16u);
+			v->First = v->Last = v->End = 0;
+			return v;
+		}
+
+		private static string[] Choices(string[] names, string noChange, string remove)
+		{
+			string[] items = new string[names.Length + 2];
+			items[0] = noChange;
+			items[1] = remove;
+			Array.Copy(names, 0, items, 2, names.Length);
+			return items;
+		}
+
+		private void AddRow(DotNetLib.GridBuilder gb, string kind, std.NativeString* name, std.NativeString* type, string[] names)
+		{
+			gb.NewRow();
+			gb.AddFixedCell(kind);
+			gb.AddFixedCell(new string(Module1.fhl(Module1.IsEmpty(name) ? type : name)));
+			gb.AddFixedCell(new string(Module1.fhl(type)));
+			gb.AddComboBox(0, Choices(names, sNoChange, sRemove));
+		}
+
+		/// <summary>
+		/// Lists the map objects with unknown types (the uids go to the wrong* lists, in grid row
+		/// order: buildings, locations, ground units, air units). data->locations, when it holds
+		/// entries, limits the locations to those.
+		/// </summary>
+		private void FillLocations(ReplaceInitData* data)
+		{
+			MapDocument* doc = Module1.GameDocData();
+			DotNetLib.GridBuilder gb = new DotNetLib.GridBuilder();
+			gb.BeginBuild(grid, 1, 4);
+			gb.AddHeader(" ");
+			gb.AddHeader("#locsName");
+			gb.AddHeader("#locsType");
+			gb.AddHeader("#locsReplace");
+			for (int i = 0; i < Module1.GetSettlementCount(doc->map); i++)
+			{
+				Logic.Extention.Settlement* b = Module1.GetSettlementAt(doc->map, i);
+				if (Array.IndexOf(buildings, new string(Module1.fhl(&b->type))) >= 0)
+					continue;
+				((RawVector*)wrongBs)->Push(b->uid);
+				AddRow(gb, "#edBuilding", &b->name, &b->type, buildings);
+			}
+			for (int i = 0; i < Module1.GetAltLocationCount(doc->map); i++)
+			{
+				Logic.Extention.AltLocation* l = Module1.GetAltLocationAt(doc->map, i);
+				bool listed = data == null || data->locations.Count(4) == 0;
+				for (int k = 0; !listed && k < data->locations.Count(4); k++)
+					listed = data->locations.At(k) == (int)l;
+				if (!listed || Array.IndexOf(locs, new string(Module1.fhl(&l->type))) >= 0)
+					continue;
+				((RawVector*)wrongLocs)->Push(l->uid);
+				AddRow(gb, "#edLocation", &l->name, &l->type, locs);
+			}
+			Logic.Extention.UnitManager* um = (Logic.Extention.UnitManager*)doc->unitManager;
+			for (int p = 0; um != null && p < Logic.Extention.UnitManager.MaxPlayers; p++)
+			{
+				UnitList* list = um->Player(p);
+				int count = list->_Myfirst == 0 ? 0 : (list->_Mylast - list->_Myfirst) / Logic.Extention.CommonUnitInfo.SizeOf;
+				for (int i = 0; i < count; i++)
+				{
+					Logic.Extention.CommonUnitInfo* u = &(list->First + i)->common;
+					string[] names = u->isAir ? birds : units;
+					if (Array.IndexOf(names, new string(Module1.fhl(&u->type))) >= 0)
+						continue;
+					((RawVector*)(u->isAir ? wrongFly : wrongGround))->Push(u->uid);
+					AddRow(gb, u->isAir ? "#edUnitAir" : "#edUnitLand", &u->name, &u->type, names);
+				}
+			}
+			gb.EndBuild();
+		}
+
+		// Applies the choice of one row to a type string; true when the object is to be removed.
+		private bool Apply(int row, std.NativeString* type, ref bool changed)
+		{
+			string choice = Module1.GetCellText(grid, row, 3);
+			if (choice == sRemove)
+				return true;
+			if (choice != sNoChange && choice.Length != 0)
+			{
+				Module1.AssignString(type, choice);
+				changed = true;
+			}
+			return false;
+		}
+
+		private void ReplaceNames()
+		{
+			MapDocument* doc = Module1.GameDocData();
+			bool changed = false;
+			int row = 1;
+			RawVector* bs = (RawVector*)wrongBs;
+			for (int i = 0; i < bs->Count(4); i++, row++)
+				if (Apply(row, &Module1.fpn(doc->map, bs->At(i))->type, ref changed))
+					changed |= Module1.RemoveSettlement(doc->map, bs->At(i));
+			RawVector* ls = (RawVector*)wrongLocs;
+			for (int i = 0; i < ls->Count(4); i++, row++)
+				if (Apply(row, &Module1.fpm(doc->map, ls->At(i))->type, ref changed))
+					changed |= Module1.RemoveAltLocation(doc->map, ls->At(i));
+			foreach (RawVector* us in new RawVector*[] { (RawVector*)wrongGround, (RawVector*)wrongFly })
+				for (int i = 0; i < us->Count(4); i++, row++)
+					if (Apply(row, &Module1.FindUnitByUid(doc->unitManager, us->At(i))->common.type, ref changed))
+						changed |= Module1.fql(doc->unitManager, us->At(i));
+			if (!changed)
+				return;
+			Module1.SetModified(doc, true);
+			MapView.Get.UpdateAllBuildings();
+			MapView.Get.UpdateAllLocations();
+			MapEditor.Get.UpdateUnitView(true);
+		}
+	}
 }

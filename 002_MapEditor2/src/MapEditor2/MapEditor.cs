@@ -17,6 +17,9 @@ using DialogEditor;
 
 namespace MapEditor2 {
 
+// palette tools, also the indices of MapEditor's tool items
+enum t_tool { TERRAIN, EXTRA_TERRAIN, BUILDINGS, LOCATIONS, UNIT, BIRD, ORIENT, DEPLOY, USER_AREA }
+
 // event handler types
 delegate void NotifyEvent();
 delegate void BorderChangedEvent(int i1);
@@ -295,6 +298,21 @@ partial class MapEditor : IDisposable {
 		get {
 			return currentScaleId;
 		}
+		set {
+			if (currentScaleId != value) {
+
+				if (OnBeforeMapScaleChanged != null)
+					OnBeforeMapScaleChanged();
+
+				currentScaleId = value;
+
+				if (OnMapScaleChanged != null)
+					OnMapScaleChanged(value);
+
+				if (OnAfterMapScaleChanged != null)
+					OnAfterMapScaleChanged();
+			}
+		}
 	}
 
 	public int CurrentTerrainBrush {
@@ -362,17 +380,46 @@ partial class MapEditor : IDisposable {
 		get {
 			return borderMode;
 		}
+		set {
+			if (borderMode != value) {
+
+				borderMode = value;
+
+				if (OnBorderChanged != null)
+					OnBorderChanged(value);
+
+				ClearUAZone();
+			}
+		}
 	}
 
 	public bool ShowNames {
 		get {
 			return showNames;
 		}
+		set {
+			if (showNames != value) {
+
+				showNames = value;
+
+				if (OnShowNamesChanged != null)
+					OnShowNamesChanged(value);
+			}
+		}
 	}
 
 	public bool ShowLocNames {
 		get {
 			return showLocNames;
+		}
+		set {
+			if (showLocNames != value) {
+
+				showLocNames = value;
+
+				if (OnShowLocNamesChanged != null)
+					OnShowLocNamesChanged(value);
+			}
 		}
 	}
 
@@ -801,6 +848,18 @@ partial class MapEditor : IDisposable {
 	{
 		return pMainF;
 	}
+
+	public TriggerEditor.TriggerEditorSystem TriggerEditorSys {
+		get {
+			return triggerEditor;
+		}
+	}
+
+	public DialogEditor.DialogEditorSystem DialogEditorSys {
+		get {
+			return dialogEditor;
+		}
+	}
 			
 	public void HideStartupFrame() {
 
@@ -889,22 +948,22 @@ partial class MapEditor : IDisposable {
 			// A missing file falls back to a 1x1 bitmap, so every marker is non-null for drawing
 			// and for the MakeTransparent calls below.
 			if (File.Exists(mh_mask))
-				info.selectionMask = Image.FromFile(mh_mask);
+				info.selectionMask = (Bitmap)Image.FromFile(mh_mask);
 			else
 				info.selectionMask = new Bitmap(1, 1);
 
 			if (File.Exists(mh_mask))
-				info.markerRed = Image.FromFile(mh_mask);
+				info.markerRed = (Bitmap)Image.FromFile(mh_mask);
 			else
 				info.markerRed = new Bitmap(1, 1);
 
 			if (File.Exists(mh_markerGreen))
-				info.markerGreen = Image.FromFile(mh_markerGreen);
+				info.markerGreen = (Bitmap)Image.FromFile(mh_markerGreen);
 			else
 				info.markerGreen = new Bitmap(1, 1);
 
 			if (File.Exists(mh_deploy))
-				info.deploy = Image.FromFile(mh_deploy);
+				info.deploy = (Bitmap)Image.FromFile(mh_deploy);
 			else
 				info.deploy = new Bitmap(1, 1);
 
@@ -969,5 +1028,587 @@ partial class MapEditor : IDisposable {
 
 	TriggerEditor.TriggerEditorSystem triggerEditor;
 	DialogEditor.DialogEditorSystem dialogEditor;
+
+	// Creates the program state, the main window (which creates the map view and the palette)
+	// and loads the resources. Called once by Main before the message loop.
+	public unsafe void Init() {
+
+		userConfig = new AppConfig(Module1.NewNativeString("MapEditor2.user.xml"));
+		programConfig = new AppConfig(Module1.NewNativeString("DataTools/MapEditor2/MapEditor2.xml"));
+		appMRUList = FormUtils.MRUList.Create(8);
+		RecentFiles(false);
+		toolItemValue = new int[9];
+		toolItemValue[(int)t_tool.EXTRA_TERRAIN] = -1;
+		InitScaleTable();
+
+		undoStack = Module1.ConstructUndoStack((UndoStack*)Module1.@new(36u), 100);
+		atnSave = new ActionSave();
+
+		resUnits = DocResource_UnitCollection.Create();
+		resDeploy = DocResource_DeployCollection.Create();
+		resBuildings = DocResource_BuildingCollection.Create();
+		resTerrain = DocResource_TerrainCollection.Create();
+		resExtraTerrain = DocResource_ExtraTerrainCollection.Create();
+		resLocations = DocResource_LocationCollection.Create();
+		resUAZones = DocResource_UAZoneCollection.Create();
+		resSounds = DocResource_SoundCollection.Create();
+		DocResourceRepository.Get.LoadTree();
+
+		triggerEditor = new TriggerEditor.TriggerEditorSystem();
+		dialogEditor = new DialogEditor.DialogEditorSystem();
+
+		showNames = true;
+		showLocNames = true;
+		showStartupDialog = true;
+		canShowUnits = true;
+		difficulty = 1;
+		Module1.SetDocumentId(Module1.GameDocData(), difficulty);
+
+		startupF = new MapEditStartupF();
+		startupF.Show();
+		startupF.Update();
+
+		pMainF = new MainF();
+	}
+
+	public unsafe void Dispose() {
+
+		if (userConfig != null)
+			userConfig.Dispose();
+
+		if (programConfig != null)
+			programConfig.Dispose();
+
+		userConfig = programConfig = null;
+	}
+
+	// raised by the main form when it is closed
+	public void DoOnClose() {
+
+		if (OnAppClose != null)
+			OnAppClose();
+
+		RecentFiles(true);
+		triggerEditor.Close();
+		dialogEditor.Close();
+		Dispose();
+	}
+
+	// the recent files list is kept beside the user settings
+	unsafe void RecentFiles(bool save) {
+
+		byte[] name = System.Text.Encoding.ASCII.GetBytes("MapEditor2.mru\0");
+
+		fixed (byte* p = name) {
+
+			if (save)
+				appMRUList->Save((sbyte*)p);
+			else
+				appMRUList->Load((sbyte*)p);
+		}
+	}
+
+	// creates an empty map of the given size
+	public unsafe void NewMap(MapInfo* info) {
+
+		Module1.GameDocData()->NewMap(info);
+		triggerEditor.OnLoadDocument(&Module1.GameDocData()->triggers);
+		dialogEditor.OnLoadDocument(&Module1.GameDocData()->dialogs);
+		ValidateMapData();
+		pPaletteF.UpdateFractionList();
+
+		MapView.Get.LockVisualUpdates();
+		Reset(false);
+		MapView.Get.UnlockVisualUpdates();
+
+		if (OnNewMap != null)
+			OnNewMap();
+
+		if (OnFractionPropertiesChanged != null)
+			OnFractionPropertiesChanged();
+
+		if (OnTriggersChanged != null)
+			OnTriggersChanged();
+
+		if (OnUAsChanged != null)
+			OnUAsChanged();
+
+		ClearUAZone();
+	}
+
+	// changes the map size (anchor is the side the map keeps, see NewMapF)
+	public unsafe void ResizeMap(MapInfo* info, int anchor) {
+
+		Module1.GameDocData()->ResizeMap(info, anchor);
+		ClearActions();
+
+		if (OnMapResized != null)
+			OnMapResized();
+
+		ClearUAZone();
+	}
+
+	// the current faction must exist in the loaded scenario, otherwise the neutral one (0) is used
+	unsafe void ValidateMapData() {
+
+		int count = Module1.GetFractionCount(Module1.GameDocData());
+		bool found = fraction == 0;
+
+		for (int i = 1; i <= count && !found; i++)
+			found = Module1.GetScenarioEntry(Module1.GameDocData(), i) == fraction;
+
+		if (!found)
+			CurrentFraction = 0;
+
+		if (difficulty < 0 || difficulty > 2)
+			difficulty = 1;
+
+		Module1.SetDocumentId(Module1.GameDocData(), difficulty);
+	}
+
+	// brings the editor state back to its start for a new document
+	public unsafe void Reset([MarshalAs(UnmanagedType.U1)] bool silent_mode) {
+
+		silentMode = silent_mode;
+		drawing = false;
+		terrainDrawAction = null;
+		riverDrawAction = null;
+		roadDrawAction = null;
+		impassableDrawAction = null;
+		deployDrawAction = null;
+		prevDifficulty = difficulty;
+
+		ClearActions();
+		DoUpdateCaptions();
+		NotifyToolItems();
+	}
+
+	public unsafe void ClearUAZone() {
+
+		AreaOutline* o = &Module1.GameDocData()->UserAreas;
+
+		if (o->Points.Size != 0 && o->Points.Last != o->Points.First) {
+
+			MapView.Get.UpdateUAZone();
+			Module1.ClearAreaOutline(Module1.GameDocData());
+
+			if (OnUAZoneChanged != null)
+				OnUAZoneChanged();
+		}
+	}
+
+	// copies the user area into the edited outline
+	public unsafe void SetUAZone(UserArea* ua) {
+
+		MapView.Get.UpdateUAZone();
+		Module1.SetAreaOutline(Module1.GameDocData(), ua);
+		MapView.Get.UpdateUAZone();
+
+		if (OnUAZoneChanged != null)
+			OnUAZoneChanged();
+	}
+
+	public void UpdateUnitView([MarshalAs(UnmanagedType.U1)] bool force) {
+
+		if (canShowUnits)
+			MapView.Get.UpdateAllUnits(force);
+	}
+
+	unsafe void SetCurrentLayer(StdLib.MapLayer* layer) {
+
+		if (currentLayer != layer) {
+
+			bool air = NeedShowAir();
+			currentLayer = layer;
+
+			if (OnLayerChanged != null)
+				OnLayerChanged(layer);
+
+			// ground and air units share hexes: the view shows the ones of the layer
+			if (air != NeedShowAir())
+				UpdateUnitView(true);
+
+			ClearUAZone();
+		}
+	}
+
+	// layer ids are the palette tab indices
+	unsafe int LayerId {
+		get {
+			return currentLayer != null ? currentLayer->EditorLayer : 0;
+		}
+	}
+
+	public bool CanShowDeploy() {
+
+		return forceShowDeploy || LayerId == 5;
+	}
+
+	public bool CanShowUAZone() {
+
+		return LayerId == 6;
+	}
+
+	public bool NeedShowAir() {
+
+		return LayerId == 4;
+	}
+
+	public unsafe GameUnitInfo* GetMapUnit(Index* hex_pos, [MarshalAs(UnmanagedType.U1)] bool air) {
+
+		return Module1.FindUnitInfo(Module1.GameDocData(), hex_pos, air);
+	}
+
+	// text shown beside a unit: localized name (and level when asked by ShowLocText)
+	public unsafe string GetUnitInfo(std.NativeString* name, CommonUnitInfo* unit) {
+
+		// a unit without its own name shows its type's name
+		if (Module1.IsEmpty(name))
+			name = &unit->type;
+
+		string s = Localization.EditorLocManager.Get.GetLocalized(String.Format("#{0}_name", new string(Module1.fhl(name))), false, false);
+
+		if (showLocText)
+			s = String.Format("{0} ({1})", s, unit->level[difficulty]);
+
+		return s;
+	}
+
+	// text shown beside a building: its name, with the owner faction when full
+	public unsafe string GetBuildingInfo(Settlement* building, [MarshalAs(UnmanagedType.U1)] bool full) {
+
+		string s = new string(Module1.fhl(Module1.IsEmpty(&building->name) ? &building->type : &building->name));
+
+		if (full)
+			s = String.Format("{0} [{1}]", s, building->fraction);
+
+		return s;
+	}
+
+	// the palette tabs choose the layer: one layer object per tab (EditorLayer = tab index)
+	unsafe StdLib.MapLayer* tabLayers;
+
+	public unsafe void SelectLayer(int tab) {
+
+		if (tabLayers == null) {
+
+			tabLayers = (StdLib.MapLayer*)Module1.@new(7u * (uint)sizeof(StdLib.MapLayer));
+			for (int i = 0; i < 7; i++)
+				tabLayers[i].EditorLayer = i;
+		}
+
+		CurrentLayer = &tabLayers[tab];
+	}
+
+	//////////////////////////////////////////////////////////////////////////////
+	// map tools: the current layer (palette tab) and its tool item decide what the mouse does
+
+	public unsafe void ToolMouseDown(Index* hex) {
+
+		drawing = true;
+		ToolApply(hex, null);
+	}
+
+	public unsafe void ToolMouseMove(Index* hex, Index* prev) {
+
+		if (drawing)
+			ToolApply(hex, prev);
+	}
+
+	public unsafe void ToolMouseUp() {
+
+		drawing = false;
+		FinishAction((EditorAction*)terrainDrawAction);
+		FinishAction((EditorAction*)riverDrawAction);
+		FinishAction((EditorAction*)roadDrawAction);
+		FinishAction((EditorAction*)impassableDrawAction);
+		FinishAction((EditorAction*)deployDrawAction);
+		terrainDrawAction = null;
+		riverDrawAction = roadDrawAction = impassableDrawAction = null;
+		deployDrawAction = null;
+	}
+
+	// an action that recorded something goes to the undo stack (it is already applied)
+	unsafe void FinishAction(EditorAction* action) {
+
+		if (action == null)
+			return;
+
+		if (((ActionDrawTerrain*)action)->action.IsEmpty())
+			EditorAction.Delete(action);
+		else
+			AddAction(action);
+	}
+
+	unsafe ActionExtTerrain* ExtAction(int mode, bool erase) {
+
+		if (mode == 0)
+			return riverDrawAction != null ? riverDrawAction : (riverDrawAction = ActionExtTerrain.Create(mode, erase));
+		if (mode == 1)
+			return roadDrawAction != null ? roadDrawAction : (roadDrawAction = ActionExtTerrain.Create(mode, erase));
+		return impassableDrawAction != null ? impassableDrawAction : (impassableDrawAction = ActionExtTerrain.Create(mode, erase));
+	}
+
+	unsafe void ToolApply(Index* hex, Index* prev) {
+
+		MapDocument* doc = Module1.GameDocData();
+		MapView.Get.BeginUpdateHex();
+
+		switch (LayerId) {
+
+			case 0:
+				if (toolItemValue[(int)t_tool.TERRAIN] >= 0) {
+
+					if (terrainDrawAction == null)
+						terrainDrawAction = ActionDrawTerrain.Create(toolItemValue[(int)t_tool.TERRAIN], currentBrush);
+					terrainDrawAction->Draw(hex);
+					MapView.Get.UpdateBrushHexes(hex, currentBrush);
+				}
+				else {
+
+					int item = toolItemValue[(int)t_tool.EXTRA_TERRAIN] - 1;
+					bool erase = item < 0;
+					for (int mode = 0; mode < 3; mode++) {
+
+						if (!erase && resExtraTerrain->View(item)->mode != mode)
+							continue;
+						// impassable is a hex mark; rivers and roads join the hex to the previous one
+						if (mode == 2)
+							ExtAction(mode, erase)->Draw(hex, hex);
+						else if (prev != null)
+							ExtAction(mode, erase)->Draw(prev, hex);
+					}
+					MapView.Get.UpdateHex(hex);
+					if (prev != null)
+						MapView.Get.UpdateHex(prev);
+				}
+				break;
+
+			case 1:
+			case 2:
+				int kind = LayerId == 1 ? (int)t_tool.BUILDINGS : (int)t_tool.LOCATIONS;
+				if (prev == null) {
+
+					RemoveBuilding(hex, false);
+					RemoveLocation(hex, false);
+					if (toolItemValue[kind] > 0) {
+
+						int orient = toolItemValue[(int)t_tool.ORIENT];
+						if (kind == (int)t_tool.BUILDINGS)
+							Module1.PlaceSettlement(doc, hex, resBuildings->View(toolItemValue[kind] - 1), fraction, orient);
+						else
+							Module1.PlaceAltLocation(doc, hex, resLocations->View(toolItemValue[kind] - 1), orient);
+						Module1.SetModified(doc, true);
+					}
+					MapView.Get.UpdateHex(hex);
+				}
+				break;
+
+			case 3:
+			case 4:
+				bool air = LayerId == 4;
+				int unitItem = toolItemValue[air ? (int)t_tool.BIRD : (int)t_tool.UNIT];
+				if (prev == null) {
+
+					RemoveUnit(hex, air);
+					DocResource_Unit* type = unitItem > 0 ? pPaletteF.GetToolUnit(air, unitItem - 1) : null;
+					if (type != null && Module1.PlaceUnit(doc, hex, type, fraction, toolItemValue[(int)t_tool.ORIENT]) != null)
+						Module1.SetModified(doc, true);
+					MapView.Get.UpdateHex(hex);
+					if (OnUndoChanged != null)
+						OnUndoChanged();
+				}
+				break;
+
+			case 5:
+				if (deployDrawAction == null)
+					deployDrawAction = ActionDeploy.Create(toolItemValue[(int)t_tool.DEPLOY] > 0 ? fraction : 0);
+				deployDrawAction->Draw(hex);
+				MapView.Get.UpdateHex(hex);
+				break;
+
+			case 6:
+				if (toolItemValue[(int)t_tool.USER_AREA] != 0) {
+
+					AreaOutline* o = &doc->UserAreas;
+					MapView.Get.UpdateUAZone();
+					if (AddOutlineHex(o, hex)) {
+
+						MapView.Get.UpdateUAZone();
+						if (OnUAZoneChanged != null)
+							OnUAZoneChanged();
+					}
+				}
+				break;
+		}
+
+		MapView.Get.EndUpdateHex();
+	}
+
+	// adds the hex to the edited user-area outline; the neighbour flags of all its hexes follow
+	unsafe bool AddOutlineHex(AreaOutline* o, Index* hex) {
+
+		if (Module1.ddd(o, hex))
+			return false;
+
+		((AreaOutline.HexAndNeighbours*)o->Points.Push(16u))->hex = *hex;
+
+		for (int i = 0; i < o->Points.Count(16); i++) {
+
+			AreaOutline.HexAndNeighbours* h = (AreaOutline.HexAndNeighbours*)o->Points.First + i;
+			int odd = h->hex.x & 1;
+			int[] dx = { 1, 1, 0, -1, -1, 0 };
+			int[] dy = { odd - 1, odd, 1, odd, odd - 1, -1 };
+
+			for (int d = 0; d < 6; d++) {
+
+				Index n;
+				n.x = h->hex.x + dx[d];
+				n.y = h->hex.y + dy[d];
+				h->neighbours[d] = (byte)(Module1.ddd(o, &n) ? 1 : 0);
+			}
+		}
+
+		return true;
+	}
+
+	//////////////////////////////////////////////////////////////////////////////
+	// map context menu operations
+
+	public unsafe void RemoveUnit(Index* hex_pos, [MarshalAs(UnmanagedType.U1)] bool air) {
+
+		GameUnitInfo* unit = GetMapUnit(hex_pos, air);
+
+		if (unit != null) {
+
+			ActionEraseUnit* act = (ActionEraseUnit*)Module1.@new((uint)sizeof(ActionEraseUnit));
+			act = Module1.ConstructActionEraseUnit(act, &unit->unitData);
+			AddAndExecuteAction((EditorAction*)act);
+		}
+	}
+
+	public unsafe void CopyUnit(Index* hex_pos, [MarshalAs(UnmanagedType.U1)] bool air, [MarshalAs(UnmanagedType.U1)] bool cut) {
+
+		GameUnitInfo* unit = GetMapUnit(hex_pos, air);
+
+		if (unit != null) {
+
+			EditorUnitInfo* copy = Module1.ConstructEditorUnitInfo((EditorUnitInfo*)Module1.@new((uint)sizeof(EditorUnitInfo)), &unit->unitData);
+			if (air)
+				birdCopyBuffer = copy;
+			else
+				unitCopyBuffer = copy;
+
+			if (cut)
+				RemoveUnit(hex_pos, air);
+		}
+	}
+
+	public unsafe void PasteUnit(Index* hex_pos, [MarshalAs(UnmanagedType.U1)] bool air) {
+
+		EditorUnitInfo* src = air ? birdCopyBuffer : unitCopyBuffer;
+
+		if (src != null && GetMapUnit(hex_pos, air) == null && Module1.PlaceUnitCopy(Module1.GameDocData(), hex_pos, src) != null) {
+
+			Module1.SetModified(Module1.GameDocData(), true);
+			MapView.Get.BeginUpdateHex();
+			MapView.Get.UpdateHex(hex_pos);
+			MapView.Get.EndUpdateHex();
+			if (OnUndoChanged != null)
+				OnUndoChanged();
+		}
+	}
+
+	public unsafe void CopyStruct(Index* hex_pos, [MarshalAs(UnmanagedType.U1)] bool building, [MarshalAs(UnmanagedType.U1)] bool cut) {
+
+		if (building) {
+
+			Settlement* bld = Module1.FindSettlement(Module1.GameDocData(), hex_pos);
+			if (bld != null)
+				buildingCopyBuffer = BuildingClone(bld);
+		}
+		else {
+
+			AltLocation* loc = Module1.FindAltLocation(Module1.GameDocData(), hex_pos);
+			if (loc != null)
+				locCopyBuffer = LocClone(loc);
+		}
+
+		if (cut) {
+
+			MapView.Get.BeginUpdateHex();
+			MapView.Get.UpdateHex(hex_pos);
+			if (building)
+				RemoveBuilding(hex_pos, false);
+			else
+				RemoveLocation(hex_pos, false);
+			MapView.Get.EndUpdateHex();
+		}
+	}
+
+	public unsafe void PasteStruct(Index* hex_pos, [MarshalAs(UnmanagedType.U1)] bool building) {
+
+		MapDocument* doc = Module1.GameDocData();
+		bool done = building ? buildingCopyBuffer != null && Module1.PlaceSettlementCopy(doc, hex_pos, buildingCopyBuffer) != null
+			: locCopyBuffer != null && Module1.PlaceAltLocationCopy(doc, hex_pos, locCopyBuffer) != null;
+
+		if (done) {
+
+			Module1.SetModified(doc, true);
+			MapView.Get.BeginUpdateHex();
+			MapView.Get.UpdateHex(hex_pos);
+			MapView.Get.EndUpdateHex();
+		}
+	}
+
+	// building/location properties: the name is edited; listeners learn the old and new name
+	public unsafe void EditStructProperties(Index* hex_pos, [MarshalAs(UnmanagedType.U1)] bool building) {
+
+		MapDocument* doc = Module1.GameDocData();
+		Settlement* bld = building ? Module1.FindSettlement(doc, hex_pos) : null;
+		AltLocation* loc = building ? null : Module1.FindAltLocation(doc, hex_pos);
+		std.NativeString* name = bld != null ? &bld->name : loc != null ? &loc->name : null;
+
+		if (name == null)
+			return;
+
+		NameEditData data = new NameEditData();
+		data.title = data.caption = Module1.fep(building ? "#edBuilding" : "#edLocation");
+		data.value = new string(Module1.fhl(name));
+
+		if (NameEditF.Show(pMainF, data) && data.value != new string(Module1.fhl(name))) {
+
+			std.NativeString* oldName = Module1.NewNativeString(new string(Module1.fhl(name)));
+			Module1.AssignString(name, data.value);
+			Module1.SetModified(doc, true);
+
+			if (building)
+				DoBuildingNameChanged(oldName, name);
+			else
+				DoLocationNameChanged(oldName, name);
+
+			MapView.Get.BeginUpdateHex();
+			MapView.Get.UpdateHex(hex_pos);
+			MapView.Get.EndUpdateHex();
+		}
+	}
+
+	public unsafe bool IsCanUndoAction(ref string name) {
+
+		if (!Module1.CanUndo(undoStack))
+			return false;
+
+		name = Module1.GetUndoActionName(undoStack, false);
+		return true;
+	}
+
+	public unsafe bool IsCanRedoAction(ref string name) {
+
+		if (!Module1.CanRedo(undoStack))
+			return false;
+
+		name = Module1.GetUndoActionName(undoStack, true);
+		return true;
+	}
 }
 }   // namespace MapEditor2

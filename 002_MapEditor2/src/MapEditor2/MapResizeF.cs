@@ -1,3 +1,4 @@
+using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Resources;
@@ -241,6 +242,64 @@ namespace MapEditor2
 			gbResizeInfo.ResumeLayout(false);
 			gbDropped.ResumeLayout(false);
 			ResumeLayout(false);
+		}
+
+		/// <summary>
+		/// Shows the old and new sizes and lists the objects that fall off the map with this
+		/// resize (the grid keeps its place at the anchor, as the engine resizes it).
+		/// </summary>
+		private unsafe void Init(MapResizeData* data)
+		{
+			tbOldWidth.Text = data->oldWidth.ToString();
+			tbOldHeight.Text = data->oldHeight.ToString();
+			tbNewWidth.Text = data->newWidth.ToString();
+			tbNewHeight.Text = data->newHeight.ToString();
+
+			MapDocument* doc = Module1.GameDocData();
+			int bw = doc->MapInfo.mapBorderWidth, bh = doc->MapInfo.mapBorderHeight;
+			int gridW = data->newWidth + 2 * bw, gridH = data->newHeight + 2 * bh;
+			int dx = ((data->newWidth - data->oldWidth) * (data->anchor % 3) / 2) & ~1;
+			int dy = (data->newHeight - data->oldHeight) * (data->anchor / 3) / 2;
+
+			DotNetLib.GridBuilder gb = new DotNetLib.GridBuilder();
+			gb.BeginBuild(grid, 1, 3);
+			gb.AddHeader("#resizeObject");
+			gb.AddHeader("#resizeName");
+			gb.AddHeader("#resizePos");
+			Logic.Extention.UnitManager* units = (Logic.Extention.UnitManager*)doc->unitManager;
+			for (int p = 0; units != null && p < Logic.Extention.UnitManager.MaxPlayers; p++)
+			{
+				UnitList* list = units->Player(p);
+				int count = list->_Myfirst == 0 ? 0 : (list->_Mylast - list->_Myfirst) / Logic.Extention.CommonUnitInfo.SizeOf;
+				for (int i = 0; i < count; i++)
+				{
+					Logic.Extention.CommonUnitInfo* u = &(list->First + i)->common;
+					AddDropped(gb, "#resizeUnit", &u->name, &u->type, &u->pos, dx, dy, gridW, gridH);
+				}
+			}
+			for (int i = 0; i < Module1.GetSettlementCount(doc->map); i++)
+			{
+				Logic.Extention.Settlement* b = Module1.GetSettlementAt(doc->map, i);
+				AddDropped(gb, "#resizeBuilding", &b->name, &b->type, &b->pos, dx, dy, gridW, gridH);
+			}
+			for (int i = 0; i < Module1.GetAltLocationCount(doc->map); i++)
+			{
+				Logic.Extention.AltLocation* l = Module1.GetAltLocationAt(doc->map, i);
+				AddDropped(gb, "#resizeLocation", &l->name, &l->type, &l->pos, dx, dy, gridW, gridH);
+			}
+			gb.EndBuild();
+		}
+
+		// One row for an object whose hex leaves the grid (name, or its type when unnamed).
+		private static unsafe void AddDropped(DotNetLib.GridBuilder gb, string kind, std.NativeString* name, std.NativeString* type, Base.Index* pos, int dx, int dy, int gridW, int gridH)
+		{
+			int x = pos->x + dx, y = pos->y + dy;
+			if (x >= 0 && y >= 0 && x < gridW && y < gridH)
+				return;
+			gb.NewRow();
+			gb.AddFixedCell(kind);
+			gb.AddFixedCell(new string(Module1.fhl(Module1.IsEmpty(name) ? type : name)));
+			gb.AddFixedCell(String.Format("{0}, {1}", pos->x, pos->y));
 		}
 
 		/// <summary>

@@ -661,4 +661,171 @@ public partial class MissionCompleteF : Form
     }
   }
 
+
+  // The other half of MissionCompleteF: filling the controls and the action handlers.
+  public partial class MissionCompleteF
+  {
+    private static readonly string[] missionTypeKeys = { "#comMissionAttack", "#comMissionDefence", "#comMissionManual" };
+
+    // Text of a mission (quest) type: 0 attack, 1 defence, 2 manual.
+    public static string MissionTypeToStr(int type)
+    {
+      return type >= 0 && type < missionTypeKeys.Length ? missionTypeKeys[type] : type.ToString();
+    }
+
+    public static unsafe string MissionTypeToStr(StdLib.QuestTypeData* type)
+    {
+      return EditorLocManager.Get.LocalizeEditorUI(MissionTypeToStr(type->type));
+    }
+
+    private unsafe void Init(TriggerSystem.MissionType* mission_type, TriggerSystem.EditorTriggerSystem* ts)
+    {
+      missionType = mission_type;
+      triggerSystem = ts;
+      if (missionType == null)
+        return;
+
+      RadioButton[] types = { rbMissionAttack, rbMissionDefence, rbMissionManual };
+      for (int i = 0; i < types.Length; i++)
+      {
+        types[i].Text = EditorLocManager.Get.LocalizeEditorUI(MissionTypeToStr(i));
+        types[i].Checked = missionType->type == i;
+      }
+      rbDenyTurnEnd.Checked = (missionType->flags & 1) != 0;
+      rbAllowTurnEnd.Checked = !rbDenyTurnEnd.Checked;
+
+      string[] tasks = ParamEditorInfo.TaskNames(ts);
+      cbCheckTask.Items.Clear();
+      cbCheckTask.Items.AddRange(tasks);
+      rbCheckTask.CheckedChanged += new EventHandler(OnCheckTaskChanged);
+      OnStartingTaskChanged();
+
+      goldVictory = new VictoryTypeControl();
+      silverVictory = new VictoryTypeControl();
+      bronzeVictory = new VictoryTypeControl();
+      VictoryTypeControl[] victories = { goldVictory, silverVictory, bronzeVictory };
+      for (int i = 0; i < victories.Length; i++)
+      {
+        victories[i].Location = new Point(5 + i * 292, 16);
+        victories[i].Height = Math.Min(victories[i].Height, grpVictoryTypes.Height - 20);
+        grpVictoryTypes.Controls.Add(victories[i]);
+      }
+      goldVictory.Init(&missionType->gold, tasks, EditorLocManager.Get.LocalizeEditorUI("#trETimerGoldVictory"));
+      silverVictory.Init(&missionType->silver, tasks, EditorLocManager.Get.LocalizeEditorUI("#trETimerSilverVictory"));
+      bronzeVictory.Init(&missionType->bronze, tasks, EditorLocManager.Get.LocalizeEditorUI("#trETimerBronzeVictory"));
+      EditorLocManager.Get.LocalizeForm(this, null);
+
+      UpdateVictoryParams();
+      UpdateCompleteParams();
+      btOK.Click += new EventHandler(OnOK);
+    }
+
+    private void OnCheckTaskChanged(object sender, EventArgs e)
+    {
+      cbCheckTask.Enabled = rbCheckTask.Checked;
+    }
+
+    // Stores what has no handler of its own before the dialog closes with OK.
+    private unsafe void OnOK(object sender, EventArgs e)
+    {
+      missionType->type = rbMissionDefence.Checked ? 1 : rbMissionManual.Checked ? 2 : 0;
+      missionType->flags = rbDenyTurnEnd.Checked ? missionType->flags | 1 : missionType->flags & ~1;
+      string startTask = rbCheckTask.Checked && cbCheckTask.SelectedIndex >= 0 ? (string)cbCheckTask.SelectedItem : "";
+      Module1.AssignString(&missionType->startTask, startTask);
+      goldVictory.Store();
+      silverVictory.Store();
+      bronzeVictory.Store();
+    }
+
+    // Picks a game dialog name for an action.
+    private unsafe void SelectDialog(TriggerSystem.MissionCompleteDialog* dialog)
+    {
+      using (TriggerDialogNameSelectF f = new TriggerDialogNameSelectF())
+      {
+        f.SetItems(ParamEditorInfo.GameDialogNames(), new string(dialog->englishDialog.dialog));
+        if (f.ShowDialog(this) == DialogResult.OK)
+          Module1.AssignString(&dialog->englishDialog.str, f.Value);
+      }
+    }
+
+    // Edits the text of a message box action.
+    private unsafe void EditMessage(TriggerSystem.MissionCompleteMessage* message, string title)
+    {
+      NameEditData data = new NameEditData();
+      data.title = title;
+      data.caption = title;
+      data.value = new string(message->englishMessage.message);
+      if (NameEditF.Show(this, data))
+        Module1.AssignString(&message->englishMessage.str, data.value);
+    }
+
+    private unsafe void cbVictoryDialog_CheckedChanged(object sender, EventArgs e)
+    {
+      missionType->victoryDialog.enabled = cbVictoryDialog.Checked;
+      UpdateVictoryParams();
+    }
+
+    private unsafe void btVictoryDialog_Click(object sender, EventArgs e)
+    {
+      SelectDialog(&missionType->victoryDialog);
+      UpdateVictoryParams();
+    }
+
+    private unsafe void cbVictoryMessage_CheckedChanged(object sender, EventArgs e)
+    {
+      missionType->victoryMessage.enabled = cbVictoryMessage.Checked;
+      UpdateVictoryParams();
+    }
+
+    private unsafe void btVictoryMessage_Click(object sender, EventArgs e)
+    {
+      EditMessage(&missionType->victoryMessage, cbVictoryMessage.Text);
+      UpdateVictoryParams();
+    }
+
+    private unsafe void cbCompleteDialog_CheckedChanged(object sender, EventArgs e)
+    {
+      missionType->completeDialog.enabled = cbCompleteDialog.Checked;
+      UpdateCompleteParams();
+    }
+
+    private unsafe void btCompleteDialog_Click(object sender, EventArgs e)
+    {
+      SelectDialog(&missionType->completeDialog);
+      UpdateCompleteParams();
+    }
+
+    private unsafe void cbCompleteMessage_CheckedChanged(object sender, EventArgs e)
+    {
+      missionType->completeMessage.enabled = cbCompleteMessage.Checked;
+      UpdateCompleteParams();
+    }
+
+    private unsafe void btCompleteMessage_Click(object sender, EventArgs e)
+    {
+      EditMessage(&missionType->completeMessage, cbCompleteMessage.Text);
+      UpdateCompleteParams();
+    }
+
+    private unsafe void cbCompleteCutScene_CheckedChanged(object sender, EventArgs e)
+    {
+      missionType->completeCutScene.enabled = cbCompleteCutScene.Checked;
+      UpdateCompleteParams();
+    }
+
+    // The cut scene: a video, then the town where it plays.
+    private unsafe void btCompleteCutScene_Click(object sender, EventArgs e)
+    {
+      TriggerSystem.MissionCompleteCutScene* cutScene = &missionType->completeCutScene;
+      using (TriggerVideoF f = new TriggerVideoF())
+      {
+        f.SetItems(ParamEditorInfo.VideoNames(), new string(cutScene->cutSceneName.name));
+        if (f.ShowDialog(this) != DialogResult.OK)
+          return;
+        Module1.AssignString(&cutScene->cutSceneName, f.Value);
+      }
+      TriggerTownF.Select(this, &cutScene->issueTown);
+      UpdateCompleteParams();
+    }
+  }
 }

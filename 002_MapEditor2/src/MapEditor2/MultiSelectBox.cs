@@ -101,7 +101,7 @@ namespace MapEditor2
         {
             if (disposing)
             {
-                Native.DeleteItems(list);
+                DeleteItems(list);
                 DestroyVector(list);
                 list = null;
 
@@ -153,7 +153,7 @@ namespace MapEditor2
             // The buffer is freed before the header, because its address is read from the header.
             // The header words are cleared before the header itself is freed.
             if (header[1] != 0)
-                Marshal.FreeHGlobal(new IntPtr(header[1]));
+                Module1.delete((void*)header[1]);
             header[1] = 0;
             header[2] = 0;
             header[3] = 0;
@@ -166,14 +166,14 @@ namespace MapEditor2
         {
             // The native characters are copied into a managed string, so the label does not depend
             // on the native string afterwards.
-            string strTitle = new string(Native.GetChars(title));
+            string strTitle = new string(Module1.fhl(title));
             lSelected.Text = strTitle;
         }
 
         // Подобно первому. То, что известно.
         public unsafe void SetAllTitle(std.NativeString* title)
         {
-            string strTitle = new string(Native.GetChars(title));
+            string strTitle = new string(Module1.fhl(title));
             lAll.Text = strTitle;
         }
 
@@ -622,6 +622,52 @@ namespace MapEditor2
         {
             base.RemoveFromSelection(idx);
         }
+
+        public unsafe UnitPerksSelectBox(Logic.Extention.CommonUnitInfo* anUnit)
+        {
+            unit = anUnit;
+            unitRes = MapEditor.Get.GetUnitsResources()->findResource(&anUnit->type);
+            pInfo = new Panel();
+            pInfo.Dock = DockStyle.Fill;
+            tbPerkDesc = new TextBox();
+            tbPerkDesc.Dock = DockStyle.Fill;
+            tbPerkDesc.Multiline = true;
+            tbPerkDesc.ReadOnly = true;
+            tbPerkDesc.ScrollBars = ScrollBars.Vertical;
+            pInfo.Controls.Add(tbPerkDesc);
+            SetCustomInfo(pInfo);
+            SetInfoVisible(true);
+            SetInfoHeight(100);
+
+            SetImages(PerkList.Get.GetSmallImages());
+            for (int i = 0; i < PerkList.Get.GetInfoCount(); i++)
+            {
+                PerkInfo* pi = PerkList.Get.GetInfo(i);
+                AddItem(new string(Module1.fhl(Module1.IsEmpty(&pi->locName) ? &pi->name : &pi->locName)), pi->image, i);
+            }
+            for (uint i = 0; i < unit->perks.size(); i++)
+            {
+                int idx = PerkList.Get.FindByName(unit->perks._First + i);
+                if (idx >= 0)
+                    AddToSelection(idx);
+            }
+            RefreshAllView();
+            TakeSnapshot();
+        }
+
+        protected override unsafe void ShowItemDescription(int idx)
+        {
+            tbPerkDesc.Text = new string(Module1.fhl(&PerkList.Get.GetInfo(GetItem(idx)->tag)->desc));
+        }
+
+        // Writes the selection into the unit's perks.
+        public unsafe void Apply(Logic.Extention.CommonUnitInfo* target)
+        {
+            Module1.FreeEntries28(&target->perks);
+            for (int i = 0; i < GetSelectedItemsCount(); i++)
+                Module1.StringVector_push(&target->perks, &PerkList.Get.GetInfo(GetSelectedTag(i))->name);
+        }
+
     }
 
         // Класс, реализующий функциональность, необходимую как для юнита, так
@@ -778,6 +824,44 @@ namespace MapEditor2
             {
                 base.RemoveFromSelection(idx);    
             }
+
+            // Fills the list with every spell and selects those named in `have`.
+            protected unsafe void FillSpells(CommandBase* have)
+            {
+                SetImages(SpellList.Get.GetSmallImages());
+                for (int i = 0; i < SpellList.Get.GetInfoCount(); i++)
+                {
+                    SpellInfo* si = SpellList.Get.GetInfo(i);
+                    AddItem(new string(Module1.fhl(Module1.IsEmpty(&si->locName) ? &si->name : &si->locName)), si->image, i);
+                }
+                for (uint i = 0; have != null && i < have->size(); i++)
+                {
+                    int idx = SpellList.Get.FindByName(have->_First + i);
+                    if (idx >= 0)
+                        AddToSelection(idx);
+                }
+                RefreshAllView();
+                TakeSnapshot();
+                OnCreated();
+            }
+
+            protected override unsafe void ShowItemDescription(int idx)
+            {
+                SpellInfo* si = SpellList.Get.GetInfo(GetItem(idx)->tag);
+                tbSpellName.Text = new string(Module1.fhl(&GetItem(idx)->name));
+                tbSpellTarget.Text = new string(Module1.fhl(&si->target));
+                tbSpellUses.Text = si->uses.ToString();
+                tbSpellDesc.Text = new string(Module1.fhl(&si->desc));
+            }
+
+            // Writes the names of the selected spells into v.
+            public unsafe void Apply(CommandBase* v)
+            {
+                Module1.FreeEntries28(v);
+                for (int i = 0; i < GetSelectedItemsCount(); i++)
+                    Module1.StringVector_push(v, &SpellList.Get.GetInfo(GetSelectedTag(i))->name);
+            }
+
          }           
 
     // Этот класс предназначен для создания интерфейса выбора
@@ -854,6 +938,361 @@ namespace MapEditor2
         protected override void RemoveFromSelection(int idx)
         {
             base.RemoveFromSelection(idx);
+        }
+
+        public unsafe UnitArtefactsSelectBox(Logic.Extention.CommonUnitInfo* anUnit)
+        {
+            unit = anUnit;
+            unitRes = MapEditor.Get.GetUnitsResources()->findResource(&anUnit->type);
+            tbArName = new TextBox();
+            tbArDesc = new TextBox();
+            lArName = new Label();
+            pInfo = new Panel();
+            pInfo.Dock = DockStyle.Fill;
+            lArName.AutoSize = true;
+            lArName.Location = new Point(5, 5);
+            lArName.Text = "#boxArtefactName";
+            tbArName.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
+            tbArName.Location = new Point(165, 5);
+            tbArName.Size = new Size(140, 20);
+            tbArName.ReadOnly = true;
+            tbArDesc.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
+            tbArDesc.Location = new Point(5, 30);
+            tbArDesc.Size = new Size(300, 40);
+            tbArDesc.Multiline = true;
+            tbArDesc.ReadOnly = true;
+            pInfo.Controls.Add(lArName);
+            pInfo.Controls.Add(tbArName);
+            pInfo.Controls.Add(tbArDesc);
+            SetCustomInfo(pInfo);
+            SetInfoVisible(true);
+            SetInfoHeight(100);
+
+            foreach (string[] row in Module1.GetGameResources("artefacts"))
+            {
+                string loc = Localization.EditorLocManager.Get.GetLocalized("#" + row[0] + "_name", false, true);
+                AddItem(loc.Length != 0 ? loc : row[0], -1, names.Count);
+                names.Add(row[0]);
+            }
+            for (uint i = 0; i < unit->artefacts.size(); i++)
+            {
+                int idx = names.IndexOf(new string(Module1.fhl(unit->artefacts._First + i)));
+                if (idx >= 0)
+                    AddToSelection(idx);
+            }
+            RefreshAllView();
+            TakeSnapshot();
+        }
+
+        private System.Collections.Generic.List<string> names = new System.Collections.Generic.List<string>();
+
+        protected override unsafe void ShowItemDescription(int idx)
+        {
+            tbArName.Text = new string(Module1.fhl(&GetItem(idx)->name));
+            tbArDesc.Text = Localization.EditorLocManager.Get.GetLocalized("#" + names[GetItem(idx)->tag] + "_desc", false, true);
+        }
+
+        // Writes the selection into the unit's artefacts.
+        public unsafe void Apply(Logic.Extention.CommonUnitInfo* target)
+        {
+            Module1.FreeEntries28(&target->artefacts);
+            for (int i = 0; i < GetSelectedItemsCount(); i++)
+                StoreName(&target->artefacts, names[GetSelectedTag(i)]);
+        }
+
+    }
+
+    // The other half of MultiSelectBox: vector helpers, moving items between the lists, search.
+    public partial class MultiSelectBox
+    {
+        // 4-byte entry i of a vector.
+        protected static unsafe int VectorAt(void* vector, int i)
+        {
+            return ((int*)((int*)vector)[1])[i];
+        }
+
+        // Appends a 4-byte entry, growing the buffer (arena memory) when it is full.
+        protected static unsafe void VectorPush(void* vector, int value)
+        {
+            int* header = (int*)vector;
+            if (header[2] == header[3])
+            {
+                int count = VectorCount(vector);
+                int capacity = count < 4 ? 8 : count * 2;
+                int* buffer = (int*)Module1.@new((uint)capacity * 4u);
+                for (int i = 0; i < count; i++)
+                    buffer[i] = ((int*)header[1])[i];
+                if (header[1] != 0)
+                    Module1.delete((void*)header[1]);
+                header[1] = (int)buffer;
+                header[2] = (int)(buffer + count);
+                header[3] = (int)(buffer + capacity);
+            }
+            *(int*)header[2] = value;
+            header[2] += 4;
+        }
+
+        protected static unsafe void VectorRemoveAt(void* vector, int i)
+        {
+            int* header = (int*)vector;
+            int count = VectorCount(vector);
+            int* data = (int*)header[1];
+            for (int j = i; j < count - 1; j++)
+                data[j] = data[j + 1];
+            header[2] -= 4;
+        }
+
+        protected static unsafe void VectorInsert(void* vector, int i, int value)
+        {
+            VectorPush(vector, value);
+            int* data = (int*)((int*)vector)[1];
+            for (int j = VectorCount(vector) - 1; j > i; j--)
+                data[j] = data[j - 1];
+            data[i] = value;
+        }
+
+        // Frees every item of an item vector and empties it (the buffer is kept).
+        private static unsafe void DeleteItems(void* vector)
+        {
+            int count = VectorCount(vector);
+            for (int i = 0; i < count; i++)
+            {
+                MultiSelectReserveItem* item = (MultiSelectReserveItem*)VectorAt(vector, i);
+                Module1.fhk(&item->name);
+                Module1.delete(item);
+            }
+            if (count != 0)
+                ((int*)vector)[2] = ((int*)vector)[1];
+        }
+
+        // Number of items of the "all" list.
+        protected unsafe int GetItemsCount()
+        {
+            return VectorCount(list);
+        }
+
+        protected unsafe MultiSelectReserveItem* GetItem(int idx)
+        {
+            return (MultiSelectReserveItem*)VectorAt(list, idx);
+        }
+
+        // Adds an item to the "all" list; returns its index.
+        protected unsafe int AddItem(string name, int image, int tag)
+        {
+            MultiSelectReserveItem* item = (MultiSelectReserveItem*)Module1.@new(36u);
+            Module1.fhm(&item->name);
+            Module1.AssignString(&item->name, name);
+            item->image = image;
+            item->tag = tag;
+            VectorPush(list, (int)item);
+            return VectorCount(list) - 1;
+        }
+
+        // Appends a copy of a managed string to a vector<string>.
+        protected static unsafe void StoreName(CommandBase* v, string name)
+        {
+            NativeString* s = (NativeString*)Module1.@new(28u);
+            Module1.fhm(s);
+            Module1.AssignString(s, name);
+            Module1.StringVector_push(v, s);
+            Module1.fhk(s);
+            Module1.delete(s);
+        }
+
+        // Index in the "all" list of the i-th selected entry.
+        public unsafe int GetSelectedItem(int i)
+        {
+            return VectorAt(selected, i);
+        }
+
+        // Tag of the i-th selected entry.
+        public unsafe int GetSelectedTag(int i)
+        {
+            return GetItem(VectorAt(selected, i))->tag;
+        }
+
+        // Stores the current selection as the state Rollback returns to.
+        public unsafe void TakeSnapshot()
+        {
+            ((int*)snapshot)[2] = ((int*)snapshot)[1];
+            int count = VectorCount(selected);
+            for (int i = 0; i < count; i++)
+                VectorPush(snapshot, VectorAt(selected, i));
+        }
+
+        // Replaces the selection by the given indices of the "all" list.
+        public unsafe void SetSelectedItems(std.IndexVector* items)
+        {
+            if (!initialized)
+                InitComponents();
+            int count = VectorCount(items);
+            int[] copy = new int[count];
+            for (int i = 0; i < count; i++)
+                copy[i] = VectorAt(items, i);
+            DeselectAll();
+            for (int i = 0; i < count; i++)
+                if (copy[i] >= 0 && copy[i] < VectorCount(list))
+                    AddToSelection(copy[i]);
+        }
+
+        protected unsafe bool IsSelected(int idx)
+        {
+            int count = VectorCount(selected);
+            for (int i = 0; i < count; i++)
+                if (VectorAt(selected, i) == idx)
+                    return true;
+            return false;
+        }
+
+        // Fills the "all" view with the items not hidden by the selection or the search text.
+        protected unsafe void RefreshAllView()
+        {
+            if (!initialized)
+                InitComponents();
+            string filter = eSearch.Text.Trim().ToLowerInvariant();
+            lvAll.BeginUpdate();
+            lvAll.Items.Clear();
+            int count = VectorCount(list);
+            for (int i = 0; i < count; i++)
+            {
+                if (removeFromAll && !enableDuplicates && IsSelected(i))
+                    continue;
+                MultiSelectReserveItem* item = GetItem(i);
+                string text = new string(Module1.fhl(&item->name));
+                if (filter.Length != 0 && text.ToLowerInvariant().IndexOf(filter) < 0)
+                    continue;
+                ListViewItem lvi = new ListViewItem(text, item->image);
+                lvi.Tag = i;
+                lvAll.Items.Add(lvi);
+            }
+            lvAll.EndUpdate();
+        }
+
+        // Maps a row of the "all" view to the index of its item.
+        protected int CurrentToReal(int current)
+        {
+            if (current < 0 || current >= lvAll.Items.Count)
+                return -1;
+            return (int)lvAll.Items[current].Tag;
+        }
+
+        // Shows the description of an item of the "all" list; subclasses show their own info.
+        protected virtual unsafe void ShowItemDescription(int idx)
+        {
+            tbSimpleInfo.Text = new string(Module1.fhl(&GetItem(idx)->name));
+        }
+
+        protected virtual unsafe void AddToSelection(int idx)
+        {
+            if (!initialized)
+                InitComponents();
+            VectorPush(selected, idx);
+            MultiSelectReserveItem* item = GetItem(idx);
+            lvSelected.Items.Add(new ListViewItem(new string(Module1.fhl(&item->name)), item->image));
+            if (removeFromAll && !enableDuplicates)
+                for (int i = 0; i < lvAll.Items.Count; i++)
+                    if ((int)lvAll.Items[i].Tag == idx)
+                    {
+                        lvAll.Items.RemoveAt(i);
+                        break;
+                    }
+            if (OnSelectionChanged != null)
+                OnSelectionChanged(this);
+        }
+
+        // Removes the entry at position idx of the selected list.
+        protected virtual unsafe void RemoveFromSelection(int idx)
+        {
+            VectorRemoveAt(selected, idx);
+            if (initialized)
+            {
+                lvSelected.Items.RemoveAt(idx);
+                if (removeFromAll && !enableDuplicates)
+                    RefreshAllView();
+            }
+            if (OnSelectionChanged != null)
+                OnSelectionChanged(this);
+        }
+
+        private unsafe void OnAdd(object sender, EventArgs e)
+        {
+            int count = lvAll.SelectedIndices.Count;
+            if (count == 0)
+                return;
+            int[] items = new int[count];
+            for (int i = 0; i < count; i++)
+                items[i] = CurrentToReal(lvAll.SelectedIndices[i]);
+            for (int i = 0; i < count; i++)
+            {
+                if (maxSelectCount >= 0 && VectorCount(selected) >= maxSelectCount)
+                    break;
+                if (!enableDuplicates && IsSelected(items[i]))
+                    continue;
+                AddToSelection(items[i]);
+            }
+        }
+
+        private void OnRemove(object sender, EventArgs e)
+        {
+            int count = lvSelected.SelectedIndices.Count;
+            if (count == 0)
+                return;
+            int[] rows = new int[count];
+            lvSelected.SelectedIndices.CopyTo(rows, 0);
+            Array.Sort(rows);
+            for (int i = count - 1; i >= 0; i--)
+                RemoveFromSelection(rows[i]);
+            int next = Math.Min(rows[0], lvSelected.Items.Count - 1);
+            if (next >= 0)
+                lvSelected.Items[next].Selected = true;
+        }
+
+        private unsafe void lvSelected_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            tbSimpleInfo.Text = "";
+            if (lvSelected.SelectedIndices.Count == 1)
+            {
+                int pos = lvSelected.SelectedIndices[0];
+                if (pos < VectorCount(selected))
+                    ShowItemDescription(VectorAt(selected, pos));
+            }
+        }
+
+        private void eSearch_KeyUp(object sender, KeyEventArgs e)
+        {
+            RefreshAllView();
+        }
+    }
+
+    public partial class UnitSpellsSelectBox
+    {
+        protected override void OnCreated()
+        {
+            SetInfoVisible(true);
+        }
+
+        private unsafe void InitItems()
+        {
+            FillSpells(&unit->spells);
+        }
+    }
+
+    public partial class SpellsSelectBox
+    {
+        protected override void OnCreated()
+        {
+            SetInfoVisible(true);
+        }
+
+        private unsafe void InitItems()
+        {
+            FillSpells(spells);
+        }
+
+        // Writes the selection back into the list given to the constructor.
+        public unsafe void Apply()
+        {
+            Apply(spells);
         }
     }
 }

@@ -450,4 +450,152 @@ namespace MapEditor2
 		}
 
 	}
+
+	// The other half of MultiSelectBox2: the reserve (MultiSelectReserveItem*) and selected
+	// (MultiSelectSelectedItem*, reserveIndex = position in the reserve) lists.
+	internal unsafe partial class MultiSelectBox2
+	{
+		private static string ItemName(MultiSelectReserveItem* item)
+		{
+			return new string(Module1.fhl(&item->name));
+		}
+
+		// Adds an entry to the reserve list; returns its index.
+		public int AddReserveItem(string name, int image, int tag)
+		{
+			MultiSelectReserveItem* item = (MultiSelectReserveItem*)Module1.@new(36u);
+			Module1.fhm(&item->name);
+			Module1.AssignString(&item->name, name);
+			item->image = image;
+			item->tag = tag;
+			reserve.push_back((int)item);
+			if (initialized)
+				RefreshReserveView();
+			return reserve.size() - 1;
+		}
+
+		private MultiSelectReserveItem* Reserve(int i)
+		{
+			return (MultiSelectReserveItem*)reserve[i];
+		}
+
+		private MultiSelectSelectedItem* Selected(int i)
+		{
+			return (MultiSelectSelectedItem*)selected[i];
+		}
+
+		// Tag of the reserve entry behind the i-th selected entry.
+		public int GetSelectedTag(int i)
+		{
+			return Reserve(Selected(i)->reserveIndex)->tag;
+		}
+
+		private bool IsSelected(int reserveIndex)
+		{
+			for (int i = 0; i < selected.size(); i++)
+				if (Selected(i)->reserveIndex == reserveIndex)
+					return true;
+			return false;
+		}
+
+		private void RefreshReserveView()
+		{
+			lvReserve.BeginUpdate();
+			lvReserve.Items.Clear();
+			for (int i = 0; i < reserve.size(); i++)
+			{
+				if (removeFromReserve && !enableDuplicates && IsSelected(i))
+					continue;
+				ListViewItem lvi = new ListViewItem(ItemName(Reserve(i)), Reserve(i)->image);
+				lvi.Tag = i;
+				lvReserve.Items.Add(lvi);
+			}
+			lvReserve.EndUpdate();
+		}
+
+		public void AddToSelection(int reserveIndex)
+		{
+			if (!initialized)
+				InitComponents();
+			MultiSelectSelectedItem* item = (MultiSelectSelectedItem*)Module1.@new(16u);
+			item->kind = 0;
+			item->reserveIndex = reserveIndex;
+			item->owner = Reserve(reserveIndex)->tag;
+			item->image = Reserve(reserveIndex)->image;
+			selected.push_back((int)item);
+			lvSelected.Items.Add(new ListViewItem(ItemName(Reserve(reserveIndex)), item->image));
+			RefreshReserveView();
+		}
+
+		public void RemoveFromSelection(int pos)
+		{
+			Module1.delete(Selected(pos));
+			selected.erase(pos);
+			if (initialized)
+			{
+				lvSelected.Items.RemoveAt(pos);
+				RefreshReserveView();
+			}
+		}
+
+		// Replaces the selection by copies of the entries of items.
+		public void SetSelectedItems(std.SelectedItemBuffer items)
+		{
+			int[] indices = new int[items.size()];
+			for (int i = 0; i < indices.Length; i++)
+				indices[i] = ((MultiSelectSelectedItem*)items[i])->reserveIndex;
+			DeselectAll();
+			foreach (int index in indices)
+				if (index >= 0 && index < reserve.size())
+					AddToSelection(index);
+		}
+
+		// Stores the current selection for Rollback.
+		public void TakeSnapshot()
+		{
+			for (int i = 0; i < snapshot.size(); i++)
+				Module1.delete((void*)snapshot[i]);
+			snapshot.clear();
+			for (int i = 0; i < selected.size(); i++)
+			{
+				MultiSelectSelectedItem* copy = (MultiSelectSelectedItem*)Module1.@new(16u);
+				*copy = *Selected(i);
+				snapshot.push_back((int)copy);
+			}
+		}
+
+		private void OnAdd(object sender, System.EventArgs e)
+		{
+			int[] rows = new int[lvReserve.SelectedIndices.Count];
+			for (int i = 0; i < rows.Length; i++)
+				rows[i] = (int)lvReserve.Items[lvReserve.SelectedIndices[i]].Tag;
+			foreach (int index in rows)
+			{
+				if (maxSelectCount >= 0 && selected.size() >= maxSelectCount)
+					break;
+				if (enableDuplicates || !IsSelected(index))
+					AddToSelection(index);
+			}
+		}
+
+		// A unit entry (kind 1, UnitSelectSelectedItem) opens its deployment properties.
+		private void OnProps(object sender, System.EventArgs e)
+		{
+			if (lvSelected.SelectedIndices.Count != 1)
+				return;
+			int pos = lvSelected.SelectedIndices[0];
+			if (Selected(pos)->kind == 1 && Module1.EditUnitDeployment((UnitSelectSelectedItem*)Selected(pos)))
+				lvSelected_SelectedIndexChanged(sender, e);
+		}
+
+		private void lvReserve_SelectedIndexChanged(object sender, System.EventArgs e)
+		{
+			tbSimpleInfo.Text = lvReserve.SelectedIndices.Count == 1 ? lvReserve.SelectedItems[0].Text : "";
+		}
+
+		private void lvSelected_SelectedIndexChanged(object sender, System.EventArgs e)
+		{
+			tbSimpleInfo.Text = lvSelected.SelectedIndices.Count == 1 ? lvSelected.SelectedItems[0].Text : "";
+		}
+	}
 }

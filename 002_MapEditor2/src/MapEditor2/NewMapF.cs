@@ -751,4 +751,142 @@ namespace MapEditor2
 
         #endregion
     }
+
+    // The other half of NewMapF: filling the lists, preset defaults and storing the result.
+    public partial class NewMapF
+    {
+        // map image file chosen on the image page ("" = none)
+        private string imageFile = "";
+
+        // Resize anchor (AnchorBox: row * 3 + column) chosen in the last accepted dialog, for
+        // callers of the static ChangeMapProps.
+        public static int LastResizeAnchor;
+
+        private unsafe void __Init()
+        {
+            ab = new AnchorBox();
+            ab.Location = new System.Drawing.Point(2, 2);
+            ab.OnAnchorChanged += new AnchorBox.AnchorChangeEvent(OnAnchorChanged);
+            pAnchor.Controls.Add(ab);
+
+            Logic.Extention.PresetManager* mngr = TheEditor.PresetManager();
+            for (int i = 0; i < mngr->Count; i++)
+                cbTileset.Items.Add(Localization.EditorLocManager.Get.GetLocalized(&mngr->At(i)->name, false, false));
+
+            FillCombo(cbSky, SkyList.Get.Names());
+            FillCombo(cbWater, WaterList.Get.Names());
+            FillCombo(cbGrass, GrassList.Get.Names());
+            System.Collections.Generic.List<string> rivers = new System.Collections.Generic.List<string>();
+            foreach (string[] row in Module1.GetGameResources("extraterrain"))
+                if (row.Length > 1 && row[1].Trim() == "0")
+                    rivers.Add(row[0]);
+            FillCombo(cbRiver, rivers.ToArray());
+            DocResource_SoundCollection* sounds = MapEditor.Get.GetSoundsResources();
+            FillCombo(cbSong, Names(&sounds->primary));
+            FillCombo(cbPlaylist, Names(sounds->secondary.size() != 0 ? &sounds->secondary : &sounds->primary));
+        }
+
+        private static unsafe string[] Names(CommandBase* v)
+        {
+            string[] names = new string[v->size()];
+            for (uint i = 0; i < v->size(); i++)
+                names[i] = new string(Module1.fhl(v->_First + i));
+            return names;
+        }
+
+        // An empty entry (none) first, then the names.
+        private static void FillCombo(ComboBox cb, string[] names)
+        {
+            cb.Items.Clear();
+            cb.Items.Add("");
+            foreach (string name in names)
+                if (!String.IsNullOrEmpty(name) && !cb.Items.Contains(name))
+                    cb.Items.Add(name);
+        }
+
+        // Selects the entry with this text, adding it when the list does not have it.
+        private static unsafe void Select(ComboBox cb, NativeString* value)
+        {
+            string text = new string(Module1.fhl(value));
+            int index = cb.Items.IndexOf(text);
+            if (index < 0)
+                index = cb.Items.Add(text);
+            cb.SelectedIndex = index;
+        }
+
+        /// <summary>
+        /// reset: the preset just changed, so sky and water take its defaults; otherwise the
+        /// look stored in the map info is shown.
+        /// </summary>
+        private unsafe void OnTilesetChanged(bool reset)
+        {
+            if (mapInfo == null)
+                return;
+            Logic.Extention.PresetManager* mngr = TheEditor.PresetManager();
+            if (reset)
+            {
+                if (cbTileset.SelectedIndex >= 0 && cbTileset.SelectedIndex < mngr->Count)
+                {
+                    Logic.Extention.Preset* preset = mngr->At(cbTileset.SelectedIndex);
+                    Select(cbSky, &preset->sky);
+                    Select(cbWater, &preset->water);
+                }
+                return;
+            }
+            Select(cbSky, &mapInfo->sky);
+            Select(cbWater, &mapInfo->ocean);
+            Select(cbRiver, &mapInfo->river);
+            Select(cbGrass, &mapInfo->grass);
+            Select(cbSong, &mapInfo->startSong);
+            Select(cbPlaylist, &mapInfo->playlist);
+            imageFile = new string(Module1.fhl(&mapInfo->image));
+            ShowImage();
+        }
+
+        private void ShowImage()
+        {
+            imgPreview.Image = imageFile.Length != 0 && System.IO.File.Exists(imageFile) ? Image.FromFile(imageFile) : null;
+            imgPreview.SizeMode = PictureBoxSizeMode.Zoom;
+        }
+
+        private void OnLoadImage(object sender, EventArgs e)
+        {
+            using (OpenFileDialog dlg = new OpenFileDialog())
+            {
+                dlg.Filter = "Images (*.bmp;*.png;*.jpg;*.tga)|*.bmp;*.png;*.jpg;*.tga|*.*|*.*";
+                if (imageFile.Length != 0)
+                    dlg.FileName = imageFile;
+                if (dlg.ShowDialog(this) != DialogResult.OK)
+                    return;
+                imageFile = dlg.FileName;
+                ShowImage();
+            }
+        }
+
+        /// <summary>
+        /// Shows the dialog for res_info; on OK the sizes, preset and look go back into it.
+        /// </summary>
+        private unsafe bool ShowForm(MapInfo* res_info)
+        {
+            mapInfo = res_info;
+            if (ShowDialog() != DialogResult.OK)
+                return false;
+            mapInfo->mapSize.width = (int)textXSize.Value;
+            mapInfo->mapSize.height = (int)textYSize.Value;
+            mapInfo->mapBorderWidth = (int)textXBorder.Value;
+            mapInfo->mapBorderHeight = (int)textYBorder.Value;
+            Logic.Extention.PresetManager* mngr = TheEditor.PresetManager();
+            if (cbTileset.SelectedIndex >= 0 && cbTileset.SelectedIndex < mngr->Count)
+                Module1.AssignString(&mapInfo->preset, &mngr->At(cbTileset.SelectedIndex)->name);
+            Module1.AssignString(&mapInfo->sky, cbSky.Text);
+            Module1.AssignString(&mapInfo->ocean, cbWater.Text);
+            Module1.AssignString(&mapInfo->river, cbRiver.Text);
+            Module1.AssignString(&mapInfo->grass, cbGrass.Text);
+            Module1.AssignString(&mapInfo->startSong, cbSong.Text);
+            Module1.AssignString(&mapInfo->playlist, cbPlaylist.Text);
+            Module1.AssignString(&mapInfo->image, imageFile);
+            LastResizeAnchor = resizeAnchor;
+            return true;
+        }
+    }
 }

@@ -1998,5 +1998,375 @@ namespace MapEditor2
 			g.DrawImage(image,left,top);
 		}
 
+
+		//
+		// Start-up
+		//
+
+		private unsafe void __PaletteF()
+		{
+			unitsRemaper = (StdLib.IndexRemapper*)Module1.@new((uint)sizeof(StdLib.IndexRemapper));
+			birdsRemaper = (StdLib.IndexRemapper*)Module1.@new((uint)sizeof(StdLib.IndexRemapper));
+			*unitsRemaper = new StdLib.IndexRemapper();
+			*birdsRemaper = new StdLib.IndexRemapper();
+			unitsFilter = NewFilter<UnitsFilter>();
+			birdsFilter = NewFilter<BirdsFilter>();
+			allFilter = NewFilter<UnitsTrueFilter>();
+			unitsRemaper->SetFilter(unitsFilter);
+			birdsRemaper->SetFilter(birdsFilter);
+			uaIndices = (std.IndexVector*)Module1.@new(16u);
+			*(int*)((byte*)uaIndices + 4) = *(int*)((byte*)uaIndices + 8) = *(int*)((byte*)uaIndices + 12) = 0;
+
+			// brushes 0..2, then ok, cancel, edit, remove at 4..7 (3 is the erase picture)
+			string[] tools = { "Brush1", "Brush7", "Brush17", "Erase", "Ok", "Cancel", "Edit", "Remove" };
+			foreach (string t in tools)
+				imgTools.Images.Add(ToolImage(t, imgTools.ImageSize));
+			string[] tabs = { "TabTerrain", "TabBuildings", "TabLocations", "TabUnits", "TabBirds", "TabDeploy", "TabUserArea" };
+			imgTabs = new ImageList(components);
+			imgTabs.ColorDepth = ColorDepth.Depth32Bit;
+			foreach (string t in tabs)
+				imgTabs.Images.Add(ToolImage(t, imgTabs.ImageSize));
+
+			// the orientation of placed buildings, locations and units, below the tabs
+			ob = new OrientBox();
+			ob.Dock = DockStyle.Bottom;
+			ob.OnOrientChanged += new OrientBox.OrientChangeEvent(OnOrientChanged);
+			Controls.Add(ob);
+
+			AddFilterButton(tbUnitsFilters, "#palFilterAllowed", true);
+			AddFilterButton(tbUnitsFilters, "#palFilterAll", false);
+			AddFilterButton(tbBirdFilters, "#palFilterAllowed", true);
+			AddFilterButton(tbBirdFilters, "#palFilterAll", false);
+
+			MapEditor e = MapEditor.Get;
+			e.OnAppClose += new NotifyEvent(OnAppClose);
+			e.OnLayerChanged += new LayerChangedEvent(OnLayerChanged);
+			e.OnToolItemChanged += new ToolItemChangedEvent(OnToolItemChanged);
+			e.OnTerrainBrushChanged += new TerrainBrushChangedEvent(OnTerrainBrushChanged);
+			e.OnUAZoneChanged += new NotifyEvent(OnUAZoneChanged);
+			e.OnUAsChanged += new NotifyEvent(OnUAsChanged);
+			e.OnFractionPropertiesChanged += new NotifyEvent(UpdateFractionList);
+			e.OnFractionChanged += new FractionChangedEvent(OnFractionChanged);
+			e.OnNewMap += new NotifyEvent(PaletteChangedByMap);
+			e.OnMapLoaded += new NotifyEvent(PaletteChangedByMap);
+			EditorLocManager.Get.LocalizeForm(this, ttInfo);
+		}
+
+		unsafe UnitsFilter* unitsFilter;
+		unsafe BirdsFilter* birdsFilter;
+		unsafe UnitsTrueFilter* allFilter;
+
+		static unsafe T* NewFilter<T>() where T : unmanaged
+		{
+			T* f = (T*)Module1.@new((uint)sizeof(T));
+			*(int*)f = 0;
+			Module1.fhm((std.NativeString*)((byte*)f + 4));
+			return f;
+		}
+
+		// a picture from DataTools/MapEditor2/ToolButtons, blank when the file is missing
+		static Image ToolImage(string name, Size size)
+		{
+			string file = String.Format("DataTools/MapEditor2/ToolButtons/{0}.png", name);
+			return System.IO.File.Exists(file) ? Image.FromFile(file) : new Bitmap(size.Width, size.Height);
+		}
+
+		static void AddFilterButton(ToolBar tb, string tip, bool pushed)
+		{
+			ToolBarButton b = new ToolBarButton(Module1.LocalizeUI(tip));
+			b.Style = ToolBarButtonStyle.ToggleButton;
+			b.Pushed = pushed;
+			tb.Buttons.Add(b);
+		}
+
+		private void __Load()
+		{
+			isLoaded = MapEditor.Get.UserCfg.LoadForm(this);
+			if (!isLoaded && Owner != null)
+				Location = new Point(Owner.Right, Owner.Top);
+			BuildBrushes();
+			PaletteChangedByMap();
+			NotifyTools();
+		}
+
+		// rebuilds every list from the resources of the current map
+		void PaletteChangedByMap()
+		{
+			BuildTerrain();
+			BuildExtraTerrain();
+			BuildBuildings();
+			BuildLocations();
+			BuildUnits();
+			BuildBirds();
+			BuildDeploy();
+			BuildUA();
+			UpdateFractionList();
+			FillMapUAs();
+			UpdateUnitInfo(null);
+			UpdateBirdInfo(null);
+			UpdateDeployInfo(null);
+		}
+
+		void NotifyTools()
+		{
+			OnTerrainBrushChanged(MapEditor.Get.CurrentTerrainBrush);
+			MapEditor.Get.NotifyToolItems();
+		}
+
+		// the user picked another tab: the editor layer follows
+		unsafe void PaletteChanged(object sender, System.EventArgs e)
+		{
+			if (toolChanging)
+				return;
+			MapEditor.Get.SelectLayer(pTabs.SelectedIndex);
+			// the shown tab's buttons and captions follow the current tool items
+			MapEditor.Get.NotifyToolItems();
+		}
+
+		unsafe void OnFractionChanged(int fraction)
+		{
+			pFractionColor.BackColor = Module1.GetFractionColor(Module1.GetMapDocument(), fraction);
+		}
+
+		unsafe void BuildTerrain()
+		{
+			tbTerrain.SuspendLayout();
+			tbTerrain.Buttons.Clear();
+
+			ImageList l = DocResourceRepository.Get.GetBigImages();
+			if(l != tbTerrain.ImageList) tbTerrain.ImageList = l;
+			if(l != tbExtra.ImageList) tbExtra.ImageList = l;
+
+			DocResource_TerrainCollection* c = MapEditor.Get.GetTerrainResources();
+			uint p0 = c->Array->Size==0 ? 0 : ((uint)(((c->Array->Last - c->Array->First)) >> 2));
+			for(int i=0;i!=(int)p0;++i)
+			{
+				DocResource_Terrain* t = c->View(i);
+				ToolBarButton tbb = new ToolBarButton();
+				tbb.ToolTipText = EditorLocManager.Get.LocalizeEditorUI(String.Format("#res{0}",new string(t->Name.C_Str)));
+				tbb.ImageIndex = t->ImageIndex;
+				tbb.Style = ToolBarButtonStyle.PushButton;
+				tbTerrain.Buttons.Add( tbb );
+			}
+			tbTerrain.ResumeLayout();
+		}
+
+		// the faction combo lists the scenario factions in scenario order (0 is neutral)
+		public unsafe void UpdateFractionList()
+		{
+			toolChanging = true;
+			cbFraction.Items.Clear();
+			int count = Module1.GetFractionCount(Module1.GetMapDocument());
+			int selected = 0;
+			for(int i=0;i<=count;++i)
+			{
+				int id = Module1.GetScenarioEntry(Module1.GetMapDocument(), i);
+				cbFraction.Items.Add(i==0 ? Module1.LocalizeUI("#edNeutral") : Module1.GetFractionName(Module1.GetMapDocument(), id));
+				if(id == MapEditor.Get.CurrentFraction)
+					selected = i;
+			}
+			cbFraction.SelectedIndex = selected;
+			pFractionColor.BackColor = Module1.GetFractionColor(Module1.GetMapDocument(), MapEditor.Get.CurrentFraction);
+			toolChanging = false;
+		}
+
+		unsafe void PushUnitButton(int id)
+		{
+			UpdateEraseInfo("#palLandUnits");
+			if(id<0)
+				PushEraseButton();
+			else
+				PopEraseButton();
+			for(int i=0;i!=tbUnits.Buttons.Count;++i)
+			{
+				ToolBarButton b = tbUnits.Buttons[i];
+				b.Pushed = i == id;
+				if(i == id)
+					UpdateUnitInfo( b.ToolTipText );
+			}
+			tbUnitInfo.Text = id < 0 ? "" : UnitDescription(unitsRemaper, id);
+		}
+
+		unsafe void PushBirdButton(int id)
+		{
+			UpdateEraseInfo("#palAirUnits");
+			if(id<0)
+				PushEraseButton();
+			else
+				PopEraseButton();
+			for(int i=0;i!=tbBirds.Buttons.Count;++i)
+			{
+				ToolBarButton b = tbBirds.Buttons[i];
+				b.Pushed = i == id;
+				if(i == id)
+					UpdateBirdInfo( b.ToolTipText );
+			}
+			tbBirdInfo.Text = id < 0 ? "" : UnitDescription(birdsRemaper, id);
+		}
+
+		// the unit type of a unit/bird button (the remapper keeps the shown types in button order)
+		public unsafe DocResource_Unit* GetToolUnit(bool air, int id)
+		{
+			StdLib.IndexRemapper* remap = air ? birdsRemaper : unitsRemaper;
+			return id >= 0 && id < remap->Count ? (DocResource_Unit*)remap->At(id) : null;
+		}
+
+		unsafe string UnitDescription(StdLib.IndexRemapper* remap, int id)
+		{
+			DocResource_Unit* t = GetToolUnit(remap == birdsRemaper, id);
+			if(t == null)
+				return "";
+			return EditorLocManager.Get.GetLocalized(String.Format("#{0}_desc",new string(t->Name.C_Str)), false, false);
+		}
+
+		// the erase picture selects item 0 (erase) of the current tool
+		void OnEraseClick(object sender, System.Windows.Forms.MouseEventArgs e)
+		{
+			int[] tools = { -1, (int)t_tool.BUILDINGS, (int)t_tool.LOCATIONS, (int)t_tool.UNIT, (int)t_tool.BIRD, (int)t_tool.DEPLOY, (int)t_tool.USER_AREA };
+			int tool = pTabs.SelectedIndex == 0 ? (int)t_tool.EXTRA_TERRAIN : tools[pTabs.SelectedIndex];
+			if(tool == (int)t_tool.EXTRA_TERRAIN)
+				MapEditor.Get.SetToolItem((int)t_tool.TERRAIN, -1);
+			MapEditor.Get.SetToolItem(tool, 0);
+		}
+
+		void UpdateEraseInfo(string n)
+		{
+			pbErase.Visible = n != null;
+			ttInfo.SetToolTip(pbErase, n != null ? Module1.LocalizeUI(String.Format("#palErase: {0}", n)) : "");
+		}
+
+		// the list of user areas on the map; uaIndices maps list rows to area indices
+		unsafe void FillMapUAs()
+		{
+			lbUAs.Items.Clear();
+			*(int*)((byte*)uaIndices + 8) = *(int*)((byte*)uaIndices + 4);
+			UAList* list = Module1.GetUAList(Module1.GetMapDocument()->UserAreaList);
+			for(int i=0;i<list->Count;++i)
+			{
+				UserArea* ua = list->At(i);
+				lbUAs.Items.Add(new string(Module1.fhl(&ua->name)));
+				((MapEditor2.RawVector*)uaIndices)->Push(i);
+			}
+		}
+
+		// stores the drawn outline as a new user area of the pushed zone type
+		unsafe void UAAcceptClick(object sender, System.EventArgs e)
+		{
+			int type = MapEditor.Get.GetToolItem((int)t_tool.USER_AREA) - 1;
+			DocResource_UAZoneCollection* c = MapEditor.Get.GetUAZonesResources();
+			if(type < 0 || type >= c->Array->Count(4))
+				type = 0;
+			NameEditData data = new NameEditData();
+			data.title = data.caption = Module1.LocalizeUI("#palUANew");
+			data.value = String.Format("{0} {1}", Module1.LocalizeUI(new string(Module1.fhl(&c->View(type)->Name))), lbUAs.Items.Count + 1);
+			if(!NameEditF.Show(this, data))
+				return;
+
+			// the area takes the outline's hexes; the map keeps a copy of it
+			UserArea* ua = Module1.CreateUserAreaFromOutline(Module1.GetMapDocument(), Module1.NewNativeString(data.value));
+			if(ua != null)
+			{
+				ua->multi = type > 0 ? 1 : 0;
+				Module1.AddUserArea(Module1.GetMapDocument(), ua);
+				Module1.foy(ua, 1u);
+			}
+			addingUA = false;
+			MapEditor.Get.ClearUAZone();
+			UpdateUAsVisibility();
+		}
+
+		// takes the selected area's hexes into the outline for editing
+		unsafe void OnUAEdit(object sender, System.EventArgs e)
+		{
+			if(lbUAs.SelectedIndex>=0 && lbUAs.SelectedIndex<Module1.CountEntries4Fr(uaIndices))
+			{
+				int i = uaIndices->First[lbUAs.SelectedIndex];
+				MapEditor.Get.SetUAZone(Module1.GetUserArea(Module1.GetMapDocument(), i));
+				MapEditor.Get.SetToolItem((int)t_tool.USER_AREA, 2);
+			}
+		}
+
+		unsafe void OnUARemove(object sender, System.EventArgs e)
+		{
+			if(lbUAs.SelectedIndex>=0 && lbUAs.SelectedIndex<Module1.CountEntries4Fr(uaIndices))
+			{
+				int i = uaIndices->First[lbUAs.SelectedIndex];
+				MapEditor.Get.ClearUAZone();
+				Module1.RemoveUserArea(Module1.GetMapDocument(), i);
+			}
+		}
+
+		//
+		// Toolbar clicks: terrain is stored 0-based, the others as index + 1
+		//
+
+		private void ToolBarTerrainClick(object sender, System.Windows.Forms.ToolBarButtonClickEventArgs e)
+		{
+			MapEditor.Get.SetToolItem((int)t_tool.EXTRA_TERRAIN, -1);
+			MapEditor.Get.SetToolItem((int)t_tool.TERRAIN, tbTerrain.Buttons.IndexOf(e.Button));
+		}
+
+		private void ToolBarExtraTerrainClick(object sender, System.Windows.Forms.ToolBarButtonClickEventArgs e)
+		{
+			MapEditor.Get.SetToolItem((int)t_tool.TERRAIN, -1);
+			MapEditor.Get.SetToolItem((int)t_tool.EXTRA_TERRAIN, tbExtra.Buttons.IndexOf(e.Button) + 1);
+		}
+
+		private void ToolBarBuildingClick(object sender, System.Windows.Forms.ToolBarButtonClickEventArgs e)
+		{
+			MapEditor.Get.SetToolItem((int)t_tool.BUILDINGS, tbBuildings.Buttons.IndexOf(e.Button) + 1);
+		}
+
+		private void ToolBarLocationClick(object sender, System.Windows.Forms.ToolBarButtonClickEventArgs e)
+		{
+			MapEditor.Get.SetToolItem((int)t_tool.LOCATIONS, tbLocations.Buttons.IndexOf(e.Button) + 1);
+		}
+
+		private void ToolBarUnitsClick(object sender, System.Windows.Forms.ToolBarButtonClickEventArgs e)
+		{
+			MapEditor.Get.SetToolItem((int)t_tool.UNIT, tbUnits.Buttons.IndexOf(e.Button) + 1);
+		}
+
+		private void ToolBarBirdsClick(object sender, System.Windows.Forms.ToolBarButtonClickEventArgs e)
+		{
+			MapEditor.Get.SetToolItem((int)t_tool.BIRD, tbBirds.Buttons.IndexOf(e.Button) + 1);
+		}
+
+		private void ToolBarDeployClick(object sender, System.Windows.Forms.ToolBarButtonClickEventArgs e)
+		{
+			MapEditor.Get.SetToolItem((int)t_tool.DEPLOY, tbDeploy.Buttons.IndexOf(e.Button) + 1);
+		}
+
+		private void ToolBarUAClick(object sender, System.Windows.Forms.ToolBarButtonClickEventArgs e)
+		{
+			MapEditor.Get.SetToolItem((int)t_tool.USER_AREA, tbUAZone.Buttons.IndexOf(e.Button) + 1);
+		}
+
+		// filter buttons: allowed units of the map (0) or all units (1)
+		private unsafe void ToolBarUnitsFiltersClick(object sender, System.Windows.Forms.ToolBarButtonClickEventArgs e)
+		{
+			int id = tbUnitsFilters.Buttons.IndexOf(e.Button);
+			for(int i=0;i!=tbUnitsFilters.Buttons.Count;++i)
+				tbUnitsFilters.Buttons[i].Pushed = i == id;
+			if(id == 0)
+				unitsRemaper->SetFilter(unitsFilter);
+			else
+				unitsRemaper->SetFilter(allFilter);
+			BuildUnits();
+			MapEditor.Get.SetToolItem((int)t_tool.UNIT, 0);
+		}
+
+		private unsafe void ToolBarBirdsFiltersClick(object sender, System.Windows.Forms.ToolBarButtonClickEventArgs e)
+		{
+			int id = tbBirdFilters.Buttons.IndexOf(e.Button);
+			for(int i=0;i!=tbBirdFilters.Buttons.Count;++i)
+				tbBirdFilters.Buttons[i].Pushed = i == id;
+			if(id == 0)
+				birdsRemaper->SetFilter(birdsFilter);
+			else
+				birdsRemaper->SetFilter(allFilter);
+			BuildBirds();
+			MapEditor.Get.SetToolItem((int)t_tool.BIRD, 0);
+		}
 	}
 }

@@ -216,5 +216,27 @@ namespace MapEditor2
 
 		}
 		#endregion
+
+		/// <summary>
+		/// Shows the perk with this name; false when there is no such perk.
+		/// </summary>
+		public static unsafe bool ShowPerk(string name, IWin32Window owner)
+		{
+			int idx = PerkList.Get.FindByName(name);
+			if (idx < 0)
+				return false;
+			PerkInfo* pi = PerkList.Get.GetInfo(idx);
+			using (PerkDescF f = new PerkDescF())
+			{
+				f.Text = name;
+				f.tbName.Text = name;
+				f.tbLocName.Text = new string(Module1.fhl(&pi->locName));
+				f.tbDesc.Text = new string(Module1.fhl(&pi->desc));
+				if (pi->image >= 0)
+					f.pbIcon.Image = PerkList.Get.GetBigImages().Images[pi->image];
+				f.ShowDialog(owner);
+			}
+			return true;
+		}
 	}
 }

@@ -3,8 +3,8 @@ using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
 using Runtime;
-using MapEditor.Classes;
-using Object = Runtime.Object;
+//using MapEditor.Classes;
+//using Object = Runtime.Object;
 using Localization;
 
 namespace MapEditor2
@@ -992,4 +992,270 @@ namespace MapEditor2
         
     }
 
+
+    // Groups of the dialog a caller shows (InitVisibility): map units pass 245, deploy units 880.
+    [Flags]
+    public enum Visibility
+    {
+        Fraction = 1,
+        Division = 2,
+        Direction = 4,
+        LocName = 8,
+        Difficulty = 16,
+        Squads = 32,
+        Experience = 64,
+        Artefacts = 128,
+        Perks = 256,
+        Spells = 512
+    }
+
+    public enum Difficulty
+    {
+        Easy = 0,
+        Normal = 1,
+        Hard = 2
+    }
+
+    // The other half of PropertiesF: filling the controls from a unit and storing them back.
+    // Unit record (Logic.Extention.CommonUnitInfo): player = fraction id, visibility = value of
+    // the difficulty bar (0: from hard only .. 2: from easy), level[d] = index of the unit type
+    // used at difficulty d (in the unit type list), experience[d] and experience[3] (deploy).
+    public partial class PropertiesF
+    {
+        unsafe Logic.Extention.EditorUnitInfo* unit;
+        // unit types (resource names) of cbType and the difficulty combos
+        string[] typeNames;
+
+        /// <summary>
+        /// Edits a unit of the map; on OK the change goes to the map as an undoable action.
+        /// </summary>
+        public static unsafe bool ShowUnitProperties(Logic.Extention.EditorUnitInfo* mapUnit, int flags)
+        {
+            Logic.Extention.EditorUnitInfo* copy = (Logic.Extention.EditorUnitInfo*)Module1.CopyConstructUnit((Logic.Extention.CommonUnitInfo*)Module1.@new((uint)sizeof(Logic.Extention.EditorUnitInfo)), &mapUnit->common);
+            bool ok;
+            using (PropertiesF f = new PropertiesF())
+            {
+                f.SetUnit(copy, flags);
+                ok = f.ShowDialog(MapEditor.Get.GetMainF()) == DialogResult.OK;
+                if (ok)
+                {
+                    f.StoreUnit();
+                    MapEditor.Get.ChangeProperties(copy);
+                }
+            }
+            Module1.DestroyUnit(&copy->common);
+            Module1.delete(copy);
+            return ok;
+        }
+
+        /// <summary>
+        /// Edits a unit kept off the map (a deployment entry, GameUnitInfo* passed as int) in place.
+        /// </summary>
+        public static unsafe bool ShowDeployUnitProperties(int deployUnit, int flags)
+        {
+            using (PropertiesF f = new PropertiesF())
+            {
+                f.SetUnit((Logic.Extention.EditorUnitInfo*)deployUnit, flags);
+                if (f.ShowDialog(MapEditor.Get.GetMainF()) != DialogResult.OK)
+                    return false;
+                f.StoreUnit();
+                return true;
+            }
+        }
+
+        unsafe void SetUnit(Logic.Extention.EditorUnitInfo* u, int flags)
+        {
+            unit = u;
+            Logic.Extention.CommonUnitInfo* c = &u->common;
+            InitVisibility(flags);
+
+            DocResource_UnitCollection* units = MapEditor.Get.GetUnitsResources();
+            int count = units->Array->Count(4);
+            typeNames = new string[count];
+            for (int i = 0; i < count; i++)
+                typeNames[i] = new string(Module1.fhl(&units->View(i)->Name));
+            foreach (ComboBox cb in new ComboBox[] { cbType, cbLevelEasy, cbLevelNormal, cbLevelHard })
+            {
+                cb.Items.Clear();
+                cb.Items.AddRange(typeNames);
+            }
+
+            eName.Text = new string(Module1.fhl(&c->name));
+            eLocName.Text = new string(Module1.fhl(&c->remoteName));
+            string type = new string(Module1.fhl(&c->type));
+            SelectType(type);
+            DocResource_Unit* res = units->findResource(&c->type);
+            if (res != null && res->ImageIndex >= 0 && res->ImageIndex < DocResourceRepository.Get.GetBigImages().Images.Count)
+                pbIcon.Image = DocResourceRepository.Get.GetBigImages().Images[res->ImageIndex];
+            Module1.AssignString(upgradeTableName, type);
+            FillUpgradeTable(upgradeTableName);
+
+            SelectFractionByID(c->player);
+            selectedDivision = c->division;
+            SelectDivision(c->division);
+            orient = c->orient;
+            ob.PushOrientButton(orient);
+
+            for (int d = 0; d < 3; d++)
+            {
+                ComboBox cb = GetUnitTypeEdit(d);
+                cb.SelectedIndex = c->level[d] >= 0 && c->level[d] < count ? c->level[d] : cb.Items.IndexOf(type);
+                GetExpEdit(d).Value = Clamp(GetExpEdit(d), c->experience[d]);
+            }
+            edExpDeploy.Value = Clamp(edExpDeploy, c->experience[3]);
+            barDifficultyLevel.Value = c->visibility >= 0 && c->visibility <= 2 ? c->visibility : 2;
+            barDifficultyLevel_ValueChanged(null, null);
+
+            perksBox = new UnitPerksSelectBox(c);
+            gbInitPerks.Controls.Add(perksBox);
+            spellsBox = new UnitSpellsSelectBox(&c->type, c);
+            tpSpells.Controls.Add(spellsBox);
+            arsBox = new UnitArtefactsSelectBox(c);
+            tpArtefacts.Controls.Add(arsBox);
+        }
+
+        static decimal Clamp(NumericUpDown ed, int v)
+        {
+            return Math.Max(ed.Minimum, Math.Min(ed.Maximum, v));
+        }
+
+        // Writes the controls back into the unit.
+        unsafe void StoreUnit()
+        {
+            Logic.Extention.CommonUnitInfo* c = &unit->common;
+            Module1.AssignString(&c->name, eName.Text);
+            Module1.AssignString(&c->remoteName, eLocName.Text);
+            if (cbType.SelectedIndex >= 0)
+                Module1.AssignString(&c->type, typeNames[cbType.SelectedIndex]);
+            c->player = fractionID;
+            c->division = selectedDivision;
+            c->orient = orient;
+            for (int d = 0; d < 3; d++)
+            {
+                c->level[d] = GetUnitTypeEdit(d).SelectedIndex;
+                c->experience[d] = (int)GetExpEdit(d).Value;
+            }
+            c->experience[3] = (int)edExpDeploy.Value;
+            c->visibility = barDifficultyLevel.Value;
+            perksBox.Apply(c);
+            spellsBox.Apply(&c->spells);
+            arsBox.Apply(c);
+        }
+
+        // Neutral first (fraction id 0), then the factions of the scenario in their order, as
+        // Module1.GetScenarioEntry maps combo positions to ids.
+        unsafe void FillFractionList()
+        {
+            cbFraction.Items.Clear();
+            cbFraction.Items.Add(Localization.EditorLocManager.Get.GetLocalized("#propNeutral", false, false));
+            Logic.ScenarioFractions* fractions = Module1.GetScenarioFractions(Module1.GetDocumentScenario(Module1.dhv()));
+            for (int i = 0; i < fractions->Count; i++)
+            {
+                Logic.Fraction* f = fractions->At(i);
+                string name = Localization.EditorLocManager.Get.GetLocalized(&f->locName, false, true);
+                cbFraction.Items.Add(name.Length != 0 ? name : new string(Module1.fhl(&f->name)));
+            }
+        }
+
+        // Divisions 1..8 of a faction (0: none); their names are kept in divNameList.
+        unsafe void FillDivisionList()
+        {
+            Module1.FreeEntries28(divNameList);
+            cbDivision.Items.Clear();
+            for (int i = 0; i <= 8; i++)
+            {
+                string name = i == 0 ? "-" : i.ToString();
+                DivNamePush(name);
+                cbDivision.Items.Add(name);
+            }
+        }
+
+        unsafe void DivNamePush(string name)
+        {
+            NativeString* s = (NativeString*)Module1.@new(28u);
+            Module1.fhm(s);
+            Module1.AssignString(s, name);
+            Module1.StringVector_push(divNameList, s);
+            Module1.fhk(s);
+            Module1.delete(s);
+        }
+
+        unsafe void SelectFractionByID(int id)
+        {
+            fractionID = id;
+            for (int i = 0; i < cbFraction.Items.Count; i++)
+                if (Module1.GetScenarioEntry(Module1.dhv(), i) == id)
+                {
+                    if (cbFraction.SelectedIndex != i)
+                        cbFraction.SelectedIndex = i;
+                    break;
+                }
+            pFractionColor.BackColor = id == 0 ? SystemColors.Control : Module1.GetFractionColor(Module1.dhv(), id);
+        }
+
+        void SelectDivision(int division)
+        {
+            if (division < 0 || division >= cbDivision.Items.Count)
+                division = 0;
+            selectedDivision = division;
+            if (cbDivision.SelectedIndex != division)
+                cbDivision.SelectedIndex = division;
+        }
+
+        // Level-up table of the unit type: one row per level with the perks/spells offered.
+        unsafe void FillUpgradeTable(NativeString* tableName)
+        {
+            std.LevelList* m = UpgradeInfo.Get.Find(tableName);
+            int levels = m == null ? 0 : (int)m->size();
+            int columns = 1;
+            for (int l = 1; l <= levels; l++)
+                columns = Math.Max(columns, (int)UpgradeInfo.Get.Level(m, l)->size() + 1);
+            DotNetLib.GridBuilder gb = new DotNetLib.GridBuilder();
+            gb.BeginBuild(grLevelUpPerks, levels + 1, columns);
+            gb.AddHeader("#lvlCurrent");
+            for (int i = 1; i < columns; i++)
+                gb.AddHeader(i.ToString());
+            for (int l = 1; l <= levels; l++)
+            {
+                gb.NewRow();
+                gb.AddFixedCell(l.ToString());
+                CommandBase* offered = UpgradeInfo.Get.Level(m, l);
+                for (uint i = 0; i < offered->size(); i++)
+                    gb.AddFixedCell(UpgradeName(offered->_First + i));
+            }
+            gb.EndBuild();
+            bLevelUpTest.Enabled = levels > 0;
+        }
+
+        // Localized name of a perk or spell (upgradeNames: " ", perks, spells).
+        unsafe string UpgradeName(NativeString* name)
+        {
+            int idx = PerkList.Get.FindByName(name);
+            if (idx >= 0)
+                return upgradeNames[idx + 1];
+            idx = SpellList.Get.FindByName(name);
+            if (idx >= 0)
+                return upgradeNames[perksCount + 1 + idx];
+            return new string(Module1.fhl(name));
+        }
+
+        private void OnLocNameSelect(object sender, EventArgs e)
+        {
+            string key = LocKeySelectF.SelectKey(this, eLocName.Text);
+            if (key != null)
+                eLocName.Text = key;
+        }
+
+        // Tries the level-up table with the perks chosen on the Perks tab.
+        private unsafe void OnTest(object sender, EventArgs e)
+        {
+            CommandBase* perks = (CommandBase*)Module1.@new(16u);
+            *(int*)((byte*)perks + 4) = *(int*)((byte*)perks + 8) = *(int*)((byte*)perks + 12) = 0;
+            for (int i = 0; i < perksBox.GetSelectedItemsCount(); i++)
+                Module1.StringVector_push(perks, &PerkList.Get.GetInfo(perksBox.GetSelectedTag(i))->name);
+            LevelUpF.ShowLevelUp(UpgradeInfo.Get.Find(upgradeTableName), perks, this);
+            Module1.FreeEntries28(perks);
+            Module1.delete(perks);
+        }
+    }
 }

@@ -346,6 +346,7 @@ namespace MapEditor2
 					NativeModule.Free(pathMemory);
 			}
 			missionsPath = createdPath;
+			this.Load += new System.EventHandler(this.OnLoad);
 		}
 
 		//режим записи
@@ -429,6 +430,87 @@ namespace MapEditor2
 		{
 			// Records whether a saved layout was found and applied.
 			this.isLoaded = MapEditor.Get.UserCfg.LoadForm(this);
+		}
+	}
+
+	// The other half of SaveLoadSimpleF: the mission list of the missions folder.
+	unsafe public partial class SaveLoadSimpleF
+	{
+		// Missions live in <maps folder>Single and <maps folder>Multi (map files).
+		private static string MissionsFolder(int type)
+		{
+			string root = new string(Module1.fhl((NativeString*)((byte*)Module1.dzv() + 56)));
+			return type == 2 ? root : System.IO.Path.Combine(root, type == 0 ? "Single" : "Multi");
+		}
+
+		/// <summary>
+		/// Fills the list with the missions of a type (0 single, 1 multiplayer, 2 all).
+		/// </summary>
+		private void FillMissions(int type)
+		{
+			changingMisionType = true;
+			Module1.AssignString(missionsPath, MissionsFolder(type));
+			lbMssions.Items.Clear();
+			string folder = MissionsFolder(type);
+			if (System.IO.Directory.Exists(folder))
+				foreach (string file in System.IO.Directory.GetFiles(folder, "*.xml", type == 2 ? System.IO.SearchOption.AllDirectories : System.IO.SearchOption.TopDirectoryOnly))
+					lbMssions.Items.Add(System.IO.Path.GetFileNameWithoutExtension(file));
+			changingMisionType = false;
+			eName_TextChanged(null, null);
+		}
+
+		// Typing a name selects the mission of that name, if there is one.
+		private void eName_TextChanged(object sender, System.EventArgs e)
+		{
+			if (tryingToSelectMission)
+				return;
+			tryingToSelectMission = true;
+			lbMssions.SelectedIndex = lbMssions.Items.IndexOf(eName.Text);
+			tryingToSelectMission = false;
+			lError.Text = "";
+		}
+
+		// Picking a mission takes its name and shows its picture (<name>.png/.bmp beside it).
+		private void lbMssions_SelectedIndexChanged(object sender, System.EventArgs e)
+		{
+			string name = lbMssions.SelectedIndex >= 0 ? (string)lbMssions.SelectedItem : null;
+			imgPreview.Image = null;
+			if (name == null)
+				return;
+			if (!tryingToSelectMission && !changingMisionType)
+			{
+				tryingToSelectMission = true;
+				eName.Text = name;
+				tryingToSelectMission = false;
+			}
+			foreach (string ext in new string[] { ".png", ".bmp" })
+			{
+				string picture = System.IO.Path.Combine(new string(Module1.fhl(missionsPath)), name + ext);
+				if (System.IO.File.Exists(picture))
+				{
+					imgPreview.Image = Image.FromFile(picture);
+					imgPreview.SizeMode = PictureBoxSizeMode.Zoom;
+					break;
+				}
+			}
+		}
+
+		/// <summary>
+		/// Save or load dialog of the missions folder: the path of the mission file chosen, or
+		/// null when cancelled.
+		/// </summary>
+		public static string SelectMission(Form owner, bool save, string name)
+		{
+			using (SaveLoadSimpleF f = new SaveLoadSimpleF(save))
+			{
+				f.eName.Text = name ?? "";
+				f.FillMissions(f.rbSingle.Checked ? 0 : 1);
+				if (f.ShowDialog(owner) != DialogResult.OK)
+					return null;
+				string folder = new string(Module1.fhl(f.missionsPath));
+				System.IO.Directory.CreateDirectory(folder);
+				return System.IO.Path.Combine(folder, f.eName.Text + ".xml");
+			}
 		}
 	}
 }

@@ -17,6 +17,19 @@ namespace MapEditor2
 			}
 		}
 
+		// Loads the list file named in the config (dzv + 112); a missing file leaves it empty.
+		public unsafe SkyList()
+		{
+			Document *ptr = (Document *)Module1.@new(32u);
+			doc = Module1.fjn(ptr);
+			Module1.fjm(doc, (std.NativeString *)((byte *)Module1.dzv() + 112), 2, false);
+		}
+
+		public unsafe string[] Names()
+		{
+			return GrassList.Names(doc);
+		}
+
 		/// <summary>
 		/// Does nothing when no native document was created; fjc runs before the memory is freed.
 		/// </summary>

@@ -273,5 +273,27 @@ namespace MapEditor2
 		}
 		#endregion
 
+		/// <summary>
+		/// Shows the spell with this name; false when there is no such spell.
+		/// </summary>
+		public static unsafe bool ShowSpell(string name, IWin32Window owner)
+		{
+			int idx = SpellList.Get.FindByName(name);
+			if (idx < 0)
+				return false;
+			SpellInfo* si = SpellList.Get.GetInfo(idx);
+			using (SpellInfoF f = new SpellInfoF())
+			{
+				f.tbName.Text = name;
+				f.tbLocName.Text = new string(Module1.fhl(&si->locName));
+				f.tbDesc.Text = new string(Module1.fhl(&si->desc));
+				f.tbUses.Text = si->uses.ToString();
+				f.tbTarget.Text = new string(Module1.fhl(&si->target));
+				if (si->image >= 0)
+					f.pbIcon.Image = SpellList.Get.GetBigImages().Images[si->image];
+				f.ShowDialog(owner);
+			}
+			return true;
+		}
 	}
 }

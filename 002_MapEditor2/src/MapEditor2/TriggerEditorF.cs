@@ -857,7 +857,7 @@ namespace MapEditor2
 
 		private void tvTasks_AfterSelect(object sender, System.Windows.Forms.TreeViewEventArgs e)
 		{
-			
+			ExpandNodes(e.Node);
 		}
 
 		/// <summary>

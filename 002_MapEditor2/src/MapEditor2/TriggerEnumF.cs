@@ -74,5 +74,38 @@ namespace MapEditor2
             this.Text = "TriggerEnumF";
             base.ResumeLayout(false);
         }
+
+        private RadioButton[] items = new RadioButton[0];
+
+        // One radio button per value (texts are #keys), above the buttons.
+        public void SetItems(string[] texts, int selected)
+        {
+            items = new RadioButton[texts.Length];
+            for (int i = 0; i < texts.Length; i++)
+            {
+                items[i] = new RadioButton();
+                items[i].Location = new Point(10, 8 + 24 * i);
+                items[i].Size = new Size(this.ClientSize.Width - 20, 24);
+                items[i].Text = Localization.EditorLocManager.Get.LocalizeEditorUI(texts[i]);
+                items[i].Checked = i == selected || (selected < 0 && i == 0);
+                base.Controls.Add(items[i]);
+            }
+            int shift = 24 * texts.Length;
+            this.btOK.Top += shift;
+            this.btCancel.Top += shift;
+            this.ClientSize = new Size(this.ClientSize.Width, this.ClientSize.Height + shift);
+        }
+
+        // Index of the chosen value (-1: none).
+        public int Value
+        {
+            get
+            {
+                for (int i = 0; i < items.Length; i++)
+                    if (items[i].Checked)
+                        return i;
+                return -1;
+            }
+        }
     }
 }

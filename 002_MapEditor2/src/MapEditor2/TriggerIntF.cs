@@ -119,5 +119,22 @@ namespace MapEditor2
                 this.edNum.Value = num;
             }
         }
+
+        // The number edited (the range grows to hold the value given).
+        public int Value
+        {
+            get { return (int)this.edNum.Value; }
+            set
+            {
+                int max = Math.Max(100, Math.Abs(value) * 2);
+                this.tbNum.Minimum = value < 0 ? -max : 0;
+                this.edNum.Minimum = this.tbNum.Minimum;
+                this.tbNum.Maximum = max;
+                this.edNum.Maximum = max;
+                this.tbNum.LargeChange = Math.Max(1, max / 5);
+                this.tbNum.TickFrequency = Math.Max(1, max / 10);
+                this.edNum.Value = value;
+            }
+        }
     }
 }

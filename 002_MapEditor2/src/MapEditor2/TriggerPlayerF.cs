@@ -107,5 +107,35 @@ namespace MapEditor2
         {
             this.cbEnum.Enabled = this.rbSpecified.Checked;
         }
+
+        // Any player, the active (current) player, or a faction by id.
+        public const int AnyPlayer = -1;
+        public const int ActivePlayer = -2;
+
+        private int[] ids = new int[0];
+
+        // Fills the faction list (names and ids) and shows the value.
+        public void SetValue(string[] names, int[] fractionIds, int value)
+        {
+            ids = fractionIds;
+            this.cbEnum.Items.Clear();
+            this.cbEnum.Items.AddRange(names);
+            int index = Array.IndexOf(ids, value);
+            this.rbAny.Checked = value == AnyPlayer;
+            this.rbCurrent.Checked = value == ActivePlayer;
+            this.rbSpecified.Checked = value >= 0;
+            this.cbEnum.SelectedIndex = index >= 0 ? index : (ids.Length > 0 ? 0 : -1);
+            this.cbEnum.Enabled = this.rbSpecified.Checked;
+        }
+
+        public int Value
+        {
+            get
+            {
+                if (this.rbSpecified.Checked && this.cbEnum.SelectedIndex >= 0)
+                    return ids[this.cbEnum.SelectedIndex];
+                return this.rbCurrent.Checked ? ActivePlayer : AnyPlayer;
+            }
+        }
     }
 }

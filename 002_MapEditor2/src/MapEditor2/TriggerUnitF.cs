@@ -142,5 +142,38 @@ namespace MapEditor2
         {
             this.cbEnum.Enabled = this.rbSpecified.Checked;
         }
+
+        // Unit value kinds (intValue); a specified unit also has its name (strValue).
+        public const int Specified = 0, Active = 1, Any = 2, AnyAir = 3, AnyLand = 4, LastCreated = 5;
+
+        public void SetValue(string[] unitNames, int kind, string name)
+        {
+            this.cbEnum.Items.Clear();
+            this.cbEnum.Items.AddRange(unitNames);
+            int index = this.cbEnum.Items.IndexOf(name);
+            if (index < 0 && !string.IsNullOrEmpty(name))
+                index = this.cbEnum.Items.Add(name);
+            this.cbEnum.SelectedIndex = index >= 0 ? index : (unitNames.Length > 0 ? 0 : -1);
+            RadioButton[] kinds = { this.rbSpecified, this.rbCurrent, this.rbAny, this.rbAir, this.rbLand, this.rbLastCreated };
+            kinds[kind >= 0 && kind < kinds.Length ? kind : Any].Checked = true;
+            this.cbEnum.Enabled = this.rbSpecified.Checked;
+        }
+
+        public int Kind
+        {
+            get
+            {
+                RadioButton[] kinds = { this.rbSpecified, this.rbCurrent, this.rbAny, this.rbAir, this.rbLand, this.rbLastCreated };
+                for (int i = 0; i < kinds.Length; i++)
+                    if (kinds[i].Checked)
+                        return i;
+                return Any;
+            }
+        }
+
+        public string UnitName
+        {
+            get { return this.rbSpecified.Checked && this.cbEnum.SelectedIndex >= 0 ? (string)this.cbEnum.SelectedItem : ""; }
+        }
     }
 }

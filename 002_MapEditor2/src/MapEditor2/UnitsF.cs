@@ -261,6 +261,88 @@ namespace MapEditor2
 			}
 		}
 
+		// Number of units in the map's unit list.
+		private static int UnitCount(UnitList* units)
+		{
+			return units->_Myfirst == 0 ? 0 : (units->_Mylast - units->_Myfirst) / sizeof(GameUnitInfo);
+		}
+
+		// Shown name of a unit: the remote (localized) name when set, else the local one.
+		private static string UnitName(GameUnitInfo* info)
+		{
+			NativeString* ptr = &info->unitData.commonData.dataName.remote;
+			if (NativeModule.IsEmpty(ptr))
+				ptr = &info->unitData.commonData.dataName.local;
+			return new string(NativeModule.CStr(ptr));
+		}
+
+		/// <summary>
+		/// One row per unit of the map, in the order of the native unit array.
+		/// </summary>
+		private void BuildUnitList()
+		{
+			UnitList* units = NativeModule.GetPlayerState(NativeModule.GetMapDocument());
+			int count = UnitCount(units);
+			lv.BeginUpdate();
+			lv.Items.Clear();
+			for (int i = 0; i < count; i++)
+			{
+				GameUnitInfo* info = units->First + i;
+				DocResource_Unit* res = MapEditor.Get.GetUnitsResources()->findResource(&info->common.type);
+				lv.Items.Add(new ListViewItem(UnitName(info), res != null ? res->ImageIndex : -1));
+			}
+			lv.EndUpdate();
+		}
+
+		/// <summary>
+		/// Gives every unit without a name one made of its type and a number not used yet
+		/// (type_1, type_2 ...); each change is an undoable property change.
+		/// </summary>
+		private void OnAutoNames(object sender, System.EventArgs e)
+		{
+			UnitList* units = NativeModule.GetPlayerState(NativeModule.GetMapDocument());
+			System.Collections.Generic.HashSet<string> used = new System.Collections.Generic.HashSet<string>();
+			for (int i = 0; i < UnitCount(units); i++)
+				used.Add(new string(NativeModule.CStr(&(units->First + i)->unitData.commonData.dataName.local)));
+			for (int i = 0; i < UnitCount(units); i++)
+			{
+				units = NativeModule.GetPlayerState(NativeModule.GetMapDocument());
+				GameUnitInfo* info = units->First + i;
+				if (!NativeModule.IsEmpty(&info->unitData.commonData.dataName.local))
+					continue;
+				string type = new string(NativeModule.CStr(&info->common.type));
+				int n = 1;
+				while (used.Contains(type + "_" + n))
+					n++;
+				used.Add(type + "_" + n);
+				EditorUnitInfo* copy = (EditorUnitInfo*)Module1.CopyConstructUnit((CommonUnitInfo*)NativeModule.Allocate((uint)sizeof(EditorUnitInfo)), &info->common);
+				Module1.AssignString(&copy->commonData.dataName.local, type + "_" + n);
+				MapEditor.Get.ChangeProperties(copy);
+				Module1.DestroyUnit(&copy->common);
+				NativeModule.Free(copy);
+			}
+			BuildUnitList();
+		}
+
+		/// <summary>
+		/// Removes every unit of the map (after a confirmation), each as an undoable action.
+		/// </summary>
+		private void OnRemoveAll(object sender, System.EventArgs e)
+		{
+			if (lv.Items.Count == 0 || MessageBox.Show(this, Localization.EditorLocManager.Get.LocalizeEditorUI("#unitDeleteAllConfirm"),
+				Text, MessageBoxButtons.YesNo, MessageBoxIcon.Question) != DialogResult.Yes)
+				return;
+			UnitList* units = NativeModule.GetPlayerState(NativeModule.GetMapDocument());
+			for (int count = UnitCount(units), last = count + 1; count > 0 && count < last; last = count, count = UnitCount(units))
+			{
+				ActionEraseUnit* action = (ActionEraseUnit*)NativeModule.Allocate(244u);
+				action = NativeModule.ConstructActionEraseUnit(action, NativeModule.GetUnitData(units->First + (count - 1)));
+				MapEditor.Get.AddAndExecuteAction((EditorAction*)action);
+				units = NativeModule.GetPlayerState(NativeModule.GetMapDocument());
+			}
+			BuildUnitList();
+		}
+
 		private void OnClosed(object sender, System.EventArgs e)
 		{
 			// Pairs with LoadForm in __Init so the layout persists between openings.

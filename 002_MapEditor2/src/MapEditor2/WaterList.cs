@@ -17,6 +17,19 @@ namespace MapEditor2
 			}
 		}
 
+		// Loads the list file named in the config (dzv + 140); a missing file leaves it empty.
+		public unsafe WaterList()
+		{
+			Document *ptr = (Document *)Module1.@new(32u);
+			doc = Module1.fjn(ptr);
+			Module1.fjm(doc, (std.NativeString *)((byte *)Module1.dzv() + 140), 2, false);
+		}
+
+		public unsafe string[] Names()
+		{
+			return GrassList.Names(doc);
+		}
+
 		/// <summary>
 		/// Skipped when doc is null; fjc must run on the document before delete frees it.
 		/// </summary>

@@ -18,6 +18,8 @@ using Native;
 
 using MapEditor2;
 using MapRenderMT;
+using DotNetLib;
+using Color = System.Drawing.Color;
 #endregion
 
 namespace TriggerEditor
@@ -790,6 +792,282 @@ namespace TriggerEditor
 			}
 		}
 
+		/*	========================================================
+			Task tree editing
+			======================================================== */
+		private const int TASK_ACTION_ADD = 1;
+		private const int TASK_ACTION_REMOVE = 4;
+
+		public unsafe Task* TryGetTask()
+		{
+			if( this.selectedItem != null && !this.selectedItem->IsGroup )
+			{
+				return (Task*)this.selectedItem;
+			}
+			return null;
+		}
+
+		public unsafe TaskGroup* TryGetGroup()
+		{
+			if( this.selectedItem != null && this.selectedItem->IsGroup )
+			{
+				return (TaskGroup*)this.selectedItem;
+			}
+			return null;
+		}
+
+		/// <summary>
+		/// Adds a task to the selected group (or to the group of the selected task) and selects it.
+		/// </summary>
+		public unsafe void OnTaskAdd()
+		{
+			TaskGroup* group = TryGetGroup();
+			if( group == null && TryGetTask() != null )
+			{
+				group = ((TaskTreeItem*)TryGetTask())->parent;
+			}
+			if( group != null )
+			{
+				NativeString* name = Module1.NewNativeString( UniqueName( "Task", false ) );
+				Task* task = Module1.EditorTriggerSystem_addTask( triggerSystem, group, name );
+				TriggerEditorSystem.FreeString( name );
+				DoTaskAction( TASK_ACTION_ADD, (TaskTreeItem*)group, (TaskTreeItem*)task );
+				SelectNode( (TaskTreeItem*)task );
+			}
+		}
+
+		public unsafe void OnGroupAdd()
+		{
+			NativeString* name = Module1.NewNativeString( UniqueName( "Group", true ) );
+			TaskGroup* group = Module1.EditorTriggerSystem_addGroup( triggerSystem, name );
+			TriggerEditorSystem.FreeString( name );
+			DoTaskAction( TASK_ACTION_ADD, null, (TaskTreeItem*)group );
+			SelectNode( (TaskTreeItem*)group );
+		}
+
+		/// <summary>
+		/// Removes the selected item from its parent (null for a group) and selects the parent.
+		/// </summary>
+		public unsafe void OnTaskRemove( TaskTreeItem* parent )
+		{
+			TaskTreeItem* item = this.selectedItem;
+			if( item != null )
+			{
+				DoTaskAction( TASK_ACTION_REMOVE, parent, item );
+				this.selectedItem = null;
+				Module1.EditorTriggerSystem_removeItem( triggerSystem, item );
+				SelectNode( parent );
+			}
+		}
+
+		public unsafe void OnTaskCopy()
+		{
+			if( this.selectedItem != null )
+			{
+				CopyToClipboard( this.selectedItem );
+				DoActiveTaskChanged();
+			}
+		}
+
+		public unsafe void CopyToClipboard( TaskTreeItem* item )
+		{
+			string text = Module1.EditorTriggerSystem_itemToText( triggerSystem, item );
+			Clipboard.SetDataObject( editorContentTaskTree + text, true );
+		}
+
+		/// <summary>
+		/// Pastes a task into the selected group (or the group of the selected task); a group is
+		/// pasted as a new group.
+		/// </summary>
+		public unsafe void OnTaskPaste()
+		{
+			if( !IsCanPasteFromClipboard() )
+			{
+				return;
+			}
+			IDataObject iData = Clipboard.GetDataObject();
+			string text = iData.GetDataPresent( DataFormats.Text ) ? iData.GetData( DataFormats.Text ) as string : iData.GetData( DataFormats.UnicodeText ) as string;
+			TaskGroup* group = TryGetGroup();
+			if( group == null && TryGetTask() != null )
+			{
+				group = ((TaskTreeItem*)TryGetTask())->parent;
+			}
+			TaskTreeItem* item = Module1.EditorTriggerSystem_pasteText( triggerSystem, text.Substring( editorContentTaskTree.Length ), group );
+			if( item != null )
+			{
+				TaskTreeItem* parent = item->IsGroup ? null : (TaskTreeItem*)item->parent;
+				DoTaskAction( TASK_ACTION_ADD, parent, item );
+				SelectNode( item );
+			}
+		}
+
+		/// <summary>
+		/// Renames the selected task or group; false when the name is empty or already used.
+		/// </summary>
+		[return: MarshalAs( UnmanagedType.U1 )]
+		public unsafe bool OnTaskRename( NativeString* new_name )
+		{
+			if( this.selectedItem == null || Module1.IsEmpty( new_name ) )
+			{
+				return false;
+			}
+			if( !Module1.IsStringDifferent( &this.selectedItem->name, new_name ) )
+			{
+				return true;
+			}
+			if( Module1.EditorTriggerSystem_findTask( (ITriggerSystem*)triggerSystem, new_name ) != null ||
+				Module1.EditorTriggerSystem_findGroup( (ITriggerSystem*)triggerSystem, new_name ) != null )
+			{
+				return false;
+			}
+			Module1.AssignString( &this.selectedItem->name, new_name );
+			DoTaskStateChanged();
+			return true;
+		}
+
+		private unsafe string UniqueName( string prefix, bool group )
+		{
+			for( int i = 1; ; i++ )
+			{
+				string name = prefix + i;
+				NativeString* ns = Module1.NewNativeString( name );
+				bool used = Module1.EditorTriggerSystem_findTask( (ITriggerSystem*)triggerSystem, ns ) != null ||
+					Module1.EditorTriggerSystem_findGroup( (ITriggerSystem*)triggerSystem, ns ) != null;
+				TriggerEditorSystem.FreeString( ns );
+				if( !used )
+				{
+					return name;
+				}
+			}
+		}
+
+		/*	========================================================
+			Parameters
+			======================================================== */
+		private unsafe TaskParamTree.TreeItemInfo[] RecursiveFillPropNodes( ParameterValueList* param, int list_type, int complete_type )
+		{
+			ArrayList items = new ArrayList();
+			for( int i = 0; param != null; i++ )
+			{
+				ParameterValueList* child = Module1.ParameterValueList_get( param, i );
+				if( child == null )
+				{
+					break;
+				}
+				TaskParamTree.TreeItemInfo info = new TaskParamTree.TreeItemInfo();
+				info.caption = MapEditor2.ParamEditorInfo.CreateInfoString( child, true );
+				info.imageIndex = GetTaskParamImageIndex( child, list_type );
+				info.isEnabled = true;
+				info.itemHolder = TaskParamTree.ItemHolder.CreateItem( list_type, complete_type, child );
+				info.subItems = RecursiveFillPropNodes( child, list_type, complete_type );
+				items.Add( info );
+			}
+			return (TaskParamTree.TreeItemInfo[])items.ToArray( typeof( TaskParamTree.TreeItemInfo ) );
+		}
+
+		/// <summary>
+		/// Conditions show image 2, actions image 3 (IMAGE_TASK_ACTIONS).
+		/// </summary>
+		private unsafe int GetTaskParamImageIndex( ParameterValueList* param, int list_type )
+		{
+			return list_type == LIST_ACTIONS ? IMAGE_TASK_ACTIONS : IMAGE_TASK_ACTIONS - 1;
+		}
+
+		/// <summary>
+		/// Edits the value of a parameter node through the value dialogs.
+		/// </summary>
+		public unsafe void OnParamEdit( TaskParamTree.ItemHolder item_info )
+		{
+			if( item_info.uid == null )
+			{
+				return;
+			}
+			SelectParam( item_info );
+			ParameterValue* value = &item_info.uid->value;
+			if( MapEditor2.ParamEditorInfo.EditParameter( (int)value->type, value, triggerSystem ) )
+			{
+				RefreshParamTree( item_info );
+			}
+		}
+
+		/// <summary>
+		/// Rebuilds the parameter tree (an edit can change the parameters of a function and the
+		/// captions above it) and selects the given item again.
+		/// </summary>
+		private void RefreshParamTree( TaskParamTree.ItemHolder select )
+		{
+			TaskParamTree.ItemHolder keep = new TaskParamTree.ItemHolder();
+			keep.AssignFrom( select );
+			DoActiveTaskChanged();
+			SelectParam( keep );
+		}
+
+		/// <summary>
+		/// Creates a condition or action, lets the user pick its value and appends it to the list of
+		/// the header (or, for an item, to the list holding it).
+		/// </summary>
+		public unsafe void OnParamAdd( TaskParamTree.ItemHolder item_info, TaskParamTree.ItemHolder root_info )
+		{
+			// New items go into a list header or a Logic group: the item itself if it is one,
+			// else the list holding it; never among the parameters of a condition or action.
+			TaskParamTree.ItemHolder list_info = null;
+			if( item_info.uid != null && ( item_info.isTopLevel || item_info.uid->value.type == ParameterType.Logic ) )
+			{
+				list_info = item_info;
+			}
+			else if( root_info != null && root_info.uid != null && ( root_info.isTopLevel || root_info.uid->value.type == ParameterType.Logic ) )
+			{
+				list_info = root_info;
+			}
+			if( list_info == null || item_info.listType == -1 )
+			{
+				return;
+			}
+			ParameterValueList* item = Module1.ParameterValueList_create( triggerSystem, item_info.listType );
+			ParameterValue* value = &item->value;
+			if( !MapEditor2.ParamEditorInfo.EditParameter( (int)value->type, value, triggerSystem ) )
+			{
+				Module1.ParameterValueList_destroy( item );
+				Module1.delete( item );
+				return;
+			}
+			Module1.ParameterValueList_add( list_info.uid, item );
+			RefreshParamTree( TaskParamTree.ItemHolder.CreateItem( item_info.listType, item_info.completeType, item ) );
+		}
+
+		/*	========================================================
+			Locations and quest marks
+			======================================================== */
+		private unsafe void UpdateLocationName( int location_kind, NativeString* old_name, NativeString* new_name )
+		{
+			if( Module1.EditorTriggerSystem_renameLocation( triggerSystem, location_kind, old_name, new_name ) )
+			{
+				DoActiveTaskChanged();
+				DoTaskStateChanged();
+			}
+		}
+
+		/// <summary>
+		/// Fills the list with the unit quest marks of the selected task, then its location marks.
+		/// </summary>
+		public unsafe void GetQuestMarkList( ArrayList list )
+		{
+			Task* task = TryGetTask();
+			if( task == null )
+			{
+				return;
+			}
+			for( int loc = 0; loc < 2; loc++ )
+			{
+				int count = loc != 0 ? task->QuestmarkLocCount : task->QuestmarkUnitCount;
+				for( int i = 0; i < count; i++ )
+				{
+					string name = new string( Module1.fhl( loc != 0 ? task->QuestmarkLoc( i ) : task->QuestmarkUnit( i ) ) );
+					list.Add( new TriggerEditor.TaskTree.QuestMarkInfo( name, loc != 0 ) );
+				}
+			}
+		}
+
 		public void Destroy()
 		{
 			// Only stops finalization; Dispose does the clearing.
@@ -872,6 +1150,160 @@ namespace TriggerEditor
 		protected unsafe ParameterValue* pQuestType = null;		// reused pointer to speedup
 		protected ArrayList questmarks = null;
 		protected bool isActive = false;
+
+		public unsafe TaskInfoView( EditorController _controller, TriggerEditorF form ) : base( _controller )
+		{
+			editorF = form;
+			pQuestType = (ParameterValue*)Module1.@new( (uint)sizeof( ParameterValue ) );
+			byte* raw = (byte*)pQuestType;
+			for( int i = 0; i < sizeof( ParameterValue ); i++ )
+				raw[i] = 0;
+			Module1.fhm( &pQuestType->strValue );
+			Module1.fhm( &pQuestType->name );
+			pQuestType->type = ParameterType.QuestType;
+			editorF.cbQuestTurns.CheckedChanged += new EventHandler( form_TaskTimer_Checked );
+			editorF.edQuestTurns.ValueChanged += new EventHandler( form_TaskTimer_Changed );
+			editorF.edTaskName.GotFocus += new EventHandler( form_TaskName_FocusGained );
+			editorF.edTaskName.LostFocus += new EventHandler( form_TaskName_FocusLost );
+			editorF.edTaskName.KeyPress += new KeyPressEventHandler( form_TaskName_KeyPress );
+			editorF.btApplyTaskName.Click += new EventHandler( form_TaskNameApply );
+			editorF.txtComment.TextChanged += new EventHandler( form_CommentChanged );
+		}
+
+		/// <summary>
+		/// Shows name, comment, state links, quest marks and timer of the selected item.
+		/// </summary>
+		public override unsafe void OnTaskStateChanged( TaskTreeItem* tree_item )
+		{
+			editorF.grpAllProperties.Enabled = tree_item != null;
+			if( tree_item == null )
+			{
+				editorF.edTaskName.Text = "";
+				editorF.txtComment.Text = "";
+				editorF.lstQuests.Items.Clear();
+				if( editorF.taskStrView != null )
+					editorF.taskStrView.ClearData();
+				if( editorF.qObjectStrView != null )
+					editorF.qObjectStrView.ClearData();
+				return;
+			}
+			SetText( editorF.edTaskName, new string( Module1.fhl( &tree_item->name ) ) );
+			SetText( editorF.txtComment, new string( Module1.fhl( &tree_item->comment ) ) );
+
+			Task* task = controller.TryGetTask();
+			editorF.grpQuest.Enabled = editorF.grpTaskItems.Enabled = editorF.pParamControls.Enabled = task != null;
+			editorF.lbDisabled.Visible = task != null && !task->active;
+			if( task == null )
+			{
+				editorF.lstQuests.Items.Clear();
+				if( editorF.taskStrView != null )
+					editorF.taskStrView.ClearData();
+				if( editorF.qObjectStrView != null )
+					editorF.qObjectStrView.ClearData();
+				return;
+			}
+			this.isActive = task->active;
+			pQuestType->data = task->questType;
+			if( editorF.taskStrView != null )
+			{
+				StrView view = editorF.taskStrView;
+				view.ClearData();
+				view.AddHRef( Module1.fep( isActive ? "#trETaskActive" : "#trETaskDisabled" ), new OnReferenceClick( form_ChangeActive ) );
+				view.AddNewLine();
+				view.AddText( Module1.fep( "#trEPlayer" ) + " " );
+				view.AddHRef( task->playerType.ToString(), new OnReferenceClick( form_SwitchPlayer ) );
+				view.AddNewLine();
+				view.AddText( Module1.fep( "#trEQuestType" ) + " " );
+				view.AddHRef( MissionCompleteF.MissionTypeToStr( &task->questType ), new OnReferenceClick( form_SelectQuestType ) );
+				view.Invalidate();
+			}
+			if( editorF.qObjectStrView != null )
+			{
+				StrView view = editorF.qObjectStrView;
+				view.ClearData();
+				view.AddHRef( Module1.fep( "#trEAddUnit" ), new OnReferenceClick( form_AddQuestmark ), false );
+				view.AddNewLine();
+				view.AddHRef( Module1.fep( "#trEAddLocation" ), new OnReferenceClick( form_AddQuestmark ), true );
+				view.AddNewLine();
+				view.AddHRef( Module1.fep( "#trEDelCurrElement" ), new OnReferenceClick( form_DeleteQuestmark ) );
+				view.Invalidate();
+			}
+			UpdateQuestMarkList();
+			// Shown without the handlers, which would write the shown values back to the task.
+			editorF.cbQuestTurns.CheckedChanged -= new EventHandler( form_TaskTimer_Checked );
+			editorF.edQuestTurns.ValueChanged -= new EventHandler( form_TaskTimer_Changed );
+			editorF.cbQuestTurns.Checked = task->awaitTrn > 0;
+			editorF.edQuestTurns.Value = Math.Max( editorF.edQuestTurns.Minimum, Math.Min( editorF.edQuestTurns.Maximum, task->awaitTrn ) );
+			editorF.cbQuestTurns.CheckedChanged += new EventHandler( form_TaskTimer_Checked );
+			editorF.edQuestTurns.ValueChanged += new EventHandler( form_TaskTimer_Changed );
+		}
+
+		private static void SetText( Control control, string text )
+		{
+			// Same text is not set again, so a caret in an edit box stays where it is.
+			if( control.Text != text )
+				control.Text = text;
+		}
+
+		protected unsafe void form_CommentChanged( object sender, EventArgs e )
+		{
+			NativeString* text = Module1.NewNativeString( editorF.txtComment.Text );
+			controller.OnTaskCommentChanging( text );
+			TriggerEditorSystem.FreeString( text );
+		}
+
+		protected void form_TaskName_KeyPress( object sender, KeyPressEventArgs e )
+		{
+			if( e.KeyChar == (char)13 )
+			{
+				form_TaskNameApply( sender, e );
+				e.Handled = true;
+			}
+		}
+
+		/// <summary>
+		/// A name that is empty or already used turns the box red and stays unapplied.
+		/// </summary>
+		protected unsafe void form_TaskNameApply( object sender, EventArgs e )
+		{
+			NativeString* text = Module1.NewNativeString( editorF.edTaskName.Text );
+			bool ok = controller.OnTaskRename( text );
+			TriggerEditorSystem.FreeString( text );
+			editorF.edTaskName.ForeColor = ok ? Color.Black : Color.Red;
+			if( ok )
+				this.initTaskNameText = editorF.edTaskName.Text;
+		}
+
+		protected unsafe void form_AddQuestmark( int ref_id, object user_data )
+		{
+			bool is_location = (bool)user_data;
+			NameEditData data = new NameEditData();
+			data.caption = "#trEPropertyQuest";
+			data.title = is_location ? "#trEAddLocation" : "#trEAddUnit";
+			data.value = "";
+			if( NameEditF.Show( editorF, data ) && data.value.Length > 0 )
+			{
+				NativeString* text = Module1.NewNativeString( data.value );
+				if( is_location )
+					controller.OnQuestmarkLocationAdded( text );
+				else
+					controller.OnQuestmarkUnitAdded( text );
+				TriggerEditorSystem.FreeString( text );
+			}
+		}
+
+		protected unsafe void form_DeleteQuestmark( int ref_id, object user_data )
+		{
+			int index = editorF.lstQuests.SelectedIndex;
+			if( questmarks != null && index >= 0 && index < questmarks.Count )
+			{
+				TriggerEditor.TaskTree.QuestMarkInfo info = (TriggerEditor.TaskTree.QuestMarkInfo)questmarks[index];
+				NativeString* text = Module1.NewNativeString( info.name );
+				controller.OnQuestmarkDeleted( text, info.isBuilding );
+				TriggerEditorSystem.FreeString( text );
+			}
+		}
+
 
 		/*	=========================================================
 			On Task Event functions

@@ -13,6 +13,36 @@ namespace TriggerEditor
         protected MapEditor2.TriggerEditorF editorF;
         protected bool lockSelectReporting;
 
+        public TaskParamTreeView(EditorController _controller, MapEditor2.TriggerEditorF form) : base(_controller)
+        {
+            editorF = form;
+            editorF.tvTaskInfo.AfterSelect += new TreeViewEventHandler(form_TaskTreeAfterSelect);
+            editorF.tvTaskInfo.DoubleClick += new EventHandler(form_TaskTreeDClick);
+            editorF.btPropEdit.Click += new EventHandler(form_PropEditClick);
+            editorF.btPropAdd.Click += new EventHandler(form_PropAddClick);
+            editorF.btPropRemove.Click += new EventHandler(form_PropRemoveClick);
+            editorF.btItemUp.Click += new EventHandler(form_PropUpClick);
+            editorF.btItemDown.Click += new EventHandler(form_PropDownClick);
+        }
+
+        public override void OnParamStateChanged(TreeItemInfo param_info)
+        {
+            TreeNode node = FindNode(param_info.itemHolder);
+            if (node != null && param_info.caption != null)
+            {
+                node.Text = Module1.fep(param_info.caption);
+                node.ImageIndex = node.SelectedImageIndex = param_info.imageIndex;
+            }
+        }
+
+        protected TreeNode CreateNode(TreeItemInfo item_info)
+        {
+            TreeNode node = new TreeNode(Module1.fep(item_info.caption));
+            node.ImageIndex = node.SelectedImageIndex = item_info.imageIndex;
+            node.Tag = item_info.itemHolder;
+            return node;
+        }
+
         public override void OnTaskListChanged() {}
 
         public override unsafe void OnActiveTaskChanged(TriggerSystem.TaskTreeItem* tree_item, int actions_enabled)
@@ -257,6 +287,12 @@ namespace TriggerEditor
     {
         protected MapEditor2.TriggerEditorF editorF;
 
+        public MissionTypeView(EditorController _controller, MapEditor2.TriggerEditorF form) : base(_controller)
+        {
+            editorF = form;
+            editorF.btMissionTypeChange.Click += new EventHandler(form_Activate);
+        }
+
         public override unsafe void OnMissionTypeChanged()
         {
             MissionType* mt = controller.GetTriggerSystem()->missionType;
@@ -271,6 +307,11 @@ namespace TriggerEditor
 
         protected void form_Activate(object obj, EventArgs e)
         {
+            unsafe
+            {
+                EditorTriggerSystem* ts = controller.GetTriggerSystem();
+                if (MissionCompleteF.ShowSelectDialog(ts->missionType, ts)) controller.OnMissionTypeChanged();
+            }
         }
 
         protected unsafe void SetTimerValue(VictoryType* victory, Label control)

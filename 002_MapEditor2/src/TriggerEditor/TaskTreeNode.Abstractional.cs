@@ -14,7 +14,7 @@ namespace TriggerEditor
 			this.m_TreeItem = item;
 		}
 
-		void AssignImage()
+		internal void AssignImage()
 		{
 			int iIndex = GetImageIndex();
 

@@ -5,6 +5,9 @@ namespace TriggerEditor
 	unsafe class TaskTreeNode_Group : TaskTreeNode
 	{
 		
+		public TaskTreeNode_Group(TriggerSystem.TaskTreeItem* item) : base(item)
+		{
+		}
 
 		public TaskTreeNode_Task FindChildNode(TriggerSystem.TaskTreeItem* tree_item)
 		{

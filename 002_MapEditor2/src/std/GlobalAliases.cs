@@ -1,0 +1,20 @@
+// Unqualified names of the native std types used by files outside namespace std (one definition each, in std).
+global using NativeString = std.NativeString;
+global using CommandBase = std.CommandBase;
+global using ResourceVectorBase = std.ResourceVectorBase;
+global using UidListBase = std.UidListBase;
+global using UidVectorBase = std.UidVectorBase;
+global using NodeListBase = std.NodeListBase;
+global using ChangeItemVectorBase = std.ChangeItemVectorBase;
+global using HistoryEntryAllocator = std.HistoryEntryAllocator;
+global using HistoryEntryVectorBase = std.HistoryEntryVectorBase;
+global using _Range_checked_iterator_tag = std._Range_checked_iterator_tag;
+global using _Undefined_move_tag = std._Undefined_move_tag;
+global using random_access_iterator_tag = std.random_access_iterator_tag;
+global using UnitList = std.cy;
+global using ResourceAllocator = std.ResourceAllocator;
+global using ChangeItemAllocator = std.ChangeItemAllocator;
+global using CommandStringBase = std.CommandStringBase;
+global using ConfigNameBase = std.ConfigNameBase;
+global using ConfigPathBase = std.ConfigPathBase;
+global using ConfigStringBase = std.ConfigStringBase;

@@ -1,0 +1,82 @@
+using Xunit;
+using S = std.NativeString;
+
+// Operator new/delete (the arena below 2 GB) and the 32-bit std::string / vector<string> in Module1.
+public unsafe class NativeTests
+{
+    static string Str(S* s) => new string(Module1.fhl(s));
+
+    [Fact]
+    public void New_AddressesBelow2GB_FreedBlocksReused()
+    {
+        byte* a = (byte*)Module1.@new(20), big = (byte*)Module1.@new(100000);
+        Assert.True((ulong)big + 100000 < 0x80000000UL && (ulong)a < 0x80000000UL);
+        a[0] = 7;
+        Module1.delete(a);
+        Assert.True(a == Module1.@new(17));   // same size class: the freed block again, zeroed
+        Assert.Equal(0, a[0]);
+        Assert.True(a != Module1.@new(40));   // another size class: not that block
+        Module1.delete(big);
+        Assert.True(big == Module1.@new(70000));
+    }
+
+    [Fact]
+    public void String_ConstructAssignCompareGrowCopyDestroy()
+    {
+        S* a = Module1.fhm((S*)Module1.@new(28));
+        Assert.Equal("", Str(a));
+        Module1.AssignString(a, "short");
+        Assert.True(Module1.fhl(a) == (sbyte*)a + 4);              // inline buffer
+        Module1.AssignString(a, "a text longer than fifteen");       // grows to the heap
+        Assert.True(Module1.fhl(a) != (sbyte*)a + 4);
+        Assert.True((ulong)Module1.fhl(a) < 0x80000000UL);
+        Assert.Equal("a text longer than fifteen", Str(a));
+        Assert.Equal(26u, Module1.fkw(a));
+
+        S* z = (S*)Module1.@new(28);                                 // zeroed, never constructed
+        Module1.fho(z, a);
+        Assert.Equal(Str(a), Str(z));
+        Assert.True(Module1.fhl(z) != Module1.fhl(a));               // own buffer
+        Assert.True(Module1.CompareStrings(a, z));
+        Module1.AssignString(z, "a text longer than fifteeN");
+        Assert.False(Module1.CompareStrings(a, z));
+        Module1.AssignString(z, "a text");
+        Assert.False(Module1.CompareStrings(a, z));                  // prefix only
+
+        S* c = Module1.fhm((S*)Module1.@new(28), a);                 // copy construct
+        Module1.fhk(a);                                              // destroy: empty again, copy keeps its text
+        Assert.Equal("", Str(a));
+        Assert.Equal("a text longer than fifteen", Str(c));
+        Module1.fho(c, c);                                           // self-assign keeps it
+        Assert.Equal("a text longer than fifteen", Str(c));
+    }
+
+    [Fact]
+    public void StringVector_PushCopyErase()
+    {
+        var v = (std.CommandBase*)Module1.@new(16);
+        S* s = Module1.NewNativeString("");
+        string[] items = { "one", "a string of the heap kind", "three", "four", "five, also longer than 15" };
+        foreach (var t in items) { Module1.AssignString(s, t); Module1.StringVector_push_back(v, s); }
+        Module1.AssignString(s, "changed");                          // the vector holds copies
+        Assert.Equal(items, Strings(v));
+
+        var c = (std.CommandBase*)Module1.@new(16);
+        Module1.cgy(c, v);
+        Assert.True(Module1.fhl(c->_First + 1) != Module1.fhl(v->_First + 1));   // own heap buffers
+        Module1.StringVector_erase(v, 1);
+        Module1.StringVector_erase(v, 0);
+        Assert.Equal(new[] { "three", "four", "five, also longer than 15" }, Strings(v));
+        Assert.Equal(items, Strings(c));
+
+        Module1.cqx(c, v);
+        Assert.Equal(Strings(v), Strings(c));
+    }
+
+    static string[] Strings(std.CommandBase* v)
+    {
+        var r = new string[v->size()];
+        for (int i = 0; i < r.Length; i++) r[i] = Str(v->_First + i);
+        return r;
+    }
+}
