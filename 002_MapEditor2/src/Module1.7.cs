@@ -577,6 +577,17 @@ internal partial class Module1
 		int max = *(int*)((byte*)stack + 24);
 		while (max >= 0 && NativeVector.Count(v, 4) > max)
 		{
+			int n = NativeVector.Count(v, 4);
+			if (*(int*)((byte*)stack + 20) < n - 1)
+			{
+				// undone actions go first, so the applied ones stay undoable
+				EditorAction.Delete((EditorAction*)NativeVector.PtrAt(v, n - 1));
+				NativeVector.RemoveAt(v, 4, n - 1);
+				for (int at = 28; at <= 32; at += 4)
+					if (*(int*)((byte*)stack + at) == n - 1)
+						*(int*)((byte*)stack + at) = -3;
+				continue;
+			}
 			EditorAction.Delete((EditorAction*)NativeVector.PtrAt(v, 0));
 			NativeVector.RemoveAt(v, 4, 0);
 			*(int*)((byte*)stack + 20) -= 1;

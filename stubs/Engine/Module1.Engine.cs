@@ -1124,6 +1124,22 @@ internal unsafe partial class Module1
 		WritePolicies(s, policies, n, n - 1, index);
 	}
 
+	/// <summary>Makes dst (raw memory or cleared) a deep copy of src: factions with their ids, policies.</summary>
+	internal static void CopyScenario(Scenario* dst, Scenario* src)
+	{
+		InitScenario(dst);
+		dst->difficulty = src->difficulty;
+		dst->fractions.nextId = src->fractions.nextId;
+		for (int i = 0; i < src->fractions.Count; i++)
+		{
+			Fraction* f = src->fractions.At(i), d = (Fraction*)VecPush(&dst->fractions.first, sizeof(Fraction));
+			*d = *f;
+			fhm(&d->name, &f->name); fhm(&d->locName, &f->locName);
+			fhm(&d->templateId.name, &f->templateId.name); fhm(&d->templateId.locName, &f->templateId.locName); fhm(&d->templateId.side, &f->templateId.side);
+		}
+		WritePolicies(dst, ReadPolicies(src), src->policySize, src->policySize, -1);
+	}
+
 	static int[] ReadPolicies(Scenario* s)
 	{
 		int[] p = new int[VecCount(&s->policiesFirst, 4)];
@@ -1140,7 +1156,7 @@ internal unsafe partial class Module1
 			for (int j = 0; j < n; j++)
 			{
 				int oi = removed >= 0 && i >= removed ? i + 1 : i, oj = removed >= 0 && j >= removed ? j + 1 : j;
-				*(int*)VecPush(&s->policiesFirst, 4) = oi < oldN && oj < oldN && oi * oldN + oj < old.Length ? old[oi * oldN + oj] : 0;
+				*(int*)VecPush(&s->policiesFirst, 4) = oi < oldN && oj < oldN && oi * oldN + oj < old.Length ? old[oi * oldN + oj] : 1;
 			}
 	}
 

@@ -380,7 +380,7 @@ internal sealed partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static unsafe bool EditorTriggerSystem_renameLocation(EditorTriggerSystem* ts, int kind, std.NativeString* oldName, std.NativeString* newName)
 	{
-		ParameterType pt = kind == 116 ? ParameterType.Building : kind == 115 ? ParameterType.Location : ParameterType.UserArea;
+		ParameterType pt = kind == 116 ? ParameterType.Building : kind == 115 ? ParameterType.Location : kind == 100 ? ParameterType.DialogName : ParameterType.UserArea;
 		bool changed = false;
 		for (int g = 0; g < ts->GroupCount; g++)
 		{
@@ -389,7 +389,7 @@ internal sealed partial class Module1
 			{
 				Task* t = grp->GetTask(i);
 				int m = TsStrVecFind(&t->questmarkLocs, oldName);
-				if (m >= 0) { fho(GetEntryAt28(&t->questmarkLocs, (uint)m), newName); changed = true; }
+				if (m >= 0 && pt != ParameterType.DialogName) { fho(GetEntryAt28(&t->questmarkLocs, (uint)m), newName); changed = true; }
 				for (int k = 0; k < 4; k++) changed |= PvlRename(t->compldPVL[k], pt, oldName, newName);
 			}
 		}

@@ -21,9 +21,23 @@ public sealed class EditorFixture : IDisposable
         Main = MapEditor.Get.GetMainF();
         Main.Show();
         Application.DoEvents();
+        // a modal window that a failing test leaves open is closed after 30 s, so the run goes on
+        var since = new System.Collections.Generic.Dictionary<Form, DateTime>();
+        watchdog = new System.Threading.Timer(_ =>
+        {
+            try
+            {
+                foreach (var f in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible).ToArray())
+                    if (!since.ContainsKey(f)) since[f] = DateTime.Now;
+                    else if (DateTime.Now - since[f] > TimeSpan.FromSeconds(30)) { since.Remove(f); f.BeginInvoke((Action)f.Close); }
+            }
+            catch (Exception) { } // the forms list changed meanwhile: look again next second
+        }, null, 1000, 1000);
     }
 
-    public void Dispose() => Main.Close();
+    readonly System.Threading.Timer watchdog;
+
+    public void Dispose() { watchdog.Dispose(); Main.Close(); }
 }
 
 [CollectionDefinition("Editor")]

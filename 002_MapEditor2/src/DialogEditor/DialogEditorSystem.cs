@@ -83,7 +83,6 @@ namespace DialogEditor
 		private void OnSave( object sender, EventArgs e )
 		{
 			controller.OnSaveDocument();
-			Module1.GameDocData()->dialogs.Copy( dialogs );
 			MapEditor.Get.Save( true );
 		}
 

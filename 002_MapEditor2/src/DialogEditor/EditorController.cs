@@ -45,7 +45,8 @@ namespace DialogEditor
 
 		public void OnSaveDocument()
 		{
-			
+			// The document gets the edited dialogs before it is written.
+			Module1.GameDocData()->dialogs.Copy(dialogs);
 		}
 
 		// Events to control dialogs

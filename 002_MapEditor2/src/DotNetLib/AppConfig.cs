@@ -47,10 +47,28 @@ namespace DotNetLib
 
         unsafe TXML.Node* FormNode(string name)
         {
+            return TXML.Node.GetOrAddChild(Section("Forms"), name);
+        }
+
+        unsafe TXML.Node* Section(string name)
+        {
             if (!loaded)
                 TXML.Document.Load(doc, cfgFilename);
             loaded = true;
-            return TXML.Node.GetOrAddChild(TXML.Node.GetOrAddChild(GetRoot(), "Forms"), name);
+            return TXML.Node.GetOrAddChild(GetRoot(), name);
+        }
+
+        // Program settings are attributes of <root><Settings .../></root>; def when one was never saved.
+        public unsafe int GetInt(string name, int def)
+        {
+            int v;
+            return int.TryParse(TXML.Node.GetAttr(Section("Settings"), name), out v) ? v : def;
+        }
+
+        public unsafe void SetInt(string name, int value)
+        {
+            TXML.Node.SetAttr(Section("Settings"), name, value.ToString());
+            TXML.Document.Save(doc, cfgFilename);
         }
 
         // Returns false when the form was never saved (it keeps its own place then).
@@ -60,7 +78,10 @@ namespace DotNetLib
             if (TXML.Node.GetAttr(n, "w") == null)
                 return false;
             form.StartPosition = System.Windows.Forms.FormStartPosition.Manual;
-            form.Bounds = new System.Drawing.Rectangle(int.Parse(TXML.Node.GetAttr(n, "x")), int.Parse(TXML.Node.GetAttr(n, "y")), int.Parse(TXML.Node.GetAttr(n, "w")), int.Parse(TXML.Node.GetAttr(n, "h")));
+            System.Drawing.Rectangle r = new System.Drawing.Rectangle(int.Parse(TXML.Node.GetAttr(n, "x")), int.Parse(TXML.Node.GetAttr(n, "y")), int.Parse(TXML.Node.GetAttr(n, "w")), int.Parse(TXML.Node.GetAttr(n, "h")));
+            form.Bounds = r;
+            // Mono scales a form to its font on Load: the saved size goes back after that, else it grows each time
+            form.Load += delegate { form.Bounds = r; };
             if (TXML.Node.GetAttr(n, "state") == "Maximized")
                 form.WindowState = System.Windows.Forms.FormWindowState.Maximized;
             return true;

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Windows.Forms;
 
 namespace MapEditor2
@@ -22,6 +23,9 @@ namespace MapEditor2
 			dlg.Filter = Module1.fep("#mainMapFiles") + " (*.xml)|*.xml|*.*|*.*";
 			dlg.DefaultExt = "xml";
 			dlg.FileName = new string(Module1.fhl(&Module1.GameDocData()->name));
+			// Mono's dialog would start in ~/Desktop (an error when it is missing): the map's folder, else the maps folder
+			string dir = Path.GetDirectoryName(Path.GetFullPath(dlg.FileName.Length != 0 ? dlg.FileName : new string(Module1.fhl((std.NativeString*)((byte*)Module1.dzv() + 56)))));
+			dlg.InitialDirectory = Directory.Exists(dir) ? dir : Directory.GetCurrentDirectory();
 			if (dlg.ShowDialog(MapEditor.Get.GetMainF()) != DialogResult.OK)
 				return false;
 			return SaveTo(dlg.FileName, true);
@@ -42,6 +46,7 @@ namespace MapEditor2
 					Module1.ene(error, Module1.fep("#mainSaveError"), MessageBoxButtons.OK, MessageBoxIcon.Error);
 				return false;
 			}
+			MapEditor.Get.AppMRUList->Add(path);
 			MapEditor.Get.FireSave();
 			MapEditor.Get.DoUpdateCaptions();
 			return true;

@@ -409,6 +409,12 @@ namespace MapEditor2
 			Undo = a => ActionObjects.PutSettlement((Settlement*)((ActionEraseBuilding*)a)->copy, true),
 			Destroy = a => ActionObjects.FreeSettlement(((ActionEraseBuilding*)a)->copy),
 			GetName = a => "#undoEraseBuilding" });
+		// placing with the map tools: the same copy, put on the map by Execute, taken off by Undo
+		internal static readonly int PlaceKind = EditorAction.Register(new ActionKind {
+			Execute = a => ActionObjects.PutSettlement((Settlement*)((ActionEraseBuilding*)a)->copy, true),
+			Undo = a => ActionObjects.PutSettlement((Settlement*)((ActionEraseBuilding*)a)->copy, false),
+			Destroy = a => ActionObjects.FreeSettlement(((ActionEraseBuilding*)a)->copy),
+			GetName = a => "#undoPlaceBuilding" });
 	}
 
 	public unsafe partial struct ActionEraseLocation
@@ -418,6 +424,12 @@ namespace MapEditor2
 			Undo = a => ActionObjects.PutLocation((AltLocation*)((ActionEraseLocation*)a)->copy, true),
 			Destroy = a => ActionObjects.FreeLocation(((ActionEraseLocation*)a)->copy),
 			GetName = a => "#undoEraseLocation" });
+		// placing with the map tools: the same copy, put on the map by Execute, taken off by Undo
+		internal static readonly int PlaceKind = EditorAction.Register(new ActionKind {
+			Execute = a => ActionObjects.PutLocation((AltLocation*)((ActionEraseLocation*)a)->copy, true),
+			Undo = a => ActionObjects.PutLocation((AltLocation*)((ActionEraseLocation*)a)->copy, false),
+			Destroy = a => ActionObjects.FreeLocation(((ActionEraseLocation*)a)->copy),
+			GetName = a => "#undoPlaceLocation" });
 	}
 
 	public unsafe partial struct ActionEraseUnit
@@ -427,5 +439,11 @@ namespace MapEditor2
 			Undo = a => ActionObjects.PutUnit((EditorUnitInfo*)((ActionEraseUnit*)a)->copy, true),
 			Destroy = a => ActionObjects.FreeUnit(((ActionEraseUnit*)a)->copy),
 			GetName = a => "#undoEraseUnit" });
+		// placing with the map tools: the same copy, put on the map by Execute, taken off by Undo
+		internal static readonly int PlaceKind = EditorAction.Register(new ActionKind {
+			Execute = a => ActionObjects.PutUnit((EditorUnitInfo*)((ActionEraseUnit*)a)->copy, true),
+			Undo = a => ActionObjects.PutUnit((EditorUnitInfo*)((ActionEraseUnit*)a)->copy, false),
+			Destroy = a => ActionObjects.FreeUnit(((ActionEraseUnit*)a)->copy),
+			GetName = a => "#undoPlaceUnit" });
 	}
 }

@@ -66,7 +66,7 @@ namespace MapEditor2
                 std.NativeList* j = list;
                 if (j != null)
                 {
-                    void* k = *(void**)((byte*)j + 4);
+                    void* k = (void*)*(int*)((byte*)j + 4);
                     if (k != null)
                     {
                         Module1.delete_cppmem(k);

@@ -5,16 +5,21 @@ using System.Windows.Forms;
 namespace MapEditor2
 {
     // Map > Fractions: the factions of the scenario. Add one from a faction template, remove one,
-    // change its colour; the changes go to the scenario at once (the map is marked changed).
+    // change its colour, on a copy of the scenario; OK puts the copy into the map, Cancel drops it.
     internal unsafe class FractionsF : Form
     {
         private ListView lv;
         private ComboBox cbTemplate;
         private Button bAdd, bRemove, bColor;
         private bool changed;
+        private Logic.Scenario* work;   // the copy being edited
 
         public FractionsF()
         {
+            ClientSize = new Size(370, 290);
+            FormBorderStyle = FormBorderStyle.FixedDialog;
+            work = (Logic.Scenario*)Module1.@new((uint)sizeof(Logic.Scenario));
+            Module1.CopyScenario(work, Module1.GetDocumentScenario(Module1.GameDocData()));
             lv = new ListView();
             lv.View = View.Details;
             lv.FullRowSelect = true;
@@ -25,24 +30,21 @@ namespace MapEditor2
             lv.Columns.Add("#fracColor", 80);
             lv.Location = new Point(5, 5);
             lv.Size = new Size(360, 220);
-            lv.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
             cbTemplate = new ComboBox();
             cbTemplate.DropDownStyle = ComboBoxStyle.DropDownList;
             cbTemplate.Location = new Point(5, 232);
             cbTemplate.Size = new Size(190, 21);
-            cbTemplate.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
             bAdd = NewButton("#edAdd", 200, new EventHandler(OnAdd));
             bRemove = NewButton("#edDelete", 280, new EventHandler(OnRemove));
             bColor = NewButton("#fracColor", 5, new EventHandler(OnColor));
             bColor.Top = 260;
-            Button close = NewButton("#edClose", 290, null);
-            close.Top = 260;
-            close.DialogResult = DialogResult.OK;
-            close.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
+            Button ok = NewButton("#edOk", 210, null), cancel = NewButton("#edCancel", 290, null);
+            ok.Top = cancel.Top = 260;
+            ok.DialogResult = DialogResult.OK;
+            cancel.DialogResult = DialogResult.Cancel;
             Controls.AddRange(new Control[] { lv, cbTemplate });
-            CancelButton = close;
-            ClientSize = new Size(370, 290);
-            MinimumSize = new Size(300, 250);
+            AcceptButton = ok;
+            CancelButton = cancel;
             ShowInTaskbar = false;
             StartPosition = FormStartPosition.CenterParent;
             Text = "#mainFractions";
@@ -61,7 +63,6 @@ namespace MapEditor2
             b.Text = text;
             b.Location = new Point(x, 231);
             b.Size = new Size(75, 23);
-            b.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
             if (click != null)
                 b.Click += click;
             Controls.Add(b);
@@ -70,13 +71,18 @@ namespace MapEditor2
 
         private static string TemplateName(Logic.FractionTemplateID* id)
         {
-            string name = Localization.EditorLocManager.Get.GetLocalized(&id->locName, false, true);
-            return name.Length != 0 ? name : new string(Module1.fhl(&id->name));
+            return ShownName(&id->name, &id->locName);
         }
 
-        private static Logic.Scenario* Scenario
+        private static string ShownName(NativeString* name, NativeString* locName)
         {
-            get { return Module1.GetDocumentScenario(Module1.GameDocData()); }
+            string shown = Localization.EditorLocManager.Get.GetLocalized(locName, false, true);
+            return shown.Length != 0 ? shown : new string(Module1.fhl(name));
+        }
+
+        private Logic.Scenario* Scenario
+        {
+            get { return work; }
         }
 
         private void Fill()
@@ -86,7 +92,7 @@ namespace MapEditor2
             for (int i = 0; i < s->fractions.Count; i++)
             {
                 Logic.Fraction* f = s->fractions.At(i);
-                ListViewItem item = new ListViewItem(Module1.GetFractionName(Module1.GameDocData(), f->id));
+                ListViewItem item = new ListViewItem(ShownName(&f->name, &f->locName));
                 item.SubItems.Add(new string(Module1.fhl(&f->templateId.side)));
                 item.SubItems.Add("");
                 item.UseItemStyleForSubItems = false;
@@ -98,7 +104,6 @@ namespace MapEditor2
         private void Changed()
         {
             changed = true;
-            Module1.SetModified(Module1.GameDocData(), true);
             Fill();
         }
 
@@ -137,13 +142,26 @@ namespace MapEditor2
             lv.Items[index].Selected = true;
         }
 
-        // True when the factions were changed.
+        // True when the factions were changed and accepted (they are then in the map's scenario).
         public static bool ChangeFractions(MainF owner)
         {
             using (FractionsF f = new FractionsF())
             {
-                f.ShowDialog(owner);
-                return f.changed;
+                try
+                {
+                    if (f.ShowDialog(owner) != DialogResult.OK || !f.changed)
+                        return false;
+                    Logic.Scenario* s = Module1.GetDocumentScenario(Module1.GameDocData());
+                    Module1.ClearScenario(s);
+                    Module1.CopyScenario(s, f.work);
+                    Module1.SetModified(Module1.GameDocData(), true);
+                    return true;
+                }
+                finally
+                {
+                    Module1.ClearScenario(f.work);
+                    Module1.delete(f.work);
+                }
             }
         }
     }

@@ -19,6 +19,7 @@ namespace MapEditor2
 
         public GenerateProcessF()
         {
+            ClientSize = new Size(430, 275);
             Label l = new Label();
             l.Location = new Point(8, 10);
             l.Size = new Size(100, 20);
@@ -51,7 +52,6 @@ namespace MapEditor2
             Controls.AddRange(new Control[] { l, edSeed, cbRunGame, tbLog, bStart, bClose });
             AcceptButton = bStart;
             CancelButton = bClose;
-            ClientSize = new Size(430, 275);
             ShowInTaskbar = false;
             StartPosition = FormStartPosition.CenterParent;
             Text = "#mainGenerate";

@@ -188,6 +188,8 @@ namespace MapEditor2
 		{
 				LocsReplaceF frame = new LocsReplaceF();
 				frame.FillLocations( data );
+				if( frame.grid.Rows.Count <= 1 )	// nothing unknown
+					return false;
 				DialogResult rslt = frame.ShowDialog();
 				if( rslt == DialogResult.OK )
 				{

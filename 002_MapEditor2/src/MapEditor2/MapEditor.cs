@@ -176,6 +176,7 @@ partial class MapEditor : IDisposable {
 
 		// validate curent values
 		ValidateMapData();
+		LocsReplaceF.ReplaceLocations(null);	// objects of unknown types: replace, keep or remove
 
 		pPaletteF.UpdateFractionList();
 
@@ -1035,13 +1036,21 @@ partial class MapEditor : IDisposable {
 
 		userConfig = new AppConfig(Module1.NewNativeString("MapEditor2.user.xml"));
 		programConfig = new AppConfig(Module1.NewNativeString("DataTools/MapEditor2/MapEditor2.xml"));
-		appMRUList = FormUtils.MRUList.Create(8);
+		// Edit > Options settings (SettingsF keeps them in the user config)
+		showStartupDialog = userConfig.GetInt("startupDialog", 1) != 0;
+		showLocText = userConfig.GetInt("locText", 0) != 0;
+		if (showStartupDialog) {
+			startupF = new MapEditStartupF();
+			startupF.Show();
+			System.Windows.Forms.Application.DoEvents();
+		}
+		appMRUList = FormUtils.MRUList.Create(userConfig.GetInt("mruCount", 8));
 		RecentFiles(false);
 		toolItemValue = new int[9];
 		toolItemValue[(int)t_tool.EXTRA_TERRAIN] = -1;
 		InitScaleTable();
 
-		undoStack = Module1.ConstructUndoStack((UndoStack*)Module1.@new(36u), 100);
+		undoStack = Module1.ConstructUndoStack((UndoStack*)Module1.@new(36u), userConfig.GetInt("undoCount", 100));
 		atnSave = new ActionSave();
 
 		resUnits = DocResource_UnitCollection.Create();
@@ -1059,14 +1068,9 @@ partial class MapEditor : IDisposable {
 
 		showNames = true;
 		showLocNames = true;
-		showStartupDialog = true;
 		canShowUnits = true;
 		difficulty = 1;
 		Module1.SetDocumentId(Module1.GameDocData(), difficulty);
-
-		startupF = new MapEditStartupF();
-		startupF.Show();
-		startupF.Update();
 
 		pMainF = new MainF();
 	}
@@ -1394,10 +1398,16 @@ partial class MapEditor : IDisposable {
 					if (toolItemValue[kind] > 0) {
 
 						int orient = toolItemValue[(int)t_tool.ORIENT];
-						if (kind == (int)t_tool.BUILDINGS)
-							Module1.PlaceSettlement(doc, hex, resBuildings->View(toolItemValue[kind] - 1), fraction, orient);
-						else
-							Module1.PlaceAltLocation(doc, hex, resLocations->View(toolItemValue[kind] - 1), orient);
+						if (kind == (int)t_tool.BUILDINGS) {
+							Settlement* s = Module1.PlaceSettlement(doc, hex, resBuildings->View(toolItemValue[kind] - 1), fraction, orient);
+							if (s != null)
+								PlacedAction((EditorAction*)Module1.ConstructActionEraseBuilding((ActionEraseBuilding*)Module1.@new((uint)sizeof(ActionEraseBuilding)), s), ActionEraseBuilding.PlaceKind);
+						}
+						else {
+							AltLocation* l = Module1.PlaceAltLocation(doc, hex, resLocations->View(toolItemValue[kind] - 1), orient);
+							if (l != null)
+								PlacedAction((EditorAction*)Module1.ConstructActionEraseLocation((ActionEraseLocation*)Module1.@new((uint)sizeof(ActionEraseLocation)), l), ActionEraseLocation.PlaceKind);
+						}
 						Module1.SetModified(doc, true);
 					}
 					MapView.Get.UpdateHex(hex);
@@ -1412,8 +1422,11 @@ partial class MapEditor : IDisposable {
 
 					RemoveUnit(hex, air);
 					DocResource_Unit* type = unitItem > 0 ? pPaletteF.GetToolUnit(air, unitItem - 1) : null;
-					if (type != null && Module1.PlaceUnit(doc, hex, type, fraction, toolItemValue[(int)t_tool.ORIENT]) != null)
+					GameUnitInfo* u = type != null ? Module1.PlaceUnit(doc, hex, type, fraction, toolItemValue[(int)t_tool.ORIENT]) : null;
+					if (u != null) {
 						Module1.SetModified(doc, true);
+						PlacedAction((EditorAction*)Module1.ConstructActionEraseUnit((ActionEraseUnit*)Module1.@new((uint)sizeof(ActionEraseUnit)), &u->unitData), ActionEraseUnit.PlaceKind);
+					}
 					MapView.Get.UpdateHex(hex);
 					if (OnUndoChanged != null)
 						OnUndoChanged();
@@ -1443,6 +1456,13 @@ partial class MapEditor : IDisposable {
 		}
 
 		MapView.Get.EndUpdateHex();
+	}
+
+	// a placed object goes to the undo stack as the erase action's copy with the place kind
+	unsafe void PlacedAction(EditorAction* action, int placeKind) {
+
+		action->vtbl = placeKind;
+		AddAction(action);
 	}
 
 	// adds the hex to the edited user-area outline; the neighbour flags of all its hexes follow
@@ -1508,14 +1528,14 @@ partial class MapEditor : IDisposable {
 
 		EditorUnitInfo* src = air ? birdCopyBuffer : unitCopyBuffer;
 
-		if (src != null && GetMapUnit(hex_pos, air) == null && Module1.PlaceUnitCopy(Module1.GameDocData(), hex_pos, src) != null) {
+		GameUnitInfo* placed = src != null && GetMapUnit(hex_pos, air) == null ? Module1.PlaceUnitCopy(Module1.GameDocData(), hex_pos, src) : null;
+		if (placed != null) {
 
 			Module1.SetModified(Module1.GameDocData(), true);
 			MapView.Get.BeginUpdateHex();
 			MapView.Get.UpdateHex(hex_pos);
 			MapView.Get.EndUpdateHex();
-			if (OnUndoChanged != null)
-				OnUndoChanged();
+			PlacedAction((EditorAction*)Module1.ConstructActionEraseUnit((ActionEraseUnit*)Module1.@new((uint)sizeof(ActionEraseUnit)), &placed->unitData), ActionEraseUnit.PlaceKind);
 		}
 	}
 
@@ -1549,15 +1569,19 @@ partial class MapEditor : IDisposable {
 	public unsafe void PasteStruct(Index* hex_pos, [MarshalAs(UnmanagedType.U1)] bool building) {
 
 		MapDocument* doc = Module1.GameDocData();
-		bool done = building ? buildingCopyBuffer != null && Module1.PlaceSettlementCopy(doc, hex_pos, buildingCopyBuffer) != null
-			: locCopyBuffer != null && Module1.PlaceAltLocationCopy(doc, hex_pos, locCopyBuffer) != null;
+		Settlement* bld = building && buildingCopyBuffer != null ? Module1.PlaceSettlementCopy(doc, hex_pos, buildingCopyBuffer) : null;
+		AltLocation* loc = !building && locCopyBuffer != null ? Module1.PlaceAltLocationCopy(doc, hex_pos, locCopyBuffer) : null;
 
-		if (done) {
+		if (bld != null || loc != null) {
 
 			Module1.SetModified(doc, true);
 			MapView.Get.BeginUpdateHex();
 			MapView.Get.UpdateHex(hex_pos);
 			MapView.Get.EndUpdateHex();
+			if (bld != null)
+				PlacedAction((EditorAction*)Module1.ConstructActionEraseBuilding((ActionEraseBuilding*)Module1.@new((uint)sizeof(ActionEraseBuilding)), bld), ActionEraseBuilding.PlaceKind);
+			else
+				PlacedAction((EditorAction*)Module1.ConstructActionEraseLocation((ActionEraseLocation*)Module1.@new((uint)sizeof(ActionEraseLocation)), loc), ActionEraseLocation.PlaceKind);
 		}
 	}
 
@@ -1572,25 +1596,22 @@ partial class MapEditor : IDisposable {
 		if (name == null)
 			return;
 
-		NameEditData data = new NameEditData();
-		data.title = data.caption = Module1.fep(building ? "#edBuilding" : "#edLocation");
-		data.value = new string(Module1.fhl(name));
+		std.NativeString* oldName = Module1.NewNativeString(new string(Module1.fhl(name)));
 
-		if (NameEditF.Show(pMainF, data) && data.value != new string(Module1.fhl(name))) {
+		// the dialog changes the object through an undoable action, which replaces it on the map
+		if (PropertiesF.ShowStructProperties(bld, loc)) {
 
-			std.NativeString* oldName = Module1.NewNativeString(new string(Module1.fhl(name)));
-			Module1.AssignString(name, data.value);
-			Module1.SetModified(doc, true);
+			name = building ? &Module1.FindSettlement(doc, hex_pos)->name : &Module1.FindAltLocation(doc, hex_pos)->name;
+			if (!Module1.fhn(oldName, name)) {
 
-			if (building)
-				DoBuildingNameChanged(oldName, name);
-			else
-				DoLocationNameChanged(oldName, name);
-
-			MapView.Get.BeginUpdateHex();
-			MapView.Get.UpdateHex(hex_pos);
-			MapView.Get.EndUpdateHex();
+				if (building)
+					DoBuildingNameChanged(oldName, name);
+				else
+					DoLocationNameChanged(oldName, name);
+			}
 		}
+		Module1.fhk(oldName);
+		Module1.delete(oldName);
 	}
 
 	public unsafe bool IsCanUndoAction(ref string name) {

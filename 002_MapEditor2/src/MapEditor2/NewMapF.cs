@@ -768,6 +768,10 @@ namespace MapEditor2
             ab.Location = new System.Drawing.Point(2, 2);
             ab.OnAnchorChanged += new AnchorBox.AnchorChangeEvent(OnAnchorChanged);
             pAnchor.Controls.Add(ab);
+            // The form has a fixed size: on Mono the right anchors would stretch the pages' boxes past the page
+            foreach (TabPage page in tabs.TabPages)
+                foreach (Control c in page.Controls)
+                    c.Anchor = AnchorStyles.Top | AnchorStyles.Left;
 
             Logic.Extention.PresetManager* mngr = TheEditor.PresetManager();
             for (int i = 0; i < mngr->Count; i++)

@@ -1076,12 +1076,12 @@ namespace MapEditor2
 					// Ground units are counted from the faction index list, not the whole
 					// collection. Button i therefore matches the i-th faction entry, the same
 					// order BuildUnits uses.
-					int units_size = (int)Module1.CountEntries4Fr(&c->Faction);
+					int units_size = unitsRemaper->Count;
 
 					for(int i=0;i!=units_size;++i)
 					{
 						// if it is available selected tool
-						if(Module1.GetResourceField48((DocResource*)c->View((uint)c->Faction.First[i])) == uid)
+						if(Module1.GetResourceField48((DocResource*)unitsRemaper->At(i)) == uid)
 						{
 							PushUnitButton(i);
 							MapEditor.Get.SetToolItem((int)t_tool.UNIT, i+1);
@@ -1093,12 +1093,12 @@ namespace MapEditor2
 					// The count comes from the list GetUnitCollectionList returns, but entries are
 					// read from c->Birds. Both use the 4-byte >> 2 span rule.
 					uint p0 = birds->Size==0 ? 0 : ((uint)(((birds->Last - birds->First)) >> 2));
-					int birds_size = (int)p0;
+					int birds_size = birdsRemaper->Count;
 
 					for(int i=0;i!=birds_size;++i)
 					{
 						// if it is available selected tool
-						if(c->View((uint)c->Birds.First[i])->UID == uid)
+						if(((DocResource_Unit*)birdsRemaper->At(i))->UID == uid)
 						{
 							PushBirdButton(i);
 							MapEditor.Get.SetToolItem((int)t_tool.BIRD, i+1);
@@ -2126,6 +2126,26 @@ namespace MapEditor2
 		unsafe void OnFractionChanged(int fraction)
 		{
 			pFractionColor.BackColor = Module1.GetFractionColor(Module1.GetMapDocument(), fraction);
+			// the allowed units are those of the faction; a chosen unit still shown stays chosen
+			DocResource_Unit* unit = GetToolUnit(false, MapEditor.Get.GetToolItem((int)t_tool.UNIT) - 1);
+			DocResource_Unit* bird = GetToolUnit(true, MapEditor.Get.GetToolItem((int)t_tool.BIRD) - 1);
+			BuildUnits();
+			BuildBirds();
+			KeepToolUnit(false, unit);
+			KeepToolUnit(true, bird);
+		}
+
+		unsafe void KeepToolUnit(bool air, DocResource_Unit* u)
+		{
+			StdLib.IndexRemapper* remap = air ? birdsRemaper : unitsRemaper;
+			int item = 0;
+			for(int i=0;i<remap->Count;++i)
+				if((DocResource_Unit*)remap->At(i) == u)
+					item = i + 1;
+			int tool = air ? (int)t_tool.BIRD : (int)t_tool.UNIT;
+			// the rebuilt buttons are all up: the event pushes the right one again
+			MapEditor.Get.SetToolItem(tool, -1);
+			MapEditor.Get.SetToolItem(tool, item);
 		}
 
 		unsafe void BuildTerrain()

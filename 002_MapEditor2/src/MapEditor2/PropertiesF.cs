@@ -951,7 +951,7 @@ namespace MapEditor2
             // moved to the end.
             for (int i = eName.Text.Length - 1; i >= 0; i--)
             {
-                if (eName.Text[i] == '#')
+                if (i < eName.Text.Length && eName.Text[i] == '#')
                 {
                     eName.Text = eName.Text.Remove(i, 1);
                     eName.SelectionStart = eName.Text.Length;
@@ -993,7 +993,8 @@ namespace MapEditor2
     }
 
 
-    // Groups of the dialog a caller shows (InitVisibility): map units pass 245, deploy units 880.
+    // Groups of the dialog a caller shows (InitVisibility): map units pass 245 (fraction, direction,
+    // the three tabs, per-difficulty types), deploy units 880 (the three tabs, one type, deploy experience).
     [Flags]
     public enum Visibility
     {
@@ -1001,12 +1002,12 @@ namespace MapEditor2
         Division = 2,
         Direction = 4,
         LocName = 8,
-        Difficulty = 16,
-        Squads = 32,
-        Experience = 64,
-        Artefacts = 128,
-        Perks = 256,
-        Spells = 512
+        Artefacts = 16,
+        Perks = 32,
+        Spells = 64,
+        Difficulty = 128,
+        Squads = 256,
+        Experience = 512
     }
 
     public enum Difficulty
@@ -1063,11 +1064,60 @@ namespace MapEditor2
             }
         }
 
+        /// <summary>
+        /// Edits a building (bld) or else a location (loc) of the map: name, localized name, direction and
+        /// a building's fraction; on OK the change goes to the map as an undoable action.
+        /// </summary>
+        public static unsafe bool ShowStructProperties(Logic.Extention.Settlement* bld, Logic.Extention.AltLocation* loc)
+        {
+            Logic.Extention.Settlement* b = bld == null ? null : Module1.ConstructSettlement((Logic.Extention.Settlement*)Module1.@new((uint)sizeof(Logic.Extention.Settlement)), bld);
+            Logic.Extention.AltLocation* l = bld != null ? null : Module1.ConstructAltLocation((Logic.Extention.AltLocation*)Module1.@new((uint)sizeof(Logic.Extention.AltLocation)), loc);
+            NativeString* name = b != null ? &b->name : &l->name;
+            NativeString* locName = b != null ? &b->locName : &l->locName;
+            int* orient = b != null ? &b->orient : &l->orient;
+            bool ok;
+            using (PropertiesF f = new PropertiesF())
+            {
+                f.building = b;
+                f.InitVisibility((int)(Visibility.Direction | Visibility.LocName) | (b != null ? (int)Visibility.Fraction : 0));
+                f.eName.Text = new string(Module1.fhl(name));
+                f.eLocName.Text = new string(Module1.fhl(locName));
+                f.SelectFractionByID(b != null ? b->fraction : 0);
+                f.orient = *orient;
+                f.ob.PushOrientButton(*orient);
+                ok = f.ShowDialog(MapEditor.Get.GetMainF()) == DialogResult.OK;
+                if (ok)
+                {
+                    Module1.AssignString(name, f.eName.Text);
+                    Module1.AssignString(locName, f.eLocName.Text);
+                    *orient = f.orient;
+                    ZoneListPairA a = new ZoneListPairA();
+                    ZoneListPairB p = new ZoneListPairB();
+                    a.props = (int)b;
+                    p.props = (int)l;
+                    if (b != null)
+                    {
+                        b->fraction = f.fractionID;
+                        MapEditor.Get.ChangeProperties(&a);
+                    }
+                    else
+                        MapEditor.Get.ChangeProperties(&p);
+                }
+            }
+            if (b != null)
+                Module1.DestroySettlement(b);
+            else
+                Module1.DestroyAltLocation(l);
+            Module1.delete(b != null ? (void*)b : l);
+            return ok;
+        }
+
         unsafe void SetUnit(Logic.Extention.EditorUnitInfo* u, int flags)
         {
             unit = u;
             Logic.Extention.CommonUnitInfo* c = &u->common;
             InitVisibility(flags);
+            tabs.SelectedIndex = 0;     // Mono keeps no page current after SelectedTab = null: tab clicks would not switch
 
             DocResource_UnitCollection* units = MapEditor.Get.GetUnitsResources();
             int count = units->Array->Count(4);

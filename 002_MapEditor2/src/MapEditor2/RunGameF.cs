@@ -16,6 +16,7 @@ namespace MapEditor2
 
         public RunGameF()
         {
+            ClientSize = new Size(430, 275);
             cbFraction = new ComboBox();
             cbFraction.DropDownStyle = ComboBoxStyle.DropDownList;
             cbFraction.Location = new Point(8, 8);
@@ -45,7 +46,6 @@ namespace MapEditor2
             Controls.AddRange(new Control[] { cbFraction, cbDifficulty, tbLog, bRun, bClose });
             AcceptButton = bRun;
             CancelButton = bClose;
-            ClientSize = new Size(430, 275);
             ShowInTaskbar = false;
             StartPosition = FormStartPosition.CenterParent;
             Text = "#mainPlay";

@@ -91,8 +91,6 @@ namespace MapEditor2
                 base.Controls.Add(items[i]);
             }
             int shift = 24 * texts.Length;
-            this.btOK.Top += shift;
-            this.btCancel.Top += shift;
             this.ClientSize = new Size(this.ClientSize.Width, this.ClientSize.Height + shift);
         }
 

@@ -79,6 +79,7 @@ namespace TriggerEditor
 		private const int LOCATION_BUILDING = 116;
 		private const int LOCATION_NAMED = 115;
 		private const int LOCATION_USER_AREA = 97;
+		private const int GAME_DIALOG = 100;
 
 		private ArrayList viewList;
 		private string editorContentTaskTree;
@@ -502,6 +503,11 @@ namespace TriggerEditor
 		public unsafe void OnUserAreaNameChanged( NativeString* old_name, NativeString* new_name )
 		{
 			UpdateLocationName( LOCATION_USER_AREA, old_name, new_name );
+		}
+
+		public unsafe void OnGameDialogNameChanged( NativeString* old_name, NativeString* new_name )
+		{
+			UpdateLocationName( GAME_DIALOG, old_name, new_name );
 		}
 
 		/*	========================================================
@@ -1178,6 +1184,7 @@ namespace TriggerEditor
 			editorF.grpAllProperties.Enabled = tree_item != null;
 			if( tree_item == null )
 			{
+				editorF.lbDisabled.Visible = false;
 				editorF.edTaskName.Text = "";
 				editorF.txtComment.Text = "";
 				editorF.lstQuests.Items.Clear();

@@ -91,6 +91,7 @@ namespace TriggerEditor
 				MapEditor.Get.OnBuildingNameChanged += new NameChangedEvent( controller.OnBuildingNameChanged );
 				MapEditor.Get.OnLocationNameChanged += new NameChangedEvent( controller.OnLocationNameChanged );
 				MapEditor.Get.OnUserAreaNameChanged += new NameChangedEvent( controller.OnUserAreaNameChanged );
+				MapEditor.Get.OnGameDialogNameChanged += new NameChangedEvent( controller.OnGameDialogNameChanged );
 			}
 		}
 
