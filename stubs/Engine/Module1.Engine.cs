@@ -641,7 +641,7 @@ internal unsafe partial class Module1
 		u.common.player = fraction;
 		u.common.orient = orient;
 		u.common.isAir = type->isAir != 0;
-		u.common.level[0] = u.common.level[1] = u.common.level[2] = 1;
+		u.common.level[0] = u.common.level[1] = u.common.level[2] = -1; // -1: its own type at every difficulty (PropertiesF)
 		fho(&u.common.type, &type->Name);
 		GameUnitInfo* n = PlaceUnitCopy(doc, hex, &u);
 		DestroyUnit(&u.common);

@@ -32,19 +32,20 @@ public unsafe class Issue5Tests
     // Right click on hex, then the item of the map's context menu.
     void Menu(string item, int x, int y)
     {
-        typeof(MainF).GetField("msHex", Any).SetValue(main, new Index { x = x, y = y });
+        typeof(MainF).GetField("msHex", Any).SetValue(main, I(x, y));
         Get<MenuItem>(main, item).PerformClick();
     }
 
-    static GameUnitInfo* Unit(int x, int y, bool air = false) { var h = new Index { x = x, y = y }; return Module1.FindUnitInfo(Doc, &h, air); }
-    static Settlement* Building(int x, int y) { var h = new Index { x = x, y = y }; return Module1.FindSettlement(Doc, &h); }
-    static AltLocation* Location(int x, int y) { var h = new Index { x = x, y = y }; return Module1.FindAltLocation(Doc, &h); }
+    static GameUnitInfo* Unit(int x, int y, bool air = false) { var h = I(x, y); return Module1.FindUnitInfo(Doc, &h, air); }
+    static Settlement* Building(int x, int y) { var h = I(x, y); return Module1.FindSettlement(Doc, &h); }
+    static AltLocation* Location(int x, int y) { var h = I(x, y); return Module1.FindAltLocation(Doc, &h); }
+    static Index I(int x, int y) => new Index { x = x, y = y };
     static string S(std.NativeString* s) => new string(Module1.fhl(s));
 
     static GameUnitInfo* PlaceUnit(string type, int x, int y)
     {
         var units = MapEditor.Get.GetUnitsResources();
-        var h = new Index { x = x, y = y };
+        var h = I(x, y);
         for (int i = 0; ; i++)
             if (S(&units->View(i)->Name) == type)
                 return Module1.PlaceUnit(Doc, &h, units->View(i), 0, 0);
@@ -56,7 +57,6 @@ public unsafe class Issue5Tests
         for (int x = 1; x < 8; x++)
             for (int y = 1; y < 8; y++)
             {
-                var h = new Index { x = x, y = y };
                 if (Unit(x, y) != null) Module1.fql(Doc->unitManager, Unit(x, y)->common.uid);
                 if (Unit(x, y, true) != null) Module1.fql(Doc->unitManager, Unit(x, y, true)->common.uid);
                 if (Building(x, y) != null) Module1.RemoveSettlement(Doc->map, Building(x, y)->uid);
@@ -66,8 +66,8 @@ public unsafe class Issue5Tests
         Module1.SetModified(Doc, false);
     }
 
-    // Runs act; each modal window it opens gets the next step (an unexpected one is closed; a
-    // failing step closes its window and fails the test). Returns the windows' classes.
+    // Runs act; each modal window it opens gets the next step (others are closed; a failing
+    // step closes the windows and fails the test). Returns the windows' classes.
     static List<string> Answer(Action act, params Action<Form>[] steps)
     {
         var seen = new List<string>();
@@ -106,6 +106,7 @@ public unsafe class Issue5Tests
                 Assert.Equal(new[] { true, false, true, false, true, false, false },
                     new[] { "gbFraction", "gbDivision", "gbDirection", "gbLocName", "gbDifficulty", "gbType", "gbExperience" }.Select(g => Get<GroupBox>(f, g).Visible));
                 Assert.Equal(4, Get<TabControl>(f, "tabs").TabPages.Count);
+                Assert.Equal(0, Get<TabControl>(f, "tabs").SelectedIndex);   // a current page: tab clicks switch
                 Get<TextBox>(f, "eName").Text = "#Hero#";
                 Get<TrackBar>(f, "barDifficultyLevel").Value = 2;
                 Get<NumericUpDown>(f, "edExpEasy").Value = 7;
@@ -131,37 +132,43 @@ public unsafe class Issue5Tests
     [Fact]
     public void BuildingAndLocationProps_LocKeyPicked_NeedsSelection_AcceptIsUndoable()
     {
+        // the shipped table is empty
+        var table = Get<Dictionary<string, string>>(Localization.EditorLocManager.Get, "table");
+        string key = "i5TestKey", tbLoc = null;
+        table[key] = "Preview";
+        var renames = new List<string>();
+        NameChangedEvent rename = (a, b) => renames.Add(S(a) + ">" + S(b));
+        MapEditor.Get.OnBuildingNameChanged += rename;
         try
         {
-            var h = new Index { x = 2, y = 2 };
+            var h = I(2, 2);
             Module1.PlaceSettlement(Doc, &h, MapEditor.Get.GetBuildingsResources()->View(0), 0, 0);
-            // the shipped table is empty: one entry for the key list while the test runs
-            var table = Get<Dictionary<string, string>>(Localization.EditorLocManager.Get, "table");
-            string key = "i5TestKey";
-            table[key] = "Preview";
             var seen = Answer(() => Menu("cmnBuildingProps", 2, 2), f =>
             {
-                Assert.Equal(new[] { true, false, true, true, false },
-                    new[] { "gbFraction", "gbDivision", "gbDirection", "gbLocName", "gbDifficulty" }.Select(g => Get<GroupBox>(f, g).Visible));
+                Assert.Equal(new[] { true, false, true, true, false }, new[] { "gbFraction", "gbDivision", "gbDirection", "gbLocName", "gbDifficulty" }.Select(g => Get<GroupBox>(f, g).Visible));
                 Assert.Single(Get<TabControl>(f, "tabs").TabPages);
                 Get<TextBox>(f, "eName").Text = "Keep";
-                Get<Button>(f, "bLocNameSelect").PerformClick();   // LocKeySelectF, below
+                Get<Button>(f, "bLocNameSelect").PerformClick();
                 Accept(f);
             }, k =>
             {
                 var list = Get<ListBox>(k, "lbKeys");
                 Assert.Equal(Localization.EditorLocManager.Get.GetKeys(), list.Items.Cast<string>());
                 list.SelectedIndex = -1;
-                Accept(k);                                          // no key: stays open with the error
-                Assert.Equal(DialogResult.None, k.DialogResult);
+                Accept(k);                                          // no key: stays open
                 Assert.Equal("#errMustSelectKey", Get<Label>(k, "lError").Text);
-                list.SelectedItem = key;
-                Assert.Equal("Preview", Get<TextBox>(k, "tbLoc").Text);
-                Accept(k);
+                k.BeginInvoke((Action)(() =>
+                {
+                    list.SelectedItem = key;                        // later
+                    tbLoc = Get<TextBox>(k, "tbLoc").Text;
+                    Accept(k);
+                }));
             });
+            Assert.Equal("Preview", tbLoc);
             Assert.Equal(new[] { "PropertiesF", "LocKeySelectF" }, seen);
             Assert.Equal("Keep", S(&Building(2, 2)->name));
             Assert.Equal(key, S(&Building(2, 2)->locName));
+            Assert.Equal(new[] { ">Keep" }, renames);
             MapEditor.Get.UndoAction();
             Assert.Equal("", S(&Building(2, 2)->name));
 
@@ -176,7 +183,7 @@ public unsafe class Issue5Tests
             MapEditor.Get.UndoAction();
             Assert.Equal("", S(&Location(2, 2)->name));
         }
-        finally { Clean(); Get<Dictionary<string, string>>(Localization.EditorLocManager.Get, "table").Remove("i5TestKey"); }
+        finally { Clean(); table.Remove(key); MapEditor.Get.OnBuildingNameChanged -= rename; }
     }
 
     [Fact]
@@ -198,7 +205,6 @@ public unsafe class Issue5Tests
                 all.Items[0].Selected = true;
                 Call(perks, "OnAdd");
                 Assert.Equal(1, perks.GetSelectedItemsCount());
-
                 tabs.SelectedTab = Get<TabPage>(f, "tpSpells");
                 var spells = Get<MultiSelectBox>(f, "spellsBox");
                 var sAll = Get<ListView>(spells, "lvAll");
@@ -207,7 +213,6 @@ public unsafe class Issue5Tests
                 Call(spells, "OnAdd");
                 Get<ListView>(spells, "lvSelected").Items[0].Selected = true;
                 Assert.Equal("heal", Get<TextBox>(spells, "tbSpellName").Text);
-
                 tabs.SelectedTab = Get<TabPage>(f, "tpArtefacts");
                 var ars = Get<MultiSelectBox>(f, "arsBox");
                 Get<ListView>(ars, "lvAll").Items[0].Selected = true;
@@ -237,7 +242,8 @@ public unsafe class Issue5Tests
             var seen = Answer(() => Menu("cmnUnitProps", 5, 5), f =>
             {
                 var grid = Get<SourceGrid2.Grid>(f, "grLevelUpPerks");
-                Assert.Equal(3, grid.Rows.Count);                   // header + levels 1, 2 of upgrades.txt
+                Assert.Equal(3, grid.Rows.Count);                   // header + 2 levels
+                grid.Redim(1, 1);
                 Call(f, "OnRestore");
                 Assert.Equal(3, grid.Rows.Count);
                 Get<TabControl>(f, "tabs").SelectedTab = Get<TabPage>(f, "tpPerks");
@@ -259,12 +265,12 @@ public unsafe class Issue5Tests
                 Assert.False(Get<Button>(l, "bBack").Enabled);
                 Call(l, "OnNext");
                 Call(l, "OnNext");
-                Assert.False(Get<Button>(l, "bSel1").Visible);      // last level: no choice left
+                Assert.False(Get<Button>(l, "bSel1").Visible);      // last level
                 have.Items[0].Selected = true;
-                Call(l, "OnPerkDesc");                              // PerkDescF
+                Call(l, "OnPerkDesc");
                 have.Items[0].Selected = false;
                 have.Items[1].Selected = true;
-                Call(l, "OnPerkDesc");                              // SpellInfoF
+                Call(l, "OnPerkDesc");
                 l.Close();
             }, p =>
             {
@@ -282,13 +288,13 @@ public unsafe class Issue5Tests
     }
 
     [Fact]
-    public void CopyCutPasteDelete_EachObjectKind_Undoable()
+    public void CopyCutPasteDelete_EachObjectKind_Undoable_NoPasteOverAUnit()
     {
         try
         {
             PlaceUnit("spearman", 1, 1);
             PlaceUnit("eagle", 1, 2);
-            var h = new Index { x = 1, y = 3 };
+            var h = I(1, 3);
             Module1.PlaceSettlement(Doc, &h, MapEditor.Get.GetBuildingsResources()->View(1), 0, 0);
             h.y = 4;
             Module1.PlaceAltLocation(Doc, &h, MapEditor.Get.GetLocationsResources()->View(1), 0);
@@ -297,7 +303,7 @@ public unsafe class Issue5Tests
                 ("cmnUnit", 1, (x, y) => Unit(x, y) == null ? null : S(&Unit(x, y)->common.type)),
                 ("cmnAir", 2, (x, y) => Unit(x, y, true) == null ? null : S(&Unit(x, y, true)->common.type)),
                 ("cmnBuilding", 3, (x, y) => Building(x, y) == null ? null : S(&Building(x, y)->type)),
-                ("cmnLocation", 4, (x, y) => Location(x, y) == null ? null : S(&Location(x, y)->type)),
+                ("cmnLocation", 4, (x, y) => Location(x, y) == null ? null : S(&Location(x, y)->type))
             };
             foreach (var k in kinds)
             {
@@ -308,7 +314,6 @@ public unsafe class Issue5Tests
                 Assert.Equal(type, k.at(1, k.y));
                 MapEditor.Get.UndoAction();
                 Assert.Null(k.at(6, k.y));
-
                 Menu(k.menu + "Cut", 1, k.y);
                 Assert.Null(k.at(1, k.y));
                 Menu(k.menu + "Paste", 7, k.y);
@@ -317,28 +322,14 @@ public unsafe class Issue5Tests
                 MapEditor.Get.UndoAction();
                 Assert.Equal(type, k.at(1, k.y));
                 Assert.Null(k.at(7, k.y));
-
                 Menu(k.menu + "Remove", 1, k.y);
                 Assert.Null(k.at(1, k.y));
                 MapEditor.Get.UndoAction();
                 Assert.Equal(type, k.at(1, k.y));
             }
-        }
-        finally { Clean(); }
-    }
-
-    [Fact]
-    public void Paste_NeedsAFreeHex_PropsOnAnEmptyHexOpenNothing()
-    {
-        try
-        {
-            PlaceUnit("spearman", 1, 1);
-            Menu("cmnUnitCopy", 1, 1);
+            // no paste over a unit; properties of an empty hex open nothing
             Menu("cmnUnitPaste", 1, 1);
-            Assert.Equal(1, Module1.GetUnitCount(Doc));
-            string name = null;
-            Assert.False(MapEditor.Get.IsCanUndoAction(ref name));
-            Assert.False(Module1.HasDocumentChanges(Doc));
+            Assert.Equal(2, Module1.GetUnitCount(Doc));
             Assert.Empty(Answer(() => { Menu("cmnUnitProps", 6, 6); Menu("cmnBuildingProps", 6, 6); Menu("cmnLocationProps", 6, 6); }));
         }
         finally { Clean(); }

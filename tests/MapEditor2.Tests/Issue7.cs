@@ -135,7 +135,7 @@ public unsafe class Issue7Tests
     static void AddFraction(Form f, string template)
     {
         var cb = Get<ComboBox>(f, "cbTemplate");
-        cb.SelectedIndex = cb.Items.IndexOf(template);
+        cb.SelectedIndex = cb.Items.Cast<string>().ToList().FindIndex(t => string.Equals(t.Replace(' ', '_'), template, StringComparison.OrdinalIgnoreCase)); // name or its text
         Get<Button>(f, "bAdd").PerformClick();
     }
 

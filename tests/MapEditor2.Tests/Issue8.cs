@@ -278,7 +278,7 @@ public unsafe class Issue8Tests
     }
 
     [Fact]
-    public void RenamingBuildingLocationOrUserAreaOnTheMap_RenamesTriggerReferences()
+    public void RenamingBuildingLocationUserAreaOrGameDialog_RenamesTriggerReferences()
     {
         var f = Open();
         var group = NewTask(f);
@@ -305,6 +305,12 @@ public unsafe class Issue8Tests
             p->value.type = ParameterType.Location;
             MapEditor.Get.DoLocationNameChanged(from, to);
             Assert.Equal("Keep8", S(&p->value.strValue));
+
+            // the dialog editor's rename reaches a dialog name value, not a location quest mark
+            p->value.type = ParameterType.DialogName;
+            MapEditor.Get.DoGameDialogNameChanged(to, from);
+            Assert.Equal("Fort8", S(&p->value.strValue));
+            Assert.Equal("Keep8", S(task->QuestmarkLoc(0)));
         }
         finally
         {

@@ -86,7 +86,7 @@ namespace MapEditor2
             // bAccept
             // 
             this.bAccept.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
-            this.bAccept.DialogResult = System.Windows.Forms.DialogResult.OK;
+            this.bAccept.DialogResult = System.Windows.Forms.DialogResult.None;    // OnAccept sets it: on Mono a button's OK closes even when reset
             this.bAccept.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
             this.bAccept.Location = new System.Drawing.Point(600, 10);
             this.bAccept.Name = "bAccept";
