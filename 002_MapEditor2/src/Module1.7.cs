@@ -274,6 +274,17 @@ internal partial class Module1
 
 	internal static unsafe void StringVector_push(std.CommandBase* v, std.NativeString* s) { StringVector_push_back(v, s); }
 
+	/// <summary>vector&lt;string&gt;::push_back of a copy of a managed string.</summary>
+	internal static unsafe void StringVector_push(std.CommandBase* v, string text)
+	{
+		std.NativeString* s = (std.NativeString*)@new(28u);
+		fhm(s);
+		AssignString(s, text);
+		StringVector_push(v, s);
+		fhk(s);
+		delete(s);
+	}
+
 	/// <summary>vector&lt;string&gt;::erase of the string at index.</summary>
 	internal static unsafe void StringVector_erase(std.CommandBase* v, int index)
 	{

@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using MapEditor2;
 using Xunit;
+using static TestUi;
 
 // Starts the editor once, as Program.Main does (Init, the main window shown), in the folder holding DataTools/.
 public sealed class EditorFixture : IDisposable
@@ -96,40 +97,12 @@ public unsafe class EditorTests
             Assert.True(Module1.HasDocumentChanges(doc));
             // Yes, then the save dialog cancelled: the close is cancelled too
             Assert.Equal(2, Answer(() => Assert.Equal((int)DialogResult.Cancel, MapEditor.Get.CheckSave()), Press("Yes"), d => d.Close()).Count);
-            Assert.Equal(2, Answer(() => Assert.Equal((int)DialogResult.Yes, MapEditor.Get.CheckSave()), Press("Yes"), d =>
-            {
-                d.Controls.OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = file;
-                d.BeginInvoke((Action)(() => ((Button)d.AcceptButton).PerformClick()));   // later: a window it opens needs the timer
-            }).Count);
+            Assert.Equal(2, Answer(() => Assert.Equal((int)DialogResult.Yes, MapEditor.Get.CheckSave()), Press("Yes"), Pick(file)).Count);
             Assert.False(Module1.HasDocumentChanges(doc));
             Assert.True(File.Exists(file));
         }
         finally { Module1.SetModified(doc, false); File.Delete(file); }
     }
 
-    static Action<Form> Press(string text) => d => d.Controls.OfType<Button>().First(b => b.Text.Contains(text)).PerformClick();
-
     static int Leaves(TreeNode n) => n.Nodes.Count == 0 ? 1 : n.Nodes.Cast<TreeNode>().Sum(Leaves);
-
-    static T Find<T>(Control c) where T : Control =>
-        c.Controls.OfType<T>().FirstOrDefault() ?? c.Controls.Cast<Control>().Select(Find<T>).FirstOrDefault(x => x != null);
-
-    // Runs act; each modal window it opens gets the next step (an unexpected one is closed). Returns their titles.
-    static System.Collections.Generic.List<string> Answer(Action act, params Action<Form>[] steps)
-    {
-        var seen = new System.Collections.Generic.List<string>();
-        Form last = null;
-        var t = new Timer { Interval = 50 };
-        t.Tick += (s, e) =>
-        {
-            var d = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && f.Visible);
-            if (d == null || d == last) return;
-            last = d;
-            seen.Add(d.Text);
-            if (seen.Count <= steps.Length) steps[seen.Count - 1](d); else d.Close();
-        };
-        t.Start();
-        try { act(); } finally { t.Dispose(); }
-        return seen;
-    }
 }

@@ -24,8 +24,21 @@ public unsafe class Issue10Tests
         c.Controls.OfType<T>().FirstOrDefault() ?? c.Controls.Cast<Control>().Select(Find<T>).FirstOrDefault(x => x != null);
     static Control ByText(Control c, string text) =>
         c.Controls.Cast<Control>().FirstOrDefault(x => x.Text == text) ?? c.Controls.Cast<Control>().Select(x => ByText(x, text)).FirstOrDefault(x => x != null);
-    static List<string> Answer(Action act, params Action<Form>[] steps) =>
-        (List<string>)typeof(EditorTests).GetMethod("Answer", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { act, steps });
+    // TestUi.Answer, and a window left on top for 5 s (a step that never came) is closed so the test fails, not hangs
+    static List<string> Answer(Action act, params Action<Form>[] steps)
+    {
+        Form top = null; int same = 0;
+        var guard = new Timer { Interval = 1000 };
+        guard.Tick += (s, e) =>
+        {
+            var d = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && f.Visible);
+            if (d == null || d != top) { top = d; same = 0; }
+            else if (++same == 5) d.Close();
+        };
+        guard.Start();
+        try { return TestUi.Answer(act, steps); }
+        finally { guard.Dispose(); }
+    }
     // clicks the accept button once the step has returned (a window it opens needs the timer)
     static void Accept(Form d) => d.BeginInvoke((Action)(() => ((Button)d.AcceptButton).PerformClick()));
     static void Size(Form d, int w, int h)
@@ -83,16 +96,16 @@ public unsafe class Issue10Tests
         KeepMap(() =>
         {
             MapEditor.Get.OnNewMap += count;
-            string log = null;
+            TextBox log = null;
             try
             {
                 Assert.Equal(1, TerrainKinds());
                 var seen = Answer(Menu(main, "mnFileGenerate").PerformClick,
-                    d => { Find<NumericUpDown>(d).Value = 7; Accept(d); },
+                    d => { log = Find<TextBox>(d); Find<NumericUpDown>(d).Value = 7; Accept(d); },
                     d => Size(d, 16, 12),
-                    d => { log = Find<TextBox>(d).Text; d.Close(); });
+                    d => d.Close());
                 Assert.Equal(3, seen.Count);
-                Assert.Contains("seed 7", log);
+                Assert.Contains("seed 7", log.Text);
                 Assert.Equal(1, newMaps);
                 Assert.Equal((16u, 12u), (doc->MapInfo.FieldWidth, doc->MapInfo.FieldHeight));
                 Assert.True(TerrainKinds() > 1);

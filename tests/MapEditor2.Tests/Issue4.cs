@@ -4,37 +4,31 @@ using System.Reflection;
 using System.Windows.Forms;
 using MapEditor2;
 using Xunit;
+using static TestUi;
 
 // Issue 4: map editing with the palette and the mouse, undo/redo, view and difficulty.
 [Collection("Editor")]
 public unsafe class Issue4Tests : IDisposable
 {
-    const BindingFlags Any = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
     readonly MainF main;
     readonly PaletteF pal;
     readonly MapDocument* doc = Module1.GameDocData();
     readonly int maxUndo = MapEditor.Get.GetMaxUndoCount();
     public Issue4Tests(EditorFixture f) { main = f.Main; pal = main.OwnedForms.OfType<PaletteF>().Single(); }
 
-    static T F<T>(object o, string name) => (T)o.GetType().GetField(name, Any).GetValue(o);
     static object Call(object o, string name, params object[] a) =>
         o.GetType().GetMethods(Any).First(m => m.Name == name && m.GetParameters().Length == a.Length).Invoke(o, a);
-    static void Press(ToolBar tb, ToolBarButton b) =>
-        typeof(ToolBar).GetMethod("OnButtonClick", Any).Invoke(tb, new object[] { new ToolBarButtonClickEventArgs(b) });
-    void Tool(string bar, int i) { var tb = F<ToolBar>(pal, bar); Press(tb, tb.Buttons[i]); }
-    void Tab(int i) { F<TabControl>(pal, "pTabs").SelectedIndex = i; Application.DoEvents(); }
-    MenuItem M(string n) => F<MenuItem>(main, n);
-    ToolBarButton B(string n) => F<ToolBarButton>(main, n);
-    void Bar(string n) => Press(F<ToolBar>(main, "tbMain"), B(n));
-    string Text(string n) => (string)main.GetType().GetField(n, Any).FieldType.GetProperty("Text").GetValue(F<object>(main, n));
+    void Tool(string bar, int i) { var tb = Get<ToolBar>(pal, bar); Press(tb, tb.Buttons[i]); }
+    void Tab(int i) { Get<TabControl>(pal, "pTabs").SelectedIndex = i; Application.DoEvents(); }
+    MenuItem M(string n) => Get<MenuItem>(main, n);
+    ToolBarButton B(string n) => Get<ToolBarButton>(main, n);
+    void Bar(string n) => Press(Get<ToolBar>(main, "tbMain"), B(n));
+    string Text(string n) => (string)main.GetType().GetField(n, Any).FieldType.GetProperty("Text").GetValue(Get<object>(main, n));
     void Undo() => M("mnUndo").PerformClick();
     void Redo() => M("mnRedo").PerformClick();
 
     // the modal-window answering of EditorTests (each window gets the next step)
-    static int Answer(Action act, params Action<Form>[] steps) =>
-        ((System.Collections.IList)typeof(EditorTests).GetMethod("Answer", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { act, steps })).Count;
-
-    static Base.Index H(int x, int y) { Base.Index h; h.x = x; h.y = y; return h; }
+    static int Answer(Action act, params Action<Form>[] steps) => TestUi.Answer(act, steps).Count;
 
     // the map control gets a mouse event in the middle of the hex
     static void Mouse(string ev, int x, int y)
@@ -42,8 +36,7 @@ public unsafe class Issue4Tests : IDisposable
         Base.Index h = H(x, y), p;
         MapView.Get.HexToPixel(&h, &p);
         var s = MapEditor.Get.CurrentScaleInfo;
-        typeof(Control).GetMethod("On" + ev, Any).Invoke(MapView.Get.GetDrawControl(),
-            new object[] { new MouseEventArgs(MouseButtons.Left, 1, p.x + s.hexSize.Width / 2, p.y + s.hexSize.Height / 2, 0) });
+        Raise(MapView.Get.GetDrawControl(), "On" + ev, new MouseEventArgs(MouseButtons.Left, 1, p.x + s.hexSize.Width / 2, p.y + s.hexSize.Height / 2, 0));
     }
     static void ClickHex(int x, int y) => Drag(x, y);
     // left button down on the first hex, moved over the next ones, up on the last
@@ -124,7 +117,7 @@ public unsafe class Issue4Tests : IDisposable
         // river: a drag joins neighbouring hexes; impassable marks the hex; the erase picture unlinks
         var a = H(20, 20); var b = H(21, 20); var c = H(22, 20);
         Tool("tbExtra", 0);
-        Assert.False(F<ToolBar>(pal, "tbBrush").Enabled);
+        Assert.False(Get<ToolBar>(pal, "tbBrush").Enabled);
         Drag(20, 20, 21, 20, 22, 20);
         Assert.True(Module1.HasRiver(doc, &a, &b) && Module1.HasRiver(doc, &b, &c));
         Tool("tbExtra", 2);
@@ -175,7 +168,7 @@ public unsafe class Issue4Tests : IDisposable
         Assert.Equal(4, u->common.orient);
         Assert.Equal(MapEditor.Get.GetUnitInfo(u), Text("lbInfoLand"));
         Assert.Equal("1 / 100", Text("sbpUnitCount"));
-        Assert.False(F<Label>(main, "lbTooManyUnits").Visible);
+        Assert.False(Get<Label>(main, "lbTooManyUnits").Visible);
         Tab(4);
         Tool("tbBirds", 0);
         ClickHex(8, 8);                                // air and ground share the hex
@@ -202,9 +195,9 @@ public unsafe class Issue4Tests : IDisposable
             Tool("tbDeploy", 0);
             ClickHex(12, 12);                          // neutral has no deploy zone
             Assert.False(Module1.IsHexDeployed(doc, &hex, Module1.GetScenarioEntry(doc, 1)));
-            var units = F<ToolBar>(pal, "tbUnits").Buttons;
+            var units = Get<ToolBar>(pal, "tbUnits").Buttons;
             int all = units.Count;
-            F<ComboBox>(pal, "cbFraction").SelectedIndex = 1;
+            Get<ComboBox>(pal, "cbFraction").SelectedIndex = 1;
             int f = MapEditor.Get.CurrentFraction;
             Assert.NotEqual(0, f);
             Assert.Equal(all - 1, units.Count);   // the kingdom's knight is not offered
@@ -215,7 +208,7 @@ public unsafe class Issue4Tests : IDisposable
             Assert.False(Module1.IsHexDeployed(doc, &hex, f));
 
             // the tree's catapult (after the knight) is the button the filtered list shows
-            var tree = F<TreeView>(main, "tvResources");
+            var tree = Get<TreeView>(main, "tvResources");
             TreeNode node = tree.Nodes[4];
             while (node.Nodes.Count > 0) node = node.Nodes.Cast<TreeNode>().FirstOrDefault(n => n.Text.Contains("catapult")) ?? node.Nodes[0];
             Call(main, "tvResources_AfterSelect", tree, new TreeViewEventArgs(node, TreeViewAction.ByMouse));
@@ -227,7 +220,7 @@ public unsafe class Issue4Tests : IDisposable
         }
         finally
         {
-            F<ComboBox>(pal, "cbFraction").SelectedIndex = 0;
+            Get<ComboBox>(pal, "cbFraction").SelectedIndex = 0;
             Module1.RemoveFraction(scen, Module1.GetFractionCount(doc) - 1);
             pal.UpdateFractionList();
         }
@@ -248,7 +241,7 @@ public unsafe class Issue4Tests : IDisposable
             ((Button)d.AcceptButton).PerformClick();
         }));
         Assert.Equal(n + 1, Module1.GetUserAreaCount(doc));
-        var list = F<ListBox>(pal, "lbUAs");
+        var list = Get<ListBox>(pal, "lbUAs");
         Assert.False(Module1.IsHexInArea(doc, &h));    // the outline was cleared
         list.SelectedIndex = list.Items.IndexOf("north");
         Call(pal, "OnUAEdit", null, EventArgs.Empty);  // the area's hexes back in the outline
@@ -335,12 +328,12 @@ public unsafe class Issue4Tests : IDisposable
     [Fact]
     public void ResourceTree_SelectsPaletteToolAndLayer_MouseShowsHexInfo()
     {
-        var tree = F<TreeView>(main, "tvResources");
+        var tree = Get<TreeView>(main, "tvResources");
         TreeNode leaf = tree.Nodes[2];                 // buildings
         while (leaf.Nodes.Count > 0) leaf = leaf.Nodes[leaf.Nodes.Count - 1];
         Call(main, "tvResources_AfterSelect", tree, new TreeViewEventArgs(leaf, TreeViewAction.ByMouse));
-        Assert.Equal(1, F<TabControl>(pal, "pTabs").SelectedIndex);
-        var bar = F<ToolBar>(pal, "tbBuildings");
+        Assert.Equal(1, Get<TabControl>(pal, "pTabs").SelectedIndex);
+        var bar = Get<ToolBar>(pal, "tbBuildings");
         Assert.Equal(bar.Buttons.Count, MapEditor.Get.GetToolItem((int)t_tool.BUILDINGS));
         Assert.True(bar.Buttons[bar.Buttons.Count - 1].Pushed);
 

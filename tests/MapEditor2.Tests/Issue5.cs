@@ -7,6 +7,7 @@ using Base;
 using Logic.Extention;
 using MapEditor2;
 using Xunit;
+using static TestUi;
 
 // Issue 5: map objects' properties dialogs and copy/cut/paste/delete from the map's context menu.
 [Collection("Editor")]
@@ -15,7 +16,6 @@ public unsafe class Issue5Tests
     readonly MainF main;
     public Issue5Tests(EditorFixture f) => main = f.Main;
 
-    const BindingFlags Any = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance;
     static T Get<T>(object o, string field)
     {
         for (var t = o.GetType(); ; t = t.BaseType)
@@ -27,29 +27,16 @@ public unsafe class Issue5Tests
             if (t.GetMethod(method, Any) != null) { t.GetMethod(method, Any).Invoke(o, new object[] { null, e ?? EventArgs.Empty }); return; }
     }
 
-    static MapDocument* Doc => Module1.GameDocData();
-
     // Right click on hex, then the item of the map's context menu.
     void Menu(string item, int x, int y)
     {
-        typeof(MainF).GetField("msHex", Any).SetValue(main, I(x, y));
+        typeof(MainF).GetField("msHex", Any).SetValue(main, H(x, y));
         Get<MenuItem>(main, item).PerformClick();
     }
 
-    static GameUnitInfo* Unit(int x, int y, bool air = false) { var h = I(x, y); return Module1.FindUnitInfo(Doc, &h, air); }
-    static Settlement* Building(int x, int y) { var h = I(x, y); return Module1.FindSettlement(Doc, &h); }
-    static AltLocation* Location(int x, int y) { var h = I(x, y); return Module1.FindAltLocation(Doc, &h); }
-    static Index I(int x, int y) => new Index { x = x, y = y };
-    static string S(std.NativeString* s) => new string(Module1.fhl(s));
-
-    static GameUnitInfo* PlaceUnit(string type, int x, int y)
-    {
-        var units = MapEditor.Get.GetUnitsResources();
-        var h = I(x, y);
-        for (int i = 0; ; i++)
-            if (S(&units->View(i)->Name) == type)
-                return Module1.PlaceUnit(Doc, &h, units->View(i), 0, 0);
-    }
+    static GameUnitInfo* Unit(int x, int y, bool air = false) { var h = H(x, y); return Module1.FindUnitInfo(Doc, &h, air); }
+    static Settlement* Building(int x, int y) { var h = H(x, y); return Module1.FindSettlement(Doc, &h); }
+    static AltLocation* Location(int x, int y) { var h = H(x, y); return Module1.FindAltLocation(Doc, &h); }
 
     // Puts the map back as the test found it: objects off, no undo history, not modified.
     static void Clean()
@@ -68,31 +55,7 @@ public unsafe class Issue5Tests
 
     // Runs act; each modal window it opens gets the next step (others are closed; a failing
     // step closes the windows and fails the test). Returns the windows' classes.
-    static List<string> Answer(Action act, params Action<Form>[] steps)
-    {
-        var seen = new List<string>();
-        var done = new HashSet<Form>();
-        Exception failed = null;
-        var t = new Timer { Interval = 50 };
-        t.Tick += (s, e) =>
-        {
-            var d = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && f.Visible);
-            if (d == null || !done.Add(d)) return;
-            seen.Add(d.GetType().Name);
-            var step = seen.Count <= steps.Length && failed == null ? steps[seen.Count - 1] : (f => f.Close());
-            d.BeginInvoke((Action)(() =>
-            {
-                try { step(d); }
-                catch (Exception x) { failed = failed ?? x; foreach (var f in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList()) f.Close(); }
-            }));
-        };
-        t.Start();
-        try { act(); } finally { t.Dispose(); }
-        if (failed != null) throw new Exception("in a window", failed);
-        return seen;
-    }
-
-    static void Accept(Form f) => ((Button)f.AcceptButton).PerformClick();
+    static List<string> Answer(Action act, params Action<Form>[] steps) => AnswerPosted(act, true, OnError.Fail, steps);
 
     [Fact]
     public void UnitProps_ShowsMapUnitGroups_StripsHash_AcceptIsUndoable_CancelKeepsUnit()
@@ -141,7 +104,7 @@ public unsafe class Issue5Tests
         MapEditor.Get.OnBuildingNameChanged += rename;
         try
         {
-            var h = I(2, 2);
+            var h = H(2, 2);
             Module1.PlaceSettlement(Doc, &h, MapEditor.Get.GetBuildingsResources()->View(0), 0, 0);
             var seen = Answer(() => Menu("cmnBuildingProps", 2, 2), f =>
             {
@@ -294,7 +257,7 @@ public unsafe class Issue5Tests
         {
             PlaceUnit("spearman", 1, 1);
             PlaceUnit("eagle", 1, 2);
-            var h = I(1, 3);
+            var h = H(1, 3);
             Module1.PlaceSettlement(Doc, &h, MapEditor.Get.GetBuildingsResources()->View(1), 0, 0);
             h.y = 4;
             Module1.PlaceAltLocation(Doc, &h, MapEditor.Get.GetLocationsResources()->View(1), 0);

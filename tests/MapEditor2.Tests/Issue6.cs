@@ -5,12 +5,12 @@ using System.Reflection;
 using System.Windows.Forms;
 using MapEditor2;
 using Xunit;
+using static TestUi;
 
 // Issue 6: Save, Save As, Open, Reopen, recent files, the ask-to-save question, LocsReplaceF.
 [Collection("Editor")]
 public unsafe class Issue6Tests : IDisposable
 {
-    const BindingFlags Any = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
     readonly MainF main;
     readonly MapDocument* doc = Module1.GameDocData();
     readonly MapInfo* start;
@@ -37,23 +37,11 @@ public unsafe class Issue6Tests : IDisposable
     void Click(string item) => F<MenuItem>(item).PerformClick();
     string File6(string name) => Path.Combine(dir, name);
 
-    static System.Collections.Generic.List<string> Answer(Action act, params Action<Form>[] steps) =>
-        (System.Collections.Generic.List<string>)typeof(EditorTests).GetMethod("Answer", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { act, steps });
-    static Action<Form> Press(string text) => d => d.Controls.OfType<Button>().First(b => b.Text.Contains(text)).PerformClick();
-    // types the path into the file dialog; accepted later, so a window it opens gets the next step
-    static Action<Form> Pick(string path) => d =>
-    {
-        d.Controls.OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
-        d.BeginInvoke((Action)(() => ((Button)d.AcceptButton).PerformClick()));
-    };
-
-    static Base.Index H(int x, int y) { Base.Index h; h.x = x; h.y = y; return h; }
-    static string Str(std.NativeString* s) => new string(Module1.fhl(s));
     static DocResource* Res(void* collection, string name)
     {
         var c = (DocResourceCollection*)collection;
         for (int i = 0; i < c->Count; i++)
-            if (Str(&c->At(i)->Name) == name) return c->At(i);
+            if (S(&c->At(i)->Name) == name) return c->At(i);
         throw new ArgumentException(name);
     }
     static string Engine()
@@ -62,9 +50,9 @@ public unsafe class Issue6Tests : IDisposable
         Module1.WriteEngineData(Module1.GameDocData(), w);
         return w.ToString();
     }
-    string Building(int x, int y) { var h = H(x, y); var b = Module1.FindSettlement(doc, &h); return b == null ? null : Str(&b->type); }
-    string Location(int x, int y) { var h = H(x, y); var l = Module1.FindAltLocation(doc, &h); return l == null ? null : Str(&l->type); }
-    static string Unit(int x, int y, bool air) { var h = H(x, y); var u = MapEditor.Get.GetMapUnit(&h, air); return u == null ? null : Str(&u->unitData.common.type); }
+    string Building(int x, int y) { var h = H(x, y); var b = Module1.FindSettlement(doc, &h); return b == null ? null : S(&b->type); }
+    string Location(int x, int y) { var h = H(x, y); var l = Module1.FindAltLocation(doc, &h); return l == null ? null : S(&l->type); }
+    static string Unit(int x, int y, bool air) { var h = H(x, y); var u = MapEditor.Get.GetMapUnit(&h, air); return u == null ? null : S(&u->unitData.common.type); }
     static string Triggers(TriggerSystem.EditorTriggerSystem* t) => Module1.EditorTriggerSystem_toText(t);
     static string Dialogs(GameDialogs.DialogsList* d) => Module1.DialogsList_toText(d);
 
@@ -117,7 +105,7 @@ public unsafe class Issue6Tests : IDisposable
             Assert.Single(Answer(() => Click("mnFileSaveAs"), Pick(file)));
             Assert.False(Module1.HasDocumentChanges(doc));
             Assert.Equal(1, saved);
-            Assert.Equal(file, Str(&doc->name));
+            Assert.Equal(file, S(&doc->name));
             Assert.EndsWith(" - " + file, main.Text);
             Assert.Equal(file, (*MapEditor.Get.AppMRUList)[0]);
             var x = new System.Xml.XmlDocument();
@@ -139,7 +127,7 @@ public unsafe class Issue6Tests : IDisposable
 
             // an unnamed map's Save As starts in the maps folder (when missing: the working folder)
             MapEditor.Get.NewMap(start);
-            string maps = Path.GetFullPath(Str((std.NativeString*)((byte*)Module1.dzv() + 56)));
+            string maps = Path.GetFullPath(S((std.NativeString*)((byte*)Module1.dzv() + 56)));
             string bare = Path.Combine(Directory.Exists(maps) ? maps : Directory.GetCurrentDirectory(), Path.GetFileName(dir) + ".xml");
             var mwf = typeof(Form).Assembly.GetType("System.Windows.Forms.MWFConfig");   // Mono's dialogs start in the last folder
             mwf?.GetMethod("SetValue", new[] { typeof(string), typeof(string), typeof(object) }).Invoke(null, new object[] { "FileDialog", "LastFolder", dir + "-gone" });
@@ -168,14 +156,14 @@ public unsafe class Issue6Tests : IDisposable
         Assert.Equal(("castle", "shrine", "swordsman", "eagle"), (Building(6, 6), Location(8, 6), Unit(10, 8, false), Unit(12, 8, true)));
         var a = H(3, 4);
         Assert.Equal("#reswater", MapView.HexTerrainName(&a));
-        Assert.Equal("map six", Str(&doc->MapInfo.description));
-        Assert.Equal("area6", Str(Module1.GetUserAreaName(Module1.GetUserArea(doc, 0))));
+        Assert.Equal("map six", S(&doc->MapInfo.description));
+        Assert.Equal("area6", S(Module1.GetUserAreaName(Module1.GetUserArea(doc, 0))));
         Assert.NotSame(top, F<TreeView>("tvResources").Nodes[0]);
         Assert.Equal(8, F<TreeView>("tvResources").Nodes.Count);
         Assert.Contains("group6", Triggers(MapEditor.Get.TriggerEditorSys.Triggers));
         Assert.Contains("dialog6", Dialogs(MapEditor.Get.DialogEditorSys.Dialogs));
         Assert.False(Module1.HasDocumentChanges(doc));
-        Assert.Equal(file, Str(&doc->name));
+        Assert.Equal(file, S(&doc->name));
         Assert.Equal(file, (*MapEditor.Get.AppMRUList)[0]);
     }
 
@@ -201,13 +189,13 @@ public unsafe class Issue6Tests : IDisposable
         Assert.Equal(new[] { a, b }, items.Take(2));
         Assert.Single(items, a);
         Assert.Empty(Answer(F<MenuItem>("mnMRUList").MenuItems[1].PerformClick));
-        Assert.Equal(b, Str(&doc->name));
+        Assert.Equal(b, S(&doc->name));
         Assert.Equal(new[] { b, a }, new[] { (*MapEditor.Get.AppMRUList)[0], (*MapEditor.Get.AppMRUList)[1] });
 
         // the toolbar's Open Recent opens the newest
         Module1.SetString(&doc->name, a);
-        typeof(ToolBar).GetMethod("OnButtonClick", Any).Invoke(F<ToolBar>("tbMain"), new object[] { new ToolBarButtonClickEventArgs(F<ToolBarButton>("tbOpenRecent")) });
-        Assert.Equal(b, Str(&doc->name));
+        Press(F<ToolBar>("tbMain"), F<ToolBarButton>("tbOpenRecent"));
+        Assert.Equal(b, S(&doc->name));
     }
 
     [Fact]
@@ -225,7 +213,7 @@ public unsafe class Issue6Tests : IDisposable
         foreach (string bad in new[] { text, other })
             Assert.Equal(3, Answer(() => Click("mnFileOpen"), Press("No"), Pick(bad), Press("OK")).Count);
         Assert.Equal(engine, Engine());
-        Assert.Equal(file, Str(&doc->name));
+        Assert.Equal(file, S(&doc->name));
         Assert.True(Module1.HasDocumentChanges(doc));
         Assert.Equal(gone, (*MapEditor.Get.AppMRUList)[0]);   // not opened: not moved, not added
         Module1.SetModified(doc, false);
@@ -242,13 +230,13 @@ public unsafe class Issue6Tests : IDisposable
             Assert.Equal(new[] { Module1.fep("#mainCaption") }, Answer(() => Click(item), Press("Cancel")));
             Assert.True(Module1.HasDocumentChanges(doc));
             Assert.Null(Building(6, 6));
-            Assert.Equal(file, Str(&doc->name));
+            Assert.Equal(file, S(&doc->name));
         }
         // Yes writes the map, then the new-map dialog comes (cancelled: the saved map stays)
         Assert.Equal(2, Answer(() => Click("mnFileNew"), Press("Yes"), d => d.Close()).Count);
         Assert.False(Module1.HasDocumentChanges(doc));
         Assert.DoesNotContain("castle", File.ReadAllText(file));
-        Assert.Equal(file, Str(&doc->name));
+        Assert.Equal(file, S(&doc->name));
     }
 
     [Fact]

@@ -7,6 +7,7 @@ using Base;
 using Logic.Extention;
 using MapEditor2;
 using Xunit;
+using static TestUi;
 
 // Issue 7: the Map menu - map size (NewMapF, AnchorBox, MapResizeF), factions, policies, units list.
 [Collection("Editor")]
@@ -15,22 +16,10 @@ public unsafe class Issue7Tests
     readonly MainF main;
     public Issue7Tests(EditorFixture f) => main = f.Main;
 
-    const BindingFlags Any = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance;
-    static T Get<T>(object o, string field) => (T)o.GetType().GetField(field, Any).GetValue(o);
-    static void Click(Control c) => typeof(Control).GetMethod("OnClick", Any).Invoke(c, new object[] { EventArgs.Empty });
-    static MapDocument* Doc => Module1.GameDocData();
     static Logic.Scenario* Scenario => Module1.GetDocumentScenario(Doc);
-    static string S(std.NativeString* s) => new string(Module1.fhl(s));
     void Menu(string item) => Get<MenuItem>(main, item).PerformClick();
 
-    static GameUnitInfo* PlaceUnit(int x, int y)
-    {
-        var units = MapEditor.Get.GetUnitsResources();
-        var h = new Index { x = x, y = y };
-        for (int i = 0; ; i++)
-            if (S(&units->View(i)->Name) == "spearman")
-                return Module1.PlaceUnit(Doc, &h, units->View(i), 0, 0);
-    }
+    static GameUnitInfo* PlaceUnit(int x, int y) => TestUi.PlaceUnit("spearman", x, y);
 
     static std.cy* Units => Module1.GetPlayerState(Doc);
     static int UnitCount => Units->_Myfirst == 0 ? 0 : (Units->_Mylast - Units->_Myfirst) / CommonUnitInfo.SizeOf;
@@ -56,27 +45,9 @@ public unsafe class Issue7Tests
     }
 
     // Runs act; each modal window it opens gets the next step (a window with no step is closed). Returns their types.
-    static List<string> Answer(Action act, params Action<Form>[] steps)
-    {
-        var seen = new List<string>();
-        var done = new HashSet<Form>();
-        var t = new Timer { Interval = 50 };
-        t.Tick += (s, e) =>
-        {
-            var d = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && f.Visible);
-            if (d == null || !done.Add(d)) return;
-            seen.Add(d.GetType().Name);
-            var step = seen.Count <= steps.Length ? steps[seen.Count - 1] : (f => f.Close());
-            d.BeginInvoke((Action)(() => step(d)));
-        };
-        t.Start();
-        try { act(); } finally { t.Dispose(); }
-        return seen;
-    }
+    static List<string> Answer(Action act, params Action<Form>[] steps) => AnswerPosted(act, true, OnError.Throw, steps);
 
-    static void Accept(Form f) => ((Button)f.AcceptButton).PerformClick();
     static void Cancel(Form f) => ((Button)f.CancelButton).PerformClick();
-    static Action<Form> Press(string text) => d => d.Controls.OfType<Button>().First(b => b.Text.Contains(text)).PerformClick();
 
     // NewMapF shows the current size; sets 24 x 24 and the anchor (AnchorBox button) and accepts.
     static Action<Form> Size24(int anchor, List<string> shown) => f =>

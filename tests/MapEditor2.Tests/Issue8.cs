@@ -10,6 +10,7 @@ using MapEditor2;
 using TriggerEditor;
 using TriggerSystem;
 using Xunit;
+using static TestUi;
 
 // Trigger editor (Module > Trigger editor, F6): task tree, parameters, quest settings, mission type,
 // renames from the map, save / close / switch / XGML export.
@@ -44,8 +45,6 @@ public unsafe class Issue8Tests
 
     static Task* SelectedTask(TriggerEditorF f) => (Task*)((TaskTreeNode)f.tvTasks.SelectedNode).TreeItem;
 
-    static string S(std.NativeString* s) => new string(Module1.fhl(s));
-
     static void Radio(Control c, string name) => ((RadioButton)c.Controls.Find(name, true)[0]).Checked = true;
 
     static TreeNode Param(TriggerEditorF f, string text) => Flat(f.tvTaskInfo.Nodes).First(n => n.Text == text);
@@ -68,10 +67,8 @@ public unsafe class Issue8Tests
         Raise(v, "OnClick", EventArgs.Empty);
     }
 
-    static void Raise(Control c, string method, EventArgs e) => typeof(Control).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, new object[] { e });
-
     // Answers of the modal windows, in order (posted: a window a step opens gets a later tick).
-    static Action<Form> Ok(Action<Form> set) => d => { set(d); ((Button)d.AcceptButton).PerformClick(); };
+    static Action<Form> Ok(Action<Form> set) => d => { set(d); Accept(d); };
     static Action<Form> Choose(string text) => Ok(d =>
     {
         d.Controls.OfType<RadioButton>().First(r => r.Text == text).Checked = true;
@@ -80,26 +77,7 @@ public unsafe class Issue8Tests
     static Action<Form> Type(string text) => Ok(d => Find<TextBox>(d).Text = text);
     static Action<Form> Number(int n) => Ok(d => Find<NumericUpDown>(d).Value = n);
 
-    static T Find<T>(Control c) where T : Control => c.Controls.OfType<T>().FirstOrDefault() ?? c.Controls.Cast<Control>().Select(Find<T>).FirstOrDefault(x => x != null);
-
-    static List<string> Answer(Action act, params Action<Form>[] steps)
-    {
-        var seen = new List<string>();
-        Form last = null;
-        var t = new Timer { Interval = 50 };
-        t.Tick += (s, e) =>
-        {
-            var d = Application.OpenForms.Cast<Form>().LastOrDefault(x => x.Modal && x.Visible);
-            if (d == null || d == last) return;
-            last = d;
-            seen.Add(d.GetType().Name);
-            var step = seen.Count <= steps.Length ? steps[seen.Count - 1] : (Action<Form>)(x => x.Close());
-            d.BeginInvoke((Action)(() => { try { step(d); } catch { d.Close(); } }));
-        };
-        t.Start();
-        try { act(); } finally { t.Dispose(); }
-        return seen;
-    }
+    static List<string> Answer(Action act, params Action<Form>[] steps) => AnswerPosted(act, false, OnError.Close, steps);
 
     [Fact]
     public void LoadedTriggers_ShowGroupsAndTasks_SelectedTaskShowsItsSettingsAndParameterTree()

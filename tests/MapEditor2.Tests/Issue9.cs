@@ -9,6 +9,7 @@ using DotNetLib;
 using GameDialogs;
 using MapEditor2;
 using Xunit;
+using static TestUi;
 
 // Dialog editor (Module > Dialog editor, F7): dialogs, actors (slots), cues (messages), rename,
 // clipboard, save / close / switch, the dialog names the trigger editor offers.
@@ -20,7 +21,6 @@ public unsafe class Issue9Tests
 
     static DialogsList* Doc => &Module1.GameDocData()->dialogs;
     static DialogsList* Edited => MapEditor.Get.DialogEditorSys.Dialogs;
-    static string S(std.NativeString* s) => new string(Module1.fhl(s));
 
     DialogEditorF Open()
     {
@@ -57,42 +57,24 @@ public unsafe class Issue9Tests
         foreach (var f in Application.OpenForms.OfType<DialogEditorF>().ToList()) f.Hide();
     }
 
-    static T Field<T>(object o, string name) => (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
-    static ListView Dialogs(DialogEditorF f) => Field<ListView>(f, "lstDialogs");
-    static ListView List(DialogEditorF f, string name) => Field<ListViewControl>(f, name).Controls.OfType<ListView>().Single();
-    static Button Btn(DialogEditorF f, string list, string button) => (Button)Field<ListViewControl>(f, list).Controls.Find(button, true).Single();
+    static ListView Dialogs(DialogEditorF f) => Get<ListView>(f, "lstDialogs");
+    static ListView List(DialogEditorF f, string name) => Get<ListViewControl>(f, name).Controls.OfType<ListView>().Single();
+    static Button Btn(DialogEditorF f, string list, string button) => (Button)Get<ListViewControl>(f, list).Controls.Find(button, true).Single();
     static void Select(DialogEditorF f, string name) => Dialogs(f).Items.Cast<ListViewItem>().Single(i => i.Text == name).Selected = true;
     static Dialog* Selected(DialogEditorF f) => Edited->dialogs + Dialogs(f).SelectedIndices[0];
 
     static Action<Form> Name(string value) => d =>
     {
         d.Controls.Find("tbValue", true).Single().Text = value;
-        ((Button)d.AcceptButton).PerformClick();
+        Accept(d);
     };
     static Action<Form> Key(string key) => d =>
     {
         ((ListBox)d.Controls.Find("lbKeys", true).Single()).SelectedItem = key;
-        ((Button)d.AcceptButton).PerformClick();
+        Accept(d);
     };
 
-    static List<string> Answer(Action act, params Action<Form>[] steps)
-    {
-        var seen = new List<string>();
-        Form last = null;
-        var t = new Timer { Interval = 50 };
-        t.Tick += (s, e) =>
-        {
-            var d = Application.OpenForms.Cast<Form>().LastOrDefault(x => x.Modal && x.Visible);
-            if (d == null || d == last) return;
-            last = d;
-            seen.Add(d.GetType().Name);
-            var step = seen.Count <= steps.Length ? steps[seen.Count - 1] : (Action<Form>)(x => x.Close());
-            d.BeginInvoke((Action)(() => step(d)));
-        };
-        t.Start();
-        try { act(); } finally { t.Dispose(); }
-        return seen;
-    }
+    static List<string> Answer(Action act, params Action<Form>[] steps) => AnswerPosted(act, false, OnError.Throw, steps);
 
     [Fact]
     public void MenuF7_ShowsTheMapsDialogs_SelectedOneShowsNameActorsAndCuesWithTheActorsIcon()
@@ -194,7 +176,7 @@ public unsafe class Issue9Tests
     public void Cues_AddBySelectedActorWithAPickedKey_Edit_MoveUpDown_Remove()
     {
         int n = Doc->count;
-        var table = Field<Dictionary<string, string>>(Localization.EditorLocManager.Get, "table");
+        var table = Get<Dictionary<string, string>>(Localization.EditorLocManager.Get, "table");
         table["cue9a"] = "Hello"; table["cue9b"] = "Bye";
         try
         {

@@ -679,13 +679,21 @@ namespace MapEditor2
         {
             if (rebuildLocked)
                 return;
+            UpdateViewHexes(hex => Module1.IsHexDeployed(Module1.GameDocData(), hex, fractionId));
+        }
+
+        unsafe delegate bool HexTest(Index* hex);
+
+        // redraws the hexes in view that pass the test
+        unsafe void UpdateViewHexes(HexTest test)
+        {
             int left, top, width, height;
             GetViewRect(out left, out top, out width, out height);
             BeginUpdateHex();
             Index hex;
             for (hex.x = left; hex.x < left + width; hex.x++)
                 for (hex.y = top; hex.y < top + height; hex.y++)
-                    if (Module1.IsHexDeployed(Module1.GameDocData(), &hex, fractionId))
+                    if (test(&hex))
                         UpdateHex(&hex);
             EndUpdateHex();
         }
@@ -707,15 +715,7 @@ namespace MapEditor2
         {
             if (rebuildLocked || (isAllUnitsUpdated && !force))
                 return;
-            int left, top, width, height;
-            GetViewRect(out left, out top, out width, out height);
-            BeginUpdateHex();
-            Index hex;
-            for (hex.x = left; hex.x < left + width; hex.x++)
-                for (hex.y = top; hex.y < top + height; hex.y++)
-                    if (Module1.FindUnitInfo(Module1.GameDocData(), &hex, false) != null || Module1.FindUnitInfo(Module1.GameDocData(), &hex, true) != null)
-                        UpdateHex(&hex);
-            EndUpdateHex();
+            UpdateViewHexes(hex => Module1.FindUnitInfo(Module1.GameDocData(), hex, false) != null || Module1.FindUnitInfo(Module1.GameDocData(), hex, true) != null);
             isAllUnitsUpdated = true;
         }
 
@@ -733,15 +733,7 @@ namespace MapEditor2
         {
             if (rebuildLocked)
                 return;
-            int left, top, width, height;
-            GetViewRect(out left, out top, out width, out height);
-            BeginUpdateHex();
-            Index hex;
-            for (hex.x = left; hex.x < left + width; hex.x++)
-                for (hex.y = top; hex.y < top + height; hex.y++)
-                    if (buildings ? Module1.FindSettlement(Module1.GameDocData(), &hex) != null : Module1.FindAltLocation(Module1.GameDocData(), &hex) != null)
-                        UpdateHex(&hex);
-            EndUpdateHex();
+            UpdateViewHexes(hex => buildings ? Module1.FindSettlement(Module1.GameDocData(), hex) != null : Module1.FindAltLocation(Module1.GameDocData(), hex) != null);
         }
 
         unsafe static public void DrawBuilding(Graphics g, Index* pixel_pos, Index* hex_size_half, Index* building_offset, Index* building_size, bool use_shade, Image townImage, int fraction_id, Color color, Image orientImage)

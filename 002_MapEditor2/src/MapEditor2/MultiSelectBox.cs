@@ -997,7 +997,7 @@ namespace MapEditor2
         {
             Module1.FreeEntries28(&target->artefacts);
             for (int i = 0; i < GetSelectedItemsCount(); i++)
-                StoreName(&target->artefacts, names[GetSelectedTag(i)]);
+                Module1.StringVector_push(&target->artefacts, names[GetSelectedTag(i)]);
         }
 
     }
@@ -1086,17 +1086,6 @@ namespace MapEditor2
             item->tag = tag;
             VectorPush(list, (int)item);
             return VectorCount(list) - 1;
-        }
-
-        // Appends a copy of a managed string to a vector<string>.
-        protected static unsafe void StoreName(CommandBase* v, string name)
-        {
-            NativeString* s = (NativeString*)Module1.@new(28u);
-            Module1.fhm(s);
-            Module1.AssignString(s, name);
-            Module1.StringVector_push(v, s);
-            Module1.fhk(s);
-            Module1.delete(s);
         }
 
         // Index in the "all" list of the i-th selected entry.

@@ -1215,19 +1215,9 @@ namespace MapEditor2
             for (int i = 0; i <= 8; i++)
             {
                 string name = i == 0 ? "-" : i.ToString();
-                DivNamePush(name);
+                Module1.StringVector_push(divNameList, name);
                 cbDivision.Items.Add(name);
             }
-        }
-
-        unsafe void DivNamePush(string name)
-        {
-            NativeString* s = (NativeString*)Module1.@new(28u);
-            Module1.fhm(s);
-            Module1.AssignString(s, name);
-            Module1.StringVector_push(divNameList, s);
-            Module1.fhk(s);
-            Module1.delete(s);
         }
 
         unsafe void SelectFractionByID(int id)

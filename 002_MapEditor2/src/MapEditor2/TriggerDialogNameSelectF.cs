@@ -88,17 +88,29 @@ namespace MapEditor2
         public void SetItems(string[] names, string current)
         {
             this.cbEnum.Items.Clear();
-            this.cbEnum.Items.AddRange(names);
-            int index = this.cbEnum.Items.IndexOf(current);
+            AddItems(this.cbEnum, names, current);
+        }
+
+        // Adds the names to the list and selects current (added when missing), else the first.
+        internal static void AddItems(ComboBox list, string[] names, string current)
+        {
+            list.Items.AddRange(names);
+            int index = list.Items.IndexOf(current);
             if (index < 0 && !string.IsNullOrEmpty(current))
-                index = this.cbEnum.Items.Add(current);
-            this.cbEnum.SelectedIndex = index >= 0 ? index : (this.cbEnum.Items.Count > 0 ? 0 : -1);
+                index = list.Items.Add(current);
+            list.SelectedIndex = index >= 0 ? index : (list.Items.Count > 0 ? 0 : -1);
         }
 
         // The chosen name ("" when the list is empty).
         public string Value
         {
-            get { return this.cbEnum.SelectedIndex >= 0 ? (string)this.cbEnum.SelectedItem : ""; }
+            get { return SelectedName(this.cbEnum); }
+        }
+
+        // The selected name of the list ("" when none).
+        internal static string SelectedName(ComboBox list)
+        {
+            return list.SelectedIndex >= 0 ? (string)list.SelectedItem : "";
         }
     }
 }

@@ -84,11 +84,7 @@ namespace MapEditor2
                 if (title.Length != 0)
                     f.Text = Localization.EditorLocManager.Get.LocalizeEditorUI(title);
                 string current = new string(Module1.fhl(value));
-                f.cbEnum.Items.AddRange(names);
-                int index = f.cbEnum.Items.IndexOf(current);
-                if (index < 0 && current.Length != 0)
-                    index = f.cbEnum.Items.Add(current);
-                f.cbEnum.SelectedIndex = index >= 0 ? index : (f.cbEnum.Items.Count > 0 ? 0 : -1);
+                TriggerDialogNameSelectF.AddItems(f.cbEnum, names, current);
                 if (f.ShowDialog(owner) != DialogResult.OK || f.cbEnum.SelectedIndex < 0)
                     return false;
                 Module1.AssignString(value, (string)f.cbEnum.SelectedItem);

@@ -149,11 +149,7 @@ namespace MapEditor2
         public void SetValue(string[] unitNames, int kind, string name)
         {
             this.cbEnum.Items.Clear();
-            this.cbEnum.Items.AddRange(unitNames);
-            int index = this.cbEnum.Items.IndexOf(name);
-            if (index < 0 && !string.IsNullOrEmpty(name))
-                index = this.cbEnum.Items.Add(name);
-            this.cbEnum.SelectedIndex = index >= 0 ? index : (unitNames.Length > 0 ? 0 : -1);
+            TriggerDialogNameSelectF.AddItems(this.cbEnum, unitNames, name);
             RadioButton[] kinds = { this.rbSpecified, this.rbCurrent, this.rbAny, this.rbAir, this.rbLand, this.rbLastCreated };
             kinds[kind >= 0 && kind < kinds.Length ? kind : Any].Checked = true;
             this.cbEnum.Enabled = this.rbSpecified.Checked;

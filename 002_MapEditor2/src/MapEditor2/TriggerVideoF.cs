@@ -88,17 +88,13 @@ namespace MapEditor2
         public void SetItems(string[] names, string current)
         {
             this.cbEnum.Items.Clear();
-            this.cbEnum.Items.AddRange(names);
-            int index = this.cbEnum.Items.IndexOf(current);
-            if (index < 0 && !string.IsNullOrEmpty(current))
-                index = this.cbEnum.Items.Add(current);
-            this.cbEnum.SelectedIndex = index >= 0 ? index : (this.cbEnum.Items.Count > 0 ? 0 : -1);
+            TriggerDialogNameSelectF.AddItems(this.cbEnum, names, current);
         }
 
         // The chosen name ("" when the list is empty).
         public string Value
         {
-            get { return this.cbEnum.SelectedIndex >= 0 ? (string)this.cbEnum.SelectedItem : ""; }
+            get { return TriggerDialogNameSelectF.SelectedName(this.cbEnum); }
         }
     }
 }

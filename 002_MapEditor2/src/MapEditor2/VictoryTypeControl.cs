@@ -77,17 +77,7 @@ namespace MapEditor2
             Module1.FreeEntries28(v);
             foreach (string part in text.Split(','))
                 if (part.Trim().Length != 0)
-                    AddName(v, part.Trim());
-        }
-
-        private static void AddName(CommandBase* v, string name)
-        {
-            NativeString* s = (NativeString*)Module1.@new(28u);
-            Module1.fhm(s);
-            Module1.AssignString(s, name);
-            Module1.StringVector_push(v, s);
-            Module1.fhk(s);
-            Module1.delete(s);
+                    Module1.StringVector_push(v, part.Trim());
         }
 
         // Shows the victory level vt (title: #key); taskNames are the tasks of the triggers.
@@ -123,7 +113,7 @@ namespace MapEditor2
             victory->time = (int)edTime.Value;
             Module1.FreeEntries28(&victory->tasks);
             foreach (object task in lbTasks.CheckedItems)
-                AddName(&victory->tasks, (string)task);
+                Module1.StringVector_push(&victory->tasks, (string)task);
             victory->reward.gold = (int)edGold.Value;
             Split(&victory->reward.artefacts, tbArtefacts.Text);
             Split(&victory->reward.units, tbUnits.Text);

@@ -1187,11 +1187,7 @@ namespace TriggerEditor
 				editorF.lbDisabled.Visible = false;
 				editorF.edTaskName.Text = "";
 				editorF.txtComment.Text = "";
-				editorF.lstQuests.Items.Clear();
-				if( editorF.taskStrView != null )
-					editorF.taskStrView.ClearData();
-				if( editorF.qObjectStrView != null )
-					editorF.qObjectStrView.ClearData();
+				ClearQuestViews();
 				return;
 			}
 			SetText( editorF.edTaskName, new string( Module1.fhl( &tree_item->name ) ) );
@@ -1202,11 +1198,7 @@ namespace TriggerEditor
 			editorF.lbDisabled.Visible = task != null && !task->active;
 			if( task == null )
 			{
-				editorF.lstQuests.Items.Clear();
-				if( editorF.taskStrView != null )
-					editorF.taskStrView.ClearData();
-				if( editorF.qObjectStrView != null )
-					editorF.qObjectStrView.ClearData();
+				ClearQuestViews();
 				return;
 			}
 			this.isActive = task->active;
@@ -1243,6 +1235,16 @@ namespace TriggerEditor
 			editorF.edQuestTurns.Value = Math.Max( editorF.edQuestTurns.Minimum, Math.Min( editorF.edQuestTurns.Maximum, task->awaitTrn ) );
 			editorF.cbQuestTurns.CheckedChanged += new EventHandler( form_TaskTimer_Checked );
 			editorF.edQuestTurns.ValueChanged += new EventHandler( form_TaskTimer_Changed );
+		}
+
+		// Empties the quest mark list and the two link views.
+		private void ClearQuestViews()
+		{
+			editorF.lstQuests.Items.Clear();
+			if( editorF.taskStrView != null )
+				editorF.taskStrView.ClearData();
+			if( editorF.qObjectStrView != null )
+				editorF.qObjectStrView.ClearData();
 		}
 
 		private static void SetText( Control control, string text )
