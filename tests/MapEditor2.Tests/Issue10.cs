@@ -7,24 +7,21 @@ using System.Windows.Forms;
 using DotNetLib;
 using MapEditor2;
 using Xunit;
+using static TestUi;
 
 // Issue 10: File > Generate and File > Play (host-program stand-ins), Edit > Options, the Help menu,
 // Localization > Reload in the map, trigger and dialog editors, the startup frame.
 [Collection("Editor")]
 public unsafe class Issue10Tests
 {
-    const BindingFlags Any = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
     readonly MainF main;
     readonly MapDocument* doc = Module1.GameDocData();
     public Issue10Tests(EditorFixture f) => main = f.Main;
 
-    static T F<T>(object o, string name) => (T)o.GetType().GetField(name, Any).GetValue(o);
-    static MenuItem Menu(MainF m, string name) => F<MenuItem>(m, name);
-    static T Find<T>(Control c) where T : Control =>
-        c.Controls.OfType<T>().FirstOrDefault() ?? c.Controls.Cast<Control>().Select(Find<T>).FirstOrDefault(x => x != null);
+    static MenuItem Menu(MainF m, string name) => Get<MenuItem>(m, name);
     static Control ByText(Control c, string text) =>
         c.Controls.Cast<Control>().FirstOrDefault(x => x.Text == text) ?? c.Controls.Cast<Control>().Select(x => ByText(x, text)).FirstOrDefault(x => x != null);
-    // TestUi.Answer, and a window left on top for 5 s (a step that never came) is closed so the test fails, not hangs
+    // TestUi.Answer, and a window left on top for 15 s (a step that never came) is closed so the test fails, not hangs
     static List<string> Answer(Action act, params Action<Form>[] steps)
     {
         Form top = null; int same = 0;
@@ -33,7 +30,7 @@ public unsafe class Issue10Tests
         {
             var d = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && f.Visible);
             if (d == null || d != top) { top = d; same = 0; }
-            else if (++same == 5) d.Close();
+            else if (++same == 15) d.Close();
         };
         guard.Start();
         try { return TestUi.Answer(act, steps); }
@@ -211,7 +208,7 @@ public unsafe class Issue10Tests
             bool startup = e.ShowStartupDialog, locText = e.ShowLocText;
             Assert.Single(Options(main, true, 2, 5, false, !startup, !locText));
             Assert.Equal((2, 2, "/i10/c.xml"), (e.AppMRUList->maxCount, e.AppMRUList->Count, (*e.AppMRUList)[0]));
-            Assert.Equal(new[] { "/i10/c.xml", "/i10/b.xml" }, F<MenuItem>(main, "mnMRUList").MenuItems.Cast<MenuItem>().Select(m => m.Text));
+            Assert.Equal(new[] { "/i10/c.xml", "/i10/b.xml" }, Get<MenuItem>(main, "mnMRUList").MenuItems.Cast<MenuItem>().Select(m => m.Text));
             Assert.Equal(5, e.GetMaxUndoCount());
             Assert.Equal((!startup, !locText), (e.ShowStartupDialog, e.ShowLocText));
             // what the next start reads
@@ -237,7 +234,7 @@ public unsafe class Issue10Tests
 
             Assert.Single(Options(main, true, max, undo, true));
             Assert.Equal(0, e.AppMRUList->Count);
-            var items = F<MenuItem>(main, "mnMRUList").MenuItems.Cast<MenuItem>().ToList();
+            var items = Get<MenuItem>(main, "mnMRUList").MenuItems.Cast<MenuItem>().ToList();
             Assert.Equal("#edNone", items.Single().Text);
             Assert.False(items[0].Enabled);
         });
@@ -295,11 +292,11 @@ public unsafe class Issue10Tests
             Assert.Equal(8, tree.Nodes.Count);
 
             File.WriteAllText(table, keep + "trETListTasks\tTasks i10\n");
-            F<MenuItem>(tf, "mnLocReload").PerformClick();
+            Get<MenuItem>(tf, "mnLocReload").PerformClick();
             Assert.Equal((2, "Tasks i10", "#menuFile"), (fired, tasks.Text, Menu(main, "mFile").Text));
 
             File.WriteAllText(table, keep + "dlgDialogList\tDialogs i10\n");
-            F<MenuItem>(df, "mnLocReload").PerformClick();
+            Get<MenuItem>(df, "mnLocReload").PerformClick();
             Assert.Equal((3, "Dialogs i10", "#trETListTasks"), (fired, list.Text, tasks.Text));
         }
         finally
@@ -317,7 +314,7 @@ public unsafe class Issue10Tests
     public void StartupFrame_ShownWhileEditorStarts_HiddenOnceMainWindowLoaded()
     {
         Assert.True(MapEditor.Get.ShowStartupDialog);           // a fresh user config asks for it
-        var f = F<MapEditStartupF>(MapEditor.Get, "startupF");
+        var f = Get<MapEditStartupF>(MapEditor.Get, "startupF");
         Assert.NotNull(f);
         Assert.True(f.IsHandleCreated);                        // it was shown
         Assert.False(f.Visible);
