@@ -108,7 +108,9 @@ namespace DotNetLib
 		public string RelativeBaseFolder
 		{
 			get{return _RelativeBaseFolder;}
-			set{_RelativeBaseFolder=value;}
+			// Stored as FolderSelect stores it: a full path without a trailing separator, so
+			// RelativeFileName's +1 skips exactly one separator.
+			set{_RelativeBaseFolder=value.Length>0?Path.GetFullPath(value).TrimEnd(Path.DirectorySeparatorChar):value;}
 		}
 
 		[Category("File Selection"), Description("режим только для чтения")]

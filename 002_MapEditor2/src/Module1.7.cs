@@ -116,7 +116,12 @@ internal partial class Module1
 			return 22;
 		if (count > destSize)
 			return 34;
-		Buffer.MemoryCopy(src, dest, destSize, count);
+		// Mono's Buffer.MemoryCopy is not safe for an overlapping move up: that one copies from the end.
+		if (dest > src && dest < (byte*)src + count)
+			for (uint i = count; i-- > 0;)
+				((byte*)dest)[i] = ((byte*)src)[i];
+		else
+			Buffer.MemoryCopy(src, dest, destSize, count);
 		return 0;
 	}
 

@@ -36,7 +36,7 @@ namespace TriggerSystem
 				*(int*)((byte*)vec + 12) = (int)first + ncap * size;
 			}
 			byte* at = first + pos * size;
-			if (pos < n) Buffer.MemoryCopy(at, at + size, (n - pos) * size, (n - pos) * size);
+			if (pos < n) Module1.memmove_s(at + size, (uint)((n - pos) * size), at, (uint)((n - pos) * size));
 			for (int k = 0; k < size; k++) at[k] = 0;
 			*(int*)((byte*)vec + 8) = (int)first + (n + 1) * size;
 			return at;

@@ -59,6 +59,9 @@ public class SelectTests : TempDirTest
         fs.RelativeFileName = "bad\0name";              // invalid: selection cleared
         Assert.Equal("", fs.AbsoluteFileName);
         Assert.Equal(3, ev.Count);
+        fs.RelativeBaseFolder = dir + "/";              // a trailing separator: the cut still starts after the root
+        fs.AbsoluteFileName = Path.Combine(dir, "sub", "beta.txt");
+        Assert.Equal(Path.Combine("sub", "beta.txt"), fs.RelativeFileName);
     }
 
     [Fact]

@@ -73,6 +73,15 @@ public unsafe class NativeTests
         Assert.Equal(Strings(v), Strings(c));
     }
 
+    [Fact]
+    public void MemmoveS_OverlappingUp_MovesWhole()
+    {
+        byte* b = (byte*)Module1.@new(28);                          // six ints one place up, as a vector insert does
+        for (int i = 0; i < 24; i++) b[i] = (byte)(i + 1);
+        Assert.Equal(0, Module1.memmove_s(b + 4, 24, b, 24));
+        for (int i = 0; i < 24; i++) Assert.Equal(i + 1, b[i + 4]);
+    }
+
     static string[] Strings(std.CommandBase* v)
     {
         var r = new string[v->size()];
