@@ -62,16 +62,12 @@ public unsafe class Issue10Tests
     void KeepMap(Action body)
     {
         var old = Module1.CopyConstructMapInfo((MapInfo*)Module1.@new((uint)sizeof(MapInfo)), &doc->MapInfo);
-        var mru = MapEditor.Get.AppMRUList;
-        var files = Enumerable.Range(0, mru->Count).Select(i => (*mru)[i]).ToList();
-        try { body(); }
+        try { KeepRecent(body); }
         finally
         {
             MapEditor.Get.NewMap(old);
             Module1.DestructMapInfo(old);
             Module1.delete(old);
-            while (mru->Count > 0) mru->RemoveAt(0);
-            for (int i = files.Count - 1; i >= 0; i--) mru->Add(files[i]);
         }
     }
 

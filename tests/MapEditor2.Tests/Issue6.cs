@@ -199,26 +199,16 @@ public unsafe class Issue6Tests : IDisposable
     }
 
     [Fact]
-    public void RecentList_MoreThanEightFiles_AllWhole_NewestFirst()
+    public void RecentList_MoreThanEightFiles_AllWhole_NewestFirst() => KeepRecent(() =>
     {
         var mru = MapEditor.Get.AppMRUList;
-        int max = mru->maxCount;
-        var old = Enumerable.Range(0, mru->Count).Select(i => (*mru)[i]).ToList();
         while (mru->Count > 0) mru->RemoveAt(0);
         mru->maxCount = 16;
-        try
-        {
-            var files = Enumerable.Range(1, 16).Select(i => File6("map" + i + ".xml")).ToList();
-            foreach (var f in files) mru->Add(f);
-            files.Reverse();
-            Assert.Equal(files, Enumerable.Range(0, mru->Count).Select(i => (*mru)[i]));
-        }
-        finally
-        {
-            mru->maxCount = max;
-            for (int i = old.Count - 1; i >= 0; i--) mru->Add(old[i]);
-        }
-    }
+        var files = Enumerable.Range(1, 16).Select(i => File6("map" + i + ".xml")).ToList();
+        foreach (var f in files) mru->Add(f);
+        files.Reverse();
+        Assert.Equal(files, Recent());
+    });
 
     [Fact]
     public void Open_MissingNotXmlOrNoMapFile_GivesMessage_KeepsMap()

@@ -26,6 +26,28 @@ public static unsafe class TestUi
     public static Base.Index H(int x, int y) { Base.Index h; h.x = x; h.y = y; return h; }
     public static MapDocument* Doc => Module1.GameDocData();
 
+    // the editor's recent files, newest first
+    public static List<string> Recent()
+    {
+        var mru = MapEditor.Get.AppMRUList;
+        return Enumerable.Range(0, mru->Count).Select(i => (*mru)[i]).ToList();
+    }
+
+    // runs body, then gives back the recent list as it was (its files and its length)
+    public static void KeepRecent(Action body)
+    {
+        var mru = MapEditor.Get.AppMRUList;
+        int max = mru->maxCount;
+        var files = Recent();
+        try { body(); }
+        finally
+        {
+            mru->maxCount = max;
+            while (mru->Count > 0) mru->RemoveAt(0);
+            for (int i = files.Count - 1; i >= 0; i--) mru->Add(files[i]);
+        }
+    }
+
     // a unit of that type from the palette's resources, placed on the hex
     public static GameUnitInfo* PlaceUnit(string type, int x, int y)
     {
