@@ -58,9 +58,10 @@ namespace DotNetLib
 			get
 			{
 				// Cuts the root and one separator off the front, e.g. root "C:\Data" and file
-				// "C:\Data\a\b.txt" give "a\b.txt"; a file outside the root gives "".
+				// "C:\Data\a\b.txt" give "a\b.txt", root "C:\" and "C:\b.txt" give "b.txt"; a file
+				// outside the root gives "".
 				if (AcceptPath(_FileName ))
-					return _FileName.Substring(RelativeBaseFolder.Length+1,_FileName.Length-RelativeBaseFolder.Length-1);
+					return _FileName.Substring(RelativeBaseFolder.TrimEnd(Path.DirectorySeparatorChar).Length+1);
 				else
 					return "";
 			}
@@ -108,9 +109,14 @@ namespace DotNetLib
 		public string RelativeBaseFolder
 		{
 			get{return _RelativeBaseFolder;}
-			// Stored as FolderSelect stores it: a full path without a trailing separator, so
-			// RelativeFileName's +1 skips exactly one separator.
-			set{_RelativeBaseFolder=value.Length>0?Path.GetFullPath(value).TrimEnd(Path.DirectorySeparatorChar):value;}
+			// Stored as FolderSelect stores it: a full path without a trailing separator, but a
+			// root such as "C:\" keeps it, as "C:" alone names the drive's current folder.
+			set
+			{
+				_RelativeBaseFolder=value.Length>0?Path.GetFullPath(value):value;
+				if (_RelativeBaseFolder.Length>0 && _RelativeBaseFolder!=Path.GetPathRoot(_RelativeBaseFolder))
+					_RelativeBaseFolder=_RelativeBaseFolder.TrimEnd(Path.DirectorySeparatorChar);
+			}
 		}
 
 		[Category("File Selection"), Description("режим только для чтения")]
@@ -155,7 +161,8 @@ namespace DotNetLib
 		{
 			if (FilePathMode==FilePathMode.UseAbsolutePath)
 			{
-				if (FileNameOnly)
+				// An empty name would make FileInfo throw; it is shown as it is.
+				if (FileNameOnly && AbsoluteFileName.Length>0)
 				{
 					FileInfo info=new FileInfo(AbsoluteFileName);
 					edText.Text=info.Name;
@@ -165,7 +172,7 @@ namespace DotNetLib
 			}
 			else
 			{
-				if (FileNameOnly)
+				if (FileNameOnly && RelativeFileName.Length>0)
 				{
 					FileInfo info=new FileInfo(RelativeFileName);
 					edText.Text=info.Name;
@@ -178,8 +185,8 @@ namespace DotNetLib
 		}
 	
 		/// <summary>
-		/// Accepts a path whose folder exists and which begins with the full root path, compared
-		/// ignoring case.
+		/// Accepts a path whose folder exists and which begins with the full root path and a
+		/// separator, compared ignoring case, so "C:\Data2\a.txt" is not under "C:\Data".
 		/// </summary>
 		bool AcceptPath(string path)
 		{
@@ -193,6 +200,7 @@ namespace DotNetLib
 			if (!Directory.Exists(Path.GetDirectoryName(path)))
 				return false;
 
+			BaseFolder=BaseFolder.TrimEnd(Path.DirectorySeparatorChar)+Path.DirectorySeparatorChar;
 			if (BaseFolder.Length<=path.Length)
 				if (String.Compare(BaseFolder,0,path,0,BaseFolder.Length,true)==0)
 					return true;

@@ -57,10 +57,11 @@ namespace DotNetLib
 			get
 			{
 				// A path equal to the root gives "", e.g. with root "C:\Data", "C:\Data" gives ""
-				// and "C:\Data\x" gives "x".
+				// and "C:\Data\x" gives "x"; with root "C:\", "C:\x" gives "x".
+				int root=RelativeBaseFolder.TrimEnd(Path.DirectorySeparatorChar).Length;
 				if (AcceptPath(_Path ))
-					if (_Path.Length-RelativeBaseFolder.Length-1>0)
-						return _Path.Substring(RelativeBaseFolder.Length+1,_Path.Length-RelativeBaseFolder.Length-1);
+					if (_Path.Length-root-1>0)
+						return _Path.Substring(root+1,_Path.Length-root-1);
 					else
 						return "";
 				else
@@ -87,13 +88,14 @@ namespace DotNetLib
 			set
 			{
 				// Stored as a full path without a trailing backslash, so RelativePath's +1 skips
-				// exactly one separator: "C:\Data\" becomes "C:\Data".
+				// exactly one separator: "C:\Data\" becomes "C:\Data". A root such as "C:\" keeps
+				// it, as "C:" alone names the drive's current folder.
 				_RelativeBaseFolder=value;
 				if (value.Length>0)
 					_RelativeBaseFolder=Path.GetFullPath(value);
 				
 				if (_RelativeBaseFolder.Length>0)
-					if (_RelativeBaseFolder[_RelativeBaseFolder.Length-1]==Path.DirectorySeparatorChar) 
+					if (_RelativeBaseFolder[_RelativeBaseFolder.Length-1]==Path.DirectorySeparatorChar && _RelativeBaseFolder!=Path.GetPathRoot(_RelativeBaseFolder))
 						_RelativeBaseFolder=_RelativeBaseFolder.Substring(0,_RelativeBaseFolder.Length-1);
 
 			}
@@ -113,7 +115,8 @@ namespace DotNetLib
 	
 		/// <summary>
 		/// For a folder, Path.GetDirectoryName yields its parent, so the parent must exist; the
-		/// path must also begin with the full root, compared ignoring case.
+		/// path must also begin with the full root and a separator (the root itself counts),
+		/// compared ignoring case, so "C:\Data2" is not under "C:\Data".
 		/// </summary>
 		bool AcceptPath(string path)
 		{
@@ -127,6 +130,8 @@ namespace DotNetLib
 			if (!Directory.Exists(Path.GetDirectoryName(path)))
 				return false;
 
+			BaseFolder=BaseFolder.TrimEnd(Path.DirectorySeparatorChar)+Path.DirectorySeparatorChar;
+			path+=Path.DirectorySeparatorChar;
 			if (BaseFolder.Length<=path.Length)
 				if (String.Compare(BaseFolder,0,path,0,BaseFolder.Length,true)==0)
 					return true;

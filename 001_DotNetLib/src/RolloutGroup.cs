@@ -200,21 +200,24 @@ namespace DotNetLib
 		{
 			Pen blackbrush=new Pen(Color.Black);
 			Color clr=Color.White;
-			e.Graphics.FillRectangle(new SolidBrush(clr),3,2,10,10);
+			using (SolidBrush fill=new SolidBrush(clr))
+				e.Graphics.FillRectangle(fill,3,2,10,10);
 			e.Graphics.DrawRectangle(blackbrush,3,2,10,10);
 			// Minus sign in a 10x10 box at (3,2); the vertical bar added when collapsed turns it
 			// into a plus. The caption text starts at x 18, right of the box.
 			e.Graphics.DrawLine(blackbrush,5,7,11,7);
 			if (_Collapsed)
 				e.Graphics.DrawLine(blackbrush,8,4,8,10);
+			blackbrush.Dispose();
 
 			if (pCaption.Text.Length>0)
 			{
 				Color measure=pCaption.ForeColor;
-				e.Graphics.DrawString(pCaption.Text,
-					pCaption.Font,
-					new SolidBrush(measure),
-					18,1);
+				using (SolidBrush text=new SolidBrush(measure))
+					e.Graphics.DrawString(pCaption.Text,
+						pCaption.Font,
+						text,
+						18,1);
 			}
 		}
 

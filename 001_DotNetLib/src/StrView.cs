@@ -238,9 +238,9 @@ namespace DotNetLib
         {
             PointF location = new PointF(0f, 0f);
             Rectangle clientRectangle = this.ClientRectangle;
-            // Line breaks advance by the height of one "Й" in the reference font; both
-            // measurements use RefFont.
-            SizeF sizeF = e.Graphics.MeasureString("Й", this.RefFont);
+            // Line breaks advance by the height of one "Й" in the taller of the plain and the
+            // reference font.
+            SizeF sizeF = e.Graphics.MeasureString("Й", this.Font);
             SizeF sizeF2 = e.Graphics.MeasureString("Й", this.RefFont);
             float val = Math.Max(sizeF2.Height, sizeF.Height);
             for (int i = 0; i < this.blockList.Count; i++)
@@ -284,6 +284,12 @@ namespace DotNetLib
                     }
                 }
                 e.Graphics.DrawString(item.text, font, brush, location);
+                brush.Dispose();
+                // A styled copy made for this block alone is released; the control's own fonts stay.
+                if (font != this.Font && font != this.RefFont)
+                {
+                    font.Dispose();
+                }
                 var size = new Size((int)empty.Width, (int)empty.Height);
                 PointF pointF = location;
                 var point = new Point((int)pointF.X, (int)pointF.Y);

@@ -115,10 +115,10 @@ namespace DotNetLib
                             " is not executed!"
                         }));
                     }
-                    // The cursor moves before Unexecute, so if it throws, the cursor has still
-                    // moved back.
-                    this.currentCommand--;
+                    // The cursor moves after Unexecute, so if it throws, the command stays
+                    // current and executed.
                     editorCommand.Unexecute();
+                    this.currentCommand--;
                     this.SendStateChanged();
                 }
                 catch (Exception exception)
@@ -150,8 +150,8 @@ namespace DotNetLib
                             " already executed!"
                         }));
                     }
-                    this.currentCommand++;
                     editorCommand.Execute();
+                    this.currentCommand++;
                     this.SendStateChanged();
                 }
                 catch (Exception exception)

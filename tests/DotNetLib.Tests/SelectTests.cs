@@ -62,6 +62,13 @@ public class SelectTests : TempDirTest
         fs.RelativeBaseFolder = dir + "/";              // a trailing separator: the cut still starts after the root
         fs.AbsoluteFileName = Path.Combine(dir, "sub", "beta.txt");
         Assert.Equal(Path.Combine("sub", "beta.txt"), fs.RelativeFileName);
+        fs.FileNameOnly = true;                         // name only: a cleared name shows empty
+        fs.AbsoluteFileName = "";
+        fs.RelativeBaseFolder = Path.Combine(dir, "sub");
+        fs.FilePathMode = FilePathMode.UseRelativePath; // and so does a file outside the root,
+        Directory.CreateDirectory(dir + "/sub-old");    // such as one in a sibling whose name begins with the root's
+        fs.AbsoluteFileName = Path.Combine(dir, "sub-old", "a.txt");
+        Assert.Equal("", fs.RelativeFileName);
     }
 
     [Fact]
@@ -100,6 +107,9 @@ public class SelectTests : TempDirTest
             Assert.Equal(3, seen.Count);
             Assert.StartsWith("Error|", seen[1]);
             Assert.Equal(dir, fs.AbsolutePath);
+            fs.RelativeBaseFolder = Path.Combine(dir, "sub");
+            fs.AbsolutePath = Path.Combine(dir, "sub-old"); // a sibling whose name begins with the root's: outside
+            Assert.Equal("", fs.RelativePath);
         }
     }
 }
