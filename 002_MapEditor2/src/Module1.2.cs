@@ -358,11 +358,11 @@ internal partial class Module1
 
     internal static 
 	unsafe std.TreeNodeBase._Node** GetParentLink(std.TreeNodeBase._Node* _Pnode)  
-        {return ((std.TreeNodeBase._Node**)_Pnode);}
+        {return ((std.TreeNodeBase._Node**)((nint)_Pnode + 4));}
 
     internal static 
 	unsafe std.TreeNodeBase._Node** GetLeftLink(std.TreeNodeBase._Node* _Pnode)  
-        {return ((std.TreeNodeBase._Node**)((nint)_Pnode + 4));}
+        {return ((std.TreeNodeBase._Node**)_Pnode);}
 
     internal static 
 	unsafe std.TreeNodeBase._Node** GetRightLink(std.TreeNodeBase._Node* _Pnode)  

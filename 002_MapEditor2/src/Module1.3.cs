@@ -706,11 +706,11 @@ internal partial class Module1
 	}
 
 	/// <summary>
-	/// This calls the same routine TryRemoveUnit uses to remove, not a side-effect-free check.
+	/// The check TryRemoveUnit makes before it removes; the unit stays on the map.
 	/// </summary>
 	internal static unsafe bool CanRemoveUnit(MapEditor2.MapDocument* document, Logic.Extention.EditorUnitInfo* unit)
 	{
-		return fpg(*(int*)((nint)document + 376L), unit);
+		return !fph(*(int*)((nint)document + 376L), (Base.Index*)((nint)unit + 32L), *(byte*)((nint)unit + 40L) != 0);
 	}
 
 	internal static unsafe bool TryRemoveUnitById(MapEditor2.MapDocument* document, int uid)

@@ -486,11 +486,12 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// The head pointer at +4 is returned as the begin position.
+    /// The head node's left link (the leftmost node; the head itself when the map is empty) is
+    /// returned as the begin position.
     /// </summary>
     internal static unsafe std.StringMap.iterator* GetMapBegin(std.StringMap* self, std.StringMap.iterator* result)
     {
-        *(int*)(result) = *(int*)((nint)self + 4);
+        *(int*)(result) = *(int*)*(int*)((nint)self + 4);
         return result;
     }
 

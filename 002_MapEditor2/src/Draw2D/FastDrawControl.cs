@@ -43,6 +43,11 @@ namespace Draw2D
         {
             if (w == 0 || h == 0)
             {
+                if (backBuffer != null)
+                {
+                    backBufferGraphics.Dispose();
+                    backBuffer.Dispose();
+                }
                 backBuffer = null;
                 backBufferGraphics = null;
                 // With no buffer the panel shrinks to its border margin, and OnPaint just clears
@@ -59,6 +64,11 @@ namespace Draw2D
                     // The panel is 4 pixels larger than the drawing in each direction, leaving
                     // room for the 3D border.
                     this.Size = size + additionalSize;
+                    if (backBuffer != null)
+                    {
+                        backBufferGraphics.Dispose();
+                        backBuffer.Dispose();
+                    }
                     backBuffer = new Bitmap(w, h, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
                     backBufferGraphics = Graphics.FromImage(backBuffer);
                 }

@@ -57,6 +57,7 @@ namespace MapEditor2
 
         public virtual unsafe void Dispose()
         {
+            Localization.EditorLocManager.Get.OnAfterManagerReload -= new Localization.LocManagerEvent(Localize);
             std.NativeList* i = list;
             if (i != null)
             {

@@ -44,11 +44,12 @@ namespace MapEditor2
 		/// Clean up any resources being used.
 		/// </summary>
 		protected override void Dispose( bool disposing )
-		{}
+		{
+			base.Dispose( disposing );
+		}
 
 		/// <summary>
-		/// Skips the finalizer and runs the non-disposing path at once; here the override does
-		/// nothing, so the base panel's cleanup is not reached.
+		/// Skips the finalizer and runs the non-disposing path at once.
 		/// </summary>
 		public void FinalizeNow()
 		{

@@ -186,7 +186,8 @@ namespace MapEditor2
 		unsafe static public bool
 		ReplaceLocations( ReplaceInitData* data )
 		{
-				LocsReplaceF frame = new LocsReplaceF();
+			using( LocsReplaceF frame = new LocsReplaceF() )
+			{
 				frame.FillLocations( data );
 				if( frame.grid.Rows.Count <= 1 )	// nothing unknown
 					return false;
@@ -196,6 +197,7 @@ namespace MapEditor2
 					frame.ReplaceNames();
 					return true;
 				}
+			}
 
 			return false;
 		}

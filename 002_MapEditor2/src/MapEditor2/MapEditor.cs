@@ -943,6 +943,7 @@ partial class MapEditor : IDisposable {
 			// Image names are keyed by hex width, so scale 0 looks for files ending in _56.bmp and
 			// scale 1 for files ending in _28.bmp.
 			string mh_mask = string.Format("DataTools/MapEditor2/Terrain/_Mask_{0}.bmp", info.hexSize.Width);
+			string mh_markerRed = string.Format("DataTools/MapEditor2/Terrain/_MarkerRed_{0}.bmp", info.hexSize.Width);
 			string mh_markerGreen = string.Format("DataTools/MapEditor2/Terrain/_MarkerGreen_{0}.bmp", info.hexSize.Width);
 			string mh_deploy = string.Format("DataTools/MapEditor2/Terrain/_Deploy_{0}.bmp", info.hexSize.Width);
 
@@ -953,8 +954,8 @@ partial class MapEditor : IDisposable {
 			else
 				info.selectionMask = new Bitmap(1, 1);
 
-			if (File.Exists(mh_mask))
-				info.markerRed = (Bitmap)Image.FromFile(mh_mask);
+			if (File.Exists(mh_markerRed))
+				info.markerRed = (Bitmap)Image.FromFile(mh_markerRed);
 			else
 				info.markerRed = new Bitmap(1, 1);
 

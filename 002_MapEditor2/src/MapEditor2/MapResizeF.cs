@@ -308,11 +308,13 @@ namespace MapEditor2
 		/// </summary>
 		public unsafe static bool ShowDlg(MapResizeData* resizeData, Form parent)
 		{
-			MapResizeF mapResizeF = new MapResizeF();
-			mapResizeF.Owner = parent;
-			parent.AddOwnedForm(mapResizeF);
-			mapResizeF.Init(resizeData);
-			return mapResizeF.ShowDialog() == DialogResult.OK;
+			using (MapResizeF mapResizeF = new MapResizeF())
+			{
+				mapResizeF.Owner = parent;
+				parent.AddOwnedForm(mapResizeF);
+				mapResizeF.Init(resizeData);
+				return mapResizeF.ShowDialog() == DialogResult.OK;
+			}
 		}
 	}
 }

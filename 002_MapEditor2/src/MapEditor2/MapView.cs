@@ -103,8 +103,8 @@ namespace MapEditor2
         {
             updatedRectL = Int32.MaxValue;
             updatedRectT = Int32.MaxValue;
-            // MinValue + 1 rather than MinValue, so the empty rectangle gives a negative width in
-            // EndUpdateHex and nothing is redrawn until a hex is collected.
+            // The empty rectangle has its right and bottom edges before its left and top edges, so
+            // EndUpdateHex redraws nothing until a hex is collected.
             updatedRectR = Int32.MinValue + 1;
             updatedRectB = Int32.MinValue + 1;
         }
@@ -161,9 +161,9 @@ namespace MapEditor2
 			int height = bottom - top;
             int left = updatedRectL;
             int width = updatedRectR - left;
-			// Width or height of zero or less means no hex was collected since BeginUpdateHex, so
-			// no redraw is requested.
-			if (width > 0 && height > 0) 
+			// Edges not past each other mean no hex was collected since BeginUpdateHex, so no
+			// redraw is requested (the widths of the empty rectangle overflow).
+			if (updatedRectR > left && bottom > top) 
             {
                 Rectangle rect = new Rectangle(left, top, width, height);
                 drawControl.ParitalDraw(rect);
@@ -759,10 +759,12 @@ namespace MapEditor2
 		        brush = new SolidBrush(color);
 	        }
 	        g.FillRectangle(brush, building_offset->x + pixel_pos->x, building_offset->y + pixel_pos->y, townImage.Width, townImage.Height);
+            brush.Dispose();
 	        if(attributes != null) 
             {
 		        Rectangle rect = new Rectangle(building_offset->x + pixel_pos->x, building_offset->y + pixel_pos->y, townImage.Width, townImage.Height);
 		        g.DrawImage(townImage, rect, 0, 0, townImage.Width, townImage.Height, GraphicsUnit.Pixel, attributes);
+		        attributes.Dispose();
 	        }
 	        else 
             {

@@ -657,6 +657,7 @@ public partial class MissionCompleteF : Form
         Module1.delete((void*)type);
       }
 
+      l_Form.Dispose();
       return retVal;
     }
   }

@@ -112,6 +112,9 @@ namespace MapEditor2
 
                 DestroyVector(selected);
                 selected = null;
+
+                DestroyVector(fixedSelItems);
+                fixedSelItems = null;
             }
             base.Dispose(disposing);
         }

@@ -227,6 +227,7 @@ namespace MapEditor2
 			{
 				parent.RemoveOwnedForm(nameEditF);
 			}
+			nameEditF.Dispose();
 			return result;
 		}
 

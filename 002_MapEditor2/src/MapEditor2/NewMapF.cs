@@ -646,6 +646,7 @@ namespace MapEditor2
             this.tabs.ResumeLayout(false);
             this.tpSizes.ResumeLayout(false);
             this.tpPresets.ResumeLayout(false);
+            this.tpImage.ResumeLayout(false);
             this.gbPlaylist.ResumeLayout(false);
             this.gbSong.ResumeLayout(false);
             this.gbGrass.ResumeLayout(false);

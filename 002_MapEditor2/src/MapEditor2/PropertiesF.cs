@@ -91,13 +91,26 @@ namespace MapEditor2
 			EditorLocManager.Get.LocalizeForm(this, null);
 		}
 
-        protected override void Dispose(bool disposing)
+        protected override unsafe void Dispose(bool disposing)
 		{
             if (disposing)
             {
                 if (components != null)
                 {
                     components.Dispose();
+                }
+                // The division name list and the upgrade table name are the form's own native blocks.
+                if (divNameList != null)
+                {
+                    Module1.FreeEntries28(divNameList);
+                    Module1.delete(divNameList);
+                    divNameList = null;
+                }
+                if (upgradeTableName != null)
+                {
+                    Module1.DestroyString(upgradeTableName);
+                    Module1.delete(upgradeTableName);
+                    upgradeTableName = null;
                 }
             }
             base.Dispose( disposing );

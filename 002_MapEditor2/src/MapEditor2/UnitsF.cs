@@ -176,6 +176,7 @@ namespace MapEditor2
 			if (parent!=null)
 				parent.AddOwnedForm(t);
 			t.ShowDialog();
+			t.Dispose();
 		}
 
 		#region Init and events

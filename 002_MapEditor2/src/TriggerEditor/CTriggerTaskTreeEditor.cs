@@ -115,9 +115,10 @@ namespace TriggerEditor
 		/// </summary>
 		public unsafe void Dispose()
 		{
-			// Only drops the selection pointer; the trigger system and the registered views are
-			// left as they are.
+			// Drops the selection pointer and the localization handler; the trigger system and the
+			// registered views are left as they are.
 			selectedItem = null;
+			EditorLocManager.Get.OnAfterManagerReload -= new LocManagerEvent( DoActiveTaskChanged );
 		}
 
 		/*	=========================================================
