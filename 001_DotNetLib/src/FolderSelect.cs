@@ -158,8 +158,8 @@ namespace DotNetLib
 						folderBrowser.SelectedPath=AbsolutePath;
 				}
 
-				// Cancel leaves AbsolutePath unchanged, also after a rejection.
-				if (folderBrowser.ShowDialog() != DialogResult.OK)
+				// Cancel, or OK with no folder chosen, leaves AbsolutePath unchanged, also after a rejection.
+				if (folderBrowser.ShowDialog() != DialogResult.OK || folderBrowser.SelectedPath.Length==0)
 					return;
 
 				path=Path.GetFullPath(folderBrowser.SelectedPath);

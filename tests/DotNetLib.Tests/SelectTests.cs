@@ -86,6 +86,9 @@ public class SelectTests : TempDirTest
             Ui.Answer(bt.PerformClick, d => ((Button)d.AcceptButton).PerformClick());
             Assert.Equal(new[] { fs.AbsolutePath }, ev);
             Assert.Equal(fs.AbsolutePath, Ui.Find<TextBox>(fs).Text);
+            fs.AbsolutePath = "";                       // none chosen yet: OK on the dialog keeps it so
+            Ui.Answer(bt.PerformClick, d => ((Button)d.AcceptButton).PerformClick());
+            Assert.Equal("", fs.AbsolutePath);
         }
     }
 

@@ -254,7 +254,11 @@ public unsafe class Issue6Tests : IDisposable
     [Fact]
     public void Open_UnknownTypes_LocsReplaceF_ReplacesRemovesOrKeeps_OnOk()
     {
-        string file = Saved("f.xml");
+        Build();
+        Base.Index x = H(14, 8);                        // a ground unit listed after an air one: rows take ground units first
+        Assert.True(Module1.PlaceUnit(doc, &x, (DocResource_Unit*)Res(MapEditor.Get.GetUnitsResources(), "swordsman"), 0, 0) != null);
+        string file = File6("f.xml");
+        Assert.Null(Module1.SaveMapFile(doc, file));
         File.WriteAllText(file, File.ReadAllText(file).Replace("\tcastle\t", "\tfort\t").Replace("\tshrine\t", "\taltar\t")
             .Replace("\tswordsman\t", "\togre\t").Replace("\teagle\t", "\tdragon\t"));
         MapEditor.Get.NewMap(start);
@@ -265,12 +269,13 @@ public unsafe class Issue6Tests : IDisposable
             rows = Enumerable.Range(1, grid.Rows.Count - 1).Select(r => grid[r, 2].DisplayText).ToArray();
             grid[1, 3].Value = "castle";
             grid[2, 3].Value = Localization.EditorLocManager.Get.LocalizeEditorUI("#locsRemove");
-            grid[4, 3].Value = "griffin";
+            grid[4, 3].Value = Localization.EditorLocManager.Get.LocalizeEditorUI("#locsRemove");
+            grid[5, 3].Value = "griffin";
             ((Button)d.Controls.Find("bAccept", true)[0]).PerformClick();
         });
         Assert.Equal(2, seen.Count);
-        Assert.Equal(new[] { "fort", "altar", "ogre", "dragon" }, rows);
-        Assert.Equal(("castle", null, "ogre", "griffin"), (Building(6, 6), Location(8, 6), Unit(10, 8, false), Unit(12, 8, true)));
+        Assert.Equal(new[] { "fort", "altar", "ogre", "ogre", "dragon" }, rows);
+        Assert.Equal(("castle", null, "ogre", null, "griffin"), (Building(6, 6), Location(8, 6), Unit(10, 8, false), Unit(14, 8, false), Unit(12, 8, true)));
         Assert.True(Module1.HasDocumentChanges(doc));
         Module1.SetModified(doc, false);
     }

@@ -34,11 +34,12 @@ public unsafe class Issue7Tests
         Module1.SetModified(Doc, false);
     }
 
-    static void SetSize(int w, int h, int anchor)
+    static void SetSize(int w, int h, int anchor, int border = 4)
     {
         var info = Module1.ConstructMapInfo((MapInfo*)Module1.@new((uint)sizeof(MapInfo)));
         Module1.CopyMapInfo(info, &Doc->MapInfo);
         info->mapSize.width = w; info->mapSize.height = h;
+        info->mapBorderWidth = info->mapBorderHeight = border;
         MapEditor.Get.ResizeMap(info, anchor);
         Module1.DestructMapInfo(info);
         Module1.delete(info);
@@ -93,6 +94,10 @@ public unsafe class Issue7Tests
             Assert.Equal(24, Doc->MapInfo.mapSize.height);
             Assert.Equal(new[] { "27,22" }, UnitPositions());
             Assert.Equal(1, resized);
+            var h = H(27, 22);                              // an undone change after it leaves the map modified
+            MapEditor.Get.RemoveUnit(&h, false);
+            MapEditor.Get.UndoAction();
+            Assert.True(Module1.HasDocumentChanges(Doc));
         }
         finally
         {
@@ -244,7 +249,7 @@ public unsafe class Issue7Tests
     public void ResizeDialog_ListsExactlyTheUnitsTheEngineDrops_ForEveryAnchor()
     {
         Clean();
-        var spots = new[] { "1,1", "20,1", "38,1", "1,20", "20,20", "38,20", "1,38", "20,38", "38,38", "6,33", "33,6" };
+        var spots = new[] { "1,1", "20,1", "38,1", "1,20", "20,20", "38,20", "1,38", "20,38", "38,38", "6,33", "33,6", "30,30" };
         var xy = spots.Select(p => p.Split(',').Select(int.Parse).ToArray()).ToList();
         try
         {
@@ -252,7 +257,7 @@ public unsafe class Issue7Tests
             {
                 xy.ForEach(p => PlaceUnit(p[0], p[1]));
                 var data = (MapResizeData*)Module1.@new((uint)sizeof(MapResizeData));
-                *data = new MapResizeData { oldWidth = 32, oldHeight = 32, newWidth = 24, newHeight = 24, anchor = anchor };
+                *data = new MapResizeData { oldWidth = 32, oldHeight = 32, newWidth = 24, newHeight = 24, anchor = anchor, newBorderWidth = 2, newBorderHeight = 2 };
                 List<string> listed = null;
                 Answer(() => Assert.False(MapResizeF.ShowDlg(data, main)), f =>
                 {
@@ -262,7 +267,7 @@ public unsafe class Issue7Tests
                 });
                 Module1.delete(data);
                 var uids = Enumerable.Range(0, UnitCount).Select(i => (Units->First + i)->common.uid).ToList();
-                SetSize(24, 24, anchor);
+                SetSize(24, 24, anchor, 2);                 // the border shrinks too: 4 -> 2
                 var kept = Enumerable.Range(0, UnitCount).Select(i => (Units->First + i)->common.uid).ToList();
                 Assert.Equal(spots.Where((p, i) => !kept.Contains(uids[i])).OrderBy(p => p), listed.OrderBy(p => p));
                 Assert.NotEmpty(listed);

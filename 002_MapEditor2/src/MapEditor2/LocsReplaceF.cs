@@ -297,6 +297,7 @@ namespace MapEditor2
 				AddRow(gb, "#edLocation", &l->name, &l->type, locs);
 			}
 			Logic.Extention.UnitManager* um = (Logic.Extention.UnitManager*)doc->unitManager;
+			for (int air = 0; air < 2; air++)
 			for (int p = 0; um != null && p < Logic.Extention.UnitManager.MaxPlayers; p++)
 			{
 				UnitList* list = um->Player(p);
@@ -305,7 +306,7 @@ namespace MapEditor2
 				{
 					Logic.Extention.CommonUnitInfo* u = &(list->First + i)->common;
 					string[] names = u->isAir ? birds : units;
-					if (Array.IndexOf(names, new string(Module1.fhl(&u->type))) >= 0)
+					if (u->isAir != (air == 1) || Array.IndexOf(names, new string(Module1.fhl(&u->type))) >= 0)
 						continue;
 					((RawVector*)(u->isAir ? wrongFly : wrongGround))->Push(u->uid);
 					AddRow(gb, u->isAir ? "#edUnitAir" : "#edUnitLand", &u->name, &u->type, names);

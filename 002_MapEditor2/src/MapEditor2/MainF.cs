@@ -168,7 +168,10 @@ namespace MapEditor2
                 data->newWidth = info->mapSize.width;
                 data->newHeight = info->mapSize.height;
                 data->anchor = NewMapF.LastResizeAnchor;
-                if ((data->oldWidth == data->newWidth && data->oldHeight == data->newHeight) || MapResizeF.ShowDlg(data, this))
+                data->newBorderWidth = info->mapBorderWidth;
+                data->newBorderHeight = info->mapBorderHeight;
+                if ((data->oldWidth == data->newWidth && data->oldHeight == data->newHeight && data->newBorderWidth == this.document->MapInfo.mapBorderWidth
+                    && data->newBorderHeight == this.document->MapInfo.mapBorderHeight) || MapResizeF.ShowDlg(data, this))
                     MapEditor.Get.ResizeMap(info, data->anchor);
                 Module1.delete(data);
             }

@@ -122,8 +122,8 @@ namespace MapEditor2
 		[FieldOffset(0)] public RawVector Points;
 	}
 
-	/// <summary>Old and new size of a map resize, and the anchor (0..8) the old map keeps.</summary>
-	[StructLayout(LayoutKind.Explicit, Size = 20)]
+	/// <summary>Old and new size of a map resize, the anchor (0..8) the old map keeps, and the new border.</summary>
+	[StructLayout(LayoutKind.Explicit, Size = 28)]
 	public unsafe struct MapResizeData
 	{
 		[FieldOffset(0)] public int oldWidth;
@@ -131,6 +131,8 @@ namespace MapEditor2
 		[FieldOffset(8)] public int newWidth;
 		[FieldOffset(12)] public int newHeight;
 		[FieldOffset(16)] public int anchor;
+		[FieldOffset(20)] public int newBorderWidth;
+		[FieldOffset(24)] public int newBorderHeight;
 	}
 
 	/// <summary>Names to replace (LocsReplaceF): vector of AltLocation* at 0, old/new name filter.</summary>

@@ -1146,6 +1146,7 @@ partial class MapEditor : IDisposable {
 
 		Module1.GameDocData()->ResizeMap(info, anchor);
 		ClearActions();
+		undoStack->saveIndex = -3; // the resized map is unsaved: no undo leads back to the saved state
 
 		if (OnMapResized != null)
 			OnMapResized();

@@ -257,9 +257,9 @@ namespace MapEditor2
 
 			MapDocument* doc = Module1.GameDocData();
 			int bw = doc->MapInfo.mapBorderWidth, bh = doc->MapInfo.mapBorderHeight;
-			int gridW = data->newWidth + 2 * bw, gridH = data->newHeight + 2 * bh;
-			int dx = ((data->newWidth - data->oldWidth) * (data->anchor % 3) / 2) & ~1;
-			int dy = (data->newHeight - data->oldHeight) * (data->anchor / 3) / 2;
+			int gridW = data->newWidth + 2 * data->newBorderWidth, gridH = data->newHeight + 2 * data->newBorderHeight;
+			int dx = ((gridW - data->oldWidth - 2 * bw) * (data->anchor % 3) / 2) & ~1;
+			int dy = (gridH - data->oldHeight - 2 * bh) * (data->anchor / 3) / 2;
 
 			DotNetLib.GridBuilder gb = new DotNetLib.GridBuilder();
 			gb.BeginBuild(grid, 1, 3);
