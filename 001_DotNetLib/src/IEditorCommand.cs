@@ -1,7 +1,6 @@
 namespace DotNetLib
 {
     using System;
-    using System.Runtime.InteropServices;
 
     /// <summary>
     /// Base for undoable commands; the IsExecuted flag is what UndoStack checks before undoing or
@@ -19,7 +18,7 @@ namespace DotNetLib
         /// Lets a command that already ran before being added to the stack start out marked as
         /// executed.
         /// </summary>
-        public IEditorCommand([MarshalAs(UnmanagedType.U1)] bool is_executed)
+        public IEditorCommand(bool is_executed)
         {
             this.isExecuted = is_executed;
         }
@@ -45,14 +44,13 @@ namespace DotNetLib
 
         public bool IsExecuted
         {
-            [return: MarshalAs(UnmanagedType.U1)]
             get
             {
                 return this.isExecuted;
             }
         }
 
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        protected virtual void Dispose(bool disposing)
         {
         }
 

@@ -1,7 +1,6 @@
 namespace DotNetLib
 {
     using System;
-    using System.Runtime.InteropServices;
     using System.Windows.Forms;
 
     /// <summary>
@@ -25,12 +24,10 @@ namespace DotNetLib
 
         public bool ClickThrough
         {
-            [return: MarshalAs(UnmanagedType.U1)]
             get
             {
                 return this.clickThrough;
             }
-            [param: MarshalAs(UnmanagedType.U1)]
             set
             {
                 this.clickThrough = value;
