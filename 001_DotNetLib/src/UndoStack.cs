@@ -2,7 +2,6 @@ namespace DotNetLib
 {
     using System;
     using System.Collections.Generic;
-    using System.Runtime.InteropServices;
     using System.Windows.Forms;
 
     /// <summary>
@@ -18,7 +17,6 @@ namespace DotNetLib
         {
             this.maxCommands = max_commands;
             this.currentCommand = -1;
-            this.stackCommands = null;
             this.stackCommands = new List<IEditorCommand>(max_commands);
         }
 
@@ -36,12 +34,11 @@ namespace DotNetLib
                 // State is reported before the oldest entry is dropped at the limit, so listeners
                 // see the list at max_commands + 1 entries.
                 this.SendStateChanged();
-                int num = this.currentCommand;
                 // At the limit the oldest command is removed and the cursor moves back one,
                 // keeping max_commands entries.
-                if (num == this.maxCommands)
+                if (this.currentCommand == this.maxCommands)
                 {
-                    this.currentCommand = num - 1;
+                    this.currentCommand--;
                     this.stackCommands.RemoveAt(0);
                 }
             }
@@ -63,18 +60,12 @@ namespace DotNetLib
         /// </summary>
         public void TrimCommand()
         {
-            int num = this.currentCommand;
-            if (num == -1)
+            if (this.currentCommand == -1 && this.stackCommands.Count == 0)
             {
-                num = this.currentCommand;
-                if (num == this.stackCommands.Count - 1)
-                {
-                    return;
-                }
+                return;
             }
-            int num2 = num + 1;
-            int count = this.stackCommands.Count - num2;
-            this.stackCommands.RemoveRange(num2, count);
+            int first = this.currentCommand + 1;
+            this.stackCommands.RemoveRange(first, this.stackCommands.Count - first);
         }
 
         public void ClearCommands()
@@ -90,16 +81,7 @@ namespace DotNetLib
         /// </summary>
         public void Undo()
         {
-            bool flag;
-            if (this.currentCommand < 0)
-            {
-                flag = false;
-            }
-            else
-            {
-                flag = true;
-            }
-            if (flag)
+            if (this.currentCommand >= 0)
             {
                 try
                 {
@@ -167,36 +149,22 @@ namespace DotNetLib
         /// </summary>
         public void SendStateChanged()
         {
-            int num = this.currentCommand;
-            bool canUndo;
-            if (num < 0)
+            if (this.CanUndo())
             {
-                canUndo = false;
-            }
-            else
-            {
-                canUndo = true;
-            }
-            string text;
-            if (canUndo)
-            {
-                text = this.stackCommands[num].TextDescription;
                 if (this.OnUndoChanged != null)
                 {
-                    this.OnUndoChanged(text, true);
+                    this.OnUndoChanged(this.stackCommands[this.currentCommand].TextDescription, true);
                 }
             }
             else if (this.OnUndoChanged != null)
             {
                 this.OnUndoChanged("", false);
             }
-            num = this.currentCommand;
-            if (num < this.stackCommands.Count - 1)
+            if (this.CanRedo())
             {
-                text = this.stackCommands[num + 1].TextDescription;
                 if (this.OnRedoChanged != null)
                 {
-                    this.OnRedoChanged(text, true);
+                    this.OnRedoChanged(this.stackCommands[this.currentCommand + 1].TextDescription, true);
                 }
             }
             else if (this.OnRedoChanged != null)
@@ -210,45 +178,29 @@ namespace DotNetLib
         /// </summary>
         public IEditorCommand GetCurrentCommand()
         {
-            int num = this.currentCommand;
-            IEditorCommand result;
-            if (num == -1)
+            if (this.currentCommand == -1)
             {
-                result = null;
-                return result;
+                return null;
             }
-            result = this.stackCommands[num];
-            return result;
+            return this.stackCommands[this.currentCommand];
         }
 
-        [return: MarshalAs(UnmanagedType.U1)]
         public bool IsEmpty()
         {
             return this.stackCommands.Count == 0;
         }
 
-        [return: MarshalAs(UnmanagedType.U1)]
         private bool CanUndo()
         {
-            bool result;
-            if (this.currentCommand < 0)
-            {
-                result = false;
-            }
-            else
-            {
-                result = true;
-            }
-            return result;
+            return this.currentCommand >= 0;
         }
 
-        [return: MarshalAs(UnmanagedType.U1)]
         private bool CanRedo()
         {
             return this.currentCommand < this.stackCommands.Count - 1;
         }
 
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        protected virtual void Dispose(bool disposing)
         {
         }
 
