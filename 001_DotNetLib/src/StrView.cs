@@ -36,22 +36,20 @@ namespace DotNetLib
             /// </summary>
             public Font ModifyFont(Font font)
             {
-                FontStyle font_style = this.fontStyle;
-                if (font.Style == font_style)
+                if (font.Style == this.fontStyle)
                 {
                     return font;
                 }
-                return new Font(font, font_style);
+                return new Font(font, this.fontStyle);
             }
 
             public Font ModifyRefFont(Font font)
             {
-                FontStyle font_style = this.refFontStyle;
-                if (font.Style == font_style)
+                if (font.Style == this.refFontStyle)
                 {
                     return font;
                 }
-                return new Font(font, font_style);
+                return new Font(font, this.refFontStyle);
             }
 
             /// <summary>
@@ -60,16 +58,11 @@ namespace DotNetLib
             /// </summary>
             public Color ModifyColor(Color c)
             {
-                Color color;
                 if (this.useColor)
                 {
-                    color = this.color;
+                    return this.color;
                 }
-                else
-                {
-                    color = c;
-                }
-                return color;
+                return c;
             }
         }
 
@@ -160,14 +153,12 @@ namespace DotNetLib
         /// </summary>
         public void AddText(string text)
         {
-            int i;
             // Only '\n' splits lines; a '\r' from "\r\n" stays in the text of the block.
             var array = text.Split(new char[]
             {
                 '\n'
             });
-            int num = array.Length;
-            if (num <= 1)
+            if (array.Length <= 1)
             {
                 // Text with no '\n' is added as is, even when it is empty.
                 var item = new BlockInfo { text = text, refId = -1, ReferenceClick = null, userData = null, modifiers = this.nextModifiers };
@@ -175,17 +166,17 @@ namespace DotNetLib
             }
             else
             {
-                for (i = 0; i < array.Length; i++)
+                for (int i = 0; i < array.Length; i++)
                 {
                     if (array[i].Length > 0)
                     {
-                        var item2 = new BlockInfo { text = array[i], refId = -1, ReferenceClick = null, userData = null, modifiers = this.nextModifiers };
-                        this.blockList.Add(item2);
+                        var item = new BlockInfo { text = array[i], refId = -1, ReferenceClick = null, userData = null, modifiers = this.nextModifiers };
+                        this.blockList.Add(item);
                     }
                     if (i != array.Length - 1)
                     {
-                        var item3 = new BlockInfo { text = null, refId = -2, ReferenceClick = null, userData = null, modifiers = this.nextModifiers };
-                        this.blockList.Add(item3);
+                        var lineBreak = new BlockInfo { text = null, refId = -2, ReferenceClick = null, userData = null, modifiers = this.nextModifiers };
+                        this.blockList.Add(lineBreak);
                     }
                 }
             }
@@ -237,22 +228,20 @@ namespace DotNetLib
         private void OnPaintEvent(object sender, PaintEventArgs e)
         {
             PointF location = new PointF(0f, 0f);
-            Rectangle clientRectangle = this.ClientRectangle;
             // Line breaks advance by the height of one "Й" in the taller of the plain and the
             // reference font.
-            SizeF sizeF = e.Graphics.MeasureString("Й", this.Font);
-            SizeF sizeF2 = e.Graphics.MeasureString("Й", this.RefFont);
-            float val = Math.Max(sizeF2.Height, sizeF.Height);
+            SizeF plainSize = e.Graphics.MeasureString("Й", this.Font);
+            SizeF refSize = e.Graphics.MeasureString("Й", this.RefFont);
+            float lineHeight = Math.Max(refSize.Height, plainSize.Height);
             for (int i = 0; i < this.blockList.Count; i++)
             {
                 var item = this.blockList[i];
-                SizeF empty = SizeF.Empty;
-                int refId = item.refId;
+                SizeF blockSize = SizeF.Empty;
                 Font font;
                 Brush brush;
                 // Line-break blocks fall into the reference branch, but they draw no text, so only
                 // plain text uses Font and ForeColor.
-                if (refId == -1)
+                if (item.refId == -1)
                 {
                     font = item.modifiers.ModifyFont(this.Font);
                     brush = new SolidBrush(item.modifiers.ModifyColor(this.ForeColor));
@@ -262,25 +251,22 @@ namespace DotNetLib
                     font = item.modifiers.ModifyRefFont(this.RefFont);
                     brush = new SolidBrush(item.modifiers.ModifyColor(this.RefColor));
                 }
-                if (refId == -2)
+                if (item.refId == -2)
                 {
                     location.X = 0f;
-                    location.Y += val;
+                    location.Y += lineHeight;
                 }
                 else
                 {
-                    empty = e.Graphics.MeasureString(item.text, font);
-                    float num = empty.Width;
-                    float num2 = location.X + num;
+                    blockSize = e.Graphics.MeasureString(item.text, font);
                     // Wrapping happens per block, not per word, so a block wider than the panel is
                     // drawn from x=0 and clipped.
-                    if (num2 > clientRectangle.Width)
+                    if (location.X + blockSize.Width > this.ClientRectangle.Width)
                     {
                         location.X = 0f;
-                        float num3 = empty.Height;
                         // Wrapping advances by this block's own height, which can differ from the
                         // fixed height used for explicit line breaks.
-                        location.Y += num3;
+                        location.Y += blockSize.Height;
                     }
                 }
                 e.Graphics.DrawString(item.text, font, brush, location);
@@ -290,32 +276,23 @@ namespace DotNetLib
                 {
                     font.Dispose();
                 }
-                var size = new Size((int)empty.Width, (int)empty.Height);
-                PointF pointF = location;
-                var point = new Point((int)pointF.X, (int)pointF.Y);
-                var locat = point;
-                var localRect = new Rectangle(locat, size);
-                item.localRect = localRect;
+                item.localRect = new Rectangle((int)location.X, (int)location.Y, (int)blockSize.Width, (int)blockSize.Height);
                 // BlockInfo is a struct, so the updated copy must be written back for the
                 // rectangle to be stored.
                 this.blockList[i] = item;
                 if (item.refId != -2)
                 {
-                    float num4 = empty.Width;
-                    location.X += num4;
+                    location.X += blockSize.Width;
                 }
             }
             // Rechecks the cursor after layout so the hand cursor and hovered block match the new
             // rectangles without mouse movement.
-            Point position = Cursor.Position;
-            Point pos = this.PointToClient(position);
-            this.ProcessMouseCursor(pos);
+            this.ProcessMouseCursor(this.PointToClient(Cursor.Position));
         }
 
         private void MouseMoveEvent(object sender, MouseEventArgs e)
         {
-            Point pos = new Point(e.X, e.Y);
-            this.ProcessMouseCursor(pos);
+            this.ProcessMouseCursor(e.Location);
         }
 
         private void MouseLeaveEvent(object sender, EventArgs e)
@@ -327,18 +304,12 @@ namespace DotNetLib
         {
             // Relies on the hovered block found by the last cursor check rather than the click
             // position.
-            int num = this.mouseOnBlock;
-            if (num >= 0)
+            if (this.mouseOnBlock >= 0)
             {
-                var item = this.blockList[num];
-                int refId = item.refId;
-                if (refId >= 0)
+                var item = this.blockList[this.mouseOnBlock];
+                if (item.refId >= 0 && item.ReferenceClick != null)
                 {
-                    OnReferenceClick referenceClick = item.ReferenceClick;
-                    if (referenceClick != null)
-                    {
-                        referenceClick(refId, item.userData);
-                    }
+                    item.ReferenceClick(item.refId, item.userData);
                 }
             }
         }
