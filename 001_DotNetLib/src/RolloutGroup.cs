@@ -198,22 +198,20 @@ namespace DotNetLib
 
 		private void pCaption_Paint(object sender, System.Windows.Forms.PaintEventArgs e)
 		{
-			Pen blackbrush=new Pen(Color.Black);
-			Color clr=Color.White;
-			using (SolidBrush fill=new SolidBrush(clr))
+			Pen blackPen=new Pen(Color.Black);
+			using (SolidBrush fill=new SolidBrush(Color.White))
 				e.Graphics.FillRectangle(fill,3,2,10,10);
-			e.Graphics.DrawRectangle(blackbrush,3,2,10,10);
+			e.Graphics.DrawRectangle(blackPen,3,2,10,10);
 			// Minus sign in a 10x10 box at (3,2); the vertical bar added when collapsed turns it
 			// into a plus. The caption text starts at x 18, right of the box.
-			e.Graphics.DrawLine(blackbrush,5,7,11,7);
+			e.Graphics.DrawLine(blackPen,5,7,11,7);
 			if (_Collapsed)
-				e.Graphics.DrawLine(blackbrush,8,4,8,10);
-			blackbrush.Dispose();
+				e.Graphics.DrawLine(blackPen,8,4,8,10);
+			blackPen.Dispose();
 
 			if (pCaption.Text.Length>0)
 			{
-				Color measure=pCaption.ForeColor;
-				using (SolidBrush text=new SolidBrush(measure))
+				using (SolidBrush text=new SolidBrush(pCaption.ForeColor))
 					e.Graphics.DrawString(pCaption.Text,
 						pCaption.Font,
 						text,
