@@ -15,9 +15,9 @@ using static TestUi;
 // Trigger editor (Module > Trigger editor, F6): task tree, parameters, quest settings, mission type,
 // renames from the map, save / close / switch / XGML export.
 [Collection("Editor")]
-public unsafe class Issue8Tests
+public unsafe class TriggerEditorTests
 {
-    public Issue8Tests(EditorFixture f) { }
+    public TriggerEditorTests(EditorFixture f) { }
 
     static EditorTriggerSystem* Ts => MapEditor.Get.TriggerEditorSys.Triggers;
 

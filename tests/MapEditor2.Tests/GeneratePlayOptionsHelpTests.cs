@@ -9,14 +9,14 @@ using MapEditor2;
 using Xunit;
 using static TestUi;
 
-// Issue 10: File > Generate and File > Play (host-program stand-ins), Edit > Options, the Help menu,
+// File > Generate and File > Play (host-program stand-ins), Edit > Options, the Help menu,
 // Localization > Reload in the map, trigger and dialog editors, the startup frame.
 [Collection("Editor")]
-public unsafe class Issue10Tests
+public unsafe class GeneratePlayOptionsHelpTests
 {
     readonly MainF main;
     readonly MapDocument* doc = Module1.GameDocData();
-    public Issue10Tests(EditorFixture f) => main = f.Main;
+    public GeneratePlayOptionsHelpTests(EditorFixture f) => main = f.Main;
 
     static MenuItem Menu(MainF m, string name) => Get<MenuItem>(m, name);
     static Control ByText(Control c, string text) =>

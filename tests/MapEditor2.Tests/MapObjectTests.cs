@@ -9,12 +9,12 @@ using MapEditor2;
 using Xunit;
 using static TestUi;
 
-// Issue 5: map objects' properties dialogs and copy/cut/paste/delete from the map's context menu.
+// Map objects' properties dialogs and copy/cut/paste/delete from the map's context menu.
 [Collection("Editor")]
-public unsafe class Issue5Tests
+public unsafe class MapObjectTests
 {
     readonly MainF main;
-    public Issue5Tests(EditorFixture f) => main = f.Main;
+    public MapObjectTests(EditorFixture f) => main = f.Main;
 
     static T Get<T>(object o, string field)
     {

@@ -6,15 +6,15 @@ using MapEditor2;
 using Xunit;
 using static TestUi;
 
-// Issue 4: map editing with the palette and the mouse, undo/redo, view and difficulty.
+// Map editing with the palette and the mouse, undo/redo, view and difficulty.
 [Collection("Editor")]
-public unsafe class Issue4Tests : IDisposable
+public unsafe class MapEditingTests : IDisposable
 {
     readonly MainF main;
     readonly PaletteF pal;
     readonly MapDocument* doc = Module1.GameDocData();
     readonly int maxUndo = MapEditor.Get.GetMaxUndoCount();
-    public Issue4Tests(EditorFixture f) { main = f.Main; pal = main.OwnedForms.OfType<PaletteF>().Single(); }
+    public MapEditingTests(EditorFixture f) { main = f.Main; pal = main.OwnedForms.OfType<PaletteF>().Single(); }
 
     static object Call(object o, string name, params object[] a) =>
         o.GetType().GetMethods(Any).First(m => m.Name == name && m.GetParameters().Length == a.Length).Invoke(o, a);

@@ -7,16 +7,16 @@ using MapEditor2;
 using Xunit;
 using static TestUi;
 
-// Issue 6: Save, Save As, Open, Reopen, recent files, the ask-to-save question, LocsReplaceF.
+// Save, Save As, Open, Reopen, recent files, the ask-to-save question, LocsReplaceF.
 [Collection("Editor")]
-public unsafe class Issue6Tests : IDisposable
+public unsafe class FileMenuTests : IDisposable
 {
     readonly MainF main;
     readonly MapDocument* doc = Module1.GameDocData();
     readonly MapInfo* start;
     readonly string dir = Path.Combine(Path.GetTempPath(), "i6-" + Guid.NewGuid().ToString("N").Substring(0, 8));
 
-    public Issue6Tests(EditorFixture f)
+    public FileMenuTests(EditorFixture f)
     {
         main = f.Main;
         start = Module1.CopyConstructMapInfo((MapInfo*)Module1.@new((uint)sizeof(MapInfo)), &doc->MapInfo);

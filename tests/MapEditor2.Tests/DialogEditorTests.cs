@@ -14,10 +14,10 @@ using static TestUi;
 // Dialog editor (Module > Dialog editor, F7): dialogs, actors (slots), cues (messages), rename,
 // clipboard, save / close / switch, the dialog names the trigger editor offers.
 [Collection("Editor")]
-public unsafe class Issue9Tests
+public unsafe class DialogEditorTests
 {
     readonly MainF main;
-    public Issue9Tests(EditorFixture f) => main = f.Main;
+    public DialogEditorTests(EditorFixture f) => main = f.Main;
 
     static DialogsList* Doc => &Module1.GameDocData()->dialogs;
     static DialogsList* Edited => MapEditor.Get.DialogEditorSys.Dialogs;

@@ -9,12 +9,12 @@ using MapEditor2;
 using Xunit;
 using static TestUi;
 
-// Issue 7: the Map menu - map size (NewMapF, AnchorBox, MapResizeF), factions, policies, units list.
+// The Map menu - map size (NewMapF, AnchorBox, MapResizeF), factions, policies, units list.
 [Collection("Editor")]
-public unsafe class Issue7Tests
+public unsafe class MapMenuTests
 {
     readonly MainF main;
-    public Issue7Tests(EditorFixture f) => main = f.Main;
+    public MapMenuTests(EditorFixture f) => main = f.Main;
 
     static Logic.Scenario* Scenario => Module1.GetDocumentScenario(Doc);
     void Menu(string item) => Get<MenuItem>(main, item).PerformClick();
