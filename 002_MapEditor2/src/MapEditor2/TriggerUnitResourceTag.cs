@@ -1,6 +1,4 @@
-using MapEditor2;
-
-namespace MapEditor2.p
+namespace MapEditor2
 {
 	/// <summary>
 	/// Holds a raw unit resource pointer; the resource must outlive this tag.
