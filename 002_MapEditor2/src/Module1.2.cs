@@ -104,10 +104,10 @@ internal partial class Module1
 	unsafe void ApplyUnitResource(MapEditor2.UnitSelectSelectedItem* a, TXML.Node* node)  
     {
         // Read the unit data from XML
-        fmt((Logic.Extention.GameUnitInfo*)(*(int*)((nint)a + 16)), node);
+        ReadUnitAttributes((Logic.Extention.GameUnitInfo*)(*(int*)((nint)a + 16)), node);
         // Set Owner Id
         MapEditor2.DocResource_Unit* unitDocRes = 
-            ehc(MapEditor2.MapEditor.Get.GetUnitsResources(), *(int*)((nint)a + 16));
+            FindUnit(MapEditor2.MapEditor.Get.GetUnitsResources(), *(int*)((nint)a + 16));
         *(int*)((nint)a + 8) = *(int*)((nint)unitDocRes + 40);
     }
 
@@ -125,7 +125,7 @@ internal partial class Module1
         MapEditor2.UnitSelectSelectedItem* result;
         try
         {
-            result = tmp != null ? czq(tmp, a) : null;
+            result = tmp != null ? CopyConstructUnitSelectItem(tmp, a) : null;
             constructed = true;
         }
         finally
@@ -144,7 +144,7 @@ internal partial class Module1
     {
         if (MapEditor2.PropertiesF.ShowDeployUnitProperties(*(int*)((nint)a + 16), 880))
         {
-            MapEditor2.DocResource_Unit* unitDocRes = ehc(MapEditor2.MapEditor.Get.GetUnitsResources(), *(int*)((nint)a + 16));
+            MapEditor2.DocResource_Unit* unitDocRes = FindUnit(MapEditor2.MapEditor.Get.GetUnitsResources(), *(int*)((nint)a + 16));
             *(int*)((nint)a + 8) = *(int*)((nint)unitDocRes + 40);
             return true;
         }
@@ -158,7 +158,7 @@ internal partial class Module1
     internal static 
 	unsafe bool IsOutOfMapX(int x)  
     {
-        MapEditor2.MapInfo* a = (MapEditor2.MapInfo*)(&dhv()->MapInfo);
+        MapEditor2.MapInfo* a = (MapEditor2.MapInfo*)(&GetMapDocument()->MapInfo);
         int _Left = a->MapLeft;
         return ((!(x >= _Left && x < (int)a->FieldWidth + _Left) ? 1 : 0) != 0);
     }
@@ -169,7 +169,7 @@ internal partial class Module1
     internal static 
 	unsafe bool IsOutOfMapY(int y)  
     {
-        MapEditor2.MapInfo* a = (MapEditor2.MapInfo*)(&dhv()->MapInfo);
+        MapEditor2.MapInfo* a = (MapEditor2.MapInfo*)(&GetMapDocument()->MapInfo);
         int _Top = a->MapTop;
         return ((!(y >= _Top && y < (int)a->FieldHeight + _Top) ? 1 : 0) != 0);
     }
@@ -180,7 +180,7 @@ internal partial class Module1
     internal static 
 	unsafe bool IsOutOfMap(int x, int y)  
     {
-        MapEditor2.MapInfo* a = (MapEditor2.MapInfo*)(&dhv()->MapInfo);
+        MapEditor2.MapInfo* a = (MapEditor2.MapInfo*)(&GetMapDocument()->MapInfo);
         int _Left = a->MapLeft;
         int result;
         if (x >= _Left) {
@@ -536,7 +536,7 @@ internal partial class Module1
     	if (_Ptr != 0u)
     		{	// something to deallocate
     		std._Nonscalar_ptr_iterator_tag _Cat = default(std._Nonscalar_ptr_iterator_tag);
-    		dfu((std.OutlineItem*)_Ptr, (std.OutlineItem*)(*(int*)((nint)a + 8)), (std.OutlineAllocator*)a, _Cat);
+    		DestroyOutlineItems((std.OutlineItem*)_Ptr, (std.OutlineItem*)(*(int*)((nint)a + 8)), (std.OutlineAllocator*)a, _Cat);
     		delete((void*)(*(int*)((nint)a + 4)));
     		}
     	*(int*)((nint)a + 4) = 0;
@@ -583,7 +583,7 @@ internal partial class Module1
 	unsafe void AssignOutlineRange(std.OutlineVector* a, std.OutlineItem* _First, std.OutlineItem* _Last)  
     {	// destroy [_First, _Last)
     	std._Nonscalar_ptr_iterator_tag _Cat = default(std._Nonscalar_ptr_iterator_tag);
-    	dfu(_First, _Last, (std.OutlineAllocator*)a, _Cat);
+    	DestroyOutlineItems(_First, _Last, (std.OutlineAllocator*)a, _Cat);
     	}
 
     internal static 
@@ -617,9 +617,9 @@ internal partial class Module1
     	if (_Capacity == 0u)
     		return (false);
     	if (1073741823u < _Capacity)
-    		dev();
+    		ThrowLengthError();
     		// result too long
-    	uint* _Ptr = deq((std.UintAllocator*)a, _Capacity);
+    	uint* _Ptr = AllocateUintBuffer((std.UintAllocator*)a, _Capacity);
     	*(int*)((nint)a + 4) = (int)_Ptr;
     	*(int*)((nint)a + 8) = (int)_Ptr;
     	*(int*)((nint)a + 12) = (int)(_Ptr + _Capacity);
@@ -702,7 +702,7 @@ internal partial class Module1
     internal static 
 	unsafe Base.Index* MoveIndexRangeToBuffer(std.PairVector* a, std.IndexIterator _First, std.IndexIterator _Last, Base.Index* _Ptr)  
     {	// move [_First, _Last) to raw memory at _Ptr
-    	return (dfp(_First, _Last, _Ptr, (std.NativeBlockT*)a));
+    	return (UninitializedCopyIndexes(_First, _Last, _Ptr, (std.NativeBlockT*)a));
     	}
 
     /// <summary>
@@ -865,7 +865,7 @@ internal partial class Module1
     		if (_Ptr != null)
     			{
     			*(int*)_Ptr = *(int*)_Val;
-    			ddv((std.IntVector*)((nint)_Ptr + 4), (std.IntVector*)((nint)_Val + 4));
+    			CopyConstructIntVector((std.IntVector*)((nint)_Ptr + 4), (std.IntVector*)((nint)_Val + 4));
     			}
     		_Done = true;
     		}

@@ -21,7 +21,7 @@ internal partial class Module1
 			}
 			if (sourceCount == 0)
 			{
-				dgd(target);
+				ClearVector(target);
 			}
 			else
 			{
@@ -152,22 +152,22 @@ internal partial class Module1
 		return (uint*)end;
 	}
 
-	internal static unsafe void ReleaseBuffer(std.cl* tree)
+	internal static unsafe void ReleaseBuffer(std.TreeRootHolder* tree)
 	{
-		dnz((std.TreeRootHolder*)tree);
+		ReleaseTree((std.TreeRootHolder*)tree);
 	}
 
 	internal static unsafe MapEditor2.MapLoadResultInfo* InitLoadResult(MapEditor2.MapLoadResultInfo* info)
 	{
 		*(int*)info = 0;
-		fhm((std.NativeString*)((nint)info + 4L));
+		ConstructString((std.NativeString*)((nint)info + 4L));
 		return info;
 	}
 
 	internal static unsafe void ResetLoadResult(MapEditor2.MapLoadResultInfo* info)
 	{
 		*(int*)info = 0;
-		foe((std.NativeString*)((nint)info + 4L));
+		ClearString((std.NativeString*)((nint)info + 4L));
 	}
 
 	internal static unsafe void SetQuality(MapEditor2.MapDocument* document, int quality)
@@ -184,8 +184,8 @@ internal partial class Module1
 		MapEditor2.MapEditor.Get.FireTriggersChanged();
 		MapEditor2.MapEditor.Get.FireFunctionsChanged();
 		*(bool*)((nint)document + 332L) = false;
-		ems((MapEditor2.MapInfo*)((nint)document + 4L));
-		dll(document);
+		ResetMapInfo((MapEditor2.MapInfo*)((nint)document + 4L));
+		NextVersion(document);
 		// Modified and rebuild notifications fire only when the flag actually changes, so
 		// listeners see no event for a document already clean.
 		if (*(byte*)((nint)document + 333L) != 0)
@@ -199,10 +199,10 @@ internal partial class Module1
 			MapEditor2.MapEditor.Get.DoNeedRebuildChanged();
 		}
 		*(int*)((nint)document + 336L) = 0;
-		std.fn* wrongMoves = (std.fn*)((nint)document + 380L);
-		drz(wrongMoves);
+		std.WrongMoveVector* wrongMoves = (std.WrongMoveVector*)((nint)document + 380L);
+		ClearVector(wrongMoves);
 		// Empties the wrong-move list that follows the document.
-		dov(wrongMoves, 0U, 0);
+		ResizeIntVector(wrongMoves, 0U, 0);
 	}
 
 	/// <summary>
@@ -240,7 +240,7 @@ internal partial class Module1
 			sizes[1] = *(int*)((nint)map_info + 4L);
 			sizes[2] = *(int*)((nint)map_info + 8L);
 			sizes[3] = *(int*)((nint)map_info + 12L);
-			if (ene(string.Format(fep("#phMoment\n#phThisMap {0}x{1} #phAndBorederSize {2}x{3}.\n\n#phMessageMapSize"), sizes), fep("#phBigMap"), System.Windows.Forms.MessageBoxButtons.YesNo, System.Windows.Forms.MessageBoxIcon.Exclamation) != System.Windows.Forms.DialogResult.Yes)
+			if (ShowMessageBox(string.Format(LocalizeUI("#phMoment\n#phThisMap {0}x{1} #phAndBorederSize {2}x{3}.\n\n#phMessageMapSize"), sizes), LocalizeUI("#phBigMap"), System.Windows.Forms.MessageBoxButtons.YesNo, System.Windows.Forms.MessageBoxIcon.Exclamation) != System.Windows.Forms.DialogResult.Yes)
 			{
 				return false;
 			}
@@ -255,10 +255,10 @@ internal partial class Module1
 	internal static unsafe void RemoveSkyEntry(MapEditor2.MapDocument* document, std.NativeString* sky)
 	{
 		std.NativeString* skyField = (std.NativeString*)((nint)document + 108L);
-		if (flo(skyField, sky))
+		if (AreStringsEqual(skyField, sky))
 		{
-			fho(skyField, sky);
-			dll(document);
+			AssignString(skyField, sky);
+			NextVersion(document);
 			if (*(byte*)((nint)document + 333L) != 1)
 			{
 				*(bool*)((nint)document + 333L) = true;
@@ -273,10 +273,10 @@ internal partial class Module1
 	internal static unsafe void RemoveOceanAndRiver(MapEditor2.MapDocument* document, std.NativeString* ocean, std.NativeString* river)
 	{
 		std.NativeString* oceanField = (std.NativeString*)((nint)document + 136L);
-		if (flo(oceanField, ocean))
+		if (AreStringsEqual(oceanField, ocean))
 		{
-			fho(oceanField, ocean);
-			dll(document);
+			AssignString(oceanField, ocean);
+			NextVersion(document);
 			if (*(byte*)((nint)document + 333L) != 1)
 			{
 				*(bool*)((nint)document + 333L) = true;
@@ -284,10 +284,10 @@ internal partial class Module1
 			}
 		}
 		std.NativeString* riverField = (std.NativeString*)((nint)document + 164L);
-		if (flo(riverField, river))
+		if (AreStringsEqual(riverField, river))
 		{
-			fho(riverField, river);
-			dll(document);
+			AssignString(riverField, river);
+			NextVersion(document);
 			if (*(byte*)((nint)document + 333L) != 1)
 			{
 				*(bool*)((nint)document + 333L) = true;
@@ -299,10 +299,10 @@ internal partial class Module1
 	internal static unsafe void RemoveGrass(MapEditor2.MapDocument* document, std.NativeString* grass)
 	{
 		std.NativeString* grassField = (std.NativeString*)((nint)document + 192L);
-		if (flo(grassField, grass))
+		if (AreStringsEqual(grassField, grass))
 		{
-			fho(grassField, grass);
-			dll(document);
+			AssignString(grassField, grass);
+			NextVersion(document);
 			if (*(byte*)((nint)document + 333L) != 1)
 			{
 				*(bool*)((nint)document + 333L) = true;
@@ -314,10 +314,10 @@ internal partial class Module1
 	internal static unsafe void RemoveStartSong(MapEditor2.MapDocument* document, std.NativeString* startSong)
 	{
 		std.NativeString* startSongField = (std.NativeString*)((nint)document + 220L);
-		if (flo(startSongField, startSong))
+		if (AreStringsEqual(startSongField, startSong))
 		{
-			fho(startSongField, startSong);
-			dll(document);
+			AssignString(startSongField, startSong);
+			NextVersion(document);
 			if (*(byte*)((nint)document + 333L) != 1)
 			{
 				*(bool*)((nint)document + 333L) = true;
@@ -329,10 +329,10 @@ internal partial class Module1
 	internal static unsafe void RemovePlaylist(MapEditor2.MapDocument* document, std.NativeString* playlist)
 	{
 		std.NativeString* playlistField = (std.NativeString*)((nint)document + 248L);
-		if (flo(playlistField, playlist))
+		if (AreStringsEqual(playlistField, playlist))
 		{
-			fho(playlistField, playlist);
-			dll(document);
+			AssignString(playlistField, playlist);
+			NextVersion(document);
 			if (*(byte*)((nint)document + 333L) != 1)
 			{
 				*(bool*)((nint)document + 333L) = true;
@@ -341,9 +341,9 @@ internal partial class Module1
 		}
 	}
 
-	internal static unsafe std.iq* AssignIterator(std.iq* target, std.iq* source)
+	internal static unsafe std.OpaqueIteratorG* AssignIterator(std.OpaqueIteratorG* target, std.OpaqueIteratorG* source)
 	{
-		dls((std.mq*)target, (std.mq*)source);
+		AssignIterator((std.OpaqueIteratorGBase*)target, (std.OpaqueIteratorGBase*)source);
 		return target;
 	}
 
@@ -352,7 +352,7 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe void SetModified(MapEditor2.MapDocument* document, bool modified)
 	{
-		dll(document);
+		NextVersion(document);
 		if (*(byte*)((nint)document + 333L) != (modified ? 1 : 0))
 		{
 			*(bool*)((nint)document + 333L) = modified;
@@ -387,15 +387,15 @@ internal partial class Module1
 	/// Both lists are emptied and then refilled for players 0, 1 and 2 in turn, so entries
 	/// accumulate across all three.
 	/// </summary>
-	internal static unsafe void RebuildWrongMoveLists(MapEditor2.MapDocument* document, std.fn* wrongGround, std.fn* wrongFly)
+	internal static unsafe void RebuildWrongMoveLists(MapEditor2.MapDocument* document, std.WrongMoveVector* wrongGround, std.WrongMoveVector* wrongFly)
 	{
-		dov(wrongGround, 0U, 0);
-		dov(wrongFly, 0U, 0);
+		ResizeIntVector(wrongGround, 0U, 0);
+		ResizeIntVector(wrongFly, 0U, 0);
 		int player = 0;
 		do
 		{
-			djc(document, wrongGround, fnu(*(int*)((nint)document + 376L), player));
-			djd(document, wrongFly, fnu(*(int*)((nint)document + 376L), player));
+			CollectWrongGroundMoves(document, wrongGround, GetPlayerUnits(*(int*)((nint)document + 376L), player));
+			CollectWrongFlyMoves(document, wrongFly, GetPlayerUnits(*(int*)((nint)document + 376L), player));
 			player++;
 		}
 		while (player < 3);
@@ -407,11 +407,11 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe bool TryPlaceTerrain(MapEditor2.MapDocument* document, Base.Index* hex_pos, std.NativeString* type, std.NativeString* subType)
 	{
-		Logic.Extention.Preset* preset = fps(CreatePresetManager(), fno(*(int*)((nint)document + 372L)));
-		int tileIndex = efc(MapEditor2.MapEditor.Get.GetTerrainResources(), type, subType);
-		if (fpr(*(int*)((nint)document + 372L), hex_pos, type, subType, tileIndex, preset))
+		Logic.Extention.Preset* preset = FindPresetByName(GetPresetManager(), GetMapPresetName(*(int*)((nint)document + 372L)));
+		int tileIndex = FindTerrainIndex(MapEditor2.MapEditor.Get.GetTerrainResources(), type, subType);
+		if (SetHexTerrain(*(int*)((nint)document + 372L), hex_pos, type, subType, tileIndex, preset))
 		{
-			dll(document);
+			NextVersion(document);
 			if (*(byte*)((nint)document + 333L) != 1)
 			{
 				*(bool*)((nint)document + 333L) = true;
@@ -433,21 +433,21 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe bool TryLinkPaths(MapEditor2.MapDocument* document, Base.Index* from, Base.Index* to)
 	{
-		Logic.Extention.StringSlotB* paths = fnk(*(int*)((nint)document + 372L));
+		Logic.Extention.StringSlotB* paths = GetMapRivers(*(int*)((nint)document + 372L));
 		bool changed = false;
-		if (fiy(*(int*)((nint)document + 372L), from))
+		if (IsHexOnGrid(*(int*)((nint)document + 372L), from))
 		{
-			changed = fot(paths, from, to);
+			changed = AddRiverLink(paths, from, to);
 		}
-		if (fiy(*(int*)((nint)document + 372L), to))
+		if (IsHexOnGrid(*(int*)((nint)document + 372L), to))
 		{
 			// The new call is evaluated before the OR so that the reverse link is always
 			// attempted, even when the forward link already changed something.
-			changed = (fot(paths, to, from) || changed);
+			changed = (AddRiverLink(paths, to, from) || changed);
 		}
 		if (changed)
 		{
-			dll(document);
+			NextVersion(document);
 			if (*(byte*)((nint)document + 333L) != 1)
 			{
 				*(bool*)((nint)document + 333L) = true;
@@ -467,20 +467,20 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe bool TryLinkRoads(MapEditor2.MapDocument* document, Base.Index* from, Base.Index* to)
 	{
-		Logic.Extention.StringSlotA* roads = fnj(*(int*)((nint)document + 372L));
+		Logic.Extention.StringSlotA* roads = GetMapRoads(*(int*)((nint)document + 372L));
 		bool changed = false;
-		if (fiy(*(int*)((nint)document + 372L), from))
+		if (IsHexOnGrid(*(int*)((nint)document + 372L), from))
 		{
-			changed = fop(roads, from, to);
+			changed = AddRoadLink(roads, from, to);
 		}
-		if (fiy(*(int*)((nint)document + 372L), to))
+		if (IsHexOnGrid(*(int*)((nint)document + 372L), to))
 		{
 			// The reverse link is attempted first for the same reason as in TryLinkPaths.
-			changed = (fop(roads, to, from) || changed);
+			changed = (AddRoadLink(roads, to, from) || changed);
 		}
 		if (changed)
 		{
-			dll(document);
+			NextVersion(document);
 			if (*(byte*)((nint)document + 333L) != 1)
 			{
 				*(bool*)((nint)document + 333L) = true;
@@ -501,14 +501,14 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe bool TrySetHexFlagOn(MapEditor2.MapDocument* document, Base.Index* hex)
 	{
-		if (fiy(*(int*)((nint)document + 372L), hex))
+		if (IsHexOnGrid(*(int*)((nint)document + 372L), hex))
 		{
-			if (*(bool*)((nint)gcp(*(int*)((nint)document + 372L), hex) + 84L))
+			if (*(bool*)((nint)GetHexCell(*(int*)((nint)document + 372L), hex) + 84L))
 			{
 				return false;
 			}
-			*(bool*)((nint)gcp(*(int*)((nint)document + 372L), hex) + 84L) = true;
-			dll(document);
+			*(bool*)((nint)GetHexCell(*(int*)((nint)document + 372L), hex) + 84L) = true;
+			NextVersion(document);
 			if (*(byte*)((nint)document + 333L) != 1)
 			{
 				*(bool*)((nint)document + 333L) = true;
@@ -524,14 +524,14 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe bool TrySetHexFlagOff(MapEditor2.MapDocument* document, Base.Index* hex)
 	{
-		if (fiy(*(int*)((nint)document + 372L), hex))
+		if (IsHexOnGrid(*(int*)((nint)document + 372L), hex))
 		{
-			if (!*(bool*)((nint)gcp(*(int*)((nint)document + 372L), hex) + 84L))
+			if (!*(bool*)((nint)GetHexCell(*(int*)((nint)document + 372L), hex) + 84L))
 			{
 				return false;
 			}
-			*(bool*)((nint)gcp(*(int*)((nint)document + 372L), hex) + 84L) = false;
-			dll(document);
+			*(bool*)((nint)GetHexCell(*(int*)((nint)document + 372L), hex) + 84L) = false;
+			NextVersion(document);
 			if (*(byte*)((nint)document + 333L) != 1)
 			{
 				*(bool*)((nint)document + 333L) = true;
@@ -565,7 +565,7 @@ internal partial class Module1
 			Logic.Extention.Settlement* name = (Logic.Extention.Settlement*)((nint)building + 28L);
 			do
 			{
-				if (fhn((std.NativeString*)((nint)ebw(buildingsResources, index) + 56L), (std.NativeString*)name))
+				if (AreStringsEqual((std.NativeString*)((nint)GetBuildingResource(buildingsResources, index) + 56L), (std.NativeString*)name))
 				{
 					*(int*)((nint)building + 120L) = index;
 					break;
@@ -578,21 +578,21 @@ internal partial class Module1
 
 	internal static unsafe Logic.Extention.Settlement* FindSettlement(MapEditor2.MapDocument* document, int uid)
 	{
-		return fpn(*(int*)((nint)document + 372L), uid);
+		return FindSettlementByUid(*(int*)((nint)document + 372L), uid);
 	}
 
 	internal static unsafe Logic.Extention.AltLocation* FindAltLocation(MapEditor2.MapDocument* document, int uid)
 	{
-		return fpm(*(int*)((nint)document + 372L), uid);
+		return FindAltLocationByUid(*(int*)((nint)document + 372L), uid);
 	}
 
 	/// <summary>
 	/// Locations are matched against either the location resources or the building resources,
-	/// depending on fiv. The first match wins; no match leaves the index unchanged.
+	/// depending on IsAltLocationBuilding. The first match wins; no match leaves the index unchanged.
 	/// </summary>
 	internal static unsafe void UpdateLocationIndex(MapEditor2.MapDocument* document, Logic.Extention.AltLocation* location)
 	{
-		if (!fiv(location))
+		if (!IsAltLocationBuilding(location))
 		{
 			MapEditor2.DocResource_LocationCollection* locationsResources = MapEditor2.MapEditor.Get.GetLocationsResources();
 			uint first = *(uint*)((nint)locationsResources + (nint)180 + 4L);
@@ -610,10 +610,10 @@ internal partial class Module1
 			{
 				do
 				{
-					MapEditor2.DocResource_Location* resource = eei(locationsResources, index);
-					if (fhn(fhp(location), (std.NativeString*)((nint)resource + 56L)))
+					MapEditor2.DocResource_Location* resource = GetLocationResource(locationsResources, index);
+					if (AreStringsEqual(GetAltLocationType(location), (std.NativeString*)((nint)resource + 56L)))
 					{
-						fqs(location, index);
+						SetAltLocationResourceIndex(location, index);
 						break;
 					}
 					index++;
@@ -639,9 +639,9 @@ internal partial class Module1
 			{
 				do
 				{
-					if (fhn((std.NativeString*)((nint)ebw(buildingsResources, index) + 56L), fhp(location)))
+					if (AreStringsEqual((std.NativeString*)((nint)GetBuildingResource(buildingsResources, index) + 56L), GetAltLocationType(location)))
 					{
-						fqs(location, index);
+						SetAltLocationResourceIndex(location, index);
 						break;
 					}
 					index++;
@@ -656,44 +656,44 @@ internal partial class Module1
 		*(int*)document = d;
 	}
 
-	internal static unsafe std.cy* GetPlayerState(MapEditor2.MapDocument* document)
+	internal static unsafe std.UnitList* GetPlayerState(MapEditor2.MapDocument* document)
 	{
 		int player = *(int*)document;
-		return fnv(*(int*)((nint)document + 376L), player);
+		return GetPlayerUnits(*(int*)((nint)document + 376L), player);
 	}
 
-	internal static unsafe std.cy* GetPlayerStateAt(MapEditor2.MapDocument* document, int d)
+	internal static unsafe std.UnitList* GetPlayerStateAt(MapEditor2.MapDocument* document, int d)
 	{
-		return fnv(*(int*)((nint)document + 376L), d);
+		return GetPlayerUnits(*(int*)((nint)document + 376L), d);
 	}
 
 	internal static unsafe void ClearPlayerStates(MapEditor2.MapDocument* document)
 	{
-		fqv(*(int*)((nint)document + 376L));
+		RemoveAllUnits(*(int*)((nint)document + 376L));
 	}
 
 	internal static unsafe Logic.Extention.GameUnitInfo* FindUnitInfo(MapEditor2.MapDocument* document, Base.Index* hex_index_with_no_border, bool isAir)
 	{
-		return fpj(*(int*)((nint)document + 376L), hex_index_with_no_border, isAir, *(int*)document);
+		return FindUnitAt(*(int*)((nint)document + 376L), hex_index_with_no_border, isAir, *(int*)document);
 	}
 
 	internal static unsafe bool TryGetEditorUnit(MapEditor2.MapDocument* document, int uid, Logic.Extention.EditorUnitInfo* out_info)
 	{
-		return fpi(*(int*)((nint)document + 376L), uid, out_info);
+		return TryCopyUnitByUid(*(int*)((nint)document + 376L), uid, out_info);
 	}
 
 	/// <summary>
-	/// The unit is removed only when fph reports false for its hex and air flag. Otherwise nothing
+	/// The unit is removed only when IsHexFreeOfUnits reports false for its hex and air flag. Otherwise nothing
 	/// changes and false is returned.
 	/// </summary>
 	internal static unsafe bool TryRemoveUnit(MapEditor2.MapDocument* document, Logic.Extention.EditorUnitInfo* unit)
 	{
-		if (!fph(*(int*)((nint)document + 376L), (Base.Index*)((nint)unit + 32L), *(byte*)((nint)unit + 40L) != 0))
+		if (!IsHexFreeOfUnits(*(int*)((nint)document + 376L), (Base.Index*)((nint)unit + 32L), *(byte*)((nint)unit + 40L) != 0))
 		{
-			bool removed = fpg(*(int*)((nint)document + 376L), unit);
+			bool removed = RemoveUnit(*(int*)((nint)document + 376L), unit);
 			if (removed)
 			{
-				dll(document);
+				NextVersion(document);
 				if (*(byte*)((nint)document + 333L) != 1)
 				{
 					*(bool*)((nint)document + 333L) = true;
@@ -710,15 +710,15 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe bool CanRemoveUnit(MapEditor2.MapDocument* document, Logic.Extention.EditorUnitInfo* unit)
 	{
-		return !fph(*(int*)((nint)document + 376L), (Base.Index*)((nint)unit + 32L), *(byte*)((nint)unit + 40L) != 0);
+		return !IsHexFreeOfUnits(*(int*)((nint)document + 376L), (Base.Index*)((nint)unit + 32L), *(byte*)((nint)unit + 40L) != 0);
 	}
 
 	internal static unsafe bool TryRemoveUnitById(MapEditor2.MapDocument* document, int uid)
 	{
-		bool removed = fql(*(int*)((nint)document + 376L), uid);
+		bool removed = RemoveUnitByUid(*(int*)((nint)document + 376L), uid);
 		if (removed)
 		{
-			dll(document);
+			NextVersion(document);
 			if (*(byte*)((nint)document + 333L) != 1)
 			{
 				*(bool*)((nint)document + 333L) = true;
@@ -730,28 +730,28 @@ internal partial class Module1
 
 	internal static unsafe bool IsHexInArea(MapEditor2.MapDocument* document, Base.Index* hex_index_with_no_border)
 	{
-		return ddd((MapEditor2.AreaOutline*)((nint)document + 464L), hex_index_with_no_border);
+		return OutlineContains((MapEditor2.AreaOutline*)((nint)document + 464L), hex_index_with_no_border);
 	}
 
 	internal static unsafe bool HasAreaHex(MapEditor2.MapDocument* document, Base.Index* hex_index_with_no_border)
 	{
-		return dde((MapEditor2.AreaOutline*)((nint)document + 464L), hex_index_with_no_border);
+		return IsHexBesideOutline((MapEditor2.AreaOutline*)((nint)document + 464L), hex_index_with_no_border);
 	}
 
 	internal static unsafe bool IsHexOutlined(MapEditor2.MapDocument* document, Base.Index* hex_index_with_no_border)
 	{
-		return ddc((MapEditor2.AreaOutline*)((nint)document + 464L), hex_index_with_no_border);
+		return IsHexOnOutlineEdge((MapEditor2.AreaOutline*)((nint)document + 464L), hex_index_with_no_border);
 	}
 
 	internal static unsafe void ClearAreaOutline(MapEditor2.MapDocument* document)
 	{
-		ddf((MapEditor2.AreaOutline*)((nint)document + 464L));
+		ClearAreaOutline((MapEditor2.AreaOutline*)((nint)document + 464L));
 	}
 
 	internal static unsafe void AddUserArea(MapEditor2.MapDocument* document, Logic.Extention.UserArea* ua)
 	{
-		fqn(fjv(*(int*)((nint)document + 372L)), ua);
-		dll(document);
+		AppendUserArea(GetUAList(*(int*)((nint)document + 372L)), ua);
+		NextVersion(document);
 		if (*(byte*)((nint)document + 333L) != 1)
 		{
 			*(bool*)((nint)document + 333L) = true;
@@ -762,8 +762,8 @@ internal partial class Module1
 
 	internal static unsafe void RemoveUserArea(MapEditor2.MapDocument* document, int idx)
 	{
-		fpe(fjv(*(int*)((nint)document + 372L)), idx);
-		dll(document);
+		RemoveUserAreaAt(GetUAList(*(int*)((nint)document + 372L)), idx);
+		NextVersion(document);
 		if (*(byte*)((nint)document + 333L) != 1)
 		{
 			*(bool*)((nint)document + 333L) = true;
@@ -774,19 +774,19 @@ internal partial class Module1
 
 	internal static unsafe Logic.Extention.UserArea* GetUserArea(MapEditor2.MapDocument* document, int idx)
 	{
-		return fjp(fjw(*(int*)((nint)document + 372L)), idx);
+		return GetUserAreaAt(GetUAList(*(int*)((nint)document + 372L)), idx);
 	}
 
 	/// <summary>
-	/// Assigns the hex to the faction only when dla reports false, and only then marks the map
+	/// Assigns the hex to the faction only when IsHexInDeployZone reports false, and only then marks the map
 	/// modified.
 	/// </summary>
 	internal static unsafe bool TryAssignFraction(MapEditor2.MapDocument* document, Base.Index* hex_index_with_no_border, int fractionId)
 	{
-		if (!dla(document, hex_index_with_no_border, fractionId))
+		if (!IsHexInDeployZone(document, hex_index_with_no_border, fractionId))
 		{
-			cpy(fnr(*(int*)((nint)document + 372L), fractionId), hex_index_with_no_border);
-			dll(document);
+			AssignHexToZone(GetDeployZone(*(int*)((nint)document + 372L), fractionId), hex_index_with_no_border);
+			NextVersion(document);
 			if (*(byte*)((nint)document + 333L) != 1)
 			{
 				*(bool*)((nint)document + 333L) = true;
@@ -807,19 +807,19 @@ internal partial class Module1
 		{
 			return 0;
 		}
-		return cxy(*(int*)((nint)GetFractionsStorage(GetScenarioFractions((Logic.Scenario*)((nint)document + 396L))) + 4L) + index * 184 - 184);
+		return GetFractionId(*(int*)((nint)GetFractionsStorage(GetScenarioFractions((Logic.Scenario*)((nint)document + 396L))) + 4L) + index * 184 - 184);
 	}
 
 	/// <summary>
 	/// Releases the elements and their storage, then zeroes all three pointers so the buffer reads
 	/// as empty and can be safely cleared again.
 	/// </summary>
-	internal static unsafe void ClearBuffer(std.ms* buffer)
+	internal static unsafe void ClearBuffer(std.OpaqueVector* buffer)
 	{
 		uint first = *(uint*)((nint)buffer + 4L);
 		if (first != 0U)
 		{
-			dpe(buffer, first, *(int*)((nint)buffer + 8L));
+			DestroyRange4(buffer, first, *(int*)((nint)buffer + 8L));
 			delete(*(int*)((nint)buffer + 4L));
 		}
 		*(int*)((nint)buffer + 4L) = 0;
@@ -842,7 +842,7 @@ internal partial class Module1
 		ReleaseCqBuffer(list);
 	}
 
-	internal static unsafe std.ConfigNameBase.mg* GetListCFirst(std.ConfigNameBase* list, std.ConfigNameBase.mg* iterator)
+	internal static unsafe std.ConfigNameBase.SettlementIterator* GetListCFirst(std.ConfigNameBase* list, std.ConfigNameBase.SettlementIterator* iterator)
 	{
 		*(int*)iterator = *(int*)((nint)list + 4L);
 		return iterator;
@@ -853,7 +853,7 @@ internal partial class Module1
 		ReleaseCrBuffer(list);
 	}
 
-	internal static unsafe std.ConfigPathBase.mf* GetListDFirst(std.ConfigPathBase* list, std.ConfigPathBase.mf* iterator)
+	internal static unsafe std.ConfigPathBase.MapIterator* GetListDFirst(std.ConfigPathBase* list, std.ConfigPathBase.MapIterator* iterator)
 	{
 		*(int*)iterator = *(int*)((nint)list + 4L);
 		return iterator;
@@ -873,7 +873,7 @@ internal partial class Module1
 			}
 			if (sourceCount == 0)
 			{
-				doa(target);
+				ClearVector(target);
 			}
 			else
 			{
@@ -915,9 +915,9 @@ internal partial class Module1
 					}
 					if ((uint)sourceCount <= (uint)targetCapacity)
 					{
-						Base.Index* middle = (Base.Index*)(cqb(target) * 8U + sourceFirst);
+						Base.Index* middle = (Base.Index*)(CountIndexes(target) * 8U + sourceFirst);
 						CopyIndexRange((Base.Index*)sourceFirst, middle, (Base.Index*)targetFirst);
-						*(int*)((nint)target + 8L) = (int)dsb(target, middle, (Base.Index*)*(uint*)((nint)source + 8L), (Base.Index*)*(uint*)((nint)target + 8L));
+						*(int*)((nint)target + 8L) = (int)CopyIndexRangeToBuffer(target, middle, (Base.Index*)*(uint*)((nint)source + 8L), (Base.Index*)*(uint*)((nint)target + 8L));
 					}
 					else
 					{
@@ -925,9 +925,9 @@ internal partial class Module1
 						{
 							delete(targetFirst);
 						}
-						if (cqd(target, cqb(source)))
+						if (AllocateIndexes(target, CountIndexes(source)))
 						{
-							*(int*)((nint)target + 8L) = (int)dsb(target, (Base.Index*)*(uint*)((nint)source + 4L), (Base.Index*)*(uint*)((nint)source + 8L), (Base.Index*)*(uint*)((nint)target + 4L));
+							*(int*)((nint)target + 8L) = (int)CopyIndexRangeToBuffer(target, (Base.Index*)*(uint*)((nint)source + 4L), (Base.Index*)*(uint*)((nint)source + 8L), (Base.Index*)*(uint*)((nint)target + 4L));
 						}
 					}
 				}
@@ -936,7 +936,7 @@ internal partial class Module1
 		return target;
 	}
 
-	internal static unsafe std.cy* InitEmptyList(std.cy* list)
+	internal static unsafe std.UnitList* InitEmptyList(std.UnitList* list)
 	{
 		*(int*)((nint)list + 4L) = 0;
 		*(int*)((nint)list + 8L) = 0;
@@ -944,22 +944,14 @@ internal partial class Module1
 		return list;
 	}
 
-	internal static unsafe void ReleaseList(std.cy* list)
+	internal static unsafe void ReleaseList(std.UnitList* list)
 	{
 		ReleaseGameUnits(list);
 	}
 
-	internal static unsafe void ReleaseMapA(std.hm* map)
-	{
-		doo(map);
-	}
 
-	internal static unsafe void ReleaseMapB(std.ho* map)
-	{
-		dot(map);
-	}
 
-	internal static unsafe void ClearFnBuffer(std.fn* buffer)
+	internal static unsafe void ClearWrongMoveBuffer(std.WrongMoveVector* buffer)
 	{
 		uint first = *(uint*)((nint)buffer + 4L);
 		if (first != 0U)
@@ -971,12 +963,12 @@ internal partial class Module1
 		*(int*)((nint)buffer + 12L) = 0;
 	}
 
-	internal static unsafe Logic.Extention.AltLocation* GetAltLocationOf(std.ConfigPathBase.mf* iterator)
+	internal static unsafe Logic.Extention.AltLocation* GetAltLocationOf(std.ConfigPathBase.MapIterator* iterator)
 	{
 		return (Logic.Extention.AltLocation*)(*(int*)iterator + 8);
 	}
 
-	internal static unsafe Logic.Extention.Settlement* GetSettlementOf(std.ConfigNameBase.mg* iterator)
+	internal static unsafe Logic.Extention.Settlement* GetSettlementOf(std.ConfigNameBase.SettlementIterator* iterator)
 	{
 		return (Logic.Extention.Settlement*)(*(int*)iterator + 8);
 	}
@@ -1014,13 +1006,13 @@ internal partial class Module1
 		return (byte)result != 0;
 	}
 
-	internal static unsafe std.ml* GetFirstOf(std.NodeListBase* list, std.ml* iterator)
+	internal static unsafe std.UserAreaIterator* GetFirstOf(std.NodeListBase* list, std.UserAreaIterator* iterator)
 	{
 		*(int*)iterator = *(int*)((nint)list + 4L);
 		return iterator;
 	}
 
-	internal static unsafe std.ml* GetLastOf(std.NodeListBase* list, std.ml* iterator)
+	internal static unsafe std.UserAreaIterator* GetLastOf(std.NodeListBase* list, std.UserAreaIterator* iterator)
 	{
 		*(int*)iterator = *(int*)((nint)list + 8L);
 		return iterator;
@@ -1037,13 +1029,13 @@ internal partial class Module1
 		*(int*)((nint)list + 12L) = 0;
 		if (_Capacity != 0U)
 		{
-			// Capacities above this limit call dpj before allocation. Each user area takes 68
+			// Capacities above this limit call ThrowLengthError before allocation. Each user area takes 68
 			// bytes.
 			if (63161283U < _Capacity)
 			{
-				dpj();
+				ThrowLengthError();
 			}
-			Logic.Extention.UserArea* areas = dpk((std.mw*)list, _Capacity);
+			Logic.Extention.UserArea* areas = AllocateUserAreaBuffer((std.UserAreaAllocator*)list, _Capacity);
 			*(int*)((nint)list + 4L) = (int)areas;
 			*(int*)((nint)list + 8L) = (int)areas;
 			*(int*)((nint)list + 12L) = (int)((int)_Capacity * 68 + (nint)areas);
@@ -1067,7 +1059,7 @@ internal partial class Module1
 			{
 				do
 				{
-					foy(current, 0U);
+					DestroyUserArea(current, 0U);
 					current = (Logic.Extention.UserArea*)((nint)current + 68);
 				}
 				while ((nint)current != (nint)end);
@@ -1085,7 +1077,7 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe void ReleaseListAInner(std.CommandStringBase* list)
 	{
-		dpx(list);
+		ClearRoadList(list);
 		delete(*(int*)((nint)list + 4L));
 		*(int*)((nint)list + 4L) = 0;
 	}

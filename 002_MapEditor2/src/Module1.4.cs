@@ -369,7 +369,7 @@ internal partial class Module1
     internal static unsafe void SetDocResourceName(MapEditor2.DocResource* self, std.NativeString* theName)
     {
         AssignString((std.NativeString*)((nint)self + 56), theName);
-        if (IsStringEmpty((std.NativeString*)((nint)self + 4)))
+        if (IsEmpty((std.NativeString*)((nint)self + 4)))
             AssignString((std.NativeString*)((nint)self + 4), theName);
     }
 

@@ -9,13 +9,13 @@ using StdLib;
 internal unsafe partial class Module1
 {
     /// <summary>
-    /// The string's data and length are passed to ehq, which writes through v and returns whether
+    /// The string's data and length are passed to TryParseInt, which writes through v and returns whether
     /// it succeeded.
     /// </summary>
     [return: MarshalAs(UnmanagedType.U1)]
     internal static bool FindEntry(NativeString* str, int* v)
     {
-        return ehq(fhl(str), (int) fkw(str), v);
+        return TryParseInt(GetCString(str), (int) GetStringLength(str), v);
     }
     
     /// <summary>
@@ -23,8 +23,8 @@ internal unsafe partial class Module1
     /// </summary>
     internal static void ReleaseFolderBuffers(DocResourceFolder* folder)
     {
-        eio((FolderVectorBase*) ((byte*) folder + 104));
-        eib((ResourceVectorBase*) ((byte*) folder + 120));
+        ReleaseFolderVector((FolderVectorBase*) ((byte*) folder + 104));
+        ReleaseResourceVector((ResourceVectorBase*) ((byte*) folder + 120));
         return;
     }
     
@@ -83,7 +83,7 @@ internal unsafe partial class Module1
     /// <summary>
     /// Zeroes first/last/end before anything else, so a zero request leaves a valid empty vector
     /// and returns false. 1073741823 is the largest count whose 4-byte total still fits in 32 bits;
-    /// above it, eil is called.
+    /// above it, ThrowLengthError is called.
     /// </summary>
     [return: MarshalAs(UnmanagedType.U1)]
     internal static bool ReserveFolderVector(FolderVectorBase* vector, uint _Capacity)
@@ -98,10 +98,10 @@ internal unsafe partial class Module1
         
         if (1073741823 < _Capacity)
         {
-            eil();
+            ThrowLengthError();
         }
         
-        DocResourceFolder** buffer = ein((FolderAllocator*) vector, _Capacity);
+        DocResourceFolder** buffer = AllocateFolderPointerBuffer((FolderAllocator*) vector, _Capacity);
         *((int*) ((byte*) vector + 4)) = (int) buffer;
         *((int*) ((byte*) vector + 8)) = (int) buffer;
         *((int*) ((byte*) vector + 12)) = (int) _Capacity * 4 + (int) buffer;
@@ -151,10 +151,10 @@ internal unsafe partial class Module1
         
         if (1073741823 < _Capacity)
         {
-            eda();
+            ThrowLengthError();
         }
         
-        DocResource** buffer = edc((ResourceAllocator*) vector, _Capacity);
+        DocResource** buffer = AllocateDocResourcePointerBuffer((ResourceAllocator*) vector, _Capacity);
         *((int*) ((byte*) vector + 4)) = (int) buffer;
         *((int*) ((byte*) vector + 8)) = (int) buffer;
         *((int*) ((byte*) vector + 12)) = (int) _Capacity * 4 + (int) buffer;
@@ -234,14 +234,14 @@ internal unsafe partial class Module1
     /// </summary>
     internal static void ReleaseCollectionBuffers(DocResourceCollection* collection)
     {
-        eib((ResourceVectorBase*) ((byte*) collection + 180));
+        ReleaseResourceVector((ResourceVectorBase*) ((byte*) collection + 180));
         ReleaseFolderBuffers((DocResourceFolder*) ((byte*) collection + 44));
         return;
     }
     
     /// <summary>
     /// Self-assignment is a no-op. Three cases: the source fits in the current size, it fits in the
-    /// capacity, or storage is reallocated. An empty source clears the target through ejj.
+    /// capacity, or storage is reallocated. An empty source clears the target through ClearVector.
     /// </summary>
     internal static FolderVectorBase* AssignFolderVector(FolderVectorBase* vector, FolderVectorBase* _Right)
     {
@@ -258,7 +258,7 @@ internal unsafe partial class Module1
             
             if (sourceCount == 0)
             {
-                ejj(vector);
+                ClearVector(vector);
             }
             else
             {
@@ -389,7 +389,7 @@ internal unsafe partial class Module1
     
     internal static DocResourceFolder** CopyFolderConstRange(FolderVectorBase* vector, FolderConstIterator _First, FolderConstIterator _Last, DocResourceFolder** _Ptr)
     {
-        return ejx(_First, _Last, _Ptr, (FolderAllocator*) vector);
+        return UninitializedCopyFolderPointers(_First, _Last, _Ptr, (FolderAllocator*) vector);
     }
     
     internal static void SelectDocResourceNode(DocResourceNode* node)
@@ -399,17 +399,17 @@ internal unsafe partial class Module1
     }
     
     /// <summary>
-    /// Hands out consecutive id ranges from the shared counter bhi. The start is stored twice and
-    /// the end is start+length. For example, bhi 100 with length 5 gives {100, 100, 105} and leaves
-    /// bhi at 105.
+    /// Hands out consecutive id ranges from the shared counter UidCounter. The start is stored twice and
+    /// the end is start+length. For example, UidCounter 100 with length 5 gives {100, 100, 105} and leaves
+    /// UidCounter at 105.
     /// </summary>
     internal static UidRange* InitUidRange(UidRange* range, int length)
     {
-        *((int*) range) = bhi;
-        *((int*) ((byte*) range + 4)) = bhi;
-        int end = (length + bhi);
+        *((int*) range) = UidCounter;
+        *((int*) ((byte*) range + 4)) = UidCounter;
+        int end = (length + UidCounter);
         *((int*) ((byte*) range + 8)) = end;
-        bhi = end;
+        UidCounter = end;
         return range;
     }
     
@@ -551,12 +551,12 @@ internal unsafe partial class Module1
     }
     
     /// <summary>
-    /// dpx runs on the slot before its buffer at offset 4 is freed. The pointer is then zeroed so a
+    /// ClearRoadList runs on the slot before its buffer at offset 4 is freed. The pointer is then zeroed so a
     /// second release frees nothing.
     /// </summary>
     internal static void ReleaseStringSlotA(StringSlotA* slot)
     {
-        dpx((CommandStringBase*) slot);
+        ClearRoadList((CommandStringBase*) slot);
         byte* buffer = (((byte*) slot) + 4);
         delete(*((int*) buffer));
         *((int*) buffer) = 0;
@@ -565,7 +565,7 @@ internal unsafe partial class Module1
     
     internal static void ReleaseStringSlotB(StringSlotB* slot)
     {
-        dpy((ConfigStringBase*) slot);
+        ClearRiverList((ConfigStringBase*) slot);
         byte* buffer = (((byte*) slot) + 4);
         delete(*((int*) buffer));
         *((int*) buffer) = 0;
@@ -574,7 +574,7 @@ internal unsafe partial class Module1
     
     internal static void ReleaseStringSlotC(StringSlotC* slot)
     {
-        dpz((ConfigNameBase*) slot);
+        ClearSettlementList((ConfigNameBase*) slot);
         byte* buffer = (((byte*) slot) + 4);
         delete(*((int*) buffer));
         *((int*) buffer) = 0;
@@ -583,7 +583,7 @@ internal unsafe partial class Module1
     
     internal static void ReleaseStringSlotD(StringSlotD* slot)
     {
-        dqd((ConfigPathBase*) slot);
+        ClearAltLocationList((ConfigPathBase*) slot);
         byte* buffer = (((byte*) slot) + 4);
         delete(*((int*) buffer));
         *((int*) buffer) = 0;
@@ -591,7 +591,7 @@ internal unsafe partial class Module1
     }
     
     /// <summary>
-    /// Plain fields are copied as ints. The strings go through fho one by one, so each keeps its
+    /// Plain fields are copied as ints. The strings go through AssignString one by one, so each keeps its
     /// own storage. The string at 72 is copied last.
     /// </summary>
     internal static MapInfo* CopyMapInfo(MapInfo* info, MapInfo* other)
@@ -600,22 +600,22 @@ internal unsafe partial class Module1
         *((int*) ((byte*) info + 4)) = *((int*) ((byte*) other + 4));
         *((int*) ((byte*) info + 8)) = *((int*) ((byte*) other + 8));
         *((int*) ((byte*) info + 8 + 4)) = *((int*) ((byte*) other + 8 + 4));
-        fho((NativeString*) ((byte*) info + 16), (NativeString*) ((byte*) other + 16));
-        fho((NativeString*) ((byte*) info + 44), (NativeString*) ((byte*) other + 44));
+        AssignString((NativeString*) ((byte*) info + 16), (NativeString*) ((byte*) other + 16));
+        AssignString((NativeString*) ((byte*) info + 44), (NativeString*) ((byte*) other + 44));
         *((int*) ((byte*) info + 100)) = *((int*) ((byte*) other + 100));
-        fho((NativeString*) ((byte*) info + 104), (NativeString*) ((byte*) other + 104));
-        fho((NativeString*) ((byte*) info + 132), (NativeString*) ((byte*) other + 132));
-        fho((NativeString*) ((byte*) info + 160), (NativeString*) ((byte*) other + 160));
-        fho((NativeString*) ((byte*) info + 188), (NativeString*) ((byte*) other + 188));
-        fho((NativeString*) ((byte*) info + 216), (NativeString*) ((byte*) other + 216));
-        fho((NativeString*) ((byte*) info + 244), (NativeString*) ((byte*) other + 244));
-        fho((NativeString*) ((byte*) info + 72), (NativeString*) ((byte*) other + 72));
+        AssignString((NativeString*) ((byte*) info + 104), (NativeString*) ((byte*) other + 104));
+        AssignString((NativeString*) ((byte*) info + 132), (NativeString*) ((byte*) other + 132));
+        AssignString((NativeString*) ((byte*) info + 160), (NativeString*) ((byte*) other + 160));
+        AssignString((NativeString*) ((byte*) info + 188), (NativeString*) ((byte*) other + 188));
+        AssignString((NativeString*) ((byte*) info + 216), (NativeString*) ((byte*) other + 216));
+        AssignString((NativeString*) ((byte*) info + 244), (NativeString*) ((byte*) other + 244));
+        AssignString((NativeString*) ((byte*) info + 72), (NativeString*) ((byte*) other + 72));
         return info;
     }
     
     internal static void LogToStdLog(sbyte* caption, NativeString* message)
     {
-        enf(StdLog(), caption, message);
+        WriteLogLine(StdLog(), caption, message);
         return;
     }
     
@@ -625,7 +625,7 @@ internal unsafe partial class Module1
     internal static void ReportToStdErr(sbyte* caption, NativeString* message)
     {
         MapEditor.Get.HideStartupFrame();
-        enf(StdErr(), caption, message);
+        WriteLogLine(StdErr(), caption, message);
         return;
     }
     
@@ -635,7 +635,7 @@ internal unsafe partial class Module1
     /// </summary>
     internal static void ResetUndoStack(UndoStack* stack)
     {
-        eog((EditorActionVectorBase*) ((byte*) stack + 4));
+        DeleteEditorActions((EditorActionVectorBase*) ((byte*) stack + 4));
         *((int*) ((byte*) stack + 20)) = -1;
         *((int*) ((byte*) stack + 28)) = -1;
         *((int*) ((byte*) stack + 32)) = -2;
@@ -680,7 +680,7 @@ internal unsafe partial class Module1
     internal static void UpdateUndoSavePoint(UndoStack* stack)
     {
         int busy;
-        MapDocument* document = dhv();
+        MapDocument* document = GetMapDocument();
         if (*((byte*) document + 333) == 0 && *((byte*) document + 334) == 0)
         {
             busy = 0;
@@ -705,7 +705,7 @@ internal unsafe partial class Module1
     /// </summary>
     internal static void UpdateUndoCleanState(UndoStack* stack)
     {
-        MapDocument* document = dhv();
+        MapDocument* document = GetMapDocument();
         if (*((byte*) document + 335) == 0)
         {
             // Any value above -2 tracks the current position. -2 stays until something else
@@ -731,7 +731,7 @@ internal unsafe partial class Module1
     }
     
     /// <summary>
-    /// Calls enw only when the count really changes, so setting the same value twice triggers
+    /// Calls TrimUndoStack only when the count really changes, so setting the same value twice triggers
     /// nothing.
     /// </summary>
     internal static void SetUndoCount(UndoStack* stack, int count)
@@ -739,7 +739,7 @@ internal unsafe partial class Module1
         if (*((int*) ((byte*) stack + 24)) != count)
         {
             *((int*) ((byte*) stack + 24)) = count;
-            enw(stack);
+            TrimUndoStack(stack);
         }
         
         return;
@@ -830,11 +830,11 @@ internal unsafe partial class Module1
             bool roadResult;
             if (*((byte*) action + 8) != 0)
             {
-                roadResult = djk(dhv(), start, end);
+                roadResult = TryUnlinkRoads(GetMapDocument(), start, end);
             }
             else
             {
-                roadResult = TryLinkRoads(dhv(), start, end);
+                roadResult = TryLinkRoads(GetMapDocument(), start, end);
             }
             
             return roadResult;
@@ -844,11 +844,11 @@ internal unsafe partial class Module1
         {
             if (*((byte*) action + 8) != 0)
             {
-                pathResult = djj(dhv(), start, end);
+                pathResult = TryUnlinkPaths(GetMapDocument(), start, end);
             }
             else
             {
-                pathResult = TryLinkPaths(dhv(), start, end);
+                pathResult = TryLinkPaths(GetMapDocument(), start, end);
             }
             
             return pathResult;
@@ -859,11 +859,11 @@ internal unsafe partial class Module1
         {
             if (*((byte*) action + 8) != 0)
             {
-                hexResult = TrySetHexFlagOn(dhv(), end);
+                hexResult = TrySetHexFlagOn(GetMapDocument(), end);
             }
             else
             {
-                hexResult = TrySetHexFlagOff(dhv(), end);
+                hexResult = TrySetHexFlagOff(GetMapDocument(), end);
             }
             
             return hexResult;
@@ -1039,7 +1039,7 @@ internal unsafe partial class Module1
     
     internal static void ReleaseChangeItemData(ChangeItem* item)
     {
-        fhk((NativeString*) (((byte*) item) + 4));
+        DestroyString((NativeString*) (((byte*) item) + 4));
         return;
     }
     
@@ -1090,10 +1090,10 @@ internal unsafe partial class Module1
         
         if (134217727 < _Capacity)
         {
-            etz();
+            ThrowLengthError();
         }
         
-        ChangeItem* buffer = eub((ChangeItemAllocator*) vector, _Capacity);
+        ChangeItem* buffer = AllocateChangeItemBuffer((ChangeItemAllocator*) vector, _Capacity);
         *((int*) ((byte*) vector + 4)) = (int) buffer;
         *((int*) ((byte*) vector + 8)) = (int) buffer;
         *((int*) ((byte*) vector + 12)) = (int) _Capacity * 32 + (int) buffer;
@@ -1101,7 +1101,7 @@ internal unsafe partial class Module1
     }
     
     /// <summary>
-    /// Each 32-byte item's string at offset 4 is released through fhk before the block is freed.
+    /// Each 32-byte item's string at offset 4 is released through DestroyString before the block is freed.
     /// Freeing the block alone would skip them.
     /// </summary>
     internal static void ReleaseChangeItems(ChangeItemVectorBase* vector)
@@ -1115,7 +1115,7 @@ internal unsafe partial class Module1
             {
                 do
                 {
-                    fhk((NativeString*) ((byte*) item + 4));
+                    DestroyString((NativeString*) ((byte*) item + 4));
                     item = (ChangeItem*) ((byte*) item + 32);
                 }
                 while (item != last);

@@ -9,14 +9,14 @@ using TXML;
 internal sealed partial class Module1
 {
     /// <summary>
-    /// Walks a range of 32-byte change items and runs fhk on the string field at offset 4 of each.
+    /// Walks a range of 32-byte change items and runs DestroyString on the string field at offset 4 of each.
     /// The storage itself is not freed here. An empty range (first == last) does nothing.
     /// </summary>
     internal static unsafe void DestroyChangeItemRange(std.ChangeItemVectorBase* vector, ChangeItem* first, ChangeItem* last)
     {
         for (ChangeItem* item = first; item != last; item = (ChangeItem*)((byte*)item + 32))
         {
-            fhk((std.NativeString*)((byte*)item + 4));
+            DestroyString((std.NativeString*)((byte*)item + 4));
         }
     }
 
@@ -26,14 +26,14 @@ internal sealed partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool AreEqual(std.rj* left, std.rj* right)
+    internal static unsafe bool AreEqual(std.OpaqueIteratorI* left, std.OpaqueIteratorI* right)
     {
         return *(int*)left != *(int*)right;
     }
 
-    internal static unsafe HistoryEntry* CopyHistoryEntries(std.HistoryEntryVectorBase* vector, std.rk first, std.rk last, HistoryEntry* dest)
+    internal static unsafe HistoryEntry* CopyHistoryEntries(std.HistoryEntryVectorBase* vector, std.HistoryEntryConstIterator first, std.HistoryEntryConstIterator last, HistoryEntry* dest)
     {
-        return eup(first, last, dest, (std.HistoryEntryAllocator*)vector);
+        return UninitializedCopyHistoryEntries(first, last, dest, (std.HistoryEntryAllocator*)vector);
     }
 
     /// <summary>
@@ -51,7 +51,7 @@ internal sealed partial class Module1
             source = (ChangeItem*)((byte*)source - 32);
             target = (ChangeItem*)((byte*)target - 32);
             *(int*)target = *(int*)source;
-            fho((std.NativeString*)((byte*)target + 4), (std.NativeString*)((byte*)source + 4));
+            AssignString((std.NativeString*)((byte*)target + 4), (std.NativeString*)((byte*)source + 4));
         }
         // The result is the first item written, which is dest minus the source range length.
         return target;
@@ -69,7 +69,7 @@ internal sealed partial class Module1
             if (item != null)
             {
                 *(int*)item = *(int*)value;
-                fhm((std.NativeString*)((byte*)item + 4), (std.NativeString*)((byte*)value + 4));
+                ConstructString((std.NativeString*)((byte*)item + 4), (std.NativeString*)((byte*)value + 4));
             }
             constructed = true;
         }
@@ -86,7 +86,7 @@ internal sealed partial class Module1
 
     internal static unsafe void DestroyChangeItem(std.ChangeItemAllocator* allocator, ChangeItem* item)
     {
-        fhk((std.NativeString*)((byte*)item + 4));
+        DestroyString((std.NativeString*)((byte*)item + 4));
     }
 
     internal static unsafe void DestroyHistoryEntry(std.HistoryEntryAllocator* allocator, HistoryEntry* entry)
@@ -105,7 +105,7 @@ internal sealed partial class Module1
         for (ChangeItem* source = first; source != last; source = (ChangeItem*)((byte*)source + 32))
         {
             *(int*)target = *(int*)source;
-            fho((std.NativeString*)((byte*)target + 4), (std.NativeString*)((byte*)source + 4));
+            AssignString((std.NativeString*)((byte*)target + 4), (std.NativeString*)((byte*)source + 4));
             target = (ChangeItem*)((byte*)target + 32);
         }
         return target;
@@ -132,44 +132,44 @@ internal sealed partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool AreEqualIterators(std.iz* left, std.iz* right)
+    internal static unsafe bool AreEqualIterators(std.OpaqueIteratorH* left, std.OpaqueIteratorH* right)
     {
         return *(int*)left != *(int*)right;
     }
 
-    internal static unsafe sbyte* GetNodeValueStart(std.sb._Node* node)
+    internal static unsafe sbyte* GetNodeValueStart(std.PairTreeNodes._Node* node)
     {
         return (sbyte*)((byte*)node + 21);
     }
 
-    internal static unsafe std.sb._Node** GetNodeParentLink(std.sb._Node* node)
+    internal static unsafe std.PairTreeNodes._Node** GetNodeParentLink(std.PairTreeNodes._Node* node)
     {
-        return (std.sb._Node**)node;
+        return (std.PairTreeNodes._Node**)node;
     }
 
-    internal static unsafe std.sb._Node** GetNodeRightLink(std.sb._Node* node)
+    internal static unsafe std.PairTreeNodes._Node** GetNodeRightLink(std.PairTreeNodes._Node* node)
     {
-        return (std.sb._Node**)((byte*)node + 8);
+        return (std.PairTreeNodes._Node**)((byte*)node + 8);
     }
 
-    internal static unsafe std.sb._Node** GetTreeHead(std.rx* tree)
+    internal static unsafe std.PairTreeNodes._Node** GetTreeHead(std.PairTree* tree)
     {
         // Reads a pointer stored at offset 4 of the tree and returns the address 4 bytes into what
         // it points to.
-        return (std.sb._Node**)((byte*)*(int*)((byte*)tree + 4) + 4);
+        return (std.PairTreeNodes._Node**)((byte*)*(int*)((byte*)tree + 4) + 4);
     }
 
-    internal static unsafe sbyte* GetNodeIsNil(std.sb._Node* node)
+    internal static unsafe sbyte* GetNodeIsNil(std.PairTreeNodes._Node* node)
     {
         return (sbyte*)((byte*)node + 20);
     }
 
-    internal static unsafe std.sb._Node** GetNodeLeftLink(std.sb._Node* node)
+    internal static unsafe std.PairTreeNodes._Node** GetNodeLeftLink(std.PairTreeNodes._Node* node)
     {
-        return (std.sb._Node**)((byte*)node + 4);
+        return (std.PairTreeNodes._Node**)((byte*)node + 4);
     }
 
-    internal static unsafe void DeallocateTreeNode(std.sc* allocator, std.sb._Node* node, uint count)
+    internal static unsafe void DeallocateTreeNode(std.PairTreeNodeAllocator* allocator, std.PairTreeNodes._Node* node, uint count)
     {
         @delete((void*)node);
     }
@@ -179,33 +179,33 @@ internal sealed partial class Module1
     /// depth grows with one side of the tree only. The walk stops at a node whose byte at offset 21
     /// is nonzero, and that node is not deleted.
     /// </summary>
-    internal static unsafe void DestroyTree(std.rx* tree, std.sb._Node* rootNode)
+    internal static unsafe void DestroyTree(std.PairTree* tree, std.PairTreeNodes._Node* rootNode)
     {
-        std.sb._Node* node = rootNode;
+        std.PairTreeNodes._Node* node = rootNode;
         while (*(sbyte*)((byte*)node + 21) == 0)
         {
-            DestroyTree(tree, (std.sb._Node*)*(int*)((byte*)node + 8));
+            DestroyTree(tree, (std.PairTreeNodes._Node*)*(int*)((byte*)node + 8));
             // The next link is read before the node is deleted, because the node's memory cannot
             // be touched after @delete.
-            std.sb._Node* next = (std.sb._Node*)*(int*)node;
+            std.PairTreeNodes._Node* next = (std.PairTreeNodes._Node*)*(int*)node;
             @delete((void*)node);
             node = next;
         }
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool AreEqualKeys(std.kv* left, std.kv* right)
+    internal static unsafe bool AreEqualKeys(std.KeyIterator* left, std.KeyIterator* right)
     {
         return *(int*)left != *(int*)right;
     }
 
     internal static unsafe void DestroyParsedTex(ParsedTex* tex)
     {
-        fhk((std.NativeString*)tex);
+        DestroyString((std.NativeString*)tex);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool AreEqualStates(std.sd* left, std.sd* right)
+    internal static unsafe bool AreEqualStates(std.StateIterator* left, std.StateIterator* right)
     {
         return *(int*)left != *(int*)right;
     }
@@ -242,7 +242,7 @@ internal sealed partial class Module1
     /// The byte distance is shifted right by 4, which means 16-byte items. For example, begin + 48
     /// gives 3. A null begin counts as empty.
     /// </summary>
-    internal static unsafe uint GetTuvItemCount(std.qb* vector)
+    internal static unsafe uint GetTuvItemCount(std.TuvItemVector* vector)
     {
         byte* begin = (byte*)*(int*)((byte*)vector + 4);
         if (begin == null)
@@ -257,9 +257,9 @@ internal sealed partial class Module1
         @delete((void*)item);
     }
 
-    internal static unsafe TuvItem* InsertTuvItemRange(std.qb* vector, std.se first, std.se last, TuvItem* dest)
+    internal static unsafe TuvItem* InsertTuvItemRange(std.TuvItemVector* vector, std.TuvItemConstIterator first, std.TuvItemConstIterator last, TuvItem* dest)
     {
-        return ezh(first, last, dest, (std.NativeSlot*)vector);
+        return UninitializedCopyTuvItems(first, last, dest, (std.NativeSlot*)vector);
     }
 
     /// <summary>
@@ -344,8 +344,8 @@ internal sealed partial class Module1
     {
         MissionCompleteCutScene* cutScene = (MissionCompleteCutScene*)((byte*)mission + 344);
         *(byte*)cutScene = *(byte*)data;
-        fho((std.NativeString*)((byte*)cutScene + 4), (std.NativeString*)((byte*)data + 4));
-        fho((std.NativeString*)((byte*)cutScene + 32), (std.NativeString*)((byte*)data + 32));
+        AssignString((std.NativeString*)((byte*)cutScene + 4), (std.NativeString*)((byte*)data + 4));
+        AssignString((std.NativeString*)((byte*)cutScene + 32), (std.NativeString*)((byte*)data + 32));
     }
 
     /// <summary>
@@ -360,64 +360,64 @@ internal sealed partial class Module1
         CopyVictoryType((VictoryType*)((byte*)target + 8), (VictoryType*)((byte*)source + 8));
         CopyVictoryType((VictoryType*)((byte*)target + 68), (VictoryType*)((byte*)source + 68));
         CopyVictoryType((VictoryType*)((byte*)target + 128), (VictoryType*)((byte*)source + 128));
-        fho((std.NativeString*)((byte*)target + 188), (std.NativeString*)((byte*)source + 188));
+        AssignString((std.NativeString*)((byte*)target + 188), (std.NativeString*)((byte*)source + 188));
 
         MissionCompleteDialog* sourceDialog = (MissionCompleteDialog*)((byte*)source + 216);
         MissionCompleteDialog* targetDialog = (MissionCompleteDialog*)((byte*)target + 216);
         *(byte*)targetDialog = *(byte*)sourceDialog;
-        fho((std.NativeString*)((byte*)targetDialog + 4), (std.NativeString*)((byte*)sourceDialog + 4));
+        AssignString((std.NativeString*)((byte*)targetDialog + 4), (std.NativeString*)((byte*)sourceDialog + 4));
 
         MissionCompleteMessage* sourceMessage = (MissionCompleteMessage*)((byte*)source + 248);
         MissionCompleteMessage* targetMessage = (MissionCompleteMessage*)((byte*)target + 248);
         *(byte*)targetMessage = *(byte*)sourceMessage;
-        fho((std.NativeString*)((byte*)targetMessage + 4), (std.NativeString*)((byte*)sourceMessage + 4));
+        AssignString((std.NativeString*)((byte*)targetMessage + 4), (std.NativeString*)((byte*)sourceMessage + 4));
 
         sourceDialog = (MissionCompleteDialog*)((byte*)source + 280);
         targetDialog = (MissionCompleteDialog*)((byte*)target + 280);
         *(byte*)targetDialog = *(byte*)sourceDialog;
-        fho((std.NativeString*)((byte*)targetDialog + 4), (std.NativeString*)((byte*)sourceDialog + 4));
+        AssignString((std.NativeString*)((byte*)targetDialog + 4), (std.NativeString*)((byte*)sourceDialog + 4));
 
         sourceMessage = (MissionCompleteMessage*)((byte*)source + 312);
         targetMessage = (MissionCompleteMessage*)((byte*)target + 312);
         *(byte*)targetMessage = *(byte*)sourceMessage;
-        fho((std.NativeString*)((byte*)targetMessage + 4), (std.NativeString*)((byte*)sourceMessage + 4));
+        AssignString((std.NativeString*)((byte*)targetMessage + 4), (std.NativeString*)((byte*)sourceMessage + 4));
 
         MissionCompleteCutScene* sourceCutScene = (MissionCompleteCutScene*)((byte*)source + 344);
         MissionCompleteCutScene* targetCutScene = (MissionCompleteCutScene*)((byte*)target + 344);
         *(byte*)targetCutScene = *(byte*)sourceCutScene;
-        fho((std.NativeString*)((byte*)targetCutScene + 4), (std.NativeString*)((byte*)sourceCutScene + 4));
-        fho((std.NativeString*)((byte*)targetCutScene + 32), (std.NativeString*)((byte*)sourceCutScene + 32));
+        AssignString((std.NativeString*)((byte*)targetCutScene + 4), (std.NativeString*)((byte*)sourceCutScene + 4));
+        AssignString((std.NativeString*)((byte*)targetCutScene + 32), (std.NativeString*)((byte*)sourceCutScene + 32));
         return target;
     }
 
     internal static unsafe void DestroyMissionCompleteDialog(MissionCompleteDialog* dialog)
     {
-        fhk((std.NativeString*)((byte*)dialog + 4));
+        DestroyString((std.NativeString*)((byte*)dialog + 4));
     }
 
     internal static unsafe void DestroyMissionCompleteMessage(MissionCompleteMessage* message)
     {
-        fhk((std.NativeString*)((byte*)message + 4));
+        DestroyString((std.NativeString*)((byte*)message + 4));
     }
 
     /// <summary>
     /// Copies two ints, then hands the sub-objects at offset 8 and the reward at 24 (at its own
-    /// offsets 4 and 20) to cqx, leaving out the bytes in between.
+    /// offsets 4 and 20) to AssignStringVector, leaving out the bytes in between.
     /// </summary>
     internal static unsafe VictoryType* CopyVictoryType(VictoryType* target, VictoryType* source)
     {
         *(int*)target = *(int*)source;
         *(int*)((byte*)target + 4) = *(int*)((byte*)source + 4);
-        cqx((std.CommandBase*)((byte*)target + 8), (std.CommandBase*)((byte*)source + 8));
+        AssignStringVector((std.CommandBase*)((byte*)target + 8), (std.CommandBase*)((byte*)source + 8));
         VictoryReward* sourceReward = (VictoryReward*)((byte*)source + 24);
         VictoryReward* targetReward = (VictoryReward*)((byte*)target + 24);
         *(int*)targetReward = *(int*)sourceReward;
-        cqx((std.CommandBase*)((byte*)targetReward + 4), (std.CommandBase*)((byte*)sourceReward + 4));
-        cqx((std.CommandBase*)((byte*)targetReward + 20), (std.CommandBase*)((byte*)sourceReward + 20));
+        AssignStringVector((std.CommandBase*)((byte*)targetReward + 4), (std.CommandBase*)((byte*)sourceReward + 4));
+        AssignStringVector((std.CommandBase*)((byte*)targetReward + 20), (std.CommandBase*)((byte*)sourceReward + 20));
         return target;
     }
 
-    internal static unsafe void ReleaseBuffer(std.sj* vector)
+    internal static unsafe void ReleaseBuffer(std.PlainVector* vector)
     {
         void* buffer = (void*)*(int*)((byte*)vector + 4);
         if (buffer != null)
@@ -430,7 +430,7 @@ internal sealed partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool AreEqualSpans(std.ss* left, std.ss* right)
+    internal static unsafe bool AreEqualSpans(std.SpanIterator* left, std.SpanIterator* right)
     {
         return *(int*)left != *(int*)right;
     }
@@ -438,7 +438,7 @@ internal sealed partial class Module1
     /// <summary>
     /// 60-byte records, so a 180-byte span gives 3.
     /// </summary>
-    internal static unsafe uint GetCategoryInfoCount(std.sp* vector)
+    internal static unsafe uint GetCategoryInfoCount(std.CategoryInfoVector* vector)
     {
         byte* begin = (byte*)*(int*)((byte*)vector + 4);
         if (begin == null)
@@ -448,26 +448,26 @@ internal sealed partial class Module1
         return (uint)((int)((byte*)*(int*)((byte*)vector + 8) - begin) / 60);
     }
 
-    internal static unsafe void DeallocateCategoryInfo(std.st* allocator, ParamEditorInfo.CategoryInfo* info, uint count)
+    internal static unsafe void DeallocateCategoryInfo(std.CategoryInfoAllocator* allocator, ParamEditorInfo.CategoryInfo* info, uint count)
     {
         @delete((void*)info);
     }
 
-    internal static unsafe ParamEditorInfo.CategoryInfo* InsertCategoryInfoRange(std.sp* vector, std.sq first, std.sq last, ParamEditorInfo.CategoryInfo* dest)
+    internal static unsafe ParamEditorInfo.CategoryInfo* InsertCategoryInfoRange(std.CategoryInfoVector* vector, std.CategoryInfoConstIterator first, std.CategoryInfoConstIterator last, ParamEditorInfo.CategoryInfo* dest)
     {
-        return fan(first, last, dest, (std.st*)vector);
+        return UninitializedCopyCategoryInfos(first, last, dest, (std.CategoryInfoAllocator*)vector);
     }
 
     /// <summary>
-    /// Assigns the same value into every existing record. The strings go through fho, so the
+    /// Assigns the same value into every existing record. The strings go through AssignString, so the
     /// targets must already be constructed.
     /// </summary>
     internal static unsafe void FillCategoryInfos(ParamEditorInfo.CategoryInfo* first, ParamEditorInfo.CategoryInfo* last, ParamEditorInfo.CategoryInfo* value)
     {
         for (ParamEditorInfo.CategoryInfo* info = first; info != last; info = (ParamEditorInfo.CategoryInfo*)((byte*)info + 60))
         {
-            fho((std.NativeString*)info, (std.NativeString*)value);
-            fho((std.NativeString*)((byte*)info + 28), (std.NativeString*)((byte*)value + 28));
+            AssignString((std.NativeString*)info, (std.NativeString*)value);
+            AssignString((std.NativeString*)((byte*)info + 28), (std.NativeString*)((byte*)value + 28));
             *(int*)((byte*)info + 56) = *(int*)((byte*)value + 56);
         }
     }
@@ -483,16 +483,16 @@ internal sealed partial class Module1
         {
             source = (ParamEditorInfo.CategoryInfo*)((byte*)source - 60);
             target = (ParamEditorInfo.CategoryInfo*)((byte*)target - 60);
-            fho((std.NativeString*)target, (std.NativeString*)source);
-            fho((std.NativeString*)((byte*)target + 28), (std.NativeString*)((byte*)source + 28));
+            AssignString((std.NativeString*)target, (std.NativeString*)source);
+            AssignString((std.NativeString*)((byte*)target + 28), (std.NativeString*)((byte*)source + 28));
             *(int*)((byte*)target + 56) = *(int*)((byte*)source + 56);
         }
         return target;
     }
 
-    internal static unsafe std.cv* GetFractionsStorage(Logic.ScenarioFractions* fractions)
+    internal static unsafe std.FractionVector* GetFractionsStorage(Logic.ScenarioFractions* fractions)
     {
-        return (std.cv*)((byte*)fractions + 4);
+        return (std.FractionVector*)((byte*)fractions + 4);
     }
 
     internal static unsafe Logic.ScenarioFractions* GetScenarioFractions(Logic.Scenario* scenario)
@@ -514,7 +514,7 @@ internal sealed partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool AreEqualNodes(std.sn* left, std.sn* right)
+    internal static unsafe bool AreEqualNodes(std.NodeIterator* left, std.NodeIterator* right)
     {
         return *(int*)left != *(int*)right;
     }
@@ -531,7 +531,7 @@ internal sealed partial class Module1
         {
             return false;
         }
-        sbyte* name = fhl((std.NativeString*)((byte*)item + 4));
+        sbyte* name = GetCString((std.NativeString*)((byte*)item + 4));
         sbyte* other = otherName;
         while (*name == *other)
         {
@@ -555,7 +555,7 @@ internal sealed partial class Module1
         if ((object)property != null && property.PropertyType.Equals(typeof(string)))
         {
             string current = property.GetValue(obj, null) as string;
-            string value = new string(fhl(newValue));
+            string value = new string(GetCString(newValue));
             if (current != null && current.CompareTo(value) != 0)
             {
                 property.SetValue(obj, value, null);
@@ -563,7 +563,7 @@ internal sealed partial class Module1
         }
     }
 
-    internal static unsafe void ReleaseTaskStorage(std.sm* storage)
+    internal static unsafe void ReleaseTaskStorage(std.TaskGroupVector* storage)
     {
         void* buffer = (void*)*(int*)((byte*)storage + 4);
         if (buffer != null)
@@ -580,7 +580,7 @@ internal sealed partial class Module1
     /// returns false.
     /// </summary>
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool AllocateTaskGroups(std.sm* storage, uint capacity)
+    internal static unsafe bool AllocateTaskGroups(std.TaskGroupVector* storage, uint capacity)
     {
         *(int*)((byte*)storage + 4) = 0;
         *(int*)((byte*)storage + 8) = 0;
@@ -592,21 +592,21 @@ internal sealed partial class Module1
         }
         // The limit is 1073741823, which is 0x3FFFFFFF. With 4-byte entries, 1073741823 * 4 =
         // 4294967292, which still fits in 32 bits. Any larger capacity would make the end pointer
-        // wrap, so fbm is called first.
+        // wrap, so ThrowLengthError is called first.
         if (1073741823u < capacity)
         {
-            fbm();
+            ThrowLengthError();
         }
         // Begin and last both start at the buffer, which means no elements yet. The end pointer
         // marks the capacity, for example 10 entries gives buffer + 40.
-        TaskGroup** groups = fbn((std.NativeValue*)storage, capacity);
+        TaskGroup** groups = AllocateTaskGroupPointerBuffer((std.NativeValue*)storage, capacity);
         *(int*)((byte*)storage + 4) = (int)groups;
         *(int*)((byte*)storage + 8) = (int)groups;
         *(int*)((byte*)storage + 12) = (int)((byte*)groups + capacity * 4u);
         return true;
     }
 
-    internal static unsafe void ReleaseTaskGroups(std.sm* storage)
+    internal static unsafe void ReleaseTaskGroups(std.TaskGroupVector* storage)
     {
         void* buffer = (void*)*(int*)((byte*)storage + 4);
         if (buffer != null)
@@ -629,7 +629,7 @@ internal sealed partial class Module1
         return (uint)((int)((byte*)*(int*)((byte*)list + 8) - begin) / 60);
     }
 
-    internal static unsafe uint GetEntryCount(std.tr* vector)
+    internal static unsafe uint GetEntryCount(std.DialogMessageVector* vector)
     {
         byte* begin = (byte*)*(int*)((byte*)vector + 4);
         if (begin == null)
@@ -640,7 +640,7 @@ internal sealed partial class Module1
         return (uint)((int)((byte*)*(int*)((byte*)vector + 8) - begin) >> 5);
     }
 
-    internal static unsafe uint GetSlotCount(std.tq* vector)
+    internal static unsafe uint GetSlotCount(std.DialogSlotVector* vector)
     {
         byte* begin = (byte*)*(int*)((byte*)vector + 4);
         if (begin == null)
@@ -651,11 +651,11 @@ internal sealed partial class Module1
         return (uint)((int)((byte*)*(int*)((byte*)vector + 8) - begin) / 56);
     }
 
-    internal static unsafe void DestroyDialogMessages(std.tr* vector, DialogMessage* first, DialogMessage* last)
+    internal static unsafe void DestroyDialogMessages(std.DialogMessageVector* vector, DialogMessage* first, DialogMessage* last)
     {
         for (DialogMessage* message = first; message != last; message = (DialogMessage*)((byte*)message + 32))
         {
-            fhk((std.NativeString*)((byte*)message + 4));
+            DestroyString((std.NativeString*)((byte*)message + 4));
         }
     }
 
@@ -663,23 +663,23 @@ internal sealed partial class Module1
     {
         for (Dialog* dialog = first; dialog != last; dialog = (Dialog*)((byte*)dialog + 60))
         {
-            fwy(dialog);
+            DestroyDialog(dialog);
         }
     }
 
     internal static unsafe void DestroyDialogMessage(DialogMessage* message)
     {
-        fhk((std.NativeString*)((byte*)message + 4));
+        DestroyString((std.NativeString*)((byte*)message + 4));
     }
 
-    internal static unsafe void ReleaseDialogSlots(std.tq* vector)
+    internal static unsafe void ReleaseDialogSlots(std.DialogSlotVector* vector)
     {
         DialogSlot* begin = (DialogSlot*)*(int*)((byte*)vector + 4);
         if (begin != null)
         {
-            // The slots in [begin, last) are handled by fcb before the block is freed, because
+            // The slots in [begin, last) are handled by DestroyDialogSlots before the block is freed, because
             // their strings live inside that block.
-            fcb(vector, begin, (DialogSlot*)*(int*)((byte*)vector + 8));
+            DestroyDialogSlots(vector, begin, (DialogSlot*)*(int*)((byte*)vector + 8));
             @delete(*(int*)((byte*)vector + 4));
         }
         *(int*)((byte*)vector + 4) = 0;
@@ -697,13 +697,13 @@ internal sealed partial class Module1
         @delete((void*)message);
     }
 
-    internal static unsafe void DeallocateDialog(std.tw* allocator, Dialog* dialog, uint count)
+    internal static unsafe void DeallocateDialog(std.DialogAllocator* allocator, Dialog* dialog, uint count)
     {
         @delete((void*)dialog);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool AllocateDialogSlots(std.tq* vector, uint capacity)
+    internal static unsafe bool AllocateDialogSlots(std.DialogSlotVector* vector, uint capacity)
     {
         *(int*)((byte*)vector + 4) = 0;
         *(int*)((byte*)vector + 8) = 0;
@@ -716,21 +716,21 @@ internal sealed partial class Module1
         // 32 bits, so the end pointer cannot wrap.
         if (76695844u < capacity)
         {
-            fcs();
+            ThrowLengthError();
         }
-        DialogSlot* slots = fcu((std.NativeBlockOne*)vector, capacity);
+        DialogSlot* slots = AllocateDialogSlotBuffer((std.NativeBlockOne*)vector, capacity);
         *(int*)((byte*)vector + 4) = (int)slots;
         *(int*)((byte*)vector + 8) = (int)slots;
         *(int*)((byte*)vector + 12) = (int)((byte*)slots + capacity * 56u);
         return true;
     }
 
-    internal static unsafe void ClearDialogSlots(std.tq* vector)
+    internal static unsafe void ClearDialogSlots(std.DialogSlotVector* vector)
     {
         DialogSlot* begin = (DialogSlot*)*(int*)((byte*)vector + 4);
         if (begin != null)
         {
-            fcb(vector, begin, (DialogSlot*)*(int*)((byte*)vector + 8));
+            DestroyDialogSlots(vector, begin, (DialogSlot*)*(int*)((byte*)vector + 8));
             @delete(*(int*)((byte*)vector + 4));
         }
         *(int*)((byte*)vector + 4) = 0;
@@ -739,7 +739,7 @@ internal sealed partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool AllocateDialogMessages(std.tr* vector, uint capacity)
+    internal static unsafe bool AllocateDialogMessages(std.DialogMessageVector* vector, uint capacity)
     {
         *(int*)((byte*)vector + 4) = 0;
         *(int*)((byte*)vector + 8) = 0;
@@ -752,16 +752,16 @@ internal sealed partial class Module1
         // in 32 bits.
         if (134217727u < capacity)
         {
-            fcw();
+            ThrowLengthError();
         }
-        DialogMessage* messages = fcy((std.NativeBlockTwo*)vector, capacity);
+        DialogMessage* messages = AllocateDialogMessageBuffer((std.NativeBlockTwo*)vector, capacity);
         *(int*)((byte*)vector + 4) = (int)messages;
         *(int*)((byte*)vector + 8) = (int)messages;
         *(int*)((byte*)vector + 12) = (int)((byte*)messages + capacity * 32u);
         return true;
     }
 
-    internal static unsafe void ReleaseDialogMessages(std.tr* vector)
+    internal static unsafe void ReleaseDialogMessages(std.DialogMessageVector* vector)
     {
         DialogMessage* begin = (DialogMessage*)*(int*)((byte*)vector + 4);
         if (begin != null)
@@ -771,7 +771,7 @@ internal sealed partial class Module1
             // freed.
             for (DialogMessage* message = begin; message != end; message = (DialogMessage*)((byte*)message + 32))
             {
-                fhk((std.NativeString*)((byte*)message + 4));
+                DestroyString((std.NativeString*)((byte*)message + 4));
             }
             @delete(*(int*)((byte*)vector + 4));
         }
@@ -785,8 +785,8 @@ internal sealed partial class Module1
         DialogSlot* target = dest;
         for (DialogSlot* source = first; source != last; source = (DialogSlot*)((byte*)source + 56))
         {
-            fho((std.NativeString*)target, (std.NativeString*)source);
-            fho((std.NativeString*)((byte*)target + 28), (std.NativeString*)((byte*)source + 28));
+            AssignString((std.NativeString*)target, (std.NativeString*)source);
+            AssignString((std.NativeString*)((byte*)target + 28), (std.NativeString*)((byte*)source + 28));
             target = (DialogSlot*)((byte*)target + 56);
         }
         return target;
@@ -798,7 +798,7 @@ internal sealed partial class Module1
         for (DialogMessage* source = first; source != last; source = (DialogMessage*)((byte*)source + 32))
         {
             *(int*)target = *(int*)source;
-            fho((std.NativeString*)((byte*)target + 4), (std.NativeString*)((byte*)source + 4));
+            AssignString((std.NativeString*)((byte*)target + 4), (std.NativeString*)((byte*)source + 4));
             target = (DialogMessage*)((byte*)target + 32);
         }
         return target;
@@ -808,8 +808,8 @@ internal sealed partial class Module1
     {
         for (DialogSlot* slot = first; slot != last; slot = (DialogSlot*)((byte*)slot + 56))
         {
-            fho((std.NativeString*)slot, (std.NativeString*)value);
-            fho((std.NativeString*)((byte*)slot + 28), (std.NativeString*)((byte*)value + 28));
+            AssignString((std.NativeString*)slot, (std.NativeString*)value);
+            AssignString((std.NativeString*)((byte*)slot + 28), (std.NativeString*)((byte*)value + 28));
         }
     }
 
@@ -824,8 +824,8 @@ internal sealed partial class Module1
         {
             source = (DialogSlot*)((byte*)source - 56);
             target = (DialogSlot*)((byte*)target - 56);
-            fho((std.NativeString*)target, (std.NativeString*)source);
-            fho((std.NativeString*)((byte*)target + 28), (std.NativeString*)((byte*)source + 28));
+            AssignString((std.NativeString*)target, (std.NativeString*)source);
+            AssignString((std.NativeString*)((byte*)target + 28), (std.NativeString*)((byte*)source + 28));
         }
         return target;
     }

@@ -140,7 +140,7 @@ internal partial class Module1
 	// 28 bytes: characters inline at 4 while the capacity (24) is below 16, else a pointer at 4;
 	// size at 20. A zeroed string is a valid empty one.
 
-	internal static unsafe std.NativeString* fhm(std.NativeString* s)
+	internal static unsafe std.NativeString* ConstructString(std.NativeString* s)
 	{
 		*(uint*)((byte*)s + 24) = 15;
 		*(uint*)((byte*)s + 20) = 0;
@@ -148,36 +148,31 @@ internal partial class Module1
 		return s;
 	}
 
-	internal static unsafe std.NativeString* fhm(std.NativeString* s, std.NativeString* src)
+	internal static unsafe std.NativeString* ConstructString(std.NativeString* s, std.NativeString* src)
 	{
-		return fho(fhm(s), src);
+		return AssignString(ConstructString(s), src);
 	}
 
-	internal static unsafe void fhk(std.NativeString* s)
+	internal static unsafe void DestroyString(std.NativeString* s)
 	{
 		if (*(uint*)((byte*)s + 24) >= 16)
 			delete(*(uint*)((byte*)s + 4));
-		fhm(s);
+		ConstructString(s);
 	}
 
-	internal static unsafe void DestroyString(std.NativeString* s) { fhk(s); }
 
-	internal static unsafe sbyte* fhl(std.NativeString* s)
+	internal static unsafe sbyte* GetCString(std.NativeString* s)
 	{
 		return *(uint*)((byte*)s + 24) < 16 ? (sbyte*)s + 4 : (sbyte*)*(uint*)((byte*)s + 4);
 	}
 
-	internal static unsafe sbyte* fhl(int s) { return fhl((std.NativeString*)(uint)s); }
+	internal static unsafe sbyte* GetCString(int s) { return GetCString((std.NativeString*)(uint)s); }
 
-	internal static unsafe sbyte* ctstr(std.NativeString* s) { return fhl(s); }
 
-	internal static unsafe sbyte* CStr(std.NativeString* s) { return fhl(s); }
 
-	internal static unsafe sbyte* GetCString(std.NativeString* s) { return fhl(s); }
 
-	internal static unsafe uint fkw(std.NativeString* s) { return *(uint*)((byte*)s + 20); }
+	internal static unsafe uint GetStringLength(std.NativeString* s) { return *(uint*)((byte*)s + 20); }
 
-	internal static unsafe uint GetStringLength(std.NativeString* s) { return fkw(s); }
 
 	/// <summary>
 	/// Replaces the contents with n characters from p. A longer text gets a new buffer (at least
@@ -186,7 +181,7 @@ internal partial class Module1
 	internal static unsafe std.NativeString* AssignChars(std.NativeString* s, sbyte* p, uint n)
 	{
 		uint res = Math.Max(*(uint*)((byte*)s + 24), 15u);
-		sbyte* dst = fhl(s);
+		sbyte* dst = GetCString(s);
 		if (n > res)
 		{
 			uint cap = n | 15;
@@ -206,14 +201,12 @@ internal partial class Module1
 		return s;
 	}
 
-	internal static unsafe std.NativeString* fho(std.NativeString* s, std.NativeString* src)
+	internal static unsafe std.NativeString* AssignString(std.NativeString* s, std.NativeString* src)
 	{
-		return s == src ? s : AssignChars(s, fhl(src), fkw(src));
+		return s == src ? s : AssignChars(s, GetCString(src), GetStringLength(src));
 	}
 
-	internal static unsafe std.NativeString* fhu(std.NativeString* s, std.NativeString* src) { return fho(s, src); }
 
-	internal static unsafe std.NativeString* AssignString(std.NativeString* s, std.NativeString* src) { return fho(s, src); }
 
 	/// <summary>Managed text into a constructed string, in the encoding new string(sbyte*) reads back.</summary>
 	internal static unsafe std.NativeString* AssignString(std.NativeString* s, string text)
@@ -228,38 +221,35 @@ internal partial class Module1
 	/// <summary>A new string in the arena holding text.</summary>
 	internal static unsafe std.NativeString* NewNativeString(string text)
 	{
-		return AssignString(fhm((std.NativeString*)@new(28)), text);
+		return AssignString(ConstructString((std.NativeString*)@new(28)), text);
 	}
 
-	internal static unsafe bool fhn(std.NativeString* a, std.NativeString* b)
+	internal static unsafe bool AreStringsEqual(std.NativeString* a, std.NativeString* b)
 	{
-		uint n = fkw(a);
-		if (n != fkw(b))
+		uint n = GetStringLength(a);
+		if (n != GetStringLength(b))
 			return false;
-		sbyte* p = fhl(a), q = fhl(b);
+		sbyte* p = GetCString(a), q = GetCString(b);
 		for (uint i = 0; i < n; i++)
 			if (p[i] != q[i])
 				return false;
 		return true;
 	}
 
-	internal static unsafe bool flo(std.NativeString* a, std.NativeString* b) { return fhn(a, b); }
 
-	internal static unsafe bool CompareStrings(std.NativeString* a, std.NativeString* b) { return fhn(a, b); }
 
-	internal static unsafe bool IsStringDifferent(std.NativeString* a, std.NativeString* b) { return !fhn(a, b); }
+	internal static unsafe bool IsStringDifferent(std.NativeString* a, std.NativeString* b) { return !AreStringsEqual(a, b); }
 
-	internal static unsafe bool IsEmpty(std.NativeString* s) { return fkw(s) == 0; }
+	internal static unsafe bool IsEmpty(std.NativeString* s) { return GetStringLength(s) == 0; }
 
-	internal static unsafe bool IsStringEmpty(std.NativeString* s) { return IsEmpty(s); }
 
-	internal static unsafe bool fjd(byte* s) { return IsEmpty((std.NativeString*)s); }
+	internal static unsafe bool IsEmpty(byte* s) { return IsEmpty((std.NativeString*)s); }
 
 	/// <summary>clear(): empty, keeping the buffer.</summary>
-	internal static unsafe void foe(std.NativeString* s)
+	internal static unsafe void ClearString(std.NativeString* s)
 	{
 		*(uint*)((byte*)s + 20) = 0;
-		*fhl(s) = 0;
+		*GetCString(s) = 0;
 	}
 
 	static unsafe std.NativeString* emptyString;
@@ -267,14 +257,14 @@ internal partial class Module1
 	internal static unsafe std.NativeString* GET_EMPTY_STRING()
 	{
 		if (emptyString == null)
-			emptyString = fhm((std.NativeString*)@new(28));
+			emptyString = ConstructString((std.NativeString*)@new(28));
 		return emptyString;
 	}
 
 	/// <summary>vector&lt;string&gt;::push_back (copy of s).</summary>
 	internal static unsafe void StringVector_push_back(std.CommandBase* v, std.NativeString* s)
 	{
-		fhm((std.NativeString*)NativeVector.Append(v, 28), s);
+		ConstructString((std.NativeString*)NativeVector.Append(v, 28), s);
 	}
 
 	internal static unsafe void StringVector_push(std.CommandBase* v, std.NativeString* s) { StringVector_push_back(v, s); }
@@ -283,17 +273,17 @@ internal partial class Module1
 	internal static unsafe void StringVector_push(std.CommandBase* v, string text)
 	{
 		std.NativeString* s = (std.NativeString*)@new(28u);
-		fhm(s);
+		ConstructString(s);
 		AssignString(s, text);
 		StringVector_push(v, s);
-		fhk(s);
+		DestroyString(s);
 		delete(s);
 	}
 
 	/// <summary>vector&lt;string&gt;::erase of the string at index.</summary>
 	internal static unsafe void StringVector_erase(std.CommandBase* v, int index)
 	{
-		fhk((std.NativeString*)NativeVector.At(v, 28, index));
+		DestroyString((std.NativeString*)NativeVector.At(v, 28, index));
 		NativeVector.RemoveAt(v, 28, index);
 	}
 
@@ -348,7 +338,7 @@ internal partial class Module1
 	static unsafe void AssignStrings(byte* first, byte* last, byte* dest)
 	{
 		for (; first != last; first += 28, dest += 28)
-			fho((std.NativeString*)dest, (std.NativeString*)first);
+			AssignString((std.NativeString*)dest, (std.NativeString*)first);
 	}
 
 	static unsafe void DestroyStrings(byte* first, byte* last, byte* unused)
@@ -364,92 +354,79 @@ internal partial class Module1
 
 	// length_error throwers of the vectors (_Xlen)
 	internal static void ThrowLengthError() { throw new InvalidOperationException("vector<T> too long"); }
-	internal static void chi() { ThrowLengthError(); }
-	internal static void chp() { ThrowLengthError(); }
-	internal static void chx() { ThrowLengthError(); }
-	internal static void cjo() { ThrowLengthError(); }
-	internal static void clx() { ThrowLengthError(); }
-	internal static void dev() { ThrowLengthError(); }
-	internal static void dpj() { ThrowLengthError(); }
-	internal static void eda() { ThrowLengthError(); }
-	internal static void eil() { ThrowLengthError(); }
-	internal static void etz() { ThrowLengthError(); }
-	internal static void fbm() { ThrowLengthError(); }
-	internal static void fcs() { ThrowLengthError(); }
-	internal static void fcw() { ThrowLengthError(); }
 
 	// allocators: count elements of the element size
-	internal static unsafe std.NativeString* chk(std.NativeBlockA* a, uint count) { return (std.NativeString*)Allocate(count, 28); }
-	internal static unsafe std.CommandBase* chr(std.NativeBlockV* a, uint count) { return (std.CommandBase*)Allocate(count, 16); }
-	internal static unsafe int* chy(std.NativeBlockE* a, uint count) { return (int*)Allocate(count, 4); }
-	internal static unsafe int* cjq(std.NativeBlockF* a, uint count) { return (int*)Allocate(count, 4); }
-	internal static unsafe uint* deq(std.UintAllocator* a, uint count) { return (uint*)Allocate(count, 4); }
-	internal static unsafe PerkProperty* clz(std.gx* a, uint count) { return (PerkProperty*)Allocate(count, 84); }
-	internal static unsafe Logic.Extention.UserArea* dpk(std.mw* a, uint count) { return (Logic.Extention.UserArea*)Allocate(count, 68); }
-	internal static unsafe DocResource** edc(std.ResourceAllocator* a, uint count) { return (DocResource**)Allocate(count, 4); }
-	internal static unsafe DocResourceFolder** ein(FolderAllocator* a, uint count) { return (DocResourceFolder**)Allocate(count, 4); }
-	internal static unsafe TaskGroup** fbn(std.NativeValue* a, uint count) { return (TaskGroup**)Allocate(count, 4); }
-	internal static unsafe ChangeItem* eub(std.ChangeItemAllocator* a, uint count) { return (ChangeItem*)Allocate(count, 32); }
-	internal static unsafe DialogSlot* fcu(std.NativeBlockOne* a, uint count) { return (DialogSlot*)Allocate(count, 56); }
-	internal static unsafe DialogMessage* fcy(std.NativeBlockTwo* a, uint count) { return (DialogMessage*)Allocate(count, 32); }
+	internal static unsafe std.NativeString* AllocateStringBuffer(std.NativeBlockA* a, uint count) { return (std.NativeString*)Allocate(count, 28); }
+	internal static unsafe std.CommandBase* AllocateStringVectorBuffer(std.NativeBlockV* a, uint count) { return (std.CommandBase*)Allocate(count, 16); }
+	internal static unsafe int* AllocateIntBuffer(std.NativeBlockE* a, uint count) { return (int*)Allocate(count, 4); }
+	internal static unsafe int* AllocateIntBuffer(std.NativeBlockF* a, uint count) { return (int*)Allocate(count, 4); }
+	internal static unsafe uint* AllocateUintBuffer(std.UintAllocator* a, uint count) { return (uint*)Allocate(count, 4); }
+	internal static unsafe PerkProperty* AllocatePerkPropertyBuffer(std.PerkPropertyAllocator* a, uint count) { return (PerkProperty*)Allocate(count, 84); }
+	internal static unsafe Logic.Extention.UserArea* AllocateUserAreaBuffer(std.UserAreaAllocator* a, uint count) { return (Logic.Extention.UserArea*)Allocate(count, 68); }
+	internal static unsafe DocResource** AllocateDocResourcePointerBuffer(std.ResourceAllocator* a, uint count) { return (DocResource**)Allocate(count, 4); }
+	internal static unsafe DocResourceFolder** AllocateFolderPointerBuffer(FolderAllocator* a, uint count) { return (DocResourceFolder**)Allocate(count, 4); }
+	internal static unsafe TaskGroup** AllocateTaskGroupPointerBuffer(std.NativeValue* a, uint count) { return (TaskGroup**)Allocate(count, 4); }
+	internal static unsafe ChangeItem* AllocateChangeItemBuffer(std.ChangeItemAllocator* a, uint count) { return (ChangeItem*)Allocate(count, 32); }
+	internal static unsafe DialogSlot* AllocateDialogSlotBuffer(std.NativeBlockOne* a, uint count) { return (DialogSlot*)Allocate(count, 56); }
+	internal static unsafe DialogMessage* AllocateDialogMessageBuffer(std.NativeBlockTwo* a, uint count) { return (DialogMessage*)Allocate(count, 32); }
 	internal static unsafe AttackInfo* AllocateAttackInfos(std.AttackInfoAllocator* a, uint count) { return (AttackInfo*)Allocate(count, 44); }
 
 	/// <summary>Destroys 84-byte perk properties: name 0, value text 36, child properties 64.</summary>
-	internal static unsafe void cmf(PerkProperty* first, PerkProperty* last, std.gx* a, std._Nonscalar_ptr_iterator_tag tag)
+	internal static unsafe void DestroyPerkProperties(PerkProperty* first, PerkProperty* last, std.PerkPropertyAllocator* a, std._Nonscalar_ptr_iterator_tag tag)
 	{
 		for (byte* p = (byte*)first; p != (byte*)last; p += 84)
 		{
-			fhk((std.NativeString*)p);
-			fhk((std.NativeString*)(p + 36));
-			ClearAndFreePerksBuffer((std.gu*)(p + 64));
+			DestroyString((std.NativeString*)p);
+			DestroyString((std.NativeString*)(p + 36));
+			ClearAndFreePerksBuffer((std.PerkPropertyVector*)(p + 64));
 		}
 	}
 
 	/// <summary>Destroys 20-byte outline items (id 0, int vector 4).</summary>
-	internal static unsafe void dfu(std.OutlineItem* first, std.OutlineItem* last, std.OutlineAllocator* a, std._Nonscalar_ptr_iterator_tag tag)
+	internal static unsafe void DestroyOutlineItems(std.OutlineItem* first, std.OutlineItem* last, std.OutlineAllocator* a, std._Nonscalar_ptr_iterator_tag tag)
 	{
 		for (byte* p = (byte*)first; p != (byte*)last; p += 20)
 			NativeVector.Free(p + 4);
 	}
 
 	/// <summary>Destroys 56-byte dialog slots (two strings).</summary>
-	internal static unsafe void fcb(std.tq* v, DialogSlot* first, DialogSlot* last)
+	internal static unsafe void DestroyDialogSlots(std.DialogSlotVector* v, DialogSlot* first, DialogSlot* last)
 	{
 		DestroyRange28(null, (std.NativeString*)first, (std.NativeString*)last);
 	}
 
 	/// <summary>Destroys a range of plain 4-byte records: nothing to release.</summary>
-	internal static unsafe void dpe(std.ms* v, uint first, int last)
+	internal static unsafe void DestroyRange4(std.OpaqueVector* v, uint first, int last)
 	{
 	}
 
 	// uninitialized copies of plain records (Base.Index 8, folder pointers 4, tuv items 16)
-	internal static unsafe Base.Index* dfp(std.IndexIterator first, std.IndexIterator last, Base.Index* dest, std.NativeBlockT* a)
+	internal static unsafe Base.Index* UninitializedCopyIndexes(std.IndexIterator first, std.IndexIterator last, Base.Index* dest, std.NativeBlockT* a)
 	{
 		CopyBytes((byte*)(uint)first._Ptr, (byte*)(uint)last._Ptr, (byte*)dest);
 		return (Base.Index*)((byte*)dest + (last._Ptr - first._Ptr));
 	}
 
-	internal static unsafe Base.Index* dsb(std.PairVector* v, Base.Index* first, Base.Index* last, Base.Index* dest)
+	internal static unsafe Base.Index* CopyIndexRangeToBuffer(std.PairVector* v, Base.Index* first, Base.Index* last, Base.Index* dest)
 	{
 		CopyBytes((byte*)first, (byte*)last, (byte*)dest);
 		return (Base.Index*)((byte*)dest + ((byte*)last - (byte*)first));
 	}
 
-	internal static unsafe DocResourceFolder** ejx(FolderConstIterator first, FolderConstIterator last, DocResourceFolder** dest, FolderAllocator* a)
+	internal static unsafe DocResourceFolder** UninitializedCopyFolderPointers(FolderConstIterator first, FolderConstIterator last, DocResourceFolder** dest, FolderAllocator* a)
 	{
 		CopyBytes((byte*)(uint)first._Ptr, (byte*)(uint)last._Ptr, (byte*)dest);
 		return (DocResourceFolder**)((byte*)dest + (last._Ptr - first._Ptr));
 	}
 
-	internal static unsafe TuvItem* ezh(std.se first, std.se last, TuvItem* dest, std.NativeSlot* a)
+	internal static unsafe TuvItem* UninitializedCopyTuvItems(std.TuvItemConstIterator first, std.TuvItemConstIterator last, TuvItem* dest, std.NativeSlot* a)
 	{
 		CopyBytes((byte*)(uint)first._Ptr, (byte*)(uint)last._Ptr, (byte*)dest);
 		return (TuvItem*)((byte*)dest + (last._Ptr - first._Ptr));
 	}
 
 	/// <summary>Copy-constructs 36-byte history entries: 20 plain bytes, then the change items (kind, string) at 20.</summary>
-	internal static unsafe HistoryEntry* eup(std.rk first, std.rk last, HistoryEntry* dest, std.HistoryEntryAllocator* a)
+	internal static unsafe HistoryEntry* UninitializedCopyHistoryEntries(std.HistoryEntryConstIterator first, std.HistoryEntryConstIterator last, HistoryEntry* dest, std.HistoryEntryAllocator* a)
 	{
 		byte* d = (byte*)dest;
 		for (byte* s = (byte*)(uint)first._Ptr; s != (byte*)(uint)last._Ptr; s += 36, d += 36)
@@ -462,13 +439,13 @@ internal partial class Module1
 	}
 
 	/// <summary>Copy-constructs 60-byte category infos: strings 0 and 28, int 56.</summary>
-	internal static unsafe ParamEditorInfo.CategoryInfo* fan(std.sq first, std.sq last, ParamEditorInfo.CategoryInfo* dest, std.st* a)
+	internal static unsafe ParamEditorInfo.CategoryInfo* UninitializedCopyCategoryInfos(std.CategoryInfoConstIterator first, std.CategoryInfoConstIterator last, ParamEditorInfo.CategoryInfo* dest, std.CategoryInfoAllocator* a)
 	{
 		byte* d = (byte*)dest;
 		for (byte* s = (byte*)(uint)first._Ptr; s != (byte*)(uint)last._Ptr; s += 60, d += 60)
 		{
-			fhm((std.NativeString*)d, (std.NativeString*)s);
-			fhm((std.NativeString*)(d + 28), (std.NativeString*)(s + 28));
+			ConstructString((std.NativeString*)d, (std.NativeString*)s);
+			ConstructString((std.NativeString*)(d + 28), (std.NativeString*)(s + 28));
 			*(int*)(d + 56) = *(int*)(s + 56);
 		}
 		return (ParamEditorInfo.CategoryInfo*)d;
@@ -490,21 +467,21 @@ internal partial class Module1
 	}
 
 	/// <summary>Copy-constructs a vector of strings.</summary>
-	internal static unsafe void cgy(std.CommandBase* dst, std.CommandBase* src)
+	internal static unsafe void CopyConstructStringVector(std.CommandBase* dst, std.CommandBase* src)
 	{
 		SetVector(dst, null, null, null);
 		AssignVector(dst, src, 28, null, AssignStrings);
 	}
 
 	/// <summary>Copy-constructs a vector of ints.</summary>
-	internal static unsafe void ddv(std.IntVector* dst, std.IntVector* src)
+	internal static unsafe void CopyConstructIntVector(std.IntVector* dst, std.IntVector* src)
 	{
 		SetVector(dst, null, null, null);
 		AssignVector(dst, src, 4, null, CopyBytes);
 	}
 
 	/// <summary>Assigns a vector of strings.</summary>
-	internal static unsafe std.CommandBase* cqx(std.CommandBase* dst, std.CommandBase* src)
+	internal static unsafe std.CommandBase* AssignStringVector(std.CommandBase* dst, std.CommandBase* src)
 	{
 		AssignVector(dst, src, 28, DestroyStrings, AssignStrings);
 		return dst;
@@ -513,7 +490,7 @@ internal partial class Module1
 	internal static unsafe std.PerkPropertyVector* AssignPerkPropertyVector(std.PerkPropertyVector* dst, std.PerkPropertyVector* src)
 	{
 		AssignVector(dst, src, 84,
-			(f, l, u) => cmf((PerkProperty*)f, (PerkProperty*)l, null, default(std._Nonscalar_ptr_iterator_tag)),
+			(f, l, u) => DestroyPerkProperties((PerkProperty*)f, (PerkProperty*)l, null, default(std._Nonscalar_ptr_iterator_tag)),
 			(f, l, t) => CopyPerkProperties((PerkProperty*)f, (PerkProperty*)l, (PerkProperty*)t));
 		return dst;
 	}
@@ -526,23 +503,23 @@ internal partial class Module1
 	}
 
 	/// <summary>Iterator assignment (the node pointer).</summary>
-	internal static unsafe void dls(std.mq* dst, std.mq* src) { *(int*)dst = *(int*)src; }
+	internal static unsafe void AssignIterator(std.OpaqueIteratorGBase* dst, std.OpaqueIteratorGBase* src) { *(int*)dst = *(int*)src; }
 
 	/// <summary>Copy-constructs a 20-byte selected unit item (plain data).</summary>
-	internal static unsafe UnitSelectSelectedItem* czq(UnitSelectSelectedItem* dst, UnitSelectSelectedItem* src)
+	internal static unsafe UnitSelectSelectedItem* CopyConstructUnitSelectItem(UnitSelectSelectedItem* dst, UnitSelectSelectedItem* src)
 	{
 		CopyBytes((byte*)src, (byte*)src + 20, (byte*)dst);
 		return dst;
 	}
 
 	/// <summary>size() of a vector of 8-byte indexes.</summary>
-	internal static unsafe uint cqb(std.PairVector* v)
+	internal static unsafe uint CountIndexes(std.PairVector* v)
 	{
 		return First(v) == null ? 0 : (uint)(Last(v) - First(v)) >> 3;
 	}
 
 	/// <summary>_Buy: fresh storage for count 8-byte indexes; false for zero.</summary>
-	internal static unsafe bool cqd(std.PairVector* v, uint count)
+	internal static unsafe bool AllocateIndexes(std.PairVector* v, uint count)
 	{
 		SetVector(v, null, null, null);
 		if (count == 0)
@@ -555,13 +532,9 @@ internal partial class Module1
 	}
 
 	// clear() of vectors of plain records: the buffer is kept
-	internal static unsafe void dgd(std.IntVector* v) { ClearVector(v); }
-	internal static unsafe void doa(std.PairVector* v) { ClearVector(v); }
-	internal static unsafe void ejj(FolderVectorBase* v) { ClearVector(v); }
-	internal static unsafe void drz(std.fn* v) { ClearVector(v); }
 
 	/// <summary>resize(newSize, value) of a vector of ints.</summary>
-	internal static unsafe void dov(std.fn* v, uint newSize, int value)
+	internal static unsafe void ResizeIntVector(std.WrongMoveVector* v, uint newSize, int value)
 	{
 		uint n = (uint)NativeVector.Count(v, 4);
 		if (newSize < n)
@@ -570,12 +543,10 @@ internal partial class Module1
 			*(int*)NativeVector.Append(v, 4) = value;
 	}
 
-	internal static unsafe void eib(ResourceVectorBase* v) { ReleaseResourceVector(v); }
 
-	internal static unsafe void eio(FolderVectorBase* v) { ReleaseFolderVector(v); }
 
 	/// <summary>Empties the undo stack's action vector, deleting every action it owns.</summary>
-	internal static unsafe void eog(EditorActionVectorBase* v)
+	internal static unsafe void DeleteEditorActions(EditorActionVectorBase* v)
 	{
 		for (byte* p = First(v); p != Last(v); p += 4)
 			EditorAction.Delete((EditorAction*)*(uint*)p);
@@ -587,7 +558,7 @@ internal partial class Module1
 	/// its max size by deleting the oldest actions. The indexes move down with them; a saved or
 	/// clean state before the first kept action (-1) can no longer be reached (-3).
 	/// </summary>
-	internal static unsafe void enw(UndoStack* stack)
+	internal static unsafe void TrimUndoStack(UndoStack* stack)
 	{
 		byte* v = (byte*)stack + 4;
 		int max = *(int*)((byte*)stack + 24);
@@ -674,15 +645,12 @@ internal partial class Module1
 		*(int*)((byte*)tree + 8) = 0;
 	}
 
-	internal static unsafe void dnz(std.TreeRootHolder* tree) { ReleaseTree(tree); }
-	internal static unsafe void doo(std.hm* map) { ReleaseTree(map); }
-	internal static unsafe void dot(std.ho* map) { ReleaseTree(map); }
 
 	// lists of roads and rivers (plain 16-byte links), settlements and locations (with strings)
-	internal static unsafe void dpx(std.CommandStringBase* list) { ClearList(list, null); }
-	internal static unsafe void dpy(std.ConfigStringBase* list) { ClearList(list, null); }
-	internal static unsafe void dpz(std.ConfigNameBase* list) { ClearList(list, DestroySettlementValue); }
-	internal static unsafe void dqd(std.ConfigPathBase* list) { ClearList(list, DestroyAltLocationValue); }
+	internal static unsafe void ClearRoadList(std.CommandStringBase* list) { ClearList(list, null); }
+	internal static unsafe void ClearRiverList(std.ConfigStringBase* list) { ClearList(list, null); }
+	internal static unsafe void ClearSettlementList(std.ConfigNameBase* list) { ClearList(list, DestroySettlementValue); }
+	internal static unsafe void ClearAltLocationList(std.ConfigPathBase* list) { ClearList(list, DestroyAltLocationValue); }
 	internal static unsafe void ReleaseCpBuffer(std.ConfigStringBase* list) { FreeList(list, null); }
 	internal static unsafe void ReleaseCqBuffer(std.ConfigNameBase* list) { FreeList(list, DestroySettlementValue); }
 	internal static unsafe void ReleaseCrBuffer(std.ConfigPathBase* list) { FreeList(list, DestroyAltLocationValue); }
@@ -690,17 +658,17 @@ internal partial class Module1
 	static unsafe void DestroySettlementValue(IntPtr p)
 	{
 		Logic.Extention.Settlement* s = (Logic.Extention.Settlement*)p;
-		fhk(&s->type);
-		fhk(&s->name);
-		fhk(&s->locName);
+		DestroyString(&s->type);
+		DestroyString(&s->name);
+		DestroyString(&s->locName);
 	}
 
 	static unsafe void DestroyAltLocationValue(IntPtr p)
 	{
 		Logic.Extention.AltLocation* l = (Logic.Extention.AltLocation*)p;
-		fhk(&l->type);
-		fhk(&l->name);
-		fhk(&l->locName);
+		DestroyString(&l->type);
+		DestroyString(&l->name);
+		DestroyString(&l->locName);
 	}
 
 	// string map nodes: nil flag at 49

@@ -19,23 +19,20 @@ internal unsafe partial class Module1
 	static PresetManager* g_presets;
 
 	/// <summary>The map document (created on first use).</summary>
-	internal static MapDocument* dhv()
+	internal static MapDocument* GetMapDocument()
 	{
 		if (g_document == null)
 			g_document = MapDocument.Create();
 		return g_document;
 	}
 
-	internal static MapDocument* GameDocData() { return dhv(); }
-	internal static MapDocument* GetMapDocument() { return dhv(); }
-	internal static MapDocument* getLogicInstance() { return dhv(); }
 
 	/// <summary>
 	/// The editor configuration block (native strings, 28 bytes apart): game type 0, data root 28,
 	/// maps folder 56, presets file 84, sky list 112, water list 140, grass list 168.
 	/// The game type is the "gameType" attribute of DataTools/MapEditor2/MapEditor2.xml.
 	/// </summary>
-	internal static void* dzv()
+	internal static void* GetEditorConfig()
 	{
 		if (g_config == null)
 		{
@@ -44,7 +41,7 @@ internal unsafe partial class Module1
 			g_config = (byte*)@new((uint)(28 * values.Length));
 			for (int i = 0; i < values.Length; i++)
 			{
-				fhm((std.NativeString*)(g_config + 28 * i));
+				ConstructString((std.NativeString*)(g_config + 28 * i));
 				SetString((std.NativeString*)(g_config + 28 * i), values[i]);
 			}
 		}
@@ -67,11 +64,11 @@ internal unsafe partial class Module1
 
 	internal static std.NativeString* getGameType()
 	{
-		return (std.NativeString*)dzv();
+		return (std.NativeString*)GetEditorConfig();
 	}
 
 	/// <summary>The terrain presets (loaded once).</summary>
-	internal static PresetManager* fju()
+	internal static PresetManager* GetPresetManager()
 	{
 		if (g_presets == null)
 			g_presets = PresetManager.Create();
@@ -79,15 +76,14 @@ internal unsafe partial class Module1
 	}
 
 	/// <summary>Localizes the "#key" tokens of a UI text.</summary>
-	internal static string fep(string text)
+	internal static string LocalizeUI(string text)
 	{
 		return Localization.EditorLocManager.Get.LocalizeEditorUI(text);
 	}
 
-	internal static string LocalizeUI(string text) { return fep(text); }
 
 	/// <summary>Message box over the main window.</summary>
-	internal static DialogResult ene(string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon)
+	internal static DialogResult ShowMessageBox(string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon)
 	{
 		Form owner = MapEditor.Get.GetMainF();
 		return owner != null && owner.Visible ? MessageBox.Show(owner, text, caption, buttons, icon) : MessageBox.Show(text, caption, buttons, icon);
@@ -101,8 +97,8 @@ internal unsafe partial class Module1
 	{
 		MapEditor2.RawVector.Zero(info, sizeof(MapInfo));
 		foreach (int offset in MapInfoStrings)
-			fhm((std.NativeString*)((byte*)info + offset));
-		ems(info);
+			ConstructString((std.NativeString*)((byte*)info + offset));
+		ResetMapInfo(info);
 		return info;
 	}
 
@@ -110,21 +106,21 @@ internal unsafe partial class Module1
 	{
 		MapEditor2.RawVector.Zero(info, sizeof(MapInfo));
 		foreach (int offset in MapInfoStrings)
-			fhm((std.NativeString*)((byte*)info + offset));
+			ConstructString((std.NativeString*)((byte*)info + offset));
 		return CopyMapInfo(info, other);
 	}
 
 	internal static void DestructMapInfo(MapInfo* info)
 	{
 		foreach (int offset in MapInfoStrings)
-			fhk((std.NativeString*)((byte*)info + offset));
+			DestroyString((std.NativeString*)((byte*)info + offset));
 	}
 
 	/// <summary>
 	/// Default map: 32 x 32 hexes, border 4, the first preset with its sky and water, the other
 	/// strings empty.
 	/// </summary>
-	internal static void ems(MapInfo* info)
+	internal static void ResetMapInfo(MapInfo* info)
 	{
 		info->mapSize.width = 32;
 		info->mapSize.height = 32;
@@ -132,39 +128,33 @@ internal unsafe partial class Module1
 		info->mapBorderHeight = 4;
 		info->flags = 0;
 		foreach (int offset in MapInfoStrings)
-			foe((std.NativeString*)((byte*)info + offset));
-		PresetManager* presets = fju();
+			ClearString((std.NativeString*)((byte*)info + offset));
+		PresetManager* presets = GetPresetManager();
 		if (presets->Count > 0)
 		{
 			Preset* p = presets->At(0);
-			fho(&info->preset, &p->name);
-			fho(&info->sky, &p->sky);
-			fho(&info->ocean, &p->water);
+			AssignString(&info->preset, &p->name);
+			AssignString(&info->sky, &p->sky);
+			AssignString(&info->ocean, &p->water);
 		}
 	}
 
 	// ---- document changes
 
-	/// <summary>Runs before every change of the document: its version moves on.</summary>
-	internal static void dll(MapDocument* document)
-	{
-		NextVersion(document);
-	}
-
 	/// <summary>Whether the hex is in the deploy zone of the fraction.</summary>
-	internal static bool dla(MapDocument* document, Index* hex, int fractionId)
+	internal static bool IsHexInDeployZone(MapDocument* document, Index* hex, int fractionId)
 	{
-		return ZoneContains(fnr(document->map, fractionId), hex);
+		return ZoneContains(GetDeployZone(document->map, fractionId), hex);
 	}
 
 	/// <summary>Whether the ground unit type is allowed for the current fraction (units palette filter).</summary>
-	internal static bool dlg(MapDocument* document, std.NativeString* unitType)
+	internal static bool IsGroundUnitAllowed(MapDocument* document, std.NativeString* unitType)
 	{
 		return UnitAllowed(document, unitType, false);
 	}
 
 	/// <summary>Whether the flying unit type is allowed for the current fraction (birds palette filter).</summary>
-	internal static bool dlh(MapDocument* document, std.NativeString* unitType)
+	internal static bool IsFlyingUnitAllowed(MapDocument* document, std.NativeString* unitType)
 	{
 		return UnitAllowed(document, unitType, true);
 	}
@@ -176,25 +166,25 @@ internal unsafe partial class Module1
 		if (u == null || (u->isAir != 0) != air)
 			return false;
 		Logic.Fraction* f = FindFraction(GetDocumentScenario(document), MapEditor.Get.CurrentFraction);
-		return IsEmpty(&u->info.fraction) || f == null || fhn(&f->name, &u->info.fraction);
+		return IsEmpty(&u->info.fraction) || f == null || AreStringsEqual(&f->name, &u->info.fraction);
 	}
 
 	/// <summary>
 	/// Adds the hexes of ground units standing where they can not be: outside the map, on a blocked
 	/// hex or on water / impassable terrain (terrain flags 1, 2).
 	/// </summary>
-	internal static void djc(MapDocument* document, std.fn* wrongGround, std.cy* units)
+	internal static void CollectWrongGroundMoves(MapDocument* document, std.WrongMoveVector* wrongGround, std.UnitList* units)
 	{
 		WrongMoves(document, wrongGround, units, false);
 	}
 
 	/// <summary>Adds the hexes of flying units standing outside the map.</summary>
-	internal static void djd(MapDocument* document, std.fn* wrongFly, std.cy* units)
+	internal static void CollectWrongFlyMoves(MapDocument* document, std.WrongMoveVector* wrongFly, std.UnitList* units)
 	{
 		WrongMoves(document, wrongFly, units, true);
 	}
 
-	static void WrongMoves(MapDocument* document, std.fn* wrong, std.cy* units, bool air)
+	static void WrongMoves(MapDocument* document, std.WrongMoveVector* wrong, std.UnitList* units, bool air)
 	{
 		MapEditor2.RawVector* list = (MapEditor2.RawVector*)units;
 		for (int i = 0; i < list->Count(CommonUnitInfo.SizeOf); i++)
@@ -202,11 +192,11 @@ internal unsafe partial class Module1
 			CommonUnitInfo* u = (CommonUnitInfo*)(list->First + CommonUnitInfo.SizeOf * i);
 			if (u->isAir != air)
 				continue;
-			bool bad = !fiy(document->map, &u->pos) || IsOutOfMap(&document->MapInfo, &u->pos);
+			bool bad = !IsHexOnGrid(document->map, &u->pos) || IsOutOfMap(&document->MapInfo, &u->pos);
 			if (!bad && !air)
 			{
 				DocResource_Terrain* t = HexTerrain(document, &u->pos);
-				bad = ((HexCell*)gcp(document->map, &u->pos))->blocked || t != null && (GetTerrainFlags(t) & 3) != 0;
+				bad = ((HexCell*)GetHexCell(document->map, &u->pos))->blocked || t != null && (GetTerrainFlags(t) & 3) != 0;
 			}
 			if (bad)
 				*(Index*)((MapEditor2.RawVector*)wrong)->Push(8u) = u->pos;
@@ -214,18 +204,18 @@ internal unsafe partial class Module1
 	}
 
 	/// <summary>Removes the road between the hexes (both ways); same change rules as TryLinkRoads.</summary>
-	internal static bool djk(MapDocument* document, Index* from, Index* to)
+	internal static bool TryUnlinkRoads(MapDocument* document, Index* from, Index* to)
 	{
-		var roads = fnj(document->map);
+		var roads = GetMapRoads(document->map);
 		bool changed = RemoveRoadLink(roads, from, to);
 		changed = RemoveRoadLink(roads, to, from) || changed;
 		return Changed(document, changed);
 	}
 
 	/// <summary>Removes the river between the hexes (both ways); same change rules as TryLinkPaths.</summary>
-	internal static bool djj(MapDocument* document, Index* from, Index* to)
+	internal static bool TryUnlinkPaths(MapDocument* document, Index* from, Index* to)
 	{
-		var rivers = fnk(document->map);
+		var rivers = GetMapRivers(document->map);
 		bool changed = RemoveRiverLink(rivers, from, to);
 		changed = RemoveRiverLink(rivers, to, from) || changed;
 		return Changed(document, changed);
@@ -244,9 +234,9 @@ internal unsafe partial class Module1
 	// ---- map file
 
 	/// <summary>Reads a map file; the load results for ReLoadMap, or null when it could not be read.</summary>
-	internal static std.gj* LoadMapFile(MapDocument* document, std.NativeString* path)
+	internal static std.LoadResultVector* LoadMapFile(MapDocument* document, std.NativeString* path)
 	{
-		return MapFile.Read(new string(fhl(path)));
+		return MapFile.Read(new string(GetCString(path)));
 	}
 
 	/// <summary>Writes the document; null when saved, else the error text.</summary>
@@ -257,18 +247,18 @@ internal unsafe partial class Module1
 
 	// ---- resources
 
-	internal static DocResource_Building* ebw(DocResource_BuildingCollection* buildings, int index)
+	internal static DocResource_Building* GetBuildingResource(DocResource_BuildingCollection* buildings, int index)
 	{
 		return buildings->View(index);
 	}
 
-	internal static DocResource_Location* eei(DocResource_LocationCollection* locations, int index)
+	internal static DocResource_Location* GetLocationResource(DocResource_LocationCollection* locations, int index)
 	{
 		return locations->View(index);
 	}
 
 	/// <summary>The unit type of a map unit (GameUnitInfo* in an int slot).</summary>
-	internal static DocResource_Unit* ehc(DocResource_UnitCollection* units, int unit)
+	internal static DocResource_Unit* FindUnit(DocResource_UnitCollection* units, int unit)
 	{
 		return FindUnit(units, (GameUnitInfo*)unit);
 	}
@@ -279,33 +269,33 @@ internal unsafe partial class Module1
 	}
 
 	/// <summary>Position of the terrain type/subtype in the terrain resources, or -1.</summary>
-	internal static int efc(DocResource_TerrainCollection* terrain, std.NativeString* type, std.NativeString* subType)
+	internal static int FindTerrainIndex(DocResource_TerrainCollection* terrain, std.NativeString* type, std.NativeString* subType)
 	{
 		for (int i = 0; i < terrain->vec.Count(4); i++)
-			if (fhn(&terrain->View(i)->Name, type) && fhn(&terrain->View(i)->SubType, subType))
+			if (AreStringsEqual(&terrain->View(i)->Name, type) && AreStringsEqual(&terrain->View(i)->SubType, subType))
 				return i;
 		return -1;
 	}
 
 	static DocResource_Terrain* HexTerrain(MapDocument* document, Index* hex)
 	{
-		if (!fiy(document->map, hex))
+		if (!IsHexOnGrid(document->map, hex))
 			return null;
-		HexCell* cell = (HexCell*)gcp(document->map, hex);
+		HexCell* cell = (HexCell*)GetHexCell(document->map, hex);
 		DocResource_TerrainCollection* terrain = MapEditor.Get.GetTerrainResources();
-		int i = efc(terrain, &cell->type, &cell->subType);
+		int i = FindTerrainIndex(terrain, &cell->type, &cell->subType);
 		return i < 0 ? null : terrain->View(i);
 	}
 
 	/// <summary>The localized terrain name of a hex ("" outside the map).</summary>
 	internal static string GetHexTerrainName(MapDocument* document, Index* hex)
 	{
-		if (!fiy(document->map, hex))
+		if (!IsHexOnGrid(document->map, hex))
 			return "";
 		DocResource_Terrain* t = HexTerrain(document, hex);
 		if (t == null)
-			return fep("#res" + new string(fhl(&((HexCell*)gcp(document->map, hex))->type)));
-		return fep(new string(fhl(&t->res.drNode.caption)));
+			return LocalizeUI("#res" + new string(GetCString(&((HexCell*)GetHexCell(document->map, hex))->type)));
+		return LocalizeUI(new string(GetCString(&t->res.drNode.caption)));
 	}
 
 	static readonly Dictionary<string, Image> terrainImages = new Dictionary<string, Image>();
@@ -316,10 +306,10 @@ internal unsafe partial class Module1
 	/// </summary>
 	internal static Image GetHexTerrainImage(MapDocument* document, Index* hex)
 	{
-		if (!fiy(document->map, hex))
+		if (!IsHexOnGrid(document->map, hex))
 			return null;
-		HexCell* cell = (HexCell*)gcp(document->map, hex);
-		string file = string.Format("DataTools/MapEditor2/Terrain/{0}_{1}.bmp", new string(fhl(&cell->type)), new string(fhl(&cell->subType)));
+		HexCell* cell = (HexCell*)GetHexCell(document->map, hex);
+		string file = string.Format("DataTools/MapEditor2/Terrain/{0}_{1}.bmp", new string(GetCString(&cell->type)), new string(GetCString(&cell->subType)));
 		Image image;
 		if (!terrainImages.TryGetValue(file, out image))
 			terrainImages[file] = image = File.Exists(file) ? Image.FromFile(file) : null;
@@ -337,7 +327,7 @@ internal unsafe partial class Module1
 	{
 		MapEditor2.RawVector.Zero(info, sizeof(UnitInfo2));
 		foreach (int offset in new int[] { 0, 92, 120, 148, 176, 204 })
-			fhm((std.NativeString*)((byte*)info + offset));
+			ConstructString((std.NativeString*)((byte*)info + offset));
 		return info;
 	}
 
@@ -349,8 +339,8 @@ internal unsafe partial class Module1
 		if (g_layerNames == null)
 		{
 			g_layerNames = (std.NativeString*)@new(56);
-			SetString(fhm(g_layerNames), "ground");
-			SetString(fhm(g_layerNames + 1), "air");
+			SetString(ConstructString(g_layerNames), "ground");
+			SetString(ConstructString(g_layerNames + 1), "air");
 		}
 		return g_layerNames + (air ? 1 : 0);
 	}
@@ -381,7 +371,7 @@ internal unsafe partial class Module1
 	{
 		MapEditor2.RawVector.Zero(action, sizeof(ActionUnitProps));
 		action->action.vtbl = ActionUnitProps.Kind;
-		GameUnitInfo* now = FindUnitByUid(dhv()->unitManager, props->common.uid);
+		GameUnitInfo* now = FindUnitByUid(GetMapDocument()->unitManager, props->common.uid);
 		action->before = ActionObjects.CopyUnit(now != null ? &now->unitData : props);
 		action->after = ActionObjects.CopyUnit(props);
 		return action;
@@ -392,7 +382,7 @@ internal unsafe partial class Module1
 		MapEditor2.RawVector.Zero(action, sizeof(ActionLocationProps));
 		action->action.vtbl = ActionLocationProps.Kind;
 		AltLocation* changed = (AltLocation*)props->props;
-		AltLocation* now = FindAltLocation(dhv(), changed->uid);
+		AltLocation* now = FindAltLocation(GetMapDocument(), changed->uid);
 		action->before = ActionObjects.CopyLocation(now != null ? now : changed);
 		action->after = ActionObjects.CopyLocation(changed);
 		return action;
@@ -403,7 +393,7 @@ internal unsafe partial class Module1
 		MapEditor2.RawVector.Zero(action, sizeof(ActionBuildingProps));
 		action->action.vtbl = ActionBuildingProps.Kind;
 		Settlement* changed = (Settlement*)props->props;
-		Settlement* now = FindSettlement(dhv(), changed->uid);
+		Settlement* now = FindSettlement(GetMapDocument(), changed->uid);
 		action->before = ActionObjects.CopySettlement(now != null ? now : changed);
 		action->after = ActionObjects.CopySettlement(changed);
 		return action;

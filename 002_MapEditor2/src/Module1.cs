@@ -21,13 +21,13 @@ internal partial class Module1
 		FreeEntries28(self);
 	}
 
-	internal static unsafe std.bn* GetBeginPointer(std.CommandBase* self, std.bn* result)
+	internal static unsafe std.StringIterator* GetBeginPointer(std.CommandBase* self, std.StringIterator* result)
 	{
 		*(int*)result = *(int*)((long)self + 4L);
 		return result;
 	}
 
-	internal static unsafe std.bn* GetEndPointer(std.CommandBase* self, std.bn* result)
+	internal static unsafe std.StringIterator* GetEndPointer(std.CommandBase* self, std.StringIterator* result)
 	{
 		*(int*)result = *(int*)((long)self + 8L);
 		return result;
@@ -42,7 +42,7 @@ internal partial class Module1
 		return (uint)((num != 0U) ? ((*(int*)((long)self + 8L) - (int)num) / 28) : 0);
 	}
 
-	internal static unsafe void ClearAndFreeBuffer(std.cx* self)
+	internal static unsafe void ClearAndFreeBuffer(std.LevelList* self)
 	{
 		uint num = (uint)(*(int*)((long)self + 4L));
 		if (num != 0U)
@@ -62,7 +62,7 @@ internal partial class Module1
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static unsafe bool NotEqualCb(std.cb* self, std.cb* _Right)
+	internal static unsafe bool NotEqualStringConstIterator(std.StringConstIterator* self, std.StringConstIterator* _Right)
 	{
 		return *(int*)self != *(int*)_Right;
 	}
@@ -82,13 +82,13 @@ internal partial class Module1
 		else
 		{
 			// 153391689 is the largest count whose size in 28-byte entries still fits in 32 bits
-			// (153391689 * 28 = 4294967292). Larger requests go to chi before anything is
+			// (153391689 * 28 = 4294967292). Larger requests go to ThrowLengthError before anything is
 			// allocated.
 			if (153391689U < _Capacity)
 			{
-				Module1.chi();
+				Module1.ThrowLengthError();
 			}
-			std.NativeString* entries = Module1.chk((std.NativeBlockA*)self, _Capacity);
+			std.NativeString* entries = Module1.AllocateStringBuffer((std.NativeBlockA*)self, _Capacity);
 			*(int*)((long)self + 4L) = (int)entries;
 			*(int*)((long)self + 8L) = (int)entries;
 			*(int*)((long)self + 12L) = (int)((long)(_Capacity * 28U) + (long)entries);
@@ -104,7 +104,7 @@ internal partial class Module1
 		{
 			do
 			{
-				Module1.fhk(ptr);
+				Module1.DestroyString(ptr);
 				ptr = (std.NativeString*)((long)ptr + 28L);
 			}
 			while (ptr != _Last);
@@ -125,7 +125,7 @@ internal partial class Module1
 			{
 				do
 				{
-					Module1.fhk(current);
+					Module1.DestroyString(current);
 					current = (std.NativeString*)((long)current + 28L);
 				}
 				while (current != ptr);
@@ -142,14 +142,14 @@ internal partial class Module1
 		Module1.delete((void*)_Ptr);
 	}
 
-	internal static unsafe uint CountEntries16(std.cx* self)
+	internal static unsafe uint CountEntries16(std.LevelList* self)
 	{
 		uint num = (uint)(*(int*)((long)self + 4L));
 		return (uint)((num != 0U) ? ((int)((*(int*)((long)self + 8L) - (int)num) >> 4)) : 0);
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static unsafe bool AllocateEntries16(std.cx* self, uint _Capacity)
+	internal static unsafe bool AllocateEntries16(std.LevelList* self, uint _Capacity)
 	{
 		*(int*)((long)self + 4L) = 0;
 		*(int*)((long)self + 8L) = 0;
@@ -164,9 +164,9 @@ internal partial class Module1
 			// 268435455 is the largest count of 16-byte entries whose byte size fits in 32 bits.
 			if (268435455U < _Capacity)
 			{
-				Module1.chp();
+				Module1.ThrowLengthError();
 			}
-			std.CommandBase* entries = Module1.chr((std.NativeBlockV*)self, _Capacity);
+			std.CommandBase* entries = Module1.AllocateStringVectorBuffer((std.NativeBlockV*)self, _Capacity);
 			*(int*)((long)self + 4L) = (int)entries;
 			*(int*)((long)self + 8L) = (int)entries;
 			*(int*)((long)self + 12L) = (int)((long)(_Capacity * 16U) + (long)entries);
@@ -175,14 +175,14 @@ internal partial class Module1
 		return result;
 	}
 
-	internal static unsafe void AssignRange16(std.cx* self, std.CommandBase* _First, std.CommandBase* _Last)
+	internal static unsafe void AssignRange16(std.LevelList* self, std.CommandBase* _First, std.CommandBase* _Last)
 	{
 		std._Nonscalar_ptr_iterator_tag tag = default(std._Nonscalar_ptr_iterator_tag);
 		std._Nonscalar_ptr_iterator_tag tagCopy = tag;
 		Module1.FreeRangeBuffers(_First, _Last, (std.NativeBlockV*)self, tagCopy);
 	}
 
-	internal static unsafe void ClearAndFreeBuffer16(std.cx* self)
+	internal static unsafe void ClearAndFreeBuffer16(std.LevelList* self)
 	{
 		uint num = (uint)(*(int*)((long)self + 4L));
 		if (num != 0U)
@@ -202,14 +202,14 @@ internal partial class Module1
 		Module1.delete((void*)_Ptr);
 	}
 
-	internal static unsafe std.NativeString* GetPointerValue(std.cb* self)
+	internal static unsafe std.NativeString* GetPointerValue(std.StringConstIterator* self)
 	{
 		return (std.NativeString*)(*(int*)self);
 	}
 
-	internal static unsafe std.cb* AdvancePointer28(std.cb* self)
+	internal static unsafe std.StringConstIterator* AdvancePointer28(std.StringConstIterator* self)
 	{
-		std.cb* ptr = self;
+		std.StringConstIterator* ptr = self;
 		*(int*)ptr += 28;
 		return self;
 	}
@@ -234,7 +234,7 @@ internal partial class Module1
 					{
 						do
 						{
-							Module1.fhk(current);
+							Module1.DestroyString(current);
 							current = (std.NativeString*)((long)current + 28L);
 						}
 						while (current != ptr);
@@ -250,14 +250,14 @@ internal partial class Module1
 		}
 	}
 
-	internal static unsafe uint CountEntries4(std.ej* self)
+	internal static unsafe uint CountEntries4(std.PlainIntVector* self)
 	{
 		uint num = (uint)(*(int*)((long)self + 4L));
 		return (uint)((num != 0U) ? ((int)((*(int*)((long)self + 8L) - (int)num) >> 2)) : 0);
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static unsafe bool AllocateEntries4(std.ej* self, uint _Capacity)
+	internal static unsafe bool AllocateEntries4(std.PlainIntVector* self, uint _Capacity)
 	{
 		*(int*)((long)self + 4L) = 0;
 		*(int*)((long)self + 8L) = 0;
@@ -272,9 +272,9 @@ internal partial class Module1
 			// 1073741823 is the largest count of 4-byte entries whose byte size fits in 32 bits.
 			if (1073741823U < _Capacity)
 			{
-				Module1.chx();
+				Module1.ThrowLengthError();
 			}
-			int* ptr = Module1.chy((std.NativeBlockE*)self, _Capacity);
+			int* ptr = Module1.AllocateIntBuffer((std.NativeBlockE*)self, _Capacity);
 			*(int*)((long)self + 4L) = (int)ptr;
 			*(int*)((long)self + 8L) = (int)ptr;
 			*(int*)((long)self + 12L) = (int)((long)(_Capacity * 4U) + (long)ptr);
@@ -284,7 +284,7 @@ internal partial class Module1
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static unsafe bool NotEqualCc(std.cc* self, std.cc* _Right)
+	internal static unsafe bool NotEqualOpaqueIteratorA(std.OpaqueIteratorA* self, std.OpaqueIteratorA* _Right)
 	{
 		return *(int*)self != *(int*)_Right;
 	}
@@ -293,7 +293,7 @@ internal partial class Module1
 	{
 		void* value = (void*)_Ptr;
 		bool flag = false;
-		// The flag is set only after construction returns. If fhm throws, the finally block calls
+		// The flag is set only after construction returns. If ConstructString throws, the finally block calls
 		// the placement delete, which does nothing, so the exception passes on with no memory
 		// released here.
 		try
@@ -301,7 +301,7 @@ internal partial class Module1
 			// A null target skips construction but still counts as success.
 			if (_Ptr != null)
 			{
-				Module1.fhm(_Ptr, _Val);
+				Module1.ConstructString(_Ptr, _Val);
 			}
 			flag = true;
 		}
@@ -322,7 +322,7 @@ internal partial class Module1
 		{
 			if (_Ptr != null)
 			{
-				Module1.cgy(_Ptr, _Val);
+				Module1.CopyConstructStringVector(_Ptr, _Val);
 			}
 			flag = true;
 		}
@@ -336,12 +336,12 @@ internal partial class Module1
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static unsafe bool NotEqualCd(std.cd* self, std.cd* _Right)
+	internal static unsafe bool NotEqualOpaqueIteratorB(std.OpaqueIteratorB* self, std.OpaqueIteratorB* _Right)
 	{
 		return *(int*)self != *(int*)_Right;
 	}
 
-	internal static unsafe void ClearAndFreeBuffer4(std.ej* self)
+	internal static unsafe void ClearAndFreeBuffer4(std.PlainIntVector* self)
 	{
 		uint num = (uint)(*(int*)((long)self + 4L));
 		// Elements are plain 4-byte values, so the block is freed without destroying anything
@@ -355,13 +355,13 @@ internal partial class Module1
 		*(int*)((long)self + 12L) = 0;
 	}
 
-	internal static unsafe std.cb* GetBeginPointer(std.CommandBase* self, std.cb* result)
+	internal static unsafe std.StringConstIterator* GetBeginPointer(std.CommandBase* self, std.StringConstIterator* result)
 	{
 		*(int*)result = *(int*)((long)self + 4L);
 		return result;
 	}
 
-	internal static unsafe std.cb* GetEndPointer(std.CommandBase* self, std.cb* result)
+	internal static unsafe std.StringConstIterator* GetEndPointer(std.CommandBase* self, std.StringConstIterator* result)
 	{
 		*(int*)result = *(int*)((long)self + 8L);
 		return result;
@@ -376,7 +376,7 @@ internal partial class Module1
 
 	internal static unsafe string ToStringFromEntry(std.NativeString* s)
 	{
-		return new string(fhl(s));
+		return new string(GetCString(s));
 	}
 
 	internal static unsafe Base.Index* CopyIndex(Base.Index* self, Base.Index* i)
@@ -413,7 +413,7 @@ internal partial class Module1
 		return (std.NativeString*)((int)(_Pos * 28U) + *(int*)((long)self + 4L));
 	}
 
-	internal static unsafe uint CountEntries4Fn(std.fn* self)
+	internal static unsafe uint CountWrongMoves(std.WrongMoveVector* self)
 	{
 		uint num = (uint)(*(int*)((long)self + 4L));
 		return (uint)((num != 0U) ? ((int)((*(int*)((long)self + 8L) - (int)num) >> 2)) : 0);
@@ -432,7 +432,7 @@ internal partial class Module1
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static unsafe bool NotEqualFw(std.fw* self, std.fw* _Right)
+	internal static unsafe bool NotEqualIntIterator(std.IntIterator* self, std.IntIterator* _Right)
 	{
 		return *(int*)self != *(int*)_Right;
 	}
@@ -459,9 +459,9 @@ internal partial class Module1
 			// Same 4-byte limit as AllocateEntries4.
 			if (1073741823U < _Capacity)
 			{
-				Module1.cjo();
+				Module1.ThrowLengthError();
 			}
-			int* ptr = Module1.cjq((std.NativeBlockF*)self, _Capacity);
+			int* ptr = Module1.AllocateIntBuffer((std.NativeBlockF*)self, _Capacity);
 			*(int*)((long)self + 4L) = (int)ptr;
 			*(int*)((long)self + 8L) = (int)ptr;
 			*(int*)((long)self + 12L) = (int)((long)(_Capacity * 4U) + (long)ptr);
@@ -501,9 +501,9 @@ internal partial class Module1
 		return (int*)((long)(_Count * 4U) + (long)_Ptr);
 	}
 
-	internal static unsafe std.fw* AdvanceInt(std.fw* self)
+	internal static unsafe std.IntIterator* AdvanceInt(std.IntIterator* self)
 	{
-		std.fw* ptr = self;
+		std.IntIterator* ptr = self;
 		*(int*)ptr += 4;
 		return self;
 	}
@@ -557,7 +557,7 @@ internal partial class Module1
 			{
 				source = (std.NativeString*)((long)source - 28L);
 				ptr = (std.NativeString*)((long)ptr - 28L);
-				Module1.fhu(ptr, source);
+				Module1.AssignString(ptr, source);
 			}
 			while (source != _First);
 		}
@@ -569,7 +569,7 @@ internal partial class Module1
 		return new string(s);
 	}
 
-	internal static unsafe uint CountEntries4Ge(std.ge* self)
+	internal static unsafe uint CountXmlValues(std.XmlValueVector* self)
 	{
 		uint num = (uint)(*(int*)((long)self + 4L));
 		return (uint)((num != 0U) ? ((int)((*(int*)((long)self + 8L) - (int)num) >> 2)) : 0);
@@ -630,12 +630,12 @@ internal partial class Module1
 
 	internal static unsafe void ReleaseNodeGl(MapEditor2.ZoneListPairA* self)
 	{
-		Module1.fiz((TXML.Node*)((long)self + 4L));
+		Module1.DestroyNode((TXML.Node*)((long)self + 4L));
 	}
 
 	internal static unsafe void* DestroyNodeGk(MapEditor2.ZoneListPairB* self, uint flags)
 	{
-		Module1.fiz((TXML.Node*)((long)self + 4L));
+		Module1.DestroyNode((TXML.Node*)((long)self + 4L));
 		// Bit 0 of flags asks for the object itself to be freed after its node is released.
 		// Without that bit the object is only cleaned up in place.
 		if ((flags & 1U) != 0U)
@@ -647,7 +647,7 @@ internal partial class Module1
 
 	internal static unsafe void ReleaseNodeGk(MapEditor2.ZoneListPairB* self)
 	{
-		Module1.fiz((TXML.Node*)((long)self + 4L));
+		Module1.DestroyNode((TXML.Node*)((long)self + 4L));
 	}
 
 	internal static unsafe uint CountEntries4Gh(std.NativeList* self)
@@ -656,7 +656,7 @@ internal partial class Module1
 		return (uint)((num != 0U) ? ((int)((*(int*)((long)self + 8L) - (int)num) >> 2)) : 0);
 	}
 
-	internal static unsafe void ClearAndFreePerks(std.gu* self)
+	internal static unsafe void ClearAndFreePerks(std.PerkPropertyVector* self)
 	{
 		Module1.ClearAndFreePerksBuffer(self);
 	}
@@ -667,7 +667,7 @@ internal partial class Module1
 		return (uint)((num != 0U) ? ((int)((*(int*)((long)self + 8L) - (int)num) >> 2)) : 0);
 	}
 
-	internal static unsafe std.gj* InitEmptyLoadResults(std.gj* self)
+	internal static unsafe std.LoadResultVector* InitEmptyLoadResults(std.LoadResultVector* self)
 	{
 		*(int*)((long)self + 4L) = 0;
 		*(int*)((long)self + 8L) = 0;
@@ -675,51 +675,51 @@ internal partial class Module1
 		return self;
 	}
 
-	internal static unsafe void ClearLoadResults(std.gj* self)
+	internal static unsafe void ClearLoadResults(std.LoadResultVector* self)
 	{
 		Module1.FreeLoadResults(self);
 	}
 
-	internal static unsafe std.gv* GetLoadResultsBegin(std.gj* self, std.gv* result)
+	internal static unsafe std.LoadResultIterator* GetLoadResultsBegin(std.LoadResultVector* self, std.LoadResultIterator* result)
 	{
 		*(int*)result = *(int*)((long)self + 4L);
 		return result;
 	}
 
-	internal static unsafe std.gv* GetLoadResultsEnd(std.gj* self, std.gv* result)
+	internal static unsafe std.LoadResultIterator* GetLoadResultsEnd(std.LoadResultVector* self, std.LoadResultIterator* result)
 	{
 		*(int*)result = *(int*)((long)self + 8L);
 		return result;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static unsafe bool IsLoadResultsEmpty(std.gj* self)
+	internal static unsafe bool IsLoadResultsEmpty(std.LoadResultVector* self)
 	{
 		uint num = (uint)(*(int*)((long)self + 4L));
 		// Load-result entries are 32 bytes (shift by 5).
 		return num == 0U || (*(int*)((long)self + 8L) - (int)num) >> 5 == 0;
 	}
 
-	internal static unsafe MapEditor2.MapLoadResultInfo* GetLoadResultPointer(std.gw* self)
+	internal static unsafe MapEditor2.MapLoadResultInfo* GetLoadResultPointer(std.LoadResultConstIterator* self)
 	{
 		return (MapEditor2.MapLoadResultInfo*)(*(int*)self);
 	}
 
-	internal static unsafe std.gw* AdvanceLoadResult(std.gw* self)
+	internal static unsafe std.LoadResultConstIterator* AdvanceLoadResult(std.LoadResultConstIterator* self)
 	{
 		// Moves the iterator forward by one 32-byte load result.
-		std.gw* ptr = self;
+		std.LoadResultConstIterator* ptr = self;
 		*(int*)ptr += 32;
 		return self;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static unsafe bool NotEqualGw(std.gw* self, std.gw* _Right)
+	internal static unsafe bool NotEqualLoadResultConstIterator(std.LoadResultConstIterator* self, std.LoadResultConstIterator* _Right)
 	{
 		return *(int*)self != *(int*)_Right;
 	}
 
-	internal static unsafe uint CountPerks(std.gu* self)
+	internal static unsafe uint CountPerks(std.PerkPropertyVector* self)
 	{
 		uint num = (uint)(*(int*)((long)self + 4L));
 		// Perk entries are 84 bytes, so the byte span is divided by 84.
@@ -727,7 +727,7 @@ internal partial class Module1
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static unsafe bool AllocatePerks(std.gu* self, uint _Capacity)
+	internal static unsafe bool AllocatePerks(std.PerkPropertyVector* self, uint _Capacity)
 	{
 		*(int*)((long)self + 4L) = 0;
 		*(int*)((long)self + 8L) = 0;
@@ -743,9 +743,9 @@ internal partial class Module1
 			// bits (51130563 * 84 = 4294967292).
 			if (51130563U < _Capacity)
 			{
-				Module1.clx();
+				Module1.ThrowLengthError();
 			}
-			MapEditor2.PerkProperty* perkProperty = Module1.clz((std.gx*)self, _Capacity);
+			MapEditor2.PerkProperty* perkProperty = Module1.AllocatePerkPropertyBuffer((std.PerkPropertyAllocator*)self, _Capacity);
 			*(int*)((long)self + 4L) = (int)perkProperty;
 			*(int*)((long)self + 8L) = (int)perkProperty;
 			*(int*)((long)self + 12L) = (int)((long)(_Capacity * 84U) + (long)perkProperty);
@@ -754,14 +754,14 @@ internal partial class Module1
 		return result;
 	}
 
-	internal static unsafe void ClearAndFreePerksBuffer(std.gu* self)
+	internal static unsafe void ClearAndFreePerksBuffer(std.PerkPropertyVector* self)
 	{
 		uint num = (uint)(*(int*)((long)self + 4L));
 		if (num != 0U)
 		{
 			std._Nonscalar_ptr_iterator_tag tag = default(std._Nonscalar_ptr_iterator_tag);
 			std._Nonscalar_ptr_iterator_tag tagCopy = tag;
-			Module1.cmf((MapEditor2.PerkProperty*)num, (MapEditor2.PerkProperty*)(*(int*)((long)self + 8L)), (std.gx*)self, tagCopy);
+			Module1.DestroyPerkProperties((MapEditor2.PerkProperty*)num, (MapEditor2.PerkProperty*)(*(int*)((long)self + 8L)), (std.PerkPropertyAllocator*)self, tagCopy);
 			Module1.delete((void*)(*(int*)((long)self + 4L)));
 		}
 		*(int*)((long)self + 4L) = 0;
@@ -769,13 +769,13 @@ internal partial class Module1
 		*(int*)((long)self + 12L) = 0;
 	}
 
-	internal static unsafe uint CountLoadResults(std.gj* self)
+	internal static unsafe uint CountLoadResults(std.LoadResultVector* self)
 	{
 		uint num = (uint)(*(int*)((long)self + 4L));
 		return (uint)((num != 0U) ? ((int)((*(int*)((long)self + 8L) - (int)num) >> 5)) : 0);
 	}
 
-	internal static unsafe void FreeLoadResults(std.gj* self)
+	internal static unsafe void FreeLoadResults(std.LoadResultVector* self)
 	{
 		uint num = (uint)(*(int*)((long)self + 4L));
 		if (num != 0U)
@@ -789,7 +789,7 @@ internal partial class Module1
 				{
 					// Only the string at offset 4 of each 32-byte load result is destroyed, so the
 					// other fields are assumed to need no cleanup.
-					Module1.fhk((std.NativeString*)((long)current + 4L));
+					Module1.DestroyString((std.NativeString*)((long)current + 4L));
 					current = (MapEditor2.MapLoadResultInfo*)((long)current + 32L);
 				}
 				while (current != ptr);
@@ -801,49 +801,49 @@ internal partial class Module1
 		*(int*)((long)self + 12L) = 0;
 	}
 
-	internal static unsafe void AssignPerkRange(std.gu* self, MapEditor2.PerkProperty* _First, MapEditor2.PerkProperty* _Last)
+	internal static unsafe void AssignPerkRange(std.PerkPropertyVector* self, MapEditor2.PerkProperty* _First, MapEditor2.PerkProperty* _Last)
 	{
 		std._Nonscalar_ptr_iterator_tag tag = default(std._Nonscalar_ptr_iterator_tag);
 		std._Nonscalar_ptr_iterator_tag tagCopy = tag;
-		Module1.cmf(_First, _Last, (std.gx*)self, tagCopy);
+		Module1.DestroyPerkProperties(_First, _Last, (std.PerkPropertyAllocator*)self, tagCopy);
 	}
 
-	internal static unsafe void DeallocatePerks(std.gx* self, MapEditor2.PerkProperty* _Ptr, uint count)
+	internal static unsafe void DeallocatePerks(std.PerkPropertyAllocator* self, MapEditor2.PerkProperty* _Ptr, uint count)
 	{
 		Module1.delete((void*)_Ptr);
 	}
 
-	internal static unsafe void DestroyLoadResultRange(std.gj* self, MapEditor2.MapLoadResultInfo* _First, MapEditor2.MapLoadResultInfo* _Last)
+	internal static unsafe void DestroyLoadResultRange(std.LoadResultVector* self, MapEditor2.MapLoadResultInfo* _First, MapEditor2.MapLoadResultInfo* _Last)
 	{
 		MapEditor2.MapLoadResultInfo* ptr = _First;
 		if (_First != _Last)
 		{
 			do
 			{
-				Module1.fhk((std.NativeString*)((long)ptr + 4L));
+				Module1.DestroyString((std.NativeString*)((long)ptr + 4L));
 				ptr = (MapEditor2.MapLoadResultInfo*)((long)ptr + 32L);
 			}
 			while (ptr != _Last);
 		}
 	}
 
-	internal static unsafe void DeallocateLoadResults(std.gz* self, MapEditor2.MapLoadResultInfo* _Ptr, uint count)
+	internal static unsafe void DeallocateLoadResults(std.LoadResultAllocator* self, MapEditor2.MapLoadResultInfo* _Ptr, uint count)
 	{
 		Module1.delete((void*)_Ptr);
 	}
 
-	internal static unsafe void DestroyLoadResult(std.gz* self, MapEditor2.MapLoadResultInfo* _Ptr)
+	internal static unsafe void DestroyLoadResult(std.LoadResultAllocator* self, MapEditor2.MapLoadResultInfo* _Ptr)
 	{
-		Module1.fhk((std.NativeString*)((long)_Ptr + 4L));
+		Module1.DestroyString((std.NativeString*)((long)_Ptr + 4L));
 	}
 
 	internal static unsafe void DestroyLoadResultEntry(MapEditor2.MapLoadResultInfo* self)
 	{
-		Module1.fhk((std.NativeString*)((long)self + 4L));
+		Module1.DestroyString((std.NativeString*)((long)self + 4L));
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static unsafe bool NotEqualGr(std.gr* self, std.gr* _Right)
+	internal static unsafe bool NotEqualOpaqueIteratorD(std.OpaqueIteratorD* self, std.OpaqueIteratorD* _Right)
 	{
 		return *(int*)self != *(int*)_Right;
 	}
@@ -855,7 +855,7 @@ internal partial class Module1
 		return System.Drawing.Color.FromArgb(*(int*)color);
 	}
 
-	internal static unsafe TXML.IValue** FillValues(std.ge* self, TXML.IValue** _Ptr, uint _Count, TXML.IValue** _Val)
+	internal static unsafe TXML.IValue** FillValues(std.XmlValueVector* self, TXML.IValue** _Ptr, uint _Count, TXML.IValue** _Val)
 	{
 		uint num = _Count;
 		TXML.IValue** ptr = _Ptr;
@@ -872,12 +872,12 @@ internal partial class Module1
 		return (TXML.IValue**)((long)(_Count * 4U) + (long)_Ptr);
 	}
 
-	internal static unsafe void DeallocateValues(std.ac* self, TXML.IValue** _Ptr, uint count)
+	internal static unsafe void DeallocateValues(std.XmlValueAllocator* self, TXML.IValue** _Ptr, uint count)
 	{
 		Module1.delete((void*)_Ptr);
 	}
 
-	internal static unsafe TXML.IValue** MoveValues(std.ge* self, TXML.IValue** _First, TXML.IValue** _Last, TXML.IValue** _Ptr)
+	internal static unsafe TXML.IValue** MoveValues(std.XmlValueVector* self, TXML.IValue** _First, TXML.IValue** _Last, TXML.IValue** _Ptr)
 	{
 		uint num = (uint)((long)_Last - (long)_First >> 2);
 		int byteCount = (int)num * 4;
@@ -923,26 +923,21 @@ internal partial class Module1
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static unsafe bool NotEqualHn(std.hn* self, std.hn* _Right)
+	internal static unsafe bool NotEqualOpaqueIteratorE(std.OpaqueIteratorE* self, std.OpaqueIteratorE* _Right)
 	{
 		return *(int*)self != *(int*)_Right;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static unsafe bool NotEqualHp(std.hp* self, std.hp* _Right)
+	internal static unsafe bool NotEqualOpaqueIteratorF(std.OpaqueIteratorF* self, std.OpaqueIteratorF* _Right)
 	{
 		return *(int*)self != *(int*)_Right;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static unsafe bool NotEqualEt(std.et* self, std.et* _Right)
+	internal static unsafe bool NotEqualOpaqueIteratorC(std.OpaqueIteratorC* self, std.OpaqueIteratorC* _Right)
 	{
 		return *(int*)self != *(int*)_Right;
-	}
-
-	internal static unsafe Logic.Extention.PresetManager* CreatePresetManager()
-	{
-		return Module1.fju();
 	}
 
 	internal static unsafe MapEditor2.AreaOutline* GetDocumentAreaOutline(MapEditor2.MapDocument* self)
@@ -974,8 +969,8 @@ internal partial class Module1
 	internal static unsafe bool UnitsFilterMatches(MapEditor2.UnitsFilter* self, MapEditor2.DocResource_Unit* item)
 	{
 		// The filter's own value is not used. The item's string at offset 56 is checked against
-		// the value returned by dhv.
-		return Module1.dlg(Module1.dhv(), (std.NativeString*)((long)item + 56L));
+		// the value returned by GetMapDocument.
+		return Module1.IsGroundUnitAllowed(Module1.GetMapDocument(), (std.NativeString*)((long)item + 56L));
 	}
 
 	internal static unsafe std.NativeString* GetBirdsFilterValue(MapEditor2.BirdsFilter* self)
@@ -986,7 +981,7 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static unsafe bool BirdsFilterMatches(MapEditor2.BirdsFilter* self, MapEditor2.DocResource_Unit* item)
 	{
-		return Module1.dlh(Module1.dhv(), (std.NativeString*)((long)item + 56L));
+		return Module1.IsFlyingUnitAllowed(Module1.GetMapDocument(), (std.NativeString*)((long)item + 56L));
 	}
 
 	internal static unsafe std.NativeString* GetUnitsTrueFilterValue(MapEditor2.UnitsTrueFilter* self)
@@ -1001,14 +996,14 @@ internal partial class Module1
 		return true;
 	}
 
-	internal static unsafe uint CountEntries184(std.cv* self)
+	internal static unsafe uint CountEntries184(std.FractionVector* self)
 	{
 		uint num = (uint)(*(int*)((long)self + 4L));
 		// Entries of this vector are 184 bytes each.
 		return (uint)((num != 0U) ? ((*(int*)((long)self + 8L) - (int)num) / 184) : 0);
 	}
 
-	internal static unsafe uint CountEntries16Cz(std.cz* self)
+	internal static unsafe uint CountRecord16Entries(std.Record16Vector* self)
 	{
 		uint num = (uint)(*(int*)((long)self + 4L));
 		return (uint)((num != 0U) ? ((int)((*(int*)((long)self + 8L) - (int)num) >> 4)) : 0);
@@ -1026,7 +1021,7 @@ internal partial class Module1
 		return (int*)end;
 	}
 
-	internal static unsafe void ClearAndFreeBufferIa(std.ia* self)
+	internal static unsafe void ClearAndFreeRecord4Buffer(std.Record4Vector* self)
 	{
 		uint num = (uint)(*(int*)((long)self + 4L));
 		if (num != 0U)
@@ -1038,7 +1033,7 @@ internal partial class Module1
 		*(int*)((long)self + 12L) = 0;
 	}
 
-	internal static unsafe uint CountEntries4Ia(std.ia* self)
+	internal static unsafe uint CountRecord4Entries(std.Record4Vector* self)
 	{
 		uint num = (uint)(*(int*)((long)self + 4L));
 		return (uint)((num != 0U) ? ((int)((*(int*)((long)self + 8L) - (int)num) >> 2)) : 0);

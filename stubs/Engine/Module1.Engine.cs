@@ -52,7 +52,7 @@ internal unsafe partial class Module1
 	// ---------------------------------------------------------------- native helpers
 
 	/// <summary>The engine's id counter (InitUidRange hands out ranges of it); ids start at 1.</summary>
-	internal static int bhi = 1;
+	internal static int UidCounter = 1;
 
 	static void* EngAlloc(int size)
 	{
@@ -61,7 +61,7 @@ internal unsafe partial class Module1
 		return p;
 	}
 
-	static string EngStr(std.NativeString* s) { return new string(fhl(s)); }
+	static string EngStr(std.NativeString* s) { return new string(GetCString(s)); }
 
 	/// <summary>Count of a vector whose first/last/end slots start at f.</summary>
 	static int VecCount(int* f, int elemSize) { return f[0] == 0 ? 0 : (f[1] - f[0]) / elemSize; }
@@ -105,21 +105,21 @@ internal unsafe partial class Module1
 		int* d = (int*)((byte*)dst + 4), s = (int*)((byte*)src + 4);
 		d[0] = d[1] = d[2] = 0;
 		for (int i = 0; i < VecCount(s, 28); i++)
-			fhm((std.NativeString*)VecPush(d, 28), (std.NativeString*)(s[0] + 28 * i));
+			ConstructString((std.NativeString*)VecPush(d, 28), (std.NativeString*)(s[0] + 28 * i));
 	}
 
 	static void FreeStrings(std.CommandBase* v)
 	{
 		int* f = (int*)((byte*)v + 4);
 		for (int i = 0; i < VecCount(f, 28); i++)
-			fhk((std.NativeString*)(f[0] + 28 * i));
+			DestroyString((std.NativeString*)(f[0] + 28 * i));
 		VecFree(f);
 	}
 
 	static void AddString(std.CommandBase* v, string text)
 	{
 		std.NativeString* s = (std.NativeString*)VecPush((int*)((byte*)v + 4), 28);
-		fhm(s);
+		ConstructString(s);
 		AssignString(s, text);
 	}
 
@@ -169,16 +169,16 @@ internal unsafe partial class Module1
 		m->roads.handle = m->handle;
 		m->rivers.handle = m->handle;
 		m->nextUid = 1;
-		fhm(&m->preset);
-		fho(&m->preset, &info->preset);
+		ConstructString(&m->preset);
+		AssignString(&m->preset, &info->preset);
 		string[] row = DefaultTerrain(m);
 		int count = m->core.GridWidth * m->core.GridHeight;
 		m->hexes = (int)EngAlloc(count * sizeof(HexCell));
 		for (int i = 0; i < count; i++)
 		{
 			HexCell* c = (HexCell*)m->hexes + i;
-			fhm(&c->type);
-			fhm(&c->subType);
+			ConstructString(&c->type);
+			ConstructString(&c->subType);
 			if (row != null)
 			{
 				AssignString(&c->type, row[0]);
@@ -192,7 +192,7 @@ internal unsafe partial class Module1
 	/// <summary>The terrain row new hexes of the map get: the default terrain of its preset.</summary>
 	static string[] DefaultTerrain(Map* m)
 	{
-		Preset* preset = fps(fju(), &m->preset);
+		Preset* preset = FindPresetByName(GetPresetManager(), &m->preset);
 		return FindTerrainRow(preset != null ? EngStr(&preset->terrain) : "");
 	}
 
@@ -210,8 +210,8 @@ internal unsafe partial class Module1
 		int count = m->core.GridWidth * m->core.GridHeight;
 		for (int i = 0; i < count; i++)
 		{
-			fhk(&((HexCell*)m->hexes + i)->type);
-			fhk(&((HexCell*)m->hexes + i)->subType);
+			DestroyString(&((HexCell*)m->hexes + i)->type);
+			DestroyString(&((HexCell*)m->hexes + i)->subType);
 		}
 		delete((void*)m->hexes);
 		m->hexes = 0;
@@ -228,14 +228,14 @@ internal unsafe partial class Module1
 		foreach (int z in st.zones) { VecFree(&((FractionZone*)z)->first); delete((void*)z); }
 		mapStores[m->handle - 1] = new MapStore();
 		UAList* ua = &m->userAreas;
-		for (int i = 0; i < ua->Count; i++) foy(ua->At(i), 0u);
+		for (int i = 0; i < ua->Count; i++) DestroyUserArea(ua->At(i), 0u);
 		VecFree(&ua->first);
-		fhk(&m->preset);
+		DestroyString(&m->preset);
 		delete(m);
 	}
 
 	/// <summary>Whether the hex lies on the grid (border included).</summary>
-	internal static bool fiy(int map, Index* hex) { return isPointInRect(AsMap(map), hex); }
+	internal static bool IsHexOnGrid(int map, Index* hex) { return isPointInRect(AsMap(map), hex); }
 
 	internal static bool isPointInRect(Map* map, Index* hex)
 	{
@@ -249,42 +249,42 @@ internal unsafe partial class Module1
 			&& hex->x < core->borderWidth + core->width && hex->y < core->borderHeight + core->height;
 	}
 
-	/// <summary>The hex record (callers check fiy first).</summary>
-	internal static HexCell* gcp(int map, Index* hex)
+	/// <summary>The hex record (callers check IsHexOnGrid first).</summary>
+	internal static HexCell* GetHexCell(int map, Index* hex)
 	{
 		Map* m = AsMap(map);
 		return (HexCell*)m->hexes + hex->y * m->core.GridWidth + hex->x;
 	}
 
 	/// <summary>Sets the terrain of a hex; false when it is off the grid or already that terrain.</summary>
-	internal static bool fpr(int map, Index* hex, std.NativeString* type, std.NativeString* subType, int tileIndex, Preset* preset)
+	internal static bool SetHexTerrain(int map, Index* hex, std.NativeString* type, std.NativeString* subType, int tileIndex, Preset* preset)
 	{
-		if (!fiy(map, hex))
+		if (!IsHexOnGrid(map, hex))
 			return false;
-		HexCell* c = gcp(map, hex);
-		if (fhn(&c->type, type) && fhn(&c->subType, subType) && c->tileIndex == tileIndex)
+		HexCell* c = GetHexCell(map, hex);
+		if (AreStringsEqual(&c->type, type) && AreStringsEqual(&c->subType, subType) && c->tileIndex == tileIndex)
 			return false;
-		fho(&c->type, type);
-		fho(&c->subType, subType);
+		AssignString(&c->type, type);
+		AssignString(&c->subType, subType);
 		c->tileIndex = tileIndex;
 		return true;
 	}
 
 	internal static bool IsHexImpassable(MapEditor2.MapDocument* doc, Index* hex)
 	{
-		return fiy(doc->map, hex) && gcp(doc->map, hex)->blocked;
+		return IsHexOnGrid(doc->map, hex) && GetHexCell(doc->map, hex)->blocked;
 	}
 
 	/// <summary>The map's preset name.</summary>
-	internal static std.NativeString* fno(int map) { return &AsMap(map)->preset; }
+	internal static std.NativeString* GetMapPresetName(int map) { return &AsMap(map)->preset; }
 
-	internal static Logic.Extention.StringSlotA* fnj(int map) { return &AsMap(map)->roads; }
-	internal static Logic.Extention.StringSlotB* fnk(int map) { return &AsMap(map)->rivers; }
+	internal static Logic.Extention.StringSlotA* GetMapRoads(int map) { return &AsMap(map)->roads; }
+	internal static Logic.Extention.StringSlotB* GetMapRivers(int map) { return &AsMap(map)->rivers; }
 
 	/// <summary>Adds the road link from -> to; false when it is there already.</summary>
-	internal static bool fop(Logic.Extention.StringSlotA* roads, Index* from, Index* to) { return StoreOf(roads->handle).roads.Add(LinkKey(from, to)); }
+	internal static bool AddRoadLink(Logic.Extention.StringSlotA* roads, Index* from, Index* to) { return StoreOf(roads->handle).roads.Add(LinkKey(from, to)); }
 	/// <summary>Adds the river link from -> to; false when it is there already.</summary>
-	internal static bool fot(Logic.Extention.StringSlotB* rivers, Index* from, Index* to) { return StoreOf(rivers->handle).rivers.Add(LinkKey(from, to)); }
+	internal static bool AddRiverLink(Logic.Extention.StringSlotB* rivers, Index* from, Index* to) { return StoreOf(rivers->handle).rivers.Add(LinkKey(from, to)); }
 	internal static bool RemoveRoadLink(Logic.Extention.StringSlotA* roads, Index* from, Index* to) { return StoreOf(roads->handle).roads.Remove(LinkKey(from, to)); }
 	internal static bool RemoveRiverLink(Logic.Extention.StringSlotB* rivers, Index* from, Index* to) { return StoreOf(rivers->handle).rivers.Remove(LinkKey(from, to)); }
 
@@ -323,13 +323,13 @@ internal unsafe partial class Module1
 			{
 				HexCell* c = cells + y * now.GridWidth + x;
 				int ox = x - dx, oy = y - dy;
-				fhm(&c->type);
-				fhm(&c->subType);
+				ConstructString(&c->type);
+				ConstructString(&c->subType);
 				if (ox >= 0 && oy >= 0 && ox < old.GridWidth && oy < old.GridHeight)
 				{
 					HexCell* o = (HexCell*)m->hexes + oy * old.GridWidth + ox;
-					fho(&c->type, &o->type);
-					fho(&c->subType, &o->subType);
+					AssignString(&c->type, &o->type);
+					AssignString(&c->subType, &o->subType);
 					c->tileIndex = o->tileIndex; c->extraTerrain = o->extraTerrain;
 					c->fraction = o->fraction; c->height = o->height; c->blocked = o->blocked;
 				}
@@ -360,10 +360,10 @@ internal unsafe partial class Module1
 		if (um != null)
 			for (int p = 0; p < UnitManager.MaxPlayers; p++)
 			{
-				std.cy* list = um->Player(p);
+				std.UnitList* list = um->Player(p);
 				for (int i = VecCount(&list->_Myfirst, CommonUnitInfo.SizeOf) - 1; i >= 0; i--)
 					if (!ShiftIndex(m, &(list->First + i)->common.pos, dx, dy))
-						fql(unitManager, (list->First + i)->common.uid);
+						RemoveUnitByUid(unitManager, (list->First + i)->common.uid);
 			}
 	}
 
@@ -405,7 +405,7 @@ internal unsafe partial class Module1
 		foreach (string[] row in GetGameResources("presets"))
 		{
 			Preset* p = (Preset*)EngAlloc(sizeof(Preset));
-			fhm(&p->name); fhm(&p->sky); fhm(&p->water); fhm(&p->terrain);
+			ConstructString(&p->name); ConstructString(&p->sky); ConstructString(&p->water); ConstructString(&p->terrain);
 			AssignString(&p->name, row[0]);
 			AssignString(&p->sky, row.Length > 1 ? row[1] : "");
 			AssignString(&p->water, row.Length > 2 ? row[2] : "");
@@ -417,7 +417,7 @@ internal unsafe partial class Module1
 	}
 
 	/// <summary>The preset of that name, or null.</summary>
-	internal static Preset* fps(PresetManager* pm, std.NativeString* name)
+	internal static Preset* FindPresetByName(PresetManager* pm, std.NativeString* name)
 	{
 		int i = pm->FindPreset(name);
 		return i < 0 ? null : pm->At(i);
@@ -429,7 +429,7 @@ internal unsafe partial class Module1
 	internal static Settlement* InitSettlement(Settlement* s)
 	{
 		for (int i = 0; i < sizeof(Settlement); i++) ((byte*)s)[i] = 0;
-		fhm(&s->type); fhm(&s->name); fhm(&s->locName);
+		ConstructString(&s->type); ConstructString(&s->name); ConstructString(&s->locName);
 		return s;
 	}
 
@@ -437,39 +437,39 @@ internal unsafe partial class Module1
 	internal static Settlement* ConstructSettlement(Settlement* dst, Settlement* src)
 	{
 		Buffer.MemoryCopy(src, dst, sizeof(Settlement), sizeof(Settlement));
-		fhm(&dst->type, &src->type); fhm(&dst->name, &src->name); fhm(&dst->locName, &src->locName);
+		ConstructString(&dst->type, &src->type); ConstructString(&dst->name, &src->name); ConstructString(&dst->locName, &src->locName);
 		return dst;
 	}
 
 	internal static void DestroySettlement(Settlement* s)
 	{
-		fhk(&s->type); fhk(&s->name); fhk(&s->locName);
+		DestroyString(&s->type); DestroyString(&s->name); DestroyString(&s->locName);
 	}
 
 	internal static AltLocation* InitAltLocation(AltLocation* l)
 	{
 		for (int i = 0; i < sizeof(AltLocation); i++) ((byte*)l)[i] = 0;
-		fhm(&l->type); fhm(&l->name); fhm(&l->locName);
+		ConstructString(&l->type); ConstructString(&l->name); ConstructString(&l->locName);
 		return l;
 	}
 
 	internal static AltLocation* ConstructAltLocation(AltLocation* dst, AltLocation* src)
 	{
 		Buffer.MemoryCopy(src, dst, sizeof(AltLocation), sizeof(AltLocation));
-		fhm(&dst->type, &src->type); fhm(&dst->name, &src->name); fhm(&dst->locName, &src->locName);
+		ConstructString(&dst->type, &src->type); ConstructString(&dst->name, &src->name); ConstructString(&dst->locName, &src->locName);
 		return dst;
 	}
 
 	internal static void DestroyAltLocation(AltLocation* l)
 	{
-		fhk(&l->type); fhk(&l->name); fhk(&l->locName);
+		DestroyString(&l->type); DestroyString(&l->name); DestroyString(&l->locName);
 	}
 
 	/// <summary>The location's resource name (building or location type).</summary>
-	internal static std.NativeString* fhp(AltLocation* l) { return &l->type; }
+	internal static std.NativeString* GetAltLocationType(AltLocation* l) { return &l->type; }
 	/// <summary>Whether the location is a building-type one (matched against the buildings).</summary>
-	internal static bool fiv(AltLocation* l) { return l->isBuilding; }
-	internal static void fqs(AltLocation* l, int resIndex) { l->resIndex = resIndex; }
+	internal static bool IsAltLocationBuilding(AltLocation* l) { return l->isBuilding; }
+	internal static void SetAltLocationResourceIndex(AltLocation* l, int resIndex) { l->resIndex = resIndex; }
 
 	internal static int GetSettlementOrient(Settlement* s) { return s->orient; }
 	internal static int GetSettlementFraction(Settlement* s) { return s->fraction; }
@@ -507,7 +507,7 @@ internal unsafe partial class Module1
 	internal static Settlement* GetSettlementAt(int map, int i) { return (Settlement*)StoreOf(AsMap(map)->handle).settlements[i]; }
 
 	/// <summary>The settlement with that uid, or null.</summary>
-	internal static Settlement* fpn(int map, int uid)
+	internal static Settlement* FindSettlementByUid(int map, int uid)
 	{
 		foreach (int s in StoreOf(AsMap(map)->handle).settlements)
 			if (((Settlement*)s)->uid == uid) return (Settlement*)s;
@@ -552,7 +552,7 @@ internal unsafe partial class Module1
 	internal static int GetAltLocationCount(int map) { return StoreOf(AsMap(map)->handle).locations.Count; }
 	internal static AltLocation* GetAltLocationAt(int map, int i) { return (AltLocation*)StoreOf(AsMap(map)->handle).locations[i]; }
 
-	internal static AltLocation* fpm(int map, int uid)
+	internal static AltLocation* FindAltLocationByUid(int map, int uid)
 	{
 		foreach (int l in StoreOf(AsMap(map)->handle).locations)
 			if (((AltLocation*)l)->uid == uid) return (AltLocation*)l;
@@ -588,7 +588,7 @@ internal unsafe partial class Module1
 		s.fraction = fraction;
 		s.orient = orient;
 		s.level = 1;
-		fho(&s.type, &type->Name);
+		AssignString(&s.type, &type->Name);
 		UpdateBuildingIndex(doc, &s);
 		Settlement* n = PlaceSettlementCopy(doc, hex, &s);
 		DestroySettlement(&s);
@@ -598,7 +598,7 @@ internal unsafe partial class Module1
 	/// <summary>A copy of src on the hex with a new uid (replacing a building or location there).</summary>
 	internal static Settlement* PlaceSettlementCopy(MapEditor2.MapDocument* doc, Index* hex, Settlement* src)
 	{
-		if (!fiy(doc->map, hex)) return null;
+		if (!IsHexOnGrid(doc->map, hex)) return null;
 		ClearStructureAt(doc->map, hex);
 		Settlement* n = InsertSettlement(doc->map, src);
 		n->pos = *hex;
@@ -613,7 +613,7 @@ internal unsafe partial class Module1
 		InitAltLocation(&l);
 		l.pos = *hex;
 		l.orient = orient;
-		fho(&l.type, &type->Name);
+		AssignString(&l.type, &type->Name);
 		UpdateLocationIndex(doc, &l);
 		AltLocation* n = PlaceAltLocationCopy(doc, hex, &l);
 		DestroyAltLocation(&l);
@@ -622,7 +622,7 @@ internal unsafe partial class Module1
 
 	internal static AltLocation* PlaceAltLocationCopy(MapEditor2.MapDocument* doc, Index* hex, AltLocation* src)
 	{
-		if (!fiy(doc->map, hex)) return null;
+		if (!IsHexOnGrid(doc->map, hex)) return null;
 		ClearStructureAt(doc->map, hex);
 		AltLocation* n = InsertAltLocation(doc->map, src);
 		n->pos = *hex;
@@ -642,7 +642,7 @@ internal unsafe partial class Module1
 		u.common.orient = orient;
 		u.common.isAir = type->isAir != 0;
 		u.common.level[0] = u.common.level[1] = u.common.level[2] = -1; // -1: its own type at every difficulty (PropertiesF)
-		fho(&u.common.type, &type->Name);
+		AssignString(&u.common.type, &type->Name);
 		GameUnitInfo* n = PlaceUnitCopy(doc, hex, &u);
 		DestroyUnit(&u.common);
 		return n;
@@ -651,7 +651,7 @@ internal unsafe partial class Module1
 	/// <summary>A copy of src on the hex for the current difficulty with a new uid; null when the place is taken.</summary>
 	internal static GameUnitInfo* PlaceUnitCopy(MapEditor2.MapDocument* doc, Index* hex, EditorUnitInfo* src)
 	{
-		if (!fiy(doc->map, hex) || fpj(doc->unitManager, hex, src->common.isAir, doc->documentId) != null)
+		if (!IsHexOnGrid(doc->map, hex) || FindUnitAt(doc->unitManager, hex, src->common.isAir, doc->documentId) != null)
 			return null;
 		GameUnitInfo* n = InsertUnit(doc->unitManager, src);
 		n->common.pos = *hex;
@@ -662,7 +662,7 @@ internal unsafe partial class Module1
 			EditorUnitInfo moved;
 			ConstructEditorUnitInfo(&moved, &n->unitData);
 			moved.common.difficulty = doc->documentId;
-			fql(doc->unitManager, n->common.uid);
+			RemoveUnitByUid(doc->unitManager, n->common.uid);
 			n = InsertUnit(doc->unitManager, &moved);
 			DestroyUnit(&moved.common);
 		}
@@ -672,20 +672,18 @@ internal unsafe partial class Module1
 	// ---------------------------------------------------------------- user areas
 
 	internal static UAList* GetUAList(int map) { return &AsMap(map)->userAreas; }
-	internal static UAList* fjv(int map) { return GetUAList(map); }
-	internal static UAList* fjw(int map) { return GetUAList(map); }
-	internal static UserArea* fjp(UAList* list, int i) { return list->At(i); }
+	internal static UserArea* GetUserAreaAt(UAList* list, int i) { return list->At(i); }
 
 	/// <summary>Appends a copy of the area.</summary>
-	internal static void fqn(UAList* list, UserArea* ua)
+	internal static void AppendUserArea(UAList* list, UserArea* ua)
 	{
 		CopyUserArea((UserArea*)VecPush(&list->first, 68), ua);
 	}
 
 	/// <summary>Removes area i.</summary>
-	internal static void fpe(UAList* list, int i)
+	internal static void RemoveUserAreaAt(UAList* list, int i)
 	{
-		foy(list->At(i), 0u);
+		DestroyUserArea(list->At(i), 0u);
 		VecErase(&list->first, 68, i);
 	}
 
@@ -693,16 +691,16 @@ internal unsafe partial class Module1
 	static void CopyUserArea(UserArea* dst, UserArea* src)
 	{
 		Buffer.MemoryCopy(src, dst, 68, 68);
-		fhm(&dst->name, &src->name);
+		ConstructString(&dst->name, &src->name);
 		dst->hexFirst = dst->hexLast = dst->hexEnd = 0;
 		for (int i = 0; i < src->HexCount; i++)
 			*(Index*)VecPush(&dst->hexFirst, 8) = *src->Hex(i);
 	}
 
 	/// <summary>Destructor of a user area; bit 0 of flags frees the area itself too.</summary>
-	internal static void* foy(UserArea* ua, uint flags)
+	internal static void* DestroyUserArea(UserArea* ua, uint flags)
 	{
-		fhk(&ua->name);
+		DestroyString(&ua->name);
 		VecFree(&ua->hexFirst);
 		if ((flags & 1u) != 0u)
 			delete(ua);
@@ -720,7 +718,7 @@ internal unsafe partial class Module1
 		if (n == 0)
 			return null;
 		UserArea* ua = (UserArea*)EngAlloc(68);
-		fhm(&ua->name, name);
+		ConstructString(&ua->name, name);
 		ua->id = GetUserAreaCount(doc) + 1;
 		for (int i = 0; i < n; i++)
 			*(Index*)VecPush(&ua->hexFirst, 8) = ((MapEditor2.AreaOutline.HexAndNeighbours*)o->Points.First + i)->hex;
@@ -735,7 +733,7 @@ internal unsafe partial class Module1
 		ua->hexLast = ua->hexFirst;
 		for (int i = 0; i < o->Points.Count(16); i++)
 			*(Index*)VecPush(&ua->hexFirst, 8) = ((MapEditor2.AreaOutline.HexAndNeighbours*)o->Points.First + i)->hex;
-		dll(doc);
+		NextVersion(doc);
 		if (doc->modified != 1)
 		{
 			doc->modified = 1;
@@ -768,7 +766,7 @@ internal unsafe partial class Module1
 		o->Points.End = (int)(buf + n);
 	}
 
-	static bool OutlineContains(MapEditor2.AreaOutline* o, Index* hex)
+	internal static bool OutlineContains(MapEditor2.AreaOutline* o, Index* hex)
 	{
 		for (int i = 0; i < o->Points.Count(16); i++)
 		{
@@ -778,11 +776,9 @@ internal unsafe partial class Module1
 		return false;
 	}
 
-	/// <summary>Whether the hex belongs to the drawn area.</summary>
-	internal static bool ddd(MapEditor2.AreaOutline* o, Index* hex) { return OutlineContains(o, hex); }
 
 	/// <summary>Whether the hex is outside the drawn area but next to it.</summary>
-	internal static bool dde(MapEditor2.AreaOutline* o, Index* hex)
+	internal static bool IsHexBesideOutline(MapEditor2.AreaOutline* o, Index* hex)
 	{
 		if (OutlineContains(o, hex)) return false;
 		for (int d = 0; d < 6; d++)
@@ -794,7 +790,7 @@ internal unsafe partial class Module1
 	}
 
 	/// <summary>Whether the hex is on the edge of the drawn area (in it, with a neighbour outside).</summary>
-	internal static bool ddc(MapEditor2.AreaOutline* o, Index* hex)
+	internal static bool IsHexOnOutlineEdge(MapEditor2.AreaOutline* o, Index* hex)
 	{
 		if (!OutlineContains(o, hex)) return false;
 		for (int d = 0; d < 6; d++)
@@ -805,12 +801,11 @@ internal unsafe partial class Module1
 		return false;
 	}
 
-	internal static void ddf(MapEditor2.AreaOutline* o) { ClearAreaOutline(o); }
 
 	// ---------------------------------------------------------------- deploy zones
 
 	/// <summary>The deploy zone of a faction (made on first use).</summary>
-	internal static FractionZone* fnr(int map, int fraction)
+	internal static FractionZone* GetDeployZone(int map, int fraction)
 	{
 		MapStore st = StoreOf(AsMap(map)->handle);
 		foreach (int z in st.zones)
@@ -840,7 +835,7 @@ internal unsafe partial class Module1
 	}
 
 	/// <summary>Adds the hex to the zone and takes it from the other factions' zones.</summary>
-	internal static void cpy(FractionZone* z, Index* hex)
+	internal static void AssignHexToZone(FractionZone* z, Index* hex)
 	{
 		foreach (int other in StoreOf(z->handle).zones)
 			if ((FractionZone*)other != z) ZoneRemove((FractionZone*)other, hex);
@@ -868,7 +863,7 @@ internal unsafe partial class Module1
 	internal static void DestroyUnitManager(int mgr)
 	{
 		if (mgr == 0) return;
-		fqv(mgr);
+		RemoveAllUnits(mgr);
 		delete((void*)mgr);
 	}
 
@@ -876,7 +871,7 @@ internal unsafe partial class Module1
 	internal static CommonUnitInfo* InitUnit(CommonUnitInfo* u)
 	{
 		for (int i = 0; i < CommonUnitInfo.SizeOf; i++) ((byte*)u)[i] = 0;
-		fhm(&u->name); fhm(&u->remoteName); fhm(&u->type);
+		ConstructString(&u->name); ConstructString(&u->remoteName); ConstructString(&u->type);
 		return u;
 	}
 
@@ -884,7 +879,7 @@ internal unsafe partial class Module1
 	internal static CommonUnitInfo* CopyConstructUnit(CommonUnitInfo* dst, CommonUnitInfo* src)
 	{
 		Buffer.MemoryCopy(src, dst, CommonUnitInfo.SizeOf, CommonUnitInfo.SizeOf);
-		fhm(&dst->name, &src->name); fhm(&dst->remoteName, &src->remoteName); fhm(&dst->type, &src->type);
+		ConstructString(&dst->name, &src->name); ConstructString(&dst->remoteName, &src->remoteName); ConstructString(&dst->type, &src->type);
 		CopyStrings(&dst->perks, &src->perks);
 		CopyStrings(&dst->spells, &src->spells);
 		CopyStrings(&dst->artefacts, &src->artefacts);
@@ -898,7 +893,7 @@ internal unsafe partial class Module1
 
 	internal static void DestroyUnit(CommonUnitInfo* u)
 	{
-		fhk(&u->name); fhk(&u->remoteName); fhk(&u->type);
+		DestroyString(&u->name); DestroyString(&u->remoteName); DestroyString(&u->type);
 		FreeStrings(&u->perks); FreeStrings(&u->spells); FreeStrings(&u->artefacts);
 	}
 
@@ -913,7 +908,7 @@ internal unsafe partial class Module1
 	}
 
 	/// <summary>Destroys the units of the vector and frees it.</summary>
-	internal static void ReleaseGameUnits(std.cy* list)
+	internal static void ReleaseGameUnits(std.UnitList* list)
 	{
 		for (int i = 0; i < VecCount(&list->_Myfirst, CommonUnitInfo.SizeOf); i++)
 			DestroyUnit(&(list->First + i)->common);
@@ -925,11 +920,10 @@ internal unsafe partial class Module1
 	static int PlayerSlot(int player) { return player < 0 ? 0 : player >= UnitManager.MaxPlayers ? UnitManager.MaxPlayers - 1 : player; }
 
 	/// <summary>The units of a player.</summary>
-	internal static std.cy* fnv(int mgr, int player) { return AsUnits(mgr)->Player(PlayerSlot(player)); }
-	internal static std.cy* fnu(int mgr, int player) { return fnv(mgr, player); }
+	internal static std.UnitList* GetPlayerUnits(int mgr, int player) { return AsUnits(mgr)->Player(PlayerSlot(player)); }
 
 	/// <summary>Removes every unit of every player.</summary>
-	internal static void fqv(int mgr)
+	internal static void RemoveAllUnits(int mgr)
 	{
 		for (int p = 0; p < UnitManager.MaxPlayers; p++)
 			ReleaseGameUnits(AsUnits(mgr)->Player(p));
@@ -941,7 +935,7 @@ internal unsafe partial class Module1
 	/// </summary>
 	static GameUnitInfo* InsertUnit(int mgr, EditorUnitInfo* unit)
 	{
-		std.cy* list = fnv(mgr, unit->common.difficulty);
+		std.UnitList* list = GetPlayerUnits(mgr, unit->common.difficulty);
 		GameUnitInfo* n = (GameUnitInfo*)VecPush(&list->_Myfirst, CommonUnitInfo.SizeOf);
 		ConstructEditorUnitInfo(&n->unitData, unit);
 		n->common.difficulty = PlayerSlot(unit->common.difficulty);
@@ -958,7 +952,7 @@ internal unsafe partial class Module1
 	{
 		for (int p = 0; p < UnitManager.MaxPlayers; p++)
 		{
-			std.cy* list = AsUnits(mgr)->Player(p);
+			std.UnitList* list = AsUnits(mgr)->Player(p);
 			for (int i = 0; i < VecCount(&list->_Myfirst, CommonUnitInfo.SizeOf); i++)
 				if ((list->First + i)->common.uid == uid) return list->First + i;
 		}
@@ -966,9 +960,9 @@ internal unsafe partial class Module1
 	}
 
 	/// <summary>The unit of the player on that hex and layer (ground or air), or null.</summary>
-	internal static GameUnitInfo* fpj(int mgr, Index* hex, bool isAir, int player)
+	internal static GameUnitInfo* FindUnitAt(int mgr, Index* hex, bool isAir, int player)
 	{
-		std.cy* list = fnv(mgr, player);
+		std.UnitList* list = GetPlayerUnits(mgr, player);
 		for (int i = 0; i < VecCount(&list->_Myfirst, CommonUnitInfo.SizeOf); i++)
 		{
 			CommonUnitInfo* u = &(list->First + i)->common;
@@ -978,7 +972,7 @@ internal unsafe partial class Module1
 	}
 
 	/// <summary>Copy-constructs the unit with that uid into info; false when there is none.</summary>
-	internal static bool fpi(int mgr, int uid, EditorUnitInfo* info)
+	internal static bool TryCopyUnitByUid(int mgr, int uid, EditorUnitInfo* info)
 	{
 		GameUnitInfo* u = FindUnitByUid(mgr, uid);
 		if (u == null) return false;
@@ -987,21 +981,21 @@ internal unsafe partial class Module1
 	}
 
 	/// <summary>Whether no unit of any player stands on that hex and layer.</summary>
-	internal static bool fph(int mgr, Index* hex, bool isAir)
+	internal static bool IsHexFreeOfUnits(int mgr, Index* hex, bool isAir)
 	{
 		for (int p = 0; p < UnitManager.MaxPlayers; p++)
-			if (fpj(mgr, hex, isAir, p) != null) return false;
+			if (FindUnitAt(mgr, hex, isAir, p) != null) return false;
 		return true;
 	}
 
 	/// <summary>Removes the unit with the uid of unit.</summary>
-	internal static bool fpg(int mgr, EditorUnitInfo* unit) { return fql(mgr, unit->common.uid); }
+	internal static bool RemoveUnit(int mgr, EditorUnitInfo* unit) { return RemoveUnitByUid(mgr, unit->common.uid); }
 
-	internal static bool fql(int mgr, int uid)
+	internal static bool RemoveUnitByUid(int mgr, int uid)
 	{
 		for (int p = 0; p < UnitManager.MaxPlayers; p++)
 		{
-			std.cy* list = AsUnits(mgr)->Player(p);
+			std.UnitList* list = AsUnits(mgr)->Player(p);
 			for (int i = 0; i < VecCount(&list->_Myfirst, CommonUnitInfo.SizeOf); i++)
 				if ((list->First + i)->common.uid == uid)
 				{
@@ -1028,7 +1022,7 @@ internal unsafe partial class Module1
 	/// air (0/1), level and experience (per difficulty, comma-separated), perks, spells, artefacts
 	/// (comma-separated names). Attributes that are not there leave the field as it is.
 	/// </summary>
-	internal static void fmt(GameUnitInfo* unit, TXML.Node* node)
+	internal static void ReadUnitAttributes(GameUnitInfo* unit, TXML.Node* node)
 	{
 		CommonUnitInfo* u = &unit->common;
 		string v;
@@ -1090,12 +1084,12 @@ internal unsafe partial class Module1
 
 	static void DestroyFraction(Fraction* f)
 	{
-		fhk(&f->name); fhk(&f->locName);
+		DestroyString(&f->name); DestroyString(&f->locName);
 		DestroyFractionTemplateID(&f->templateId);
 	}
 
 	/// <summary>The id of a faction record.</summary>
-	internal static int cxy(int fraction) { return ((Fraction*)fraction)->id; }
+	internal static int GetFractionId(int fraction) { return ((Fraction*)fraction)->id; }
 
 	/// <summary>A new faction made from a template (its own team, neutral policy to all).</summary>
 	internal static Fraction* AddFraction(Scenario* s, FractionTemplateID* tpl, int color)
@@ -1104,9 +1098,9 @@ internal unsafe partial class Module1
 		int[] policies = ReadPolicies(s);
 		Fraction* f = (Fraction*)VecPush(&s->fractions.first, sizeof(Fraction));
 		f->id = s->fractions.nextId++;
-		fhm(&f->name, &tpl->name);
-		fhm(&f->locName, &tpl->locName);
-		fhm(&f->templateId.name); fhm(&f->templateId.locName); fhm(&f->templateId.side);
+		ConstructString(&f->name, &tpl->name);
+		ConstructString(&f->locName, &tpl->locName);
+		ConstructString(&f->templateId.name); ConstructString(&f->templateId.locName); ConstructString(&f->templateId.side);
 		AssignFractionTemplateID(&f->templateId, tpl);
 		f->color = color;
 		f->team = f->id;
@@ -1134,8 +1128,8 @@ internal unsafe partial class Module1
 		{
 			Fraction* f = src->fractions.At(i), d = (Fraction*)VecPush(&dst->fractions.first, sizeof(Fraction));
 			*d = *f;
-			fhm(&d->name, &f->name); fhm(&d->locName, &f->locName);
-			fhm(&d->templateId.name, &f->templateId.name); fhm(&d->templateId.locName, &f->templateId.locName); fhm(&d->templateId.side, &f->templateId.side);
+			ConstructString(&d->name, &f->name); ConstructString(&d->locName, &f->locName);
+			ConstructString(&d->templateId.name, &f->templateId.name); ConstructString(&d->templateId.locName, &f->templateId.locName); ConstructString(&d->templateId.side, &f->templateId.side);
 		}
 		WritePolicies(dst, ReadPolicies(src), src->policySize, src->policySize, -1);
 	}
@@ -1180,7 +1174,7 @@ internal unsafe partial class Module1
 	{
 		Fraction* f = FindFraction(ScenarioOf(doc), id);
 		if (f == null) return "";
-		return fkw(&f->locName) != 0 ? LocalizeUI(EngStr(&f->locName)) : EngStr(&f->name);
+		return GetStringLength(&f->locName) != 0 ? LocalizeUI(EngStr(&f->locName)) : EngStr(&f->name);
 	}
 
 	/// <summary>The colour of a faction; neutral (no faction) is gray.</summary>
@@ -1192,14 +1186,14 @@ internal unsafe partial class Module1
 
 	internal static void AssignFractionTemplateID(FractionTemplateID* dst, FractionTemplateID* src)
 	{
-		fho(&dst->name, &src->name);
-		fho(&dst->locName, &src->locName);
-		fho(&dst->side, &src->side);
+		AssignString(&dst->name, &src->name);
+		AssignString(&dst->locName, &src->locName);
+		AssignString(&dst->side, &src->side);
 	}
 
 	internal static void DestroyFractionTemplateID(FractionTemplateID* id)
 	{
-		fhk(&id->name); fhk(&id->locName); fhk(&id->side);
+		DestroyString(&id->name); DestroyString(&id->locName); DestroyString(&id->side);
 	}
 
 	/// <summary>
@@ -1213,7 +1207,7 @@ internal unsafe partial class Module1
 		{
 			byte* p = VecPush(&list->first, 92);
 			FractionTemplateID* id = (FractionTemplateID*)p;
-			fhm(&id->name); fhm(&id->locName); fhm(&id->side);
+			ConstructString(&id->name); ConstructString(&id->locName); ConstructString(&id->side);
 			AssignString(&id->name, row[0]);
 			AssignString(&id->locName, row.Length > 1 ? row[1] : "");
 			AssignString(&id->side, row.Length > 2 ? row[2] : "");
@@ -1350,7 +1344,7 @@ internal unsafe partial class Module1
 		w.WriteLine("units\t{0}", um->nextUid);
 		for (int pl = 0; pl < UnitManager.MaxPlayers; pl++)
 		{
-			std.cy* list = um->Player(pl);
+			std.UnitList* list = um->Player(pl);
 			for (int i = 0; i < VecCount(&list->_Myfirst, CommonUnitInfo.SizeOf); i++)
 			{
 				CommonUnitInfo* u = &(list->First + i)->common;
@@ -1413,10 +1407,10 @@ internal unsafe partial class Module1
 				info.mapSize.height = I(f, 2);
 				info.mapBorderWidth = I(f, 3);
 				info.mapBorderHeight = I(f, 4);
-				fhm(&info.preset);
+				ConstructString(&info.preset);
 				AssignString(&info.preset, T(f, 5));
 				map = CreateMap(&info);
-				fhk(&info.preset);
+				DestroyString(&info.preset);
 				AsMap(map)->nextUid = I(f, 6);
 				doc->map = map;
 				doc->unitManager = CreateUnitManager(map);
@@ -1426,8 +1420,8 @@ internal unsafe partial class Module1
 			else if (f[0] == "hex")
 			{
 				Index h; h.x = I(f, 1); h.y = I(f, 2);
-				if (!fiy(map, &h)) continue;
-				HexCell* c = gcp(map, &h);
+				if (!IsHexOnGrid(map, &h)) continue;
+				HexCell* c = GetHexCell(map, &h);
 				AssignString(&c->type, T(f, 3));
 				AssignString(&c->subType, T(f, 4));
 				c->tileIndex = I(f, 5); c->extraTerrain = I(f, 6); c->fraction = I(f, 7); c->height = I(f, 8); c->blocked = I(f, 9) != 0;
@@ -1435,7 +1429,7 @@ internal unsafe partial class Module1
 			else if (f[0] == "road" || f[0] == "river")
 			{
 				Index a, b; a.x = I(f, 1); a.y = I(f, 2); b.x = I(f, 3); b.y = I(f, 4);
-				if (f[0] == "road") fop(fnj(map), &a, &b); else fot(fnk(map), &a, &b);
+				if (f[0] == "road") AddRoadLink(GetMapRoads(map), &a, &b); else AddRiverLink(GetMapRivers(map), &a, &b);
 			}
 			else if (f[0] == "building")
 			{
@@ -1460,13 +1454,13 @@ internal unsafe partial class Module1
 			else if (f[0] == "area")
 			{
 				UserArea* ua = (UserArea*)VecPush(&AsMap(map)->userAreas.first, 68);
-				fhm(&ua->name);
+				ConstructString(&ua->name);
 				AssignString(&ua->name, T(f, 1));
 				ua->id = I(f, 2); ua->multi = I(f, 3); ua->color = I(f, 4);
 				ParseHexes(T(f, 5), &ua->hexFirst);
 			}
 			else if (f[0] == "zone")
-				ParseHexes(T(f, 2), &fnr(map, I(f, 1))->first);
+				ParseHexes(T(f, 2), &GetDeployZone(map, I(f, 1))->first);
 			else if (f[0] == "units")
 				AsUnits(doc->unitManager)->nextUid = I(f, 1);
 			else if (f[0] == "unit")
@@ -1493,8 +1487,8 @@ internal unsafe partial class Module1
 			{
 				Fraction* fr = (Fraction*)VecPush(&sc->fractions.first, sizeof(Fraction));
 				fr->id = I(f, 1);
-				fhm(&fr->name); fhm(&fr->locName);
-				fhm(&fr->templateId.name); fhm(&fr->templateId.locName); fhm(&fr->templateId.side);
+				ConstructString(&fr->name); ConstructString(&fr->locName);
+				ConstructString(&fr->templateId.name); ConstructString(&fr->templateId.locName); ConstructString(&fr->templateId.side);
 				AssignString(&fr->name, T(f, 2)); AssignString(&fr->locName, T(f, 3));
 				fr->color = I(f, 4); fr->team = I(f, 5); fr->player = I(f, 6); fr->gold = I(f, 7); fr->flags = I(f, 8);
 				AssignString(&fr->templateId.name, T(f, 9)); AssignString(&fr->templateId.locName, T(f, 10)); AssignString(&fr->templateId.side, T(f, 11));

@@ -47,14 +47,14 @@ internal unsafe partial class Module1
 				AssignString(type, row[0]);
 				AssignString(sub, row.Length > 1 ? row[1] : "");
 				Index hex; hex.x = x; hex.y = y;
-				fpr(doc->map, &hex, type, sub, kind[best], null);
+				SetHexTerrain(doc->map, &hex, type, sub, kind[best], null);
 			}
 		log.WriteLine("generator: terrain done ({0} patches)", centres);
 		int rivers = DrawRandomLinks(doc, rnd, false, Math.Max(2, (w + h) / 8));
 		int roads = DrawRandomLinks(doc, rnd, true, Math.Max(2, (w + h) / 6));
 		log.WriteLine("generator: {0} river and {1} road links", rivers, roads);
-		fhk(type); delete(type);
-		fhk(sub); delete(sub);
+		DestroyString(type); delete(type);
+		DestroyString(sub); delete(sub);
 		return true;
 	}
 
@@ -71,9 +71,9 @@ internal unsafe partial class Module1
 			{
 				if (rnd.Next(3) == 0) dir = (dir + (rnd.Next(2) == 0 ? 5 : 1)) % 6;
 				Index b = HexNeighbourOf(&a, dir);
-				if (!fiy(doc->map, &b)) break;
-				bool added = roads ? fop(fnj(doc->map), &a, &b) | fop(fnj(doc->map), &b, &a)
-					: fot(fnk(doc->map), &a, &b) | fot(fnk(doc->map), &b, &a);
+				if (!IsHexOnGrid(doc->map, &b)) break;
+				bool added = roads ? AddRoadLink(GetMapRoads(doc->map), &a, &b) | AddRoadLink(GetMapRoads(doc->map), &b, &a)
+					: AddRiverLink(GetMapRivers(doc->map), &a, &b) | AddRiverLink(GetMapRivers(doc->map), &b, &a);
 				if (added) links++;
 				a = b;
 			}

@@ -24,7 +24,7 @@ namespace FormUtils
 
 		public int Count { get { fixed (MRUList* self = &this) return NativeVector.Count((byte*)self + 4, 28); } }
 
-		public string this[int i] { get { fixed (MRUList* self = &this) return new string(Module1.fhl((std.NativeString*)NativeVector.At((byte*)self + 4, 28, i))); } }
+		public string this[int i] { get { fixed (MRUList* self = &this) return new string(Module1.GetCString((std.NativeString*)NativeVector.At((byte*)self + 4, 28, i))); } }
 
 		/// <summary>Puts path at the front (taken out of its old place), dropping the oldest beyond maxCount.</summary>
 		public void Add(sbyte* path)
@@ -40,7 +40,7 @@ namespace FormUtils
 				for (int i = Count - 1; i >= 0; i--)
 					if (string.Equals(this[i], path, StringComparison.OrdinalIgnoreCase)) RemoveAt(i);
 				std.NativeString* s = (std.NativeString*)NativeVector.InsertAt(vec, 28, 0);
-				Module1.fhm(s);
+				Module1.ConstructString(s);
 				Module1.SetString(s, path);
 				while (maxCount > 0 && Count > maxCount) RemoveAt(Count - 1);
 			}
@@ -52,7 +52,7 @@ namespace FormUtils
 			{
 				std.NativeString* s = (std.NativeString*)NativeVector.At((byte*)self + 4, 28, i);
 				if (s == null) return;
-				Module1.fhk(s);
+				Module1.DestroyString(s);
 				NativeVector.RemoveAt((byte*)self + 4, 28, i);
 			}
 		}

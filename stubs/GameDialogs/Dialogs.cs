@@ -41,8 +41,8 @@ namespace GameDialogs
 			fixed (Dialog* self = &this)
 			{
 				DialogSlot* s = (DialogSlot*)NativeVector.Append((byte*)self + 28, 56);
-				Module1.fhm(&s->name);
-				Module1.fhm(&s->unitName);
+				Module1.ConstructString(&s->name);
+				Module1.ConstructString(&s->unitName);
 				return s;
 			}
 		}
@@ -53,8 +53,8 @@ namespace GameDialogs
 			{
 				DialogSlot* s = Slot(i);
 				if (s == null) return;
-				Module1.fhk(&s->name);
-				Module1.fhk(&s->unitName);
+				Module1.DestroyString(&s->name);
+				Module1.DestroyString(&s->unitName);
 				NativeVector.RemoveAt((byte*)self + 28, 56, i);
 			}
 		}
@@ -70,7 +70,7 @@ namespace GameDialogs
 			fixed (Dialog* self = &this)
 			{
 				DialogMessage* m = (DialogMessage*)NativeVector.InsertAt((byte*)self + 44, 32, pos);
-				Module1.fhm(&m->text);
+				Module1.ConstructString(&m->text);
 				return m;
 			}
 		}
@@ -81,7 +81,7 @@ namespace GameDialogs
 			{
 				DialogMessage* m = Message(i);
 				if (m == null) return;
-				Module1.fhk(&m->text);
+				Module1.DestroyString(&m->text);
 				NativeVector.RemoveAt((byte*)self + 44, 32, i);
 			}
 		}
@@ -96,7 +96,7 @@ namespace GameDialogs
 		{
 			byte* p = (byte*)d;
 			for (int k = 0; k < 60; k++) p[k] = 0;
-			Module1.fhm(&d->nameID);
+			Module1.ConstructString(&d->nameID);
 			return d;
 		}
 
@@ -104,18 +104,18 @@ namespace GameDialogs
 		public static Dialog* CopyConstruct(Dialog* d, Dialog* src)
 		{
 			Construct(d);
-			Module1.fho(&d->nameID, &src->nameID);
+			Module1.AssignString(&d->nameID, &src->nameID);
 			for (int i = 0; i < src->SlotCount; i++)
 			{
 				DialogSlot* s = d->AddSlot();
-				Module1.fho(&s->name, &src->Slot(i)->name);
-				Module1.fho(&s->unitName, &src->Slot(i)->unitName);
+				Module1.AssignString(&s->name, &src->Slot(i)->name);
+				Module1.AssignString(&s->unitName, &src->Slot(i)->unitName);
 			}
 			for (int i = 0; i < src->MessageCount; i++)
 			{
 				DialogMessage* m = d->AddMessage();
 				m->slot = src->Message(i)->slot;
-				Module1.fho(&m->text, &src->Message(i)->text);
+				Module1.AssignString(&m->text, &src->Message(i)->text);
 			}
 			return d;
 		}
@@ -138,7 +138,7 @@ namespace GameDialogs
 		public static Dialog* IndexOf(DialogsList* list, std.NativeString* name)
 		{
 			for (int i = 0; i < list->count; i++)
-				if (Module1.fhn(&list->dialogs[i].nameID, name)) return list->dialogs + i;
+				if (Module1.AreStringsEqual(&list->dialogs[i].nameID, name)) return list->dialogs + i;
 			return null;
 		}
 
@@ -146,7 +146,7 @@ namespace GameDialogs
 		public Dialog* Add(std.NativeString* name)
 		{
 			Dialog* d = Insert(count, null);
-			Module1.fho(&d->nameID, name);
+			Module1.AssignString(&d->nameID, name);
 			return d;
 		}
 
@@ -174,7 +174,7 @@ namespace GameDialogs
 			fixed (DialogsList* self = &this)
 			{
 				if (i < 0 || i >= count) return;
-				Module1.fwy(dialogs + i);
+				Module1.DestroyDialog(dialogs + i);
 				NativeVector.RemoveAt(self, 60, i);
 			}
 		}
@@ -184,7 +184,7 @@ namespace GameDialogs
 		{
 			fixed (DialogsList* self = &this)
 			{
-				for (int i = 0; i < count; i++) Module1.fwy(dialogs + i);
+				for (int i = 0; i < count; i++) Module1.DestroyDialog(dialogs + i);
 				NativeVector.Free(self);
 			}
 		}

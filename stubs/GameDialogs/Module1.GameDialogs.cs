@@ -1,16 +1,16 @@
 // Stands in for the game's GameDialogs library functions the editor calls from Module1: the Dialog
-// destructor (fwy), list creation and the dialogs as XML text (clipboard, map file).
+// destructor (DestroyDialog), list creation and the dialogs as XML text (clipboard, map file).
 using System.Xml;
 using GameDialogs;
 
 internal sealed partial class Module1
 {
 	/// <summary>Dialog destructor: the name, the slots and the messages; the 60 bytes themselves stay.</summary>
-	internal static unsafe void fwy(Dialog* dialog)
+	internal static unsafe void DestroyDialog(Dialog* dialog)
 	{
-		ReleaseDialogSlots((std.tq*)((byte*)dialog + 28));
-		ReleaseDialogMessages((std.tr*)((byte*)dialog + 44));
-		fhk(&dialog->nameID);
+		ReleaseDialogSlots((std.DialogSlotVector*)((byte*)dialog + 28));
+		ReleaseDialogMessages((std.DialogMessageVector*)((byte*)dialog + 44));
+		DestroyString(&dialog->nameID);
 	}
 
 	internal static unsafe DialogsList* DialogsList_create()

@@ -33,7 +33,7 @@ namespace Logic.Extention
 		public int FindPreset(std.NativeString* name)
 		{
 			for (int i = 0; i < Count; i++)
-				if (Module1.fhn(&At(i)->name, name)) return i;
+				if (Module1.AreStringsEqual(&At(i)->name, name)) return i;
 			return -1;
 		}
 	}

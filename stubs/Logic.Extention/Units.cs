@@ -64,18 +64,18 @@ namespace Logic.Extention
 		[FieldOffset(0)] public EditorUnitInfo unitData;
 	}
 
-	/// <summary>The unit manager (document + 376): one unit vector (std.cy) per "player" (difficulty level).</summary>
+	/// <summary>The unit manager (document + 376): one unit vector (std.UnitList) per "player" (difficulty level).</summary>
 	[StructLayout(LayoutKind.Explicit, Size = 8 + 16 * UnitManager.MaxPlayers)]
 	public unsafe struct UnitManager
 	{
 		public const int MaxPlayers = 16;
 		[FieldOffset(0)] public int map;
 		[FieldOffset(4)] public int nextUid;
-		[FieldOffset(8)] public std.cy players;
+		[FieldOffset(8)] public std.UnitList players;
 
-		public std.cy* Player(int i)
+		public std.UnitList* Player(int i)
 		{
-			fixed (std.cy* p = &players) return p + i;
+			fixed (std.UnitList* p = &players) return p + i;
 		}
 	}
 }

@@ -11,14 +11,14 @@ internal unsafe partial class Module1
 	internal static TextWriter StdErr() { return System.Console.Error; }
 
 	/// <summary>Writes "caption: message" as one line to the stream.</summary>
-	internal static void enf(TextWriter stream, sbyte* caption, std.NativeString* message)
+	internal static void WriteLogLine(TextWriter stream, sbyte* caption, std.NativeString* message)
 	{
-		stream.WriteLine("{0}: {1}", caption == null ? "" : new string(caption), new string(fhl(message)));
+		stream.WriteLine("{0}: {1}", caption == null ? "" : new string(caption), new string(GetCString(message)));
 		stream.Flush();
 	}
 
 	/// <summary>Parses length chars as an integer into *v; false (v untouched) when they are not one.</summary>
-	internal static bool ehq(sbyte* chars, int length, int* v)
+	internal static bool TryParseInt(sbyte* chars, int length, int* v)
 	{
 		int n;
 		if (chars == null || !int.TryParse(new string(chars, 0, length).Trim(), out n))

@@ -1,11 +1,11 @@
 // Stands in for the game's TXML library functions called from Module1: document constructor
-// (fjn/Document_ctor), destructor (fjc/delete_piece), node destructor (fiz), file load (fjm) and GetRoot.
+// (ConstructDocument), destructor (DestroyDocument), node destructor (DestroyNode), file load (LoadXmlDocument) and GetRoot.
 using TXML;
 
 internal sealed partial class Module1
 {
 	/// <summary>Builds an empty document (a root node called "root") in raw memory of 32 bytes.</summary>
-	internal static unsafe Document* Document_ctor(Document* doc)
+	internal static unsafe Document* ConstructDocument(Document* doc)
 	{
 		byte* p = (byte*)doc;
 		for (int k = 0; k < 32; k++) p[k] = 0;
@@ -13,25 +13,15 @@ internal sealed partial class Module1
 		return doc;
 	}
 
-	internal static unsafe Document* fjn(Document* doc)
-	{
-		return Document_ctor(doc);
-	}
-
 	/// <summary>Document destructor: frees the node tree; the 32 bytes themselves stay.</summary>
-	internal static unsafe void delete_piece(Document* doc)
+	internal static unsafe void DestroyDocument(Document* doc)
 	{
 		Node.Free(doc->root);
 		doc->root = null;
 	}
 
-	internal static unsafe void fjc(Document* doc)
-	{
-		delete_piece(doc);
-	}
-
 	/// <summary>Node destructor (in place; the memory stays).</summary>
-	internal static unsafe void fiz(Node* node)
+	internal static unsafe void DestroyNode(Node* node)
 	{
 		Node.Destroy(node);
 	}
@@ -40,9 +30,9 @@ internal sealed partial class Module1
 	/// Loads the XML file named by path into doc. mode and mustExist come from the callers
 	/// (2, false: a missing file leaves the document empty); with mustExist a missing file throws.
 	/// </summary>
-	internal static unsafe bool fjm(Document* doc, std.NativeString* path, int mode, bool mustExist)
+	internal static unsafe bool LoadXmlDocument(Document* doc, std.NativeString* path, int mode, bool mustExist)
 	{
-		string file = new string(fhl(path));
+		string file = new string(GetCString(path));
 		bool ok = Document.Load(doc, file);
 		if (!ok && mustExist)
 			throw new System.IO.FileNotFoundException("XML file not loaded", file);

@@ -37,8 +37,8 @@ namespace TXML
 		{
 			Node* n = (Node*)NativeVector.Alloc(sizeof(Node));
 			n->item.kind = 1;
-			Module1.fhm(&n->item.name);
-			Module1.fhm(&n->text);
+			Module1.ConstructString(&n->item.name);
+			Module1.ConstructString(&n->text);
 			Module1.SetString(&n->item.name, name);
 			return n;
 		}
@@ -59,16 +59,16 @@ namespace TXML
 			for (int i = 0; i < NativeVector.Count(&n->valuesVec, 4); i++)
 			{
 				IValue* v = (IValue*)NativeVector.PtrAt(&n->valuesVec, i);
-				Module1.fhk(&v->item.name);
-				Module1.fhk(&v->value);
+				Module1.DestroyString(&v->item.name);
+				Module1.DestroyString(&v->value);
 				Module1.delete(v);
 			}
 			NativeVector.Free(&n->valuesVec);
-			Module1.fhk(&n->item.name);
-			Module1.fhk(&n->text);
+			Module1.DestroyString(&n->item.name);
+			Module1.DestroyString(&n->text);
 		}
 
-		public static string Name(Node* n) { return new string(Module1.fhl(&n->item.name)); }
+		public static string Name(Node* n) { return new string(Module1.GetCString(&n->item.name)); }
 		public static int ChildCount(Node* n) { return NativeVector.Count(&n->childrenVec, 4); }
 		public static Node* ChildAt(Node* n, int i) { return (Node*)NativeVector.PtrAt(&n->childrenVec, i); }
 
@@ -113,7 +113,7 @@ namespace TXML
 			for (int i = 0; i < NativeVector.Count(&n->valuesVec, 4); i++)
 			{
 				IValue* v = (IValue*)NativeVector.PtrAt(&n->valuesVec, i);
-				if (new string(Module1.fhl(&v->item.name)) == name) return v;
+				if (new string(Module1.GetCString(&v->item.name)) == name) return v;
 			}
 			return null;
 		}
@@ -122,7 +122,7 @@ namespace TXML
 		public static string GetAttr(Node* n, string name)
 		{
 			IValue* v = FindValue(n, name);
-			return v == null ? null : new string(Module1.fhl(&v->value));
+			return v == null ? null : new string(Module1.GetCString(&v->value));
 		}
 
 		public static void SetAttr(Node* n, string name, string value)
@@ -132,8 +132,8 @@ namespace TXML
 			{
 				v = (IValue*)NativeVector.Alloc(sizeof(IValue));
 				v->item.kind = 2;
-				Module1.fhm(&v->item.name);
-				Module1.fhm(&v->value);
+				Module1.ConstructString(&v->item.name);
+				Module1.ConstructString(&v->value);
 				Module1.SetString(&v->item.name, name);
 				NativeVector.AddPtr(&n->valuesVec, v);
 			}
@@ -143,7 +143,7 @@ namespace TXML
 		public static int AttrCount(Node* n) { return NativeVector.Count(&n->valuesVec, 4); }
 		public static IValue* AttrAt(Node* n, int i) { return (IValue*)NativeVector.PtrAt(&n->valuesVec, i); }
 
-		public static string GetText(Node* n) { return new string(Module1.fhl(&n->text)); }
+		public static string GetText(Node* n) { return new string(Module1.GetCString(&n->text)); }
 		public static void SetText(Node* n, string text) { Module1.SetString(&n->text, text ?? ""); }
 
 		internal static Node* FromXml(XmlElement e)
@@ -164,7 +164,7 @@ namespace TXML
 			for (int i = 0; i < AttrCount(n); i++)
 			{
 				IValue* v = AttrAt(n, i);
-				e.SetAttribute(new string(Module1.fhl(&v->item.name)), new string(Module1.fhl(&v->value)));
+				e.SetAttribute(new string(Module1.GetCString(&v->item.name)), new string(Module1.GetCString(&v->value)));
 			}
 			string text = GetText(n);
 			if (text.Length > 0) e.AppendChild(doc.CreateTextNode(text));

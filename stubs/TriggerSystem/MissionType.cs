@@ -30,7 +30,7 @@ namespace TriggerSystem
 	{
 		[FieldOffset(0)] public std.NativeString str;
 
-		public sbyte* dialog { get { fixed (MissionDialogName* self = &this) return Module1.fhl((std.NativeString*)self); } }
+		public sbyte* dialog { get { fixed (MissionDialogName* self = &this) return Module1.GetCString((std.NativeString*)self); } }
 	}
 
 	/// <summary>The English text of a mission-complete message (a std::string).</summary>
@@ -39,7 +39,7 @@ namespace TriggerSystem
 	{
 		[FieldOffset(0)] public std.NativeString str;
 
-		public sbyte* message { get { fixed (MissionMessageText* self = &this) return Module1.fhl((std.NativeString*)self); } }
+		public sbyte* message { get { fixed (MissionMessageText* self = &this) return Module1.GetCString((std.NativeString*)self); } }
 	}
 
 	[StructLayout(LayoutKind.Explicit, Size = 32)]

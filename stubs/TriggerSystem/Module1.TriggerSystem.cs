@@ -14,14 +14,14 @@ internal sealed partial class Module1
 	static unsafe int TsStrVecFind(std.CommandBase* vec, std.NativeString* name)
 	{
 		for (uint i = 0; i < CountEntries28(vec); i++)
-			if (fhn(GetEntryAt28(vec, i), name)) return (int)i;
+			if (AreStringsEqual(GetEntryAt28(vec, i), name)) return (int)i;
 		return -1;
 	}
 
 	static unsafe void TsStrVecAdd(std.CommandBase* vec, string text)
 	{
 		std.NativeString* s = (std.NativeString*)NativeVector.Append(vec, 28);
-		fhm(s);
+		ConstructString(s);
 		SetString(s, text);
 	}
 
@@ -31,8 +31,8 @@ internal sealed partial class Module1
 	{
 		ParameterValueList* p = (ParameterValueList*)NativeVector.Alloc(sizeof(ParameterValueList));
 		p->value.type = type;
-		fhm(&p->value.strValue);
-		fhm(&p->value.name);
+		ConstructString(&p->value.strValue);
+		ConstructString(&p->value.name);
 		return p;
 	}
 
@@ -92,8 +92,8 @@ internal sealed partial class Module1
 			@delete(c);
 		}
 		NativeVector.Free(&pvl->childrenVec);
-		fhk(&pvl->value.strValue);
-		fhk(&pvl->value.name);
+		DestroyString(&pvl->value.strValue);
+		DestroyString(&pvl->value.name);
 	}
 
 	internal static unsafe void ParameterValueList_free(ParameterValueList* pvl)
@@ -108,8 +108,8 @@ internal sealed partial class Module1
 		if (src == null) return null;
 		ParameterValueList* p = ParameterValueList_new(src->value.type);
 		p->value.intValue = src->value.intValue;
-		fho(&p->value.strValue, &src->value.strValue);
-		fho(&p->value.name, &src->value.name);
+		AssignString(&p->value.strValue, &src->value.strValue);
+		AssignString(&p->value.name, &src->value.name);
 		int n = ParameterValueList_count(src);
 		for (int i = 0; i < n; i++) ParameterValueList_add(p, ParameterValueList_clone(ParameterValueList_get(src, i)));
 		return p;
@@ -197,8 +197,8 @@ internal sealed partial class Module1
 	static unsafe void TreeItemConstruct(TaskTreeItem* item, ItemKind kind)
 	{
 		item->kind = kind;
-		fhm(&item->name);
-		fhm(&item->comment);
+		ConstructString(&item->name);
+		ConstructString(&item->comment);
 	}
 
 	internal static unsafe Task* Task_new()
@@ -206,8 +206,8 @@ internal sealed partial class Module1
 		Task* t = (Task*)NativeVector.Alloc(sizeof(Task));
 		TreeItemConstruct(&t->item, ItemKind.Task);
 		t->active = true;
-		fhm(&t->locName);
-		fhm(&t->locDesc);
+		ConstructString(&t->locName);
+		ConstructString(&t->locDesc);
 		t->compldPVL[0] = ParameterValueList_new(ParameterType.Logic);
 		t->compldPVL[1] = ParameterValueList_new(ParameterType.Logic);
 		t->actPVL[0] = ParameterValueList_new(ParameterType.None);
@@ -217,10 +217,10 @@ internal sealed partial class Module1
 
 	internal static unsafe void Task_free(Task* t)
 	{
-		fhk(&t->item.name);
-		fhk(&t->item.comment);
-		fhk(&t->locName);
-		fhk(&t->locDesc);
+		DestroyString(&t->item.name);
+		DestroyString(&t->item.comment);
+		DestroyString(&t->locName);
+		DestroyString(&t->locDesc);
 		for (int i = 0; i < 4; i++) ParameterValueList_free(t->compldPVL[i]);
 		FreeEntries28(&t->questmarkUnits);
 		FreeEntries28(&t->questmarkLocs);
@@ -231,17 +231,17 @@ internal sealed partial class Module1
 	{
 		Task* t = Task_new();
 		for (int i = 0; i < 4; i++) { ParameterValueList_free(t->compldPVL[i]); t->compldPVL[i] = ParameterValueList_clone(src->compldPVL[i]); }
-		fho(&t->item.name, &src->item.name);
-		fho(&t->item.comment, &src->item.comment);
+		AssignString(&t->item.name, &src->item.name);
+		AssignString(&t->item.comment, &src->item.comment);
 		t->active = src->active;
 		t->playerType = src->playerType;
 		t->awaitTrn = src->awaitTrn;
 		t->timeCounter = src->timeCounter;
 		t->questType = src->questType;
-		fho(&t->locName, &src->locName);
-		fho(&t->locDesc, &src->locDesc);
-		cqx(&t->questmarkUnits, &src->questmarkUnits);
-		cqx(&t->questmarkLocs, &src->questmarkLocs);
+		AssignString(&t->locName, &src->locName);
+		AssignString(&t->locDesc, &src->locDesc);
+		AssignStringVector(&t->questmarkUnits, &src->questmarkUnits);
+		AssignStringVector(&t->questmarkLocs, &src->questmarkLocs);
 		return t;
 	}
 
@@ -257,16 +257,16 @@ internal sealed partial class Module1
 		int n = g->TaskCount;
 		for (int i = 0; i < n; i++) Task_free(g->GetTask(i));
 		NativeVector.Free(&g->tasksVec);
-		fhk(&g->item.name);
-		fhk(&g->item.comment);
+		DestroyString(&g->item.name);
+		DestroyString(&g->item.comment);
 		@delete(g);
 	}
 
 	internal static unsafe TaskGroup* TaskGroup_clone(TaskGroup* src)
 	{
 		TaskGroup* g = TaskGroup_new();
-		fho(&g->item.name, &src->item.name);
-		fho(&g->item.comment, &src->item.comment);
+		AssignString(&g->item.name, &src->item.name);
+		AssignString(&g->item.comment, &src->item.comment);
 		int n = src->TaskCount;
 		for (int i = 0; i < n; i++)
 		{
@@ -285,7 +285,7 @@ internal sealed partial class Module1
 		{
 			TaskGroup* grp = ts->GetGroup(g);
 			for (int i = 0; i < grp->TaskCount; i++)
-				if (fhn(&grp->GetTask(i)->item.name, name)) return grp->GetTask(i);
+				if (AreStringsEqual(&grp->GetTask(i)->item.name, name)) return grp->GetTask(i);
 		}
 		return null;
 	}
@@ -293,7 +293,7 @@ internal sealed partial class Module1
 	internal static unsafe TaskGroup* EditorTriggerSystem_findGroup(ITriggerSystem* ts, std.NativeString* name)
 	{
 		for (int g = 0; g < ts->GroupCount; g++)
-			if (fhn(&ts->GetGroup(g)->item.name, name)) return ts->GetGroup(g);
+			if (AreStringsEqual(&ts->GetGroup(g)->item.name, name)) return ts->GetGroup(g);
 		return null;
 	}
 
@@ -341,7 +341,7 @@ internal sealed partial class Module1
 	internal static unsafe TaskGroup* EditorTriggerSystem_addGroup(EditorTriggerSystem* ts, std.NativeString* name)
 	{
 		TaskGroup* g = TaskGroup_new();
-		fho(&g->item.name, name);
+		AssignString(&g->item.name, name);
 		NativeVector.AddPtr(&ts->triggers.groupsVec, g);
 		return g;
 	}
@@ -349,7 +349,7 @@ internal sealed partial class Module1
 	internal static unsafe Task* EditorTriggerSystem_addTask(EditorTriggerSystem* ts, TaskGroup* group, std.NativeString* name)
 	{
 		Task* t = Task_new();
-		fho(&t->item.name, name);
+		AssignString(&t->item.name, name);
 		t->item.parent = group;
 		NativeVector.AddPtr(&group->tasksVec, t);
 		return t;
@@ -389,7 +389,7 @@ internal sealed partial class Module1
 			{
 				Task* t = grp->GetTask(i);
 				int m = TsStrVecFind(&t->questmarkLocs, oldName);
-				if (m >= 0 && pt != ParameterType.DialogName) { fho(GetEntryAt28(&t->questmarkLocs, (uint)m), newName); changed = true; }
+				if (m >= 0 && pt != ParameterType.DialogName) { AssignString(GetEntryAt28(&t->questmarkLocs, (uint)m), newName); changed = true; }
 				for (int k = 0; k < 4; k++) changed |= PvlRename(t->compldPVL[k], pt, oldName, newName);
 			}
 		}
@@ -400,7 +400,7 @@ internal sealed partial class Module1
 	{
 		if (p == null) return false;
 		bool changed = false;
-		if (p->value.type == pt && fhn(&p->value.strValue, oldName)) { fho(&p->value.strValue, newName); changed = true; }
+		if (p->value.type == pt && AreStringsEqual(&p->value.strValue, oldName)) { AssignString(&p->value.strValue, newName); changed = true; }
 		for (int i = 0; i < ParameterValueList_count(p); i++) changed |= PvlRename(ParameterValueList_get(p, i), pt, oldName, newName);
 		return changed;
 	}
@@ -424,13 +424,13 @@ internal sealed partial class Module1
 	{
 		byte* p = (byte*)mt;
 		for (int k = 0; k < sizeof(MissionType); k++) p[k] = 0;
-		fhm(&mt->startTask);
-		fhm(&mt->victoryDialog.englishDialog.str);
-		fhm(&mt->victoryMessage.englishMessage.str);
-		fhm(&mt->completeDialog.englishDialog.str);
-		fhm(&mt->completeMessage.englishMessage.str);
-		fhm(&mt->completeCutScene.cutSceneName);
-		fhm(&mt->completeCutScene.issueTown);
+		ConstructString(&mt->startTask);
+		ConstructString(&mt->victoryDialog.englishDialog.str);
+		ConstructString(&mt->victoryMessage.englishMessage.str);
+		ConstructString(&mt->completeDialog.englishDialog.str);
+		ConstructString(&mt->completeMessage.englishMessage.str);
+		ConstructString(&mt->completeCutScene.cutSceneName);
+		ConstructString(&mt->completeCutScene.issueTown);
 		return mt;
 	}
 
@@ -439,13 +439,13 @@ internal sealed partial class Module1
 		VictoryTypeDestroy(&mt->gold);
 		VictoryTypeDestroy(&mt->silver);
 		VictoryTypeDestroy(&mt->bronze);
-		fhk(&mt->startTask);
-		fhk(&mt->victoryDialog.englishDialog.str);
-		fhk(&mt->victoryMessage.englishMessage.str);
-		fhk(&mt->completeDialog.englishDialog.str);
-		fhk(&mt->completeMessage.englishMessage.str);
-		fhk(&mt->completeCutScene.cutSceneName);
-		fhk(&mt->completeCutScene.issueTown);
+		DestroyString(&mt->startTask);
+		DestroyString(&mt->victoryDialog.englishDialog.str);
+		DestroyString(&mt->victoryMessage.englishMessage.str);
+		DestroyString(&mt->completeDialog.englishDialog.str);
+		DestroyString(&mt->completeMessage.englishMessage.str);
+		DestroyString(&mt->completeCutScene.cutSceneName);
+		DestroyString(&mt->completeCutScene.issueTown);
 	}
 
 	/// <summary>Copy constructor into raw memory of 404 bytes.</summary>
@@ -474,6 +474,6 @@ internal sealed partial class Module1
 	/// <summary>The parameters of the map being edited: the document (its scenario is at 396).</summary>
 	internal static unsafe MapEditor2.MapDocument* GetMainParams()
 	{
-		return GameDocData();
+		return GetMapDocument();
 	}
 }

@@ -239,7 +239,7 @@ internal sealed partial class Module1
 	{
 		string candidate = name;
 		std.NativeString* s = (std.NativeString*)@new(28);
-		fhm(s);
+		ConstructString(s);
 		for (int n = 2; ; n++)
 		{
 			SetString(s, candidate);
@@ -247,7 +247,7 @@ internal sealed partial class Module1
 			if (!taken) break;
 			candidate = name + " (" + IStr(n) + ")";
 		}
-		fhk(s);
+		DestroyString(s);
 		@delete(s);
 		return candidate;
 	}

@@ -86,7 +86,7 @@ namespace TriggerSystem
 		/// <summary>The function a condition/action node stands for (by its name key), or null.</summary>
 		public static TriggerFunctionInfo Find(ParameterValueList* node)
 		{
-			return Find(new string(Module1.fhl(&node->value.name)));
+			return Find(new string(Module1.GetCString(&node->value.name)));
 		}
 
 		/// <summary>The parameter description of the index-th child of a function node, or null.</summary>
@@ -120,7 +120,7 @@ namespace TriggerSystem
 			{
 				ParameterValueList* c = null;
 				for (int i = 0; i < n; i++)
-					if (old[i] != null && old[i]->value.type == p.type && new string(Module1.fhl(&old[i]->value.name)) == p.name)
+					if (old[i] != null && old[i]->value.type == p.type && new string(Module1.GetCString(&old[i]->value.name)) == p.name)
 					{
 						c = old[i];
 						old[i] = null;

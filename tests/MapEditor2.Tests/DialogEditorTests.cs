@@ -19,7 +19,7 @@ public unsafe class DialogEditorTests
     readonly MainF main;
     public DialogEditorTests(EditorFixture f) => main = f.Main;
 
-    static DialogsList* Doc => &Module1.GameDocData()->dialogs;
+    static DialogsList* Doc => &Module1.GetMapDocument()->dialogs;
     static DialogsList* Edited => MapEditor.Get.DialogEditorSys.Dialogs;
 
     DialogEditorF Open()
@@ -248,7 +248,7 @@ public unsafe class DialogEditorTests
     {
         int n = Doc->count;
         bool triggers = Application.OpenForms.OfType<TriggerEditorF>().Any(x => x.Visible);
-        string file = S(&Module1.GameDocData()->name);           // a map saved before is written again
+        string file = S(&Module1.GetMapDocument()->name);           // a map saved before is written again
         bool existed = System.IO.File.Exists(file);
         try
         {

@@ -61,7 +61,7 @@ public unsafe class EditorTests
         var view = MapView.Get.GetDrawControl();
         view.Refresh();
         var buf = (Bitmap)typeof(Draw2D.FastDrawControl).GetField("backBuffer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view);
-        var info = &Module1.GameDocData()->MapInfo;
+        var info = &Module1.GetMapDocument()->MapInfo;
         var scale = MapEditor.Get.CurrentScaleInfo;
         int drawn = 0;
         Base.Index hex, px;
@@ -84,7 +84,7 @@ public unsafe class EditorTests
     [Fact]
     public void Close_AsksOnlyWhenModified_CancelKeepsWindow_NoGoesOn_YesSaves()
     {
-        var doc = Module1.GameDocData();
+        var doc = Module1.GetMapDocument();
         Assert.Empty(Answer(() => Assert.Equal(1, MapEditor.Get.CheckSave())));
         Module1.SetModified(doc, true);
         Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory)); // Mono's file dialog opens there

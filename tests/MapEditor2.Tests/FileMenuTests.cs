@@ -12,7 +12,7 @@ using static TestUi;
 public unsafe class FileMenuTests : IDisposable
 {
     readonly MainF main;
-    readonly MapDocument* doc = Module1.GameDocData();
+    readonly MapDocument* doc = Module1.GetMapDocument();
     readonly MapInfo* start;
     readonly string dir = Path.Combine(Path.GetTempPath(), "i6-" + Guid.NewGuid().ToString("N").Substring(0, 8));
 
@@ -47,7 +47,7 @@ public unsafe class FileMenuTests : IDisposable
     static string Engine()
     {
         var w = new StringWriter();
-        Module1.WriteEngineData(Module1.GameDocData(), w);
+        Module1.WriteEngineData(Module1.GetMapDocument(), w);
         return w.ToString();
     }
     string Building(int x, int y) { var h = H(x, y); var b = Module1.FindSettlement(doc, &h); return b == null ? null : S(&b->type); }
@@ -127,7 +127,7 @@ public unsafe class FileMenuTests : IDisposable
 
             // an unnamed map's Save As starts in the maps folder (when missing: the working folder)
             MapEditor.Get.NewMap(start);
-            string maps = Path.GetFullPath(S((std.NativeString*)((byte*)Module1.dzv() + 56)));
+            string maps = Path.GetFullPath(S((std.NativeString*)((byte*)Module1.GetEditorConfig() + 56)));
             string bare = Path.Combine(Directory.Exists(maps) ? maps : Directory.GetCurrentDirectory(), Path.GetFileName(dir) + ".xml");
             var mwf = typeof(Form).Assembly.GetType("System.Windows.Forms.MWFConfig");   // Mono's dialogs start in the last folder
             mwf?.GetMethod("SetValue", new[] { typeof(string), typeof(string), typeof(object) }).Invoke(null, new object[] { "FileDialog", "LastFolder", dir + "-gone" });
@@ -239,7 +239,7 @@ public unsafe class FileMenuTests : IDisposable
         MapEditor.Get.RemoveBuilding(&h, false);
         foreach (string item in new[] { "mnFileNew", "mnFileOpen", "mnFileReopen" })
         {
-            Assert.Equal(new[] { Module1.fep("#mainCaption") }, Answer(() => Click(item), Press("Cancel")));
+            Assert.Equal(new[] { Module1.LocalizeUI("#mainCaption") }, Answer(() => Click(item), Press("Cancel")));
             Assert.True(Module1.HasDocumentChanges(doc));
             Assert.Null(Building(6, 6));
             Assert.Equal(file, S(&doc->name));

@@ -15,7 +15,7 @@ using static TestUi;
 public unsafe class GeneratePlayOptionsHelpTests
 {
     readonly MainF main;
-    readonly MapDocument* doc = Module1.GameDocData();
+    readonly MapDocument* doc = Module1.GetMapDocument();
     public GeneratePlayOptionsHelpTests(EditorFixture f) => main = f.Main;
 
     static MenuItem Menu(MainF m, string name) => Get<MenuItem>(m, name);

@@ -12,7 +12,7 @@ public unsafe class MapEditingTests : IDisposable
 {
     readonly MainF main;
     readonly PaletteF pal;
-    readonly MapDocument* doc = Module1.GameDocData();
+    readonly MapDocument* doc = Module1.GetMapDocument();
     readonly int maxUndo = MapEditor.Get.GetMaxUndoCount();
     public MapEditingTests(EditorFixture f) { main = f.Main; pal = main.OwnedForms.OfType<PaletteF>().Single(); }
 
@@ -103,7 +103,7 @@ public unsafe class MapEditingTests : IDisposable
         Tab(0);
         Tool("tbTerrain", 5);
         Tool("tbBrush", 1);                            // 7 hexes
-        string painted = new string(Module1.fhl(&MapEditor.Get.GetTerrainResources()->View(5)->Name));
+        string painted = new string(Module1.GetCString(&MapEditor.Get.GetTerrainResources()->View(5)->Name));
         Drag(10, 10, 14, 10);
         foreach (var h in new[] { H(10, 10), H(10, 9), H(11, 10), H(9, 10), H(14, 10), H(15, 10) })
             Assert.Contains(painted, Terrain(h.x, h.y));
@@ -214,7 +214,7 @@ public unsafe class MapEditingTests : IDisposable
             Call(main, "tvResources_AfterSelect", tree, new TreeViewEventArgs(node, TreeViewAction.ByMouse));
             ClickHex(14, 14);
             var u = Unit(14, 14, false);
-            Assert.Equal("catapult", new string(Module1.fhl(&u->common.type)));
+            Assert.Equal("catapult", new string(Module1.GetCString(&u->common.type)));
             Assert.Equal(f, u->common.player);
             Undo();
         }

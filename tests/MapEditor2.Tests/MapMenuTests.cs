@@ -21,7 +21,7 @@ public unsafe class MapMenuTests
 
     static GameUnitInfo* PlaceUnit(int x, int y) => TestUi.PlaceUnit("spearman", x, y);
 
-    static std.cy* Units => Module1.GetPlayerState(Doc);
+    static std.UnitList* Units => Module1.GetPlayerState(Doc);
     static int UnitCount => Units->_Myfirst == 0 ? 0 : (Units->_Mylast - Units->_Myfirst) / CommonUnitInfo.SizeOf;
     static List<string> UnitPositions() =>
         Enumerable.Range(0, UnitCount).Select(i => (Units->First + i)->common.pos.x + "," + (Units->First + i)->common.pos.y).ToList();
@@ -29,7 +29,7 @@ public unsafe class MapMenuTests
     // No units, no undo history, not modified.
     static void Clean()
     {
-        while (UnitCount > 0) Module1.fql(Doc->unitManager, Units->First->common.uid);
+        while (UnitCount > 0) Module1.RemoveUnitByUid(Doc->unitManager, Units->First->common.uid);
         MapEditor.Get.ClearActions();
         Module1.SetModified(Doc, false);
     }
@@ -220,27 +220,27 @@ public unsafe class MapMenuTests
     {
         Clean();
         Index a = new Index { x = 10, y = 10 }, b = new Index { x = 11, y = 10 }, a2 = new Index { x = 14, y = 14 }, b2 = new Index { x = 15, y = 14 }, corner = default;
-        string old = S(&Module1.gcp(Doc->map, &a)->type);
-        Module1.AssignString(&Module1.gcp(Doc->map, &a)->type, "marker");
-        Module1.fop(Module1.fnj(Doc->map), &a, &b);
+        string old = S(&Module1.GetHexCell(Doc->map, &a)->type);
+        Module1.AssignString(&Module1.GetHexCell(Doc->map, &a)->type, "marker");
+        Module1.AddRoadLink(Module1.GetMapRoads(Doc->map), &a, &b);
         PlaceUnit(6, 7);
         try
         {
             SetSize(40, 40, 4);   // grid 40 -> 48, the old map in the middle: +4, +4
-            Assert.Equal("marker", S(&Module1.gcp(Doc->map, &a2)->type));
+            Assert.Equal("marker", S(&Module1.GetHexCell(Doc->map, &a2)->type));
             Assert.True(Module1.HasRoad(Doc, &a2, &b2) && !Module1.HasRoad(Doc, &a, &b));
-            Assert.Equal(old, S(&Module1.gcp(Doc->map, &corner)->type));   // new hexes: the preset's first terrain
+            Assert.Equal(old, S(&Module1.GetHexCell(Doc->map, &corner)->type));   // new hexes: the preset's first terrain
             Assert.Equal(new[] { "10,11" }, UnitPositions());
             SetSize(32, 32, 4);
-            Assert.Equal("marker", S(&Module1.gcp(Doc->map, &a)->type));
+            Assert.Equal("marker", S(&Module1.GetHexCell(Doc->map, &a)->type));
             Assert.True(Module1.HasRoad(Doc, &a, &b));
             Assert.Equal(new[] { "6,7" }, UnitPositions());
         }
         finally
         {
             SetSize(32, 32, 0);
-            Module1.AssignString(&Module1.gcp(Doc->map, &a)->type, old);
-            Module1.RemoveRoadLink(Module1.fnj(Doc->map), &a, &b);
+            Module1.AssignString(&Module1.GetHexCell(Doc->map, &a)->type, old);
+            Module1.RemoveRoadLink(Module1.GetMapRoads(Doc->map), &a, &b);
             Clean();
         }
     }

@@ -44,8 +44,8 @@ public unsafe class MapObjectTests
         for (int x = 1; x < 8; x++)
             for (int y = 1; y < 8; y++)
             {
-                if (Unit(x, y) != null) Module1.fql(Doc->unitManager, Unit(x, y)->common.uid);
-                if (Unit(x, y, true) != null) Module1.fql(Doc->unitManager, Unit(x, y, true)->common.uid);
+                if (Unit(x, y) != null) Module1.RemoveUnitByUid(Doc->unitManager, Unit(x, y)->common.uid);
+                if (Unit(x, y, true) != null) Module1.RemoveUnitByUid(Doc->unitManager, Unit(x, y, true)->common.uid);
                 if (Building(x, y) != null) Module1.RemoveSettlement(Doc->map, Building(x, y)->uid);
                 if (Location(x, y) != null) Module1.RemoveAltLocation(Doc->map, Location(x, y)->uid);
             }

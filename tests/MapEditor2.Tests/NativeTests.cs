@@ -4,7 +4,7 @@ using S = std.NativeString;
 // Operator new/delete (the arena below 2 GB) and the 32-bit std::string / vector<string> in Module1.
 public unsafe class NativeTests
 {
-    static string Str(S* s) => new string(Module1.fhl(s));
+    static string Str(S* s) => new string(Module1.GetCString(s));
 
     [Fact]
     public void New_AddressesBelow2GB_FreedBlocksReused()
@@ -23,31 +23,31 @@ public unsafe class NativeTests
     [Fact]
     public void String_ConstructAssignCompareGrowCopyDestroy()
     {
-        S* a = Module1.fhm((S*)Module1.@new(28));
+        S* a = Module1.ConstructString((S*)Module1.@new(28));
         Assert.Equal("", Str(a));
         Module1.AssignString(a, "short");
-        Assert.True(Module1.fhl(a) == (sbyte*)a + 4);              // inline buffer
+        Assert.True(Module1.GetCString(a) == (sbyte*)a + 4);              // inline buffer
         Module1.AssignString(a, "a text longer than fifteen");       // grows to the heap
-        Assert.True(Module1.fhl(a) != (sbyte*)a + 4);
-        Assert.True((ulong)Module1.fhl(a) < 0x80000000UL);
+        Assert.True(Module1.GetCString(a) != (sbyte*)a + 4);
+        Assert.True((ulong)Module1.GetCString(a) < 0x80000000UL);
         Assert.Equal("a text longer than fifteen", Str(a));
-        Assert.Equal(26u, Module1.fkw(a));
+        Assert.Equal(26u, Module1.GetStringLength(a));
 
         S* z = (S*)Module1.@new(28);                                 // zeroed, never constructed
-        Module1.fho(z, a);
+        Module1.AssignString(z, a);
         Assert.Equal(Str(a), Str(z));
-        Assert.True(Module1.fhl(z) != Module1.fhl(a));               // own buffer
-        Assert.True(Module1.CompareStrings(a, z));
+        Assert.True(Module1.GetCString(z) != Module1.GetCString(a));               // own buffer
+        Assert.True(Module1.AreStringsEqual(a, z));
         Module1.AssignString(z, "a text longer than fifteeN");
-        Assert.False(Module1.CompareStrings(a, z));
+        Assert.False(Module1.AreStringsEqual(a, z));
         Module1.AssignString(z, "a text");
-        Assert.False(Module1.CompareStrings(a, z));                  // prefix only
+        Assert.False(Module1.AreStringsEqual(a, z));                  // prefix only
 
-        S* c = Module1.fhm((S*)Module1.@new(28), a);                 // copy construct
-        Module1.fhk(a);                                              // destroy: empty again, copy keeps its text
+        S* c = Module1.ConstructString((S*)Module1.@new(28), a);                 // copy construct
+        Module1.DestroyString(a);                                              // destroy: empty again, copy keeps its text
         Assert.Equal("", Str(a));
         Assert.Equal("a text longer than fifteen", Str(c));
-        Module1.fho(c, c);                                           // self-assign keeps it
+        Module1.AssignString(c, c);                                           // self-assign keeps it
         Assert.Equal("a text longer than fifteen", Str(c));
     }
 
@@ -62,14 +62,14 @@ public unsafe class NativeTests
         Assert.Equal(items, Strings(v));
 
         var c = (std.CommandBase*)Module1.@new(16);
-        Module1.cgy(c, v);
-        Assert.True(Module1.fhl(c->_First + 1) != Module1.fhl(v->_First + 1));   // own heap buffers
+        Module1.CopyConstructStringVector(c, v);
+        Assert.True(Module1.GetCString(c->_First + 1) != Module1.GetCString(v->_First + 1));   // own heap buffers
         Module1.StringVector_erase(v, 1);
         Module1.StringVector_erase(v, 0);
         Assert.Equal(new[] { "three", "four", "five, also longer than 15" }, Strings(v));
         Assert.Equal(items, Strings(c));
 
-        Module1.cqx(c, v);
+        Module1.AssignStringVector(c, v);
         Assert.Equal(Strings(v), Strings(c));
     }
 

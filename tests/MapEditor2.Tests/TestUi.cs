@@ -22,9 +22,9 @@ public static unsafe class TestUi
     public static T Find<T>(Control c) where T : Control =>
         c.Controls.OfType<T>().FirstOrDefault() ?? c.Controls.Cast<Control>().Select(Find<T>).FirstOrDefault(x => x != null);
 
-    public static string S(std.NativeString* s) => new string(Module1.fhl(s));
+    public static string S(std.NativeString* s) => new string(Module1.GetCString(s));
     public static Base.Index H(int x, int y) { Base.Index h; h.x = x; h.y = y; return h; }
-    public static MapDocument* Doc => Module1.GameDocData();
+    public static MapDocument* Doc => Module1.GetMapDocument();
 
     // the editor's recent files, newest first
     public static List<string> Recent()

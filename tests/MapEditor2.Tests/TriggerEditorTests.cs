@@ -82,7 +82,7 @@ public unsafe class TriggerEditorTests
     [Fact]
     public void LoadedTriggers_ShowGroupsAndTasks_SelectedTaskShowsItsSettingsAndParameterTree()
     {
-        var doc = Module1.GameDocData();
+        var doc = Module1.GetMapDocument();
         var name = Module1.NewNativeString("Loaded8");
         var g = Module1.EditorTriggerSystem_addGroup(&doc->triggers, name);
         var t = Module1.EditorTriggerSystem_addTask(&doc->triggers, g, Module1.NewNativeString("Quest8"));
@@ -250,7 +250,7 @@ public unsafe class TriggerEditorTests
         finally
         {
             mt->type = type; mt->flags = flags; mt->gold.time = gold;
-            MapEditor.Get.TriggerEditorSys.OnLoadDocument(&Module1.GameDocData()->triggers);
+            MapEditor.Get.TriggerEditorSys.OnLoadDocument(&Module1.GetMapDocument()->triggers);
             f.Hide();
         }
     }
@@ -302,7 +302,7 @@ public unsafe class TriggerEditorTests
     public void SaveCopiesTriggersIntoTheDocument_CloseHides_ModuleMenuSwitches_XgmlExport()
     {
         var f = Open();
-        var doc = Module1.GameDocData();
+        var doc = Module1.GetMapDocument();
         var group = NewTask(f);
         string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xml"), xgml = Path.ChangeExtension(file, ".xgml");
         string oldName = S(&doc->name);

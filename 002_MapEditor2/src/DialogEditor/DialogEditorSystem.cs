@@ -65,7 +65,7 @@ namespace DialogEditor
 		{
 			if( form != null )
 			{
-				form.Text = Module1.fep( "#menuDialogEditor" ) + " - " + MapEditor.Get.GetMainF().Text;
+				form.Text = Module1.LocalizeUI( "#menuDialogEditor" ) + " - " + MapEditor.Get.GetMainF().Text;
 			}
 		}
 

@@ -46,7 +46,7 @@ namespace DialogEditor
 		public void OnSaveDocument()
 		{
 			// The document gets the edited dialogs before it is written.
-			Module1.GameDocData()->dialogs.Copy(dialogs);
+			Module1.GetMapDocument()->dialogs.Copy(dialogs);
 		}
 
 		// Events to control dialogs

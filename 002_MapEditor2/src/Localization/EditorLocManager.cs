@@ -95,7 +95,7 @@ namespace Localization
 
 		public unsafe string GetLocalized(std.NativeString* key, bool asText, bool emptyIfMissing)
 		{
-			return GetLocalized(new string(Module1.fhl(key)), asText, emptyIfMissing);
+			return GetLocalized(new string(Module1.GetCString(key)), asText, emptyIfMissing);
 		}
 
 		/// <summary>All keys of the table, sorted.</summary>

@@ -10,8 +10,8 @@ namespace MapEditor2
 		/// <summary>Writes the map to its file, asking for a name when it has none.</summary>
 		public bool ExecuteSave(object sender, EventArgs e, bool isMessageBox)
 		{
-			MapDocument* doc = Module1.GameDocData();
-			string name = new string(Module1.fhl(&doc->name));
+			MapDocument* doc = Module1.GetMapDocument();
+			string name = new string(Module1.GetCString(&doc->name));
 			if (name.Length == 0)
 				return ExecuteSaveAs(sender, e);
 			return SaveTo(name, isMessageBox);
@@ -20,11 +20,11 @@ namespace MapEditor2
 		public bool ExecuteSaveAs(object sender, EventArgs e)
 		{
 			SaveFileDialog dlg = new SaveFileDialog();
-			dlg.Filter = Module1.fep("#mainMapFiles") + " (*.xml)|*.xml|*.*|*.*";
+			dlg.Filter = Module1.LocalizeUI("#mainMapFiles") + " (*.xml)|*.xml|*.*|*.*";
 			dlg.DefaultExt = "xml";
-			dlg.FileName = new string(Module1.fhl(&Module1.GameDocData()->name));
+			dlg.FileName = new string(Module1.GetCString(&Module1.GetMapDocument()->name));
 			// Mono's dialog would start in ~/Desktop (an error when it is missing): the map's folder, else the maps folder
-			string dir = Path.GetDirectoryName(Path.GetFullPath(dlg.FileName.Length != 0 ? dlg.FileName : new string(Module1.fhl((std.NativeString*)((byte*)Module1.dzv() + 56)))));
+			string dir = Path.GetDirectoryName(Path.GetFullPath(dlg.FileName.Length != 0 ? dlg.FileName : new string(Module1.GetCString((std.NativeString*)((byte*)Module1.GetEditorConfig() + 56)))));
 			dlg.InitialDirectory = Directory.Exists(dir) ? dir : Directory.GetCurrentDirectory();
 			if (dlg.ShowDialog(MapEditor.Get.GetMainF()) != DialogResult.OK)
 				return false;
@@ -34,7 +34,7 @@ namespace MapEditor2
 		bool SaveTo(string path, bool isMessageBox)
 		{
 			// the editors work on copies: their state is what gets written
-			MapDocument* doc = Module1.GameDocData();
+			MapDocument* doc = Module1.GetMapDocument();
 			if (MapEditor.Get.TriggerEditorSys != null)
 				doc->triggers.Copy(MapEditor.Get.TriggerEditorSys.Triggers);
 			if (MapEditor.Get.DialogEditorSys != null)
@@ -43,7 +43,7 @@ namespace MapEditor2
 			if (error != null)
 			{
 				if (isMessageBox)
-					Module1.ene(error, Module1.fep("#mainSaveError"), MessageBoxButtons.OK, MessageBoxIcon.Error);
+					Module1.ShowMessageBox(error, Module1.LocalizeUI("#mainSaveError"), MessageBoxButtons.OK, MessageBoxIcon.Error);
 				return false;
 			}
 			MapEditor.Get.AppMRUList->Add(path);
@@ -58,7 +58,7 @@ namespace MapEditor2
 		/// </summary>
 		public int CheckMapSave()
 		{
-			return (int)Ask(Module1.fep("#mainCaption"), Module1.fep("#mainSaveChanges"));
+			return (int)Ask(Module1.LocalizeUI("#mainCaption"), Module1.LocalizeUI("#mainSaveChanges"));
 		}
 
 		/// <summary>Same question with the caller's texts; false only when the user cancels.</summary>
@@ -69,13 +69,13 @@ namespace MapEditor2
 
 		DialogResult Ask(string caption, string text)
 		{
-			if (!Module1.HasDocumentChanges(Module1.GameDocData()))
+			if (!Module1.HasDocumentChanges(Module1.GetMapDocument()))
 				return DialogResult.OK;
-			DialogResult r = Module1.ene(text, caption, MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question);
+			DialogResult r = Module1.ShowMessageBox(text, caption, MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question);
 			if (r == DialogResult.Yes)
 			{
 				MapEditor.Get.Save(true);
-				if (Module1.HasDocumentChanges(Module1.GameDocData()))
+				if (Module1.HasDocumentChanges(Module1.GetMapDocument()))
 					return DialogResult.Cancel;
 			}
 			return r;

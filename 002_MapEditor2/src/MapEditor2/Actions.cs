@@ -126,16 +126,16 @@ namespace MapEditor2
 		/// <summary>Paints the brush around hex, recording each hex that changed and its old terrain.</summary>
 		public void Draw(Index* center)
 		{
-			MapDocument* doc = Module1.GameDocData();
+			MapDocument* doc = Module1.GetMapDocument();
 			DocResource_TerrainCollection* res = MapEditor.Get.GetTerrainResources();
 			DocResource_Terrain* t = res->View(terrain);
 			foreach (Index h in MapView.GetBrushHexes(center, brush))
 			{
 				Index hex = h;
-				if (!Module1.fiy(doc->map, &hex))
+				if (!Module1.IsHexOnGrid(doc->map, &hex))
 					continue;
-				Logic.Extention.HexCell* cell = (Logic.Extention.HexCell*)Module1.gcp(doc->map, &hex);
-				int old = Module1.efc(res, &cell->type, &cell->subType);
+				Logic.Extention.HexCell* cell = (Logic.Extention.HexCell*)Module1.GetHexCell(doc->map, &hex);
+				int old = Module1.FindTerrainIndex(res, &cell->type, &cell->subType);
 				if (Module1.TryPlaceTerrain(doc, &hex, &t->Name, &t->SubType))
 				{
 					HexInfo* rec = (HexInfo*)hexes.Push(12u);
@@ -147,7 +147,7 @@ namespace MapEditor2
 
 		void Apply(bool undo)
 		{
-			MapDocument* doc = Module1.GameDocData();
+			MapDocument* doc = Module1.GetMapDocument();
 			DocResource_TerrainCollection* res = MapEditor.Get.GetTerrainResources();
 			int n = hexes.Count(12);
 			MapView.Get.BeginUpdateHex();
@@ -234,8 +234,8 @@ namespace MapEditor2
 
 		public void Draw(Index* hex)
 		{
-			MapDocument* doc = Module1.GameDocData();
-			if (!Module1.fiy(doc->map, hex))
+			MapDocument* doc = Module1.GetMapDocument();
+			if (!Module1.IsHexOnGrid(doc->map, hex))
 				return;
 			int prev = ZoneFraction(doc, hex);
 			if (SetFraction(doc, hex, prev, fraction))
@@ -252,7 +252,7 @@ namespace MapEditor2
 			for (int i = 1; i <= Module1.GetFractionCount(doc); i++)
 			{
 				int f = Module1.GetScenarioEntry(doc, i);
-				if (Module1.dla(doc, hex, f))
+				if (Module1.IsHexInDeployZone(doc, hex, f))
 					return f;
 			}
 			return 0;
@@ -265,7 +265,7 @@ namespace MapEditor2
 				return false;
 			if (to != 0)
 				return Module1.TryAssignFraction(doc, hex, to);
-			if (!Module1.ZoneRemove(Module1.fnr(doc->map, from), hex))
+			if (!Module1.ZoneRemove(Module1.GetDeployZone(doc->map, from), hex))
 				return false;
 			Module1.SetModified(doc, true);
 			return true;
@@ -273,7 +273,7 @@ namespace MapEditor2
 
 		void Apply(bool undo)
 		{
-			MapDocument* doc = Module1.GameDocData();
+			MapDocument* doc = Module1.GetMapDocument();
 			int n = records.v.Count(12);
 			MapView.Get.BeginUpdateHex();
 			for (int i = 0; i < n; i++)
@@ -331,10 +331,10 @@ namespace MapEditor2
 		// a unit copy onto the map (over the unit of the same uid, if there is one), or off it
 		public static void PutUnit(EditorUnitInfo* unit, bool place)
 		{
-			MapDocument* doc = Module1.GameDocData();
+			MapDocument* doc = Module1.GetMapDocument();
 			GameUnitInfo* now = Module1.FindUnitByUid(doc->unitManager, unit->common.uid);
 			if (!place)
-				Module1.fql(doc->unitManager, unit->common.uid);
+				Module1.RemoveUnitByUid(doc->unitManager, unit->common.uid);
 			else if (now != null)
 			{
 				MapView.Get.BeginUpdateHex();
@@ -350,7 +350,7 @@ namespace MapEditor2
 
 		public static void PutSettlement(Settlement* s, bool place)
 		{
-			MapDocument* doc = Module1.GameDocData();
+			MapDocument* doc = Module1.GetMapDocument();
 			Module1.RemoveSettlement(doc->map, s->uid);
 			if (place)
 				Module1.AddSettlement(doc->map, s);
@@ -359,7 +359,7 @@ namespace MapEditor2
 
 		public static void PutLocation(AltLocation* l, bool place)
 		{
-			MapDocument* doc = Module1.GameDocData();
+			MapDocument* doc = Module1.GetMapDocument();
 			Module1.RemoveAltLocation(doc->map, l->uid);
 			if (place)
 				Module1.AddAltLocation(doc->map, l);

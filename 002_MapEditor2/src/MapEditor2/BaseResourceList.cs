@@ -39,7 +39,7 @@ namespace MapEditor2
             smallImages.ImageSize = new System.Drawing.Size(16, 16);
 
             // add 'No Image' picture
-            string prefix = new String(Module1.ctstr((std.NativeString*)Module1.getGameType()));
+            string prefix = new String(Module1.GetCString((std.NativeString*)Module1.getGameType()));
             string noImageFile = String.Format("{0}_NoImage.bmp", prefix);
             // When the file is absent no picture is added, so image indices start at 0 with the
             // first real resource instead of the placeholder.
@@ -114,7 +114,7 @@ namespace MapEditor2
         {
             int count = GetInfoCount();
             for (int i = 0; i < count; i++)
-                if (Module1.fhn((std.NativeString*)GetInfo(i), name))
+                if (Module1.AreStringsEqual((std.NativeString*)GetInfo(i), name))
                     return i;
             return -1;
         }
@@ -124,7 +124,7 @@ namespace MapEditor2
         {
             int count = GetInfoCount();
             for (int i = 0; i < count; i++)
-                if (new string(Module1.fhl((std.NativeString*)GetInfo(i))) == name)
+                if (new string(Module1.GetCString((std.NativeString*)GetInfo(i))) == name)
                     return i;
             return -1;
         }
@@ -137,7 +137,7 @@ namespace MapEditor2
             for (int i = 0; i < count; i++)
             {
                 ResourceInfo* info = GetInfo(i);
-                string name = new string(Module1.fhl(&info->name));
+                string name = new string(Module1.GetCString(&info->name));
                 Module1.AssignString(&info->locName, Localization.EditorLocManager.Get.GetLocalized("#" + name + "_name", false, true));
                 Module1.AssignString(&info->desc, Localization.EditorLocManager.Get.GetLocalized("#" + name + "_desc", false, true));
             }
@@ -150,9 +150,9 @@ namespace MapEditor2
             ResourceInfo* info = (ResourceInfo*)Module1.@new(size);
             for (uint k = 84; k < size; k++)
                 ((byte*)info)[k] = 0;
-            Module1.fhm(&info->name);
-            Module1.fhm(&info->locName);
-            Module1.fhm(&info->desc);
+            Module1.ConstructString(&info->name);
+            Module1.ConstructString(&info->locName);
+            Module1.ConstructString(&info->desc);
             Module1.AssignString(&info->name, name);
             info->image = bigImages.Images.Count > 0 ? 0 : -1;
             if (!String.IsNullOrEmpty(imageFile))

@@ -35,7 +35,7 @@ namespace MapEditor2
 			for (int i = 0; i < count; i++)
 			{
 				DocResource_Unit* unit = units->View(i);
-				AddItem(new string(Module1.fhl(&unit->Name)), unit->ImageIndex, i);
+				AddItem(new string(Module1.GetCString(&unit->Name)), unit->ImageIndex, i);
 			}
 			RefreshAllView();
 		}

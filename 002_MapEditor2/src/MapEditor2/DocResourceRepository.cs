@@ -122,7 +122,7 @@ namespace MapEditor2
 
 		TreeNode NewNode(DocResourceNode* node)
 		{
-			TreeNode n = new TreeNode(Module1.LocalizeUI(new string(Module1.fhl(&node->caption))));
+			TreeNode n = new TreeNode(Module1.LocalizeUI(new string(Module1.GetCString(&node->caption))));
 			n.ImageIndex = node->icon.imageIndex;
 			n.SelectedImageIndex = node->icon.selectedImageIndex;
 			n.Tag = new TreeNodeResourceTag(node);

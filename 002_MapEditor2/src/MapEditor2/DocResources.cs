@@ -358,10 +358,10 @@ namespace MapEditor2
 		{
 			DocResourceCollection* c = (DocResourceCollection*)Module1.@new((uint)size);
 			RawVector.Zero(c, size);
-			Module1.fhm(&c->drNode.caption);
+			Module1.ConstructString(&c->drNode.caption);
 			Module1.SetString(&c->drNode.caption, caption);
-			Module1.fhm(&c->root.drNode.caption);
-			Module1.fhm(&c->root.key);
+			Module1.ConstructString(&c->root.drNode.caption);
+			Module1.ConstructString(&c->root.key);
 			c->drNode.icon.imageIndex = c->drNode.icon.selectedImageIndex = DocResourceRepository.Get.FolderImage;
 			c->drNode.drLayer.EditorLayer = c->root.drLayer.EditorLayer = layer;
 			return c;
@@ -373,8 +373,8 @@ namespace MapEditor2
 			for (int i = 0; i < c->Count; i++)
 			{
 				DocResource* r = c->At(i);
-				Module1.fhk(&r->drNode.caption);
-				Module1.fhk(&r->Name);
+				Module1.DestroyString(&r->drNode.caption);
+				Module1.DestroyString(&r->Name);
 				Module1.delete(r);
 			}
 			c->vec.Free();
@@ -387,8 +387,8 @@ namespace MapEditor2
 			{
 				DocResourceFolder* sub = (DocResourceFolder*)f->folders.At(i);
 				FreeFolders(sub);
-				Module1.fhk(&sub->drNode.caption);
-				Module1.fhk(&sub->key);
+				Module1.DestroyString(&sub->drNode.caption);
+				Module1.DestroyString(&sub->key);
 				Module1.delete(sub);
 			}
 			f->folders.Free();
@@ -404,9 +404,9 @@ namespace MapEditor2
 			DocResource* r = (DocResource*)Module1.@new((uint)size);
 			RawVector.Zero(r, size);
 			r->drNode.kind = DocResourceNode.KindResource;
-			Module1.fhm(&r->drNode.caption);
+			Module1.ConstructString(&r->drNode.caption);
 			Module1.SetString(&r->drNode.caption, caption);
-			Module1.fhm(&r->Name);
+			Module1.ConstructString(&r->Name);
 			Module1.SetString(&r->Name, name);
 			r->drLayer.EditorLayer = layer;
 			r->drNode.icon.imageIndex = r->drNode.icon.selectedImageIndex = image;
@@ -424,14 +424,14 @@ namespace MapEditor2
 			for (int i = 0; i < c->root.folders.Count(4); i++)
 			{
 				DocResourceFolder* f = (DocResourceFolder*)c->root.folders.At(i);
-				if (new string(Module1.fhl(&f->key)) == key)
+				if (new string(Module1.GetCString(&f->key)) == key)
 					return f;
 			}
 			DocResourceFolder* n = (DocResourceFolder*)Module1.@new((uint)sizeof(DocResourceFolder));
 			RawVector.Zero(n, sizeof(DocResourceFolder));
-			Module1.fhm(&n->drNode.caption);
+			Module1.ConstructString(&n->drNode.caption);
 			Module1.SetString(&n->drNode.caption, caption);
-			Module1.fhm(&n->key);
+			Module1.ConstructString(&n->key);
 			Module1.SetString(&n->key, key);
 			n->drLayer.EditorLayer = layer;
 			n->drNode.icon.imageIndex = n->drNode.icon.selectedImageIndex = DocResourceRepository.Get.FolderImage;
@@ -461,7 +461,7 @@ namespace MapEditor2
 		public static DocResource_TerrainCollection* Create()
 		{
 			DocResource_TerrainCollection* c = (DocResource_TerrainCollection*)ResourceBuilder.NewCollection(sizeof(DocResource_TerrainCollection), "#resTerrain", 0);
-			Module1.fhm(&c->terrainResources.strPresetName);
+			Module1.ConstructString(&c->terrainResources.strPresetName);
 			c->Fill();
 			return c;
 		}
@@ -471,9 +471,9 @@ namespace MapEditor2
 		{
 			fixed (DocResource_TerrainCollection* self = &this)
 			{
-				Module1.fho(&self->terrainResources.strPresetName, presetName);
+				Module1.AssignString(&self->terrainResources.strPresetName, presetName);
 				for (int i = 0; i < vec.Count(4); i++)
-					Module1.fhk(&View(i)->SubType);
+					Module1.DestroyString(&View(i)->SubType);
 				ResourceBuilder.Clear(&self->Base);
 			}
 			Fill();
@@ -490,7 +490,7 @@ namespace MapEditor2
 					int image = DocResourceRepository.Get.ColourImage(argb);
 					DocResource_Terrain* t = (DocResource_Terrain*)ResourceBuilder.Add(&self->Base, sizeof(DocResource_Terrain), type,
 						sub.Length != 0 ? sub : "#res" + type, type, "#res" + type, image, 0);
-					Module1.fhm(&t->SubType);
+					Module1.ConstructString(&t->SubType);
 					Module1.SetString(&t->SubType, sub);
 					t->flags = ResourceBuilder.Int(row, 2);
 					t->colour = argb;
@@ -567,7 +567,7 @@ namespace MapEditor2
 		public DocResource_Unit* findResource(std.NativeString* type)
 		{
 			for (int i = 0; i < vec.Count(4); i++)
-				if (Module1.fhn(&View(i)->Name, type))
+				if (Module1.AreStringsEqual(&View(i)->Name, type))
 					return View(i);
 			return null;
 		}

@@ -132,7 +132,7 @@ namespace MapEditor2
 			actions.Push((int)action);
 			position++;
 			fixed (UndoStack* self = &this)
-				Module1.enw(self);
+				Module1.TrimUndoStack(self);
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
@@ -160,7 +160,7 @@ namespace MapEditor2
 		// back at the saved state the map is unmodified, back at the rebuilt one it needs no rebuild
 		void Moved()
 		{
-			MapDocument* doc = Module1.GameDocData();
+			MapDocument* doc = Module1.GetMapDocument();
 			Module1.SetModified(doc, position != saveIndex);
 			if (position == cleanIndex)
 				Module1.SetNeedRebuild(doc, false);

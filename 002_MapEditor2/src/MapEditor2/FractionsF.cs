@@ -19,7 +19,7 @@ namespace MapEditor2
             ClientSize = new Size(370, 290);
             FormBorderStyle = FormBorderStyle.FixedDialog;
             work = (Logic.Scenario*)Module1.@new((uint)sizeof(Logic.Scenario));
-            Module1.CopyScenario(work, Module1.GetDocumentScenario(Module1.GameDocData()));
+            Module1.CopyScenario(work, Module1.GetDocumentScenario(Module1.GetMapDocument()));
             lv = new ListView();
             lv.View = View.Details;
             lv.FullRowSelect = true;
@@ -77,7 +77,7 @@ namespace MapEditor2
         private static string ShownName(NativeString* name, NativeString* locName)
         {
             string shown = Localization.EditorLocManager.Get.GetLocalized(locName, false, true);
-            return shown.Length != 0 ? shown : new string(Module1.fhl(name));
+            return shown.Length != 0 ? shown : new string(Module1.GetCString(name));
         }
 
         private Logic.Scenario* Scenario
@@ -93,7 +93,7 @@ namespace MapEditor2
             {
                 Logic.Fraction* f = s->fractions.At(i);
                 ListViewItem item = new ListViewItem(ShownName(&f->name, &f->locName));
-                item.SubItems.Add(new string(Module1.fhl(&f->templateId.side)));
+                item.SubItems.Add(new string(Module1.GetCString(&f->templateId.side)));
                 item.SubItems.Add("");
                 item.UseItemStyleForSubItems = false;
                 item.SubItems[2].BackColor = Color.FromArgb(unchecked(f->color | (int)0xFF000000));
@@ -151,10 +151,10 @@ namespace MapEditor2
                 {
                     if (f.ShowDialog(owner) != DialogResult.OK || !f.changed)
                         return false;
-                    Logic.Scenario* s = Module1.GetDocumentScenario(Module1.GameDocData());
+                    Logic.Scenario* s = Module1.GetDocumentScenario(Module1.GetMapDocument());
                     Module1.ClearScenario(s);
                     Module1.CopyScenario(s, f.work);
-                    Module1.SetModified(Module1.GameDocData(), true);
+                    Module1.SetModified(Module1.GetMapDocument(), true);
                     return true;
                 }
                 finally

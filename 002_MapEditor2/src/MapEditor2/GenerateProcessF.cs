@@ -63,7 +63,7 @@ namespace MapEditor2
         // the generator on it.
         private void OnStart(object sender, EventArgs e)
         {
-            MapInfo* info = Module1.CopyConstructMapInfo((MapInfo*)Module1.@new((uint)sizeof(MapInfo)), &Module1.GameDocData()->MapInfo);
+            MapInfo* info = Module1.CopyConstructMapInfo((MapInfo*)Module1.@new((uint)sizeof(MapInfo)), &Module1.GetMapDocument()->MapInfo);
             try
             {
                 if (!isDefault && !NewMapF.CreateNewMap(info))
@@ -76,13 +76,13 @@ namespace MapEditor2
                 Module1.delete(info);
             }
             StringWriter log = new StringWriter();
-            generated = Module1.RunMapGenerator(Module1.GameDocData(), (int)edSeed.Value, log);
+            generated = Module1.RunMapGenerator(Module1.GetMapDocument(), (int)edSeed.Value, log);
             tbLog.Text = log.ToString();
             MapView.Get.RebuildMap();
             MapEditor.Get.UpdateUnitView(true);
             if (generated)
             {
-                Module1.SetModified(Module1.GameDocData(), true);
+                Module1.SetModified(Module1.GetMapDocument(), true);
                 bClose.DialogResult = DialogResult.OK;
                 if (autoclose)
                 {

@@ -22,11 +22,11 @@ namespace MapEditor2
 		{
 			Document *ptr = (Document *)Module1.@new(32u);
 			Document *created;
-			// If fjn throws, the raw 32-byte block is freed and the exception rethrown. A failed
+			// If ConstructDocument throws, the raw 32-byte block is freed and the exception rethrown. A failed
 			// allocation leaves created null.
 			try
 			{
-				created = (ptr != null) ? Module1.fjn(ptr) : null;
+				created = (ptr != null) ? Module1.ConstructDocument(ptr) : null;
 			}
 			catch
 			{
@@ -34,7 +34,7 @@ namespace MapEditor2
 				throw;
 			}
 			doc = created;
-			Module1.fjm(doc, (NativeString *)((byte *)Module1.dzv() + 168), 2, false);
+			Module1.LoadXmlDocument(doc, (NativeString *)((byte *)Module1.GetEditorConfig() + 168), 2, false);
 		}
 
 		public unsafe string[] Names()
@@ -57,7 +57,7 @@ namespace MapEditor2
 		{
 			if (doc != null)
 			{
-				Module1.fjc(doc);
+				Module1.DestroyDocument(doc);
 				Module1.delete((void *)doc);
 			}
 		}

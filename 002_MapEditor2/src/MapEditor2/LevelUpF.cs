@@ -396,7 +396,7 @@ namespace MapEditor2
 				if( idx >= 0 )
 				{
 					PerkInfo* pi = PerkList.Get.GetInfo( idx );
-					string s = new string( Module1.CStr((NativeString*)((byte*)pi + 56)) );
+					string s = new string( Module1.GetCString((NativeString*)((byte*)pi + 56)) );
 					tbDesc.Text = s;
 					return;
 				}
@@ -406,7 +406,7 @@ namespace MapEditor2
 					if( idx >= 0 )
 					{
 						SpellInfo* si = SpellList.Get.GetInfo( idx );
-						string s = new string( Module1.CStr((NativeString*)((byte*)si + 56)) );
+						string s = new string( Module1.GetCString((NativeString*)((byte*)si + 56)) );
 						tbDesc.Text = s;
 						return;
 					}
@@ -428,7 +428,7 @@ namespace MapEditor2
 				PerkInfo* pi = PerkList.Get.GetInfo( idx );
 				btn.ImageIndex = *(int*)((byte*)pi + 84);
 				NativeString* locName = (NativeString*)((byte*)pi + 28);
-				string s = new string( Module1.CStr( Module1.IsEmpty(locName) ? (NativeString*)pi : locName ) );
+				string s = new string( Module1.GetCString( Module1.IsEmpty(locName) ? (NativeString*)pi : locName ) );
 				l.Text = s;
 			}
 			else
@@ -439,13 +439,13 @@ namespace MapEditor2
 					SpellInfo* spell = SpellList.Get.GetInfo( idx );
 					btn.ImageIndex = perksCount + *(int*)((byte*)spell + 84);
 					NativeString* locName = (NativeString*)((byte*)spell + 28);
-					string s = new string( Module1.CStr( Module1.IsEmpty(locName) ? (NativeString*)spell : locName ) );
+					string s = new string( Module1.GetCString( Module1.IsEmpty(locName) ? (NativeString*)spell : locName ) );
 					l.Text = s;
 				}
 				else
 				{
 					btn.ImageIndex = -1;
-					string s = new string( Module1.CStr(perk) );
+					string s = new string( Module1.GetCString(perk) );
 					l.Text = s;
 				}
 			}
@@ -599,8 +599,8 @@ namespace MapEditor2
 					if (!Module1.IsEmpty(&si->locName))
 						name = &si->locName;
 				}
-				ListViewItem item = new ListViewItem(new string(Module1.CStr(name)), image);
-				item.Tag = new string(Module1.CStr(perk));
+				ListViewItem item = new ListViewItem(new string(Module1.GetCString(name)), image);
+				item.Tag = new string(Module1.GetCString(perk));
 				lvUnitPerks.Items.Add(item);
 			}
 			lvUnitPerks.EndUpdate();

@@ -220,13 +220,13 @@ namespace MapEditor2
             *(int*)((byte*)keyList + 4) = *(int*)((byte*)keyList + 8) = *(int*)((byte*)keyList + 12) = 0;
             string[] keys = Localization.EditorLocManager.Get.GetKeys();
             std.NativeString* s = (std.NativeString*)Module1.@new( 28u );
-            Module1.fhm( s );
+            Module1.ConstructString( s );
             foreach( string key in keys )
             {
                 Module1.AssignString( s, key );
                 Module1.StringVector_push( keyList, s );
             }
-            Module1.fhk( s );
+            Module1.DestroyString( s );
             Module1.delete( s );
             lbKeys.Items.AddRange( keys );
         }

@@ -215,7 +215,7 @@ namespace MapEditor2
 			int count = v->Count(4);
 			string[] names = new string[count];
 			for (int i = 0; i < count; i++)
-				names[i] = new string(Module1.fhl(&((DocResource*)v->At(i))->Name));
+				names[i] = new string(Module1.GetCString(&((DocResource*)v->At(i))->Name));
 			return names;
 		}
 
@@ -229,7 +229,7 @@ namespace MapEditor2
 			DocResource_UnitCollection* units = MapEditor.Get.GetUnitsResources();
 			System.Collections.Generic.List<string> ground = new System.Collections.Generic.List<string>(), air = new System.Collections.Generic.List<string>();
 			for (int i = 0; i < units->Array->Count(4); i++)
-				(units->View(i)->isAir != 0 ? air : ground).Add(new string(Module1.fhl(&units->View(i)->Name)));
+				(units->View(i)->isAir != 0 ? air : ground).Add(new string(Module1.GetCString(&units->View(i)->Name)));
 			this.units = ground.ToArray();
 			birds = air.ToArray();
 			wrongBs = (std.UidVectorBase*)NewVector();
@@ -258,8 +258,8 @@ namespace MapEditor2
 		{
 			gb.NewRow();
 			gb.AddFixedCell(kind);
-			gb.AddFixedCell(new string(Module1.fhl(Module1.IsEmpty(name) ? type : name)));
-			gb.AddFixedCell(new string(Module1.fhl(type)));
+			gb.AddFixedCell(new string(Module1.GetCString(Module1.IsEmpty(name) ? type : name)));
+			gb.AddFixedCell(new string(Module1.GetCString(type)));
 			gb.AddComboBox(0, Choices(names, sNoChange, sRemove));
 		}
 
@@ -270,7 +270,7 @@ namespace MapEditor2
 		/// </summary>
 		private void FillLocations(ReplaceInitData* data)
 		{
-			MapDocument* doc = Module1.GameDocData();
+			MapDocument* doc = Module1.GetMapDocument();
 			DotNetLib.GridBuilder gb = new DotNetLib.GridBuilder();
 			gb.BeginBuild(grid, 1, 4);
 			gb.AddHeader(" ");
@@ -280,7 +280,7 @@ namespace MapEditor2
 			for (int i = 0; i < Module1.GetSettlementCount(doc->map); i++)
 			{
 				Logic.Extention.Settlement* b = Module1.GetSettlementAt(doc->map, i);
-				if (Array.IndexOf(buildings, new string(Module1.fhl(&b->type))) >= 0)
+				if (Array.IndexOf(buildings, new string(Module1.GetCString(&b->type))) >= 0)
 					continue;
 				((RawVector*)wrongBs)->Push(b->uid);
 				AddRow(gb, "#edBuilding", &b->name, &b->type, buildings);
@@ -291,7 +291,7 @@ namespace MapEditor2
 				bool listed = data == null || data->locations.Count(4) == 0;
 				for (int k = 0; !listed && k < data->locations.Count(4); k++)
 					listed = data->locations.At(k) == (int)l;
-				if (!listed || Array.IndexOf(locs, new string(Module1.fhl(&l->type))) >= 0)
+				if (!listed || Array.IndexOf(locs, new string(Module1.GetCString(&l->type))) >= 0)
 					continue;
 				((RawVector*)wrongLocs)->Push(l->uid);
 				AddRow(gb, "#edLocation", &l->name, &l->type, locs);
@@ -306,7 +306,7 @@ namespace MapEditor2
 				{
 					Logic.Extention.CommonUnitInfo* u = &(list->First + i)->common;
 					string[] names = u->isAir ? birds : units;
-					if (u->isAir != (air == 1) || Array.IndexOf(names, new string(Module1.fhl(&u->type))) >= 0)
+					if (u->isAir != (air == 1) || Array.IndexOf(names, new string(Module1.GetCString(&u->type))) >= 0)
 						continue;
 					((RawVector*)(u->isAir ? wrongFly : wrongGround))->Push(u->uid);
 					AddRow(gb, u->isAir ? "#edUnitAir" : "#edUnitLand", &u->name, &u->type, names);
@@ -331,21 +331,21 @@ namespace MapEditor2
 
 		private void ReplaceNames()
 		{
-			MapDocument* doc = Module1.GameDocData();
+			MapDocument* doc = Module1.GetMapDocument();
 			bool changed = false;
 			int row = 1;
 			RawVector* bs = (RawVector*)wrongBs;
 			for (int i = 0; i < bs->Count(4); i++, row++)
-				if (Apply(row, &Module1.fpn(doc->map, bs->At(i))->type, ref changed))
+				if (Apply(row, &Module1.FindSettlementByUid(doc->map, bs->At(i))->type, ref changed))
 					changed |= Module1.RemoveSettlement(doc->map, bs->At(i));
 			RawVector* ls = (RawVector*)wrongLocs;
 			for (int i = 0; i < ls->Count(4); i++, row++)
-				if (Apply(row, &Module1.fpm(doc->map, ls->At(i))->type, ref changed))
+				if (Apply(row, &Module1.FindAltLocationByUid(doc->map, ls->At(i))->type, ref changed))
 					changed |= Module1.RemoveAltLocation(doc->map, ls->At(i));
 			foreach (RawVector* us in new RawVector*[] { (RawVector*)wrongGround, (RawVector*)wrongFly })
 				for (int i = 0; i < us->Count(4); i++, row++)
 					if (Apply(row, &Module1.FindUnitByUid(doc->unitManager, us->At(i))->common.type, ref changed))
-						changed |= Module1.fql(doc->unitManager, us->At(i));
+						changed |= Module1.RemoveUnitByUid(doc->unitManager, us->At(i));
 			if (!changed)
 				return;
 			Module1.SetModified(doc, true);

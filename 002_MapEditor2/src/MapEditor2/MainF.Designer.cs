@@ -1188,7 +1188,7 @@ namespace MapEditor2
             {
                 undoText = "#edUndo";
             }
-            this.mnUndo.Text = Module1.fep(undoText);
+            this.mnUndo.Text = Module1.LocalizeUI(undoText);
             if (this.mnRedo.Enabled)
             {
                 redoText = string.Format("#edRedo: {0}", redoName);
@@ -1197,7 +1197,7 @@ namespace MapEditor2
             {
                 redoText = "#edRedo";
             }
-            this.mnRedo.Text = Module1.fep(redoText);
+            this.mnRedo.Text = Module1.LocalizeUI(redoText);
             this.tbUndo.ToolTipText = this.mnUndo.Text;
             this.tbRedo.ToolTipText = this.mnRedo.Text;
             this.UpdateUnitCount();
@@ -1249,7 +1249,7 @@ namespace MapEditor2
         {
             ToolBarButton button1 = new ToolBarButton();
             button1.ImageIndex = this.MenuImage(icon);
-            button1.ToolTipText = Module1.fep(tooltip);
+            button1.ToolTipText = Module1.LocalizeUI(tooltip);
             button1.Style = ToolBarButtonStyle.PushButton;
             this.tbMain.Buttons.Add(button1);
             return button1;
@@ -1270,7 +1270,7 @@ namespace MapEditor2
             uint first = (uint) *(((int*) mruList) + 1);
             if ((first == 0) || (((*(((int*) mruList) + 2) - ((int) first)) / 0x1c) == 0))
             {
-                item = new MenuItem(Module1.fep("#edNone"));
+                item = new MenuItem(Module1.LocalizeUI("#edNone"));
                 item.Enabled = false;
                 this.mnMRUList.MenuItems.Add(item);
             }
@@ -1282,7 +1282,7 @@ namespace MapEditor2
                     int offset = 0;
                     do
                     {
-                        item = new MenuItem(new string(Module1.fhl(offset + *(((int*) mruList) + 1))));
+                        item = new MenuItem(new string(Module1.GetCString(offset + *(((int*) mruList) + 1))));
                         item.Click += new EventHandler(this.MenuFileRecentItem);
                         this.mnMRUList.MenuItems.Add(item);
                         index++;

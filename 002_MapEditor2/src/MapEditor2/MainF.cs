@@ -13,7 +13,7 @@ namespace MapEditor2
 
         private unsafe void __MainF()
         {
-            this.document = Module1.GameDocData();
+            this.document = Module1.GetMapDocument();
             this.autoRestore = new DotNetLib.FormRestore(this);
             this.BuildToolbar();
 
@@ -49,7 +49,7 @@ namespace MapEditor2
         {
             foreach (MenuItem m in items)
             {
-                m.Text = Module1.fep(m.Text);
+                m.Text = Module1.LocalizeUI(m.Text);
                 this.LocalizeMenu(m.MenuItems);
             }
         }
@@ -71,8 +71,8 @@ namespace MapEditor2
 
         public unsafe void UpdateCaption()
         {
-            string name = new string(Module1.fhl(&this.document->name));
-            this.Text = Module1.fep("#mainCaption") + (name.Length == 0 ? "" : " - " + name) + (this.document->modified != 0 ? " *" : "");
+            string name = new string(Module1.GetCString(&this.document->name));
+            this.Text = Module1.LocalizeUI("#mainCaption") + (name.Length == 0 ? "" : " - " + name) + (this.document->modified != 0 ? " *" : "");
         }
 
         private unsafe void MenuFileNew(object sender, EventArgs e)
@@ -88,7 +88,7 @@ namespace MapEditor2
 
         private unsafe void MenuFileReload(object sender, EventArgs e)
         {
-            string name = new string(Module1.fhl(&this.document->name));
+            string name = new string(Module1.GetCString(&this.document->name));
             if (name.Length != 0 && MapEditor.Get.CheckSave() != 2)
                 this.OpenMap(name);
         }
@@ -96,7 +96,7 @@ namespace MapEditor2
         private unsafe void OpenMap(string name)
         {
             Cursor.Current = Cursors.WaitCursor;
-            std.gj* results = MapFile.Read(name);
+            std.LoadResultVector* results = MapFile.Read(name);
             if (results != null)
             {
                 MapEditor.Get.ReLoadMap(results);
@@ -111,7 +111,7 @@ namespace MapEditor2
                 return;
             OpenFileDialog dlg = new OpenFileDialog();
             dlg.Filter = "*.xml|*.xml|*.*|*.*";
-            string maps = Path.GetFullPath(new string(Module1.fhl((std.NativeString*)((byte*)Module1.dzv() + 56))));
+            string maps = Path.GetFullPath(new string(Module1.GetCString((std.NativeString*)((byte*)Module1.GetEditorConfig() + 56))));
             dlg.InitialDirectory = Directory.Exists(maps) ? maps : Directory.GetCurrentDirectory();
             if (dlg.ShowDialog(this) == DialogResult.OK)
                 this.OpenMap(dlg.FileName);
@@ -123,7 +123,7 @@ namespace MapEditor2
             string name = item != null ? item.Text : null;
             // the toolbar button opens the most recent map
             if (name == null && Module1.CountEntries28((std.CommandBase*)((byte*)MapEditor.Get.AppMRUList + 4)) > 0)
-                name = new string(Module1.fhl((std.NativeString*)*(int*)((byte*)MapEditor.Get.AppMRUList + 8)));
+                name = new string(Module1.GetCString((std.NativeString*)*(int*)((byte*)MapEditor.Get.AppMRUList + 8)));
             if (name != null && MapEditor.Get.CheckSave() != 2)
                 this.OpenMap(name);
         }
@@ -252,7 +252,7 @@ namespace MapEditor2
                 }
                 else if (loc != null)
                 {
-                    this.lbInfoStructType.Text = new string(Module1.fhl(&loc->name));
+                    this.lbInfoStructType.Text = new string(Module1.GetCString(&loc->name));
                     this.imgInfoStructType.Image = MapView.LocationImage(loc);
                 }
             }

@@ -189,7 +189,7 @@ namespace MapEditor2
 			MapDocument* d = (MapDocument*)Module1.@new(SizeOf);
 			RawVector.Zero(d, SizeOf);
 			Module1.ConstructMapInfo(&d->MapInfo);
-			Module1.fhm(&d->name);
+			Module1.ConstructString(&d->name);
 			Module1.InitScenario(Module1.GetDocumentScenario(d));
 			Module1.EditorTriggerSystem_construct(&d->triggers);
 			Module1.DialogsList_construct(&d->dialogs);
@@ -216,7 +216,7 @@ namespace MapEditor2
 		static void Clear(MapDocument* self)
 		{
 			Module1.ResetDocument(self);
-			Module1.foe(&self->name);
+			Module1.ClearString(&self->name);
 			self->docReadOnly = 0;
 			Module1.ClearScenario(Module1.GetDocumentScenario(self));
 			Module1.InitScenario(Module1.GetDocumentScenario(self));
@@ -241,7 +241,7 @@ namespace MapEditor2
 		/// Puts the map file read by LoadMapFile into the document, reports the load results and
 		/// frees them.
 		/// </summary>
-		public void LoadMapData(std.gj loadResults)
+		public void LoadMapData(std.LoadResultVector loadResults)
 		{
 			fixed (MapDocument* self = &this)
 				MapFile.Apply(self, &loadResults);
@@ -252,7 +252,7 @@ namespace MapEditor2
 		{
 			fixed (MapDocument* self = &this)
 			{
-				Module1.RebuildWrongMoveLists(self, (std.fn*)&self->wrongMoves, (std.fn*)&self->wrongMoves);
+				Module1.RebuildWrongMoveLists(self, (std.WrongMoveVector*)&self->wrongMoves, (std.WrongMoveVector*)&self->wrongMoves);
 				Module1.SetNeedRebuild(self, false);
 				Module1.SetModified(self, false);
 			}
@@ -275,10 +275,10 @@ namespace MapEditor2
 		// the file read by Read, put into the document by Apply
 		static XmlElement pending;
 		static string pendingPath;
-		static std.gj* pendingResults;
+		static std.LoadResultVector* pendingResults;
 
 		/// <summary>Reads the file; null (after a message) when it is no map file.</summary>
-		public static std.gj* Read(string path)
+		public static std.LoadResultVector* Read(string path)
 		{
 			XmlDocument x = new XmlDocument();
 			try
@@ -287,12 +287,12 @@ namespace MapEditor2
 			}
 			catch (Exception e)
 			{
-				Module1.ene(e.Message, Module1.fep("#mainLoadError"), MessageBoxButtons.OK, MessageBoxIcon.Error);
+				Module1.ShowMessageBox(e.Message, Module1.LocalizeUI("#mainLoadError"), MessageBoxButtons.OK, MessageBoxIcon.Error);
 				return null;
 			}
 			if (x.DocumentElement == null || x.DocumentElement.Name != RootName || x.DocumentElement["Info"] == null)
 			{
-				Module1.ene(path, Module1.fep("#mainNotMapFile"), MessageBoxButtons.OK, MessageBoxIcon.Error);
+				Module1.ShowMessageBox(path, Module1.LocalizeUI("#mainNotMapFile"), MessageBoxButtons.OK, MessageBoxIcon.Error);
 				return null;
 			}
 			if (pendingResults != null)
@@ -302,12 +302,12 @@ namespace MapEditor2
 			}
 			pending = x.DocumentElement;
 			pendingPath = path;
-			pendingResults = (std.gj*)Module1.@new(16);
+			pendingResults = (std.LoadResultVector*)Module1.@new(16);
 			RawVector.Zero(pendingResults, 16);
 			return pendingResults;
 		}
 
-		public static void Apply(MapDocument* doc, std.gj* results)
+		public static void Apply(MapDocument* doc, std.LoadResultVector* results)
 		{
 			if (pending == null)
 				return;
@@ -347,7 +347,7 @@ namespace MapEditor2
 			return int.TryParse(e.GetAttribute(name), out v) ? v : 0;
 		}
 
-		static void AddResult(std.gj* results, int code, string text)
+		static void AddResult(std.LoadResultVector* results, int code, string text)
 		{
 			MapLoadResultInfo* r = (MapLoadResultInfo*)((RawVector*)results)->Push(32u);
 			Module1.InitLoadResult(r);
@@ -356,22 +356,22 @@ namespace MapEditor2
 		}
 
 		// shows the load messages, then frees them
-		static void Report(std.gj* results)
+		static void Report(std.LoadResultVector* results)
 		{
 			RawVector* v = (RawVector*)results;
 			StringBuilder text = new StringBuilder();
 			for (int i = 0; i < v->Count(32); i++)
-				text.AppendLine(Module1.fep(new string(Module1.fhl(&((MapLoadResultInfo*)(v->First + 32 * i))->message))));
+				text.AppendLine(Module1.LocalizeUI(new string(Module1.GetCString(&((MapLoadResultInfo*)(v->First + 32 * i))->message))));
 			if (text.Length != 0)
-				Module1.ene(text.ToString(), Module1.fep("#mainLoadWarnings"), MessageBoxButtons.OK, MessageBoxIcon.Warning);
+				Module1.ShowMessageBox(text.ToString(), Module1.LocalizeUI("#mainLoadWarnings"), MessageBoxButtons.OK, MessageBoxIcon.Warning);
 			Free(results);
 		}
 
-		static void Free(std.gj* results)
+		static void Free(std.LoadResultVector* results)
 		{
 			RawVector* v = (RawVector*)results;
 			for (int i = 0; i < v->Count(32); i++)
-				Module1.fhk(&((MapLoadResultInfo*)(v->First + 32 * i))->message);
+				Module1.DestroyString(&((MapLoadResultInfo*)(v->First + 32 * i))->message);
 			v->Free();
 		}
 
@@ -389,7 +389,7 @@ namespace MapEditor2
 			info.SetAttribute("borderHeight", mi->mapBorderHeight.ToString());
 			info.SetAttribute("flags", mi->flags.ToString());
 			for (int i = 0; i < InfoStrings.Length; i++)
-				info.SetAttribute(InfoStrings[i], new string(Module1.fhl((std.NativeString*)((byte*)mi + InfoStringOffsets[i]))));
+				info.SetAttribute(InfoStrings[i], new string(Module1.GetCString((std.NativeString*)((byte*)mi + InfoStringOffsets[i]))));
 			root.AppendChild(info);
 			StringWriter engine = new StringWriter();
 			Module1.WriteEngineData(doc, engine);

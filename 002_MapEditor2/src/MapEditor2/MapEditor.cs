@@ -161,18 +161,18 @@ partial class MapEditor : IDisposable {
 		pMainF.BringToFront();
 	}
 
-	public unsafe void ReLoadMap(std.gj* loadResults) {
+	public unsafe void ReLoadMap(std.LoadResultVector* loadResults) {
 		// The read-only flag is read before LoadMapData runs, so Reset gets the silent mode the
 		// document had before this load.
-		bool SilentMode = Module1.GameDocData()->docReadOnly != 0;
+		bool SilentMode = Module1.GetMapDocument()->docReadOnly != 0;
 
 		// PostMapLoad runs after the data is in place. The trigger and dialog editors then receive
 		// pointers into the document's own triggers and dialogs.
-		Module1.GameDocData()->LoadMapData(*loadResults);
-		Module1.GameDocData()->PostMapLoad();
+		Module1.GetMapDocument()->LoadMapData(*loadResults);
+		Module1.GetMapDocument()->PostMapLoad();
 
-		triggerEditor.OnLoadDocument(&Module1.GameDocData()->triggers);
-		dialogEditor.OnLoadDocument(&Module1.GameDocData()->dialogs);
+		triggerEditor.OnLoadDocument(&Module1.GetMapDocument()->triggers);
+		dialogEditor.OnLoadDocument(&Module1.GetMapDocument()->dialogs);
 
 		// validate curent values
 		ValidateMapData();
@@ -213,8 +213,8 @@ partial class MapEditor : IDisposable {
 		// back into the document. The copy happens whatever ExecuteSave reports.
 		atnSave.ExecuteSave(null, null, isMessageBox);
 
-		Module1.GameDocData()->triggers.Copy(triggerEditor.Triggers);
-		Module1.GameDocData()->dialogs.Copy(dialogEditor.Dialogs);
+		Module1.GetMapDocument()->triggers.Copy(triggerEditor.Triggers);
+		Module1.GetMapDocument()->dialogs.Copy(dialogEditor.Dialogs);
 	}
 
 	public unsafe void SaveAs() {
@@ -223,8 +223,8 @@ partial class MapEditor : IDisposable {
 		// document.
 		atnSave.ExecuteSaveAs(null, null);
 
-		Module1.GameDocData()->triggers.Copy(triggerEditor.Triggers);
-		Module1.GameDocData()->dialogs.Copy(dialogEditor.Dialogs);
+		Module1.GetMapDocument()->triggers.Copy(triggerEditor.Triggers);
+		Module1.GetMapDocument()->dialogs.Copy(dialogEditor.Dialogs);
 	}
 
 	public int CheckSave(string caption, string text) {
@@ -367,7 +367,7 @@ partial class MapEditor : IDisposable {
 
 			// The document id is set to the difficulty value, so each difficulty maps to its own
 			// document id.
-			Module1.SetDocumentId(Module1.GameDocData(), value);
+			Module1.SetDocumentId(Module1.GetMapDocument(), value);
 
 			if (OnDifficultyChanged != null)
 				OnDifficultyChanged(difficulty);
@@ -585,7 +585,7 @@ partial class MapEditor : IDisposable {
 		[MarshalAs(UnmanagedType.U1)] bool full_map_update)
 	{
 		// When no building is found at the hex, nothing is recorded and no event is raised.
-		Settlement *bld = Module1.FindSettlement(Module1.GameDocData(), hex_pos);
+		Settlement *bld = Module1.FindSettlement(Module1.GetMapDocument(), hex_pos);
 
 		if (bld != null) {
 
@@ -605,7 +605,7 @@ partial class MapEditor : IDisposable {
 		[MarshalAs(UnmanagedType.U1)] bool full_map_update)
 	{
 		// When no location is found at the hex, nothing is recorded and no event is raised.
-		AltLocation *loc = Module1.FindAltLocation(Module1.GameDocData(), hex_pos);
+		AltLocation *loc = Module1.FindAltLocation(Module1.GetMapDocument(), hex_pos);
 
 		if (loc != null) {
 
@@ -876,8 +876,8 @@ partial class MapEditor : IDisposable {
 	unsafe void ResetTerrainResources(std.NativeString* presetName)
 	{
 		// The preset file is reloaded, and the resource tree and terrain palette rebuilt, only
-		// when CompareStrings returns true for the given name and the current preset.
-		if (Module1.CompareStrings(presetName, &resTerrain->terrainResources.strPresetName))
+		// when AreStringsEqual returns true for the given name and the current preset.
+		if (Module1.AreStringsEqual(presetName, &resTerrain->terrainResources.strPresetName))
 		{
 			resTerrain->LoadPresetResFile(presetName);
 			DocResourceRepository.Get.LoadTree();
@@ -1071,7 +1071,7 @@ partial class MapEditor : IDisposable {
 		showLocNames = true;
 		canShowUnits = true;
 		difficulty = 1;
-		Module1.SetDocumentId(Module1.GameDocData(), difficulty);
+		Module1.SetDocumentId(Module1.GetMapDocument(), difficulty);
 
 		pMainF = new MainF();
 	}
@@ -1116,9 +1116,9 @@ partial class MapEditor : IDisposable {
 	// creates an empty map of the given size
 	public unsafe void NewMap(MapInfo* info) {
 
-		Module1.GameDocData()->NewMap(info);
-		triggerEditor.OnLoadDocument(&Module1.GameDocData()->triggers);
-		dialogEditor.OnLoadDocument(&Module1.GameDocData()->dialogs);
+		Module1.GetMapDocument()->NewMap(info);
+		triggerEditor.OnLoadDocument(&Module1.GetMapDocument()->triggers);
+		dialogEditor.OnLoadDocument(&Module1.GetMapDocument()->dialogs);
 		ValidateMapData();
 		pPaletteF.UpdateFractionList();
 
@@ -1144,7 +1144,7 @@ partial class MapEditor : IDisposable {
 	// changes the map size (anchor is the side the map keeps, see NewMapF)
 	public unsafe void ResizeMap(MapInfo* info, int anchor) {
 
-		Module1.GameDocData()->ResizeMap(info, anchor);
+		Module1.GetMapDocument()->ResizeMap(info, anchor);
 		ClearActions();
 		undoStack->saveIndex = -3; // the resized map is unsaved: no undo leads back to the saved state
 
@@ -1157,11 +1157,11 @@ partial class MapEditor : IDisposable {
 	// the current faction must exist in the loaded scenario, otherwise the neutral one (0) is used
 	unsafe void ValidateMapData() {
 
-		int count = Module1.GetFractionCount(Module1.GameDocData());
+		int count = Module1.GetFractionCount(Module1.GetMapDocument());
 		bool found = fraction == 0;
 
 		for (int i = 1; i <= count && !found; i++)
-			found = Module1.GetScenarioEntry(Module1.GameDocData(), i) == fraction;
+			found = Module1.GetScenarioEntry(Module1.GetMapDocument(), i) == fraction;
 
 		if (!found)
 			CurrentFraction = 0;
@@ -1169,7 +1169,7 @@ partial class MapEditor : IDisposable {
 		if (difficulty < 0 || difficulty > 2)
 			difficulty = 1;
 
-		Module1.SetDocumentId(Module1.GameDocData(), difficulty);
+		Module1.SetDocumentId(Module1.GetMapDocument(), difficulty);
 	}
 
 	// brings the editor state back to its start for a new document
@@ -1191,12 +1191,12 @@ partial class MapEditor : IDisposable {
 
 	public unsafe void ClearUAZone() {
 
-		AreaOutline* o = &Module1.GameDocData()->UserAreas;
+		AreaOutline* o = &Module1.GetMapDocument()->UserAreas;
 
 		if (o->Points.Size != 0 && o->Points.Last != o->Points.First) {
 
 			MapView.Get.UpdateUAZone();
-			Module1.ClearAreaOutline(Module1.GameDocData());
+			Module1.ClearAreaOutline(Module1.GetMapDocument());
 
 			if (OnUAZoneChanged != null)
 				OnUAZoneChanged();
@@ -1207,7 +1207,7 @@ partial class MapEditor : IDisposable {
 	public unsafe void SetUAZone(UserArea* ua) {
 
 		MapView.Get.UpdateUAZone();
-		Module1.SetAreaOutline(Module1.GameDocData(), ua);
+		Module1.SetAreaOutline(Module1.GetMapDocument(), ua);
 		MapView.Get.UpdateUAZone();
 
 		if (OnUAZoneChanged != null)
@@ -1262,7 +1262,7 @@ partial class MapEditor : IDisposable {
 
 	public unsafe GameUnitInfo* GetMapUnit(Index* hex_pos, [MarshalAs(UnmanagedType.U1)] bool air) {
 
-		return Module1.FindUnitInfo(Module1.GameDocData(), hex_pos, air);
+		return Module1.FindUnitInfo(Module1.GetMapDocument(), hex_pos, air);
 	}
 
 	// text shown beside a unit: localized name (and level when asked by ShowLocText)
@@ -1272,7 +1272,7 @@ partial class MapEditor : IDisposable {
 		if (Module1.IsEmpty(name))
 			name = &unit->type;
 
-		string s = Localization.EditorLocManager.Get.GetLocalized(String.Format("#{0}_name", new string(Module1.fhl(name))), false, false);
+		string s = Localization.EditorLocManager.Get.GetLocalized(String.Format("#{0}_name", new string(Module1.GetCString(name))), false, false);
 
 		if (showLocText)
 			s = String.Format("{0} ({1})", s, unit->level[difficulty]);
@@ -1283,7 +1283,7 @@ partial class MapEditor : IDisposable {
 	// text shown beside a building: its name, with the owner faction when full
 	public unsafe string GetBuildingInfo(Settlement* building, [MarshalAs(UnmanagedType.U1)] bool full) {
 
-		string s = new string(Module1.fhl(Module1.IsEmpty(&building->name) ? &building->type : &building->name));
+		string s = new string(Module1.GetCString(Module1.IsEmpty(&building->name) ? &building->type : &building->name));
 
 		if (full)
 			s = String.Format("{0} [{1}]", s, building->fraction);
@@ -1357,7 +1357,7 @@ partial class MapEditor : IDisposable {
 
 	unsafe void ToolApply(Index* hex, Index* prev) {
 
-		MapDocument* doc = Module1.GameDocData();
+		MapDocument* doc = Module1.GetMapDocument();
 		MapView.Get.BeginUpdateHex();
 
 		switch (LayerId) {
@@ -1470,7 +1470,7 @@ partial class MapEditor : IDisposable {
 	// adds the hex to the edited user-area outline; the neighbour flags of all its hexes follow
 	unsafe bool AddOutlineHex(AreaOutline* o, Index* hex) {
 
-		if (Module1.ddd(o, hex))
+		if (Module1.OutlineContains(o, hex))
 			return false;
 
 		((AreaOutline.HexAndNeighbours*)o->Points.Push(16u))->hex = *hex;
@@ -1487,7 +1487,7 @@ partial class MapEditor : IDisposable {
 				Index n;
 				n.x = h->hex.x + dx[d];
 				n.y = h->hex.y + dy[d];
-				h->neighbours[d] = (byte)(Module1.ddd(o, &n) ? 1 : 0);
+				h->neighbours[d] = (byte)(Module1.OutlineContains(o, &n) ? 1 : 0);
 			}
 		}
 
@@ -1530,10 +1530,10 @@ partial class MapEditor : IDisposable {
 
 		EditorUnitInfo* src = air ? birdCopyBuffer : unitCopyBuffer;
 
-		GameUnitInfo* placed = src != null && GetMapUnit(hex_pos, air) == null ? Module1.PlaceUnitCopy(Module1.GameDocData(), hex_pos, src) : null;
+		GameUnitInfo* placed = src != null && GetMapUnit(hex_pos, air) == null ? Module1.PlaceUnitCopy(Module1.GetMapDocument(), hex_pos, src) : null;
 		if (placed != null) {
 
-			Module1.SetModified(Module1.GameDocData(), true);
+			Module1.SetModified(Module1.GetMapDocument(), true);
 			MapView.Get.BeginUpdateHex();
 			MapView.Get.UpdateHex(hex_pos);
 			MapView.Get.EndUpdateHex();
@@ -1545,13 +1545,13 @@ partial class MapEditor : IDisposable {
 
 		if (building) {
 
-			Settlement* bld = Module1.FindSettlement(Module1.GameDocData(), hex_pos);
+			Settlement* bld = Module1.FindSettlement(Module1.GetMapDocument(), hex_pos);
 			if (bld != null)
 				buildingCopyBuffer = BuildingClone(bld);
 		}
 		else {
 
-			AltLocation* loc = Module1.FindAltLocation(Module1.GameDocData(), hex_pos);
+			AltLocation* loc = Module1.FindAltLocation(Module1.GetMapDocument(), hex_pos);
 			if (loc != null)
 				locCopyBuffer = LocClone(loc);
 		}
@@ -1570,7 +1570,7 @@ partial class MapEditor : IDisposable {
 
 	public unsafe void PasteStruct(Index* hex_pos, [MarshalAs(UnmanagedType.U1)] bool building) {
 
-		MapDocument* doc = Module1.GameDocData();
+		MapDocument* doc = Module1.GetMapDocument();
 		Settlement* bld = building && buildingCopyBuffer != null ? Module1.PlaceSettlementCopy(doc, hex_pos, buildingCopyBuffer) : null;
 		AltLocation* loc = !building && locCopyBuffer != null ? Module1.PlaceAltLocationCopy(doc, hex_pos, locCopyBuffer) : null;
 
@@ -1590,7 +1590,7 @@ partial class MapEditor : IDisposable {
 	// building/location properties: the name is edited; listeners learn the old and new name
 	public unsafe void EditStructProperties(Index* hex_pos, [MarshalAs(UnmanagedType.U1)] bool building) {
 
-		MapDocument* doc = Module1.GameDocData();
+		MapDocument* doc = Module1.GetMapDocument();
 		Settlement* bld = building ? Module1.FindSettlement(doc, hex_pos) : null;
 		AltLocation* loc = building ? null : Module1.FindAltLocation(doc, hex_pos);
 		std.NativeString* name = bld != null ? &bld->name : loc != null ? &loc->name : null;
@@ -1598,13 +1598,13 @@ partial class MapEditor : IDisposable {
 		if (name == null)
 			return;
 
-		std.NativeString* oldName = Module1.NewNativeString(new string(Module1.fhl(name)));
+		std.NativeString* oldName = Module1.NewNativeString(new string(Module1.GetCString(name)));
 
 		// the dialog changes the object through an undoable action, which replaces it on the map
 		if (PropertiesF.ShowStructProperties(bld, loc)) {
 
 			name = building ? &Module1.FindSettlement(doc, hex_pos)->name : &Module1.FindAltLocation(doc, hex_pos)->name;
-			if (!Module1.fhn(oldName, name)) {
+			if (!Module1.AreStringsEqual(oldName, name)) {
 
 				if (building)
 					DoBuildingNameChanged(oldName, name);
@@ -1612,7 +1612,7 @@ partial class MapEditor : IDisposable {
 					DoLocationNameChanged(oldName, name);
 			}
 		}
-		Module1.fhk(oldName);
+		Module1.DestroyString(oldName);
 		Module1.delete(oldName);
 	}
 

@@ -255,7 +255,7 @@ namespace MapEditor2
 			tbNewWidth.Text = data->newWidth.ToString();
 			tbNewHeight.Text = data->newHeight.ToString();
 
-			MapDocument* doc = Module1.GameDocData();
+			MapDocument* doc = Module1.GetMapDocument();
 			int bw = doc->MapInfo.mapBorderWidth, bh = doc->MapInfo.mapBorderHeight;
 			int gridW = data->newWidth + 2 * data->newBorderWidth, gridH = data->newHeight + 2 * data->newBorderHeight;
 			int dx = ((gridW - data->oldWidth - 2 * bw) * (data->anchor % 3) / 2) & ~1;
@@ -298,7 +298,7 @@ namespace MapEditor2
 				return;
 			gb.NewRow();
 			gb.AddFixedCell(kind);
-			gb.AddFixedCell(new string(Module1.fhl(Module1.IsEmpty(name) ? type : name)));
+			gb.AddFixedCell(new string(Module1.GetCString(Module1.IsEmpty(name) ? type : name)));
 			gb.AddFixedCell(String.Format("{0}, {1}", pos->x, pos->y));
 		}
 

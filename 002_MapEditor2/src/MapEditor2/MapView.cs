@@ -112,7 +112,7 @@ namespace MapEditor2
         unsafe public void UpdateHex(Index* hex_index)
         {
             // The map pointer is read from offset 372 of the logic instance.
-            Logic.Extention.Map* map = (Logic.Extention.Map*)*(int*)(((byte*)Module1.getLogicInstance()) + 372);
+            Logic.Extention.Map* map = (Logic.Extention.Map*)*(int*)(((byte*)Module1.GetMapDocument()) + 372);
             // With border mode 0 only hexes inside the hex zone count; otherwise the rectangular
             // bounds decide, and hexes outside are dropped without being queued.
             if (MapEditor.Get.BorderMode == 0)
@@ -130,7 +130,7 @@ namespace MapEditor2
             CollectHexRect(pixel_pos);
             // Building and unit labels can extend beyond the hex, so their text rectangles are
             // added to the dirty area as well.
-            Logic.Extention.Settlement* building = Module1.FindSettlement(Module1.getLogicInstance(), (Index*)array);
+            Logic.Extention.Settlement* building = Module1.FindSettlement(Module1.GetMapDocument(), (Index*)array);
 	        if (building != null) 
             {
 		        string buildingInfo = MapEditor.Get.GetBuildingInfo(building, false);
@@ -300,7 +300,7 @@ namespace MapEditor2
         // playable field only, as UpdateHex checks), 1 shows the whole map
         unsafe void GetViewRect(out int left, out int top, out int width, out int height)
         {
-            MapInfo* a = &Module1.GameDocData()->MapInfo;
+            MapInfo* a = &Module1.GetMapDocument()->MapInfo;
             bool border = MapEditor.Get.BorderMode != 0;
             left = border ? 0 : a->MapLeft;
             top = border ? 0 : a->MapTop;
@@ -404,7 +404,7 @@ namespace MapEditor2
         unsafe void DrawHex(Graphics g, Index* hex, Index* pixel)
         {
             MapScaleInfo info = MapEditor.Get.CurrentScaleInfo;
-            MapDocument* doc = Module1.GameDocData();
+            MapDocument* doc = Module1.GetMapDocument();
             Rectangle r = new Rectangle(pixel->x, pixel->y, info.hexSize.Width, info.hexSize.Height);
             Point[] poly = new Point[] {
                 new Point(r.Left + r.Width / 4, r.Top), new Point(r.Right - r.Width / 4, r.Top), new Point(r.Right, r.Top + r.Height / 2),
@@ -523,10 +523,10 @@ namespace MapEditor2
         // the terrain resource painted on the hex, or null
         internal static unsafe DocResource_Terrain* HexTerrain(Index* hex)
         {
-            MapDocument* doc = Module1.GameDocData();
-            if (doc->map == 0 || !Module1.fiy(doc->map, hex))
+            MapDocument* doc = Module1.GetMapDocument();
+            if (doc->map == 0 || !Module1.IsHexOnGrid(doc->map, hex))
                 return null;
-            int tile = ((Logic.Extention.HexCell*)Module1.gcp(doc->map, hex))->tileIndex;
+            int tile = ((Logic.Extention.HexCell*)Module1.GetHexCell(doc->map, hex))->tileIndex;
             DocResource_TerrainCollection* c = MapEditor.Get.GetTerrainResources();
             return tile >= 0 && tile < c->Array->Count(4) ? c->View(tile) : null;
         }
@@ -534,7 +534,7 @@ namespace MapEditor2
         internal static unsafe string HexTerrainName(Index* hex)
         {
             DocResource_Terrain* t = HexTerrain(hex);
-            return t == null ? "" : Localization.EditorLocManager.Get.LocalizeEditorUI(String.Format("#res{0}", new string(Module1.fhl(&t->Name))));
+            return t == null ? "" : Localization.EditorLocManager.Get.LocalizeEditorUI(String.Format("#res{0}", new string(Module1.GetCString(&t->Name))));
         }
 
         internal static unsafe Image BuildingImage(Logic.Extention.Settlement* building)
@@ -599,7 +599,7 @@ namespace MapEditor2
             int[] dy = { odd - 1, odd, 1, odd, odd - 1, -1 };
             n->x = hex->x + dx[dir];
             n->y = hex->y + dy[dir];
-            MapInfo* a = &Module1.GameDocData()->MapInfo;
+            MapInfo* a = &Module1.GetMapDocument()->MapInfo;
             return n->x >= 0 && n->y >= 0 && n->x < (int)a->FieldWidth + 2 * a->MapLeft && n->y < (int)a->FieldHeight + 2 * a->MapTop;
         }
 
@@ -615,7 +615,7 @@ namespace MapEditor2
         // name labels of the building and the unit on the hex (drawn after all hexes: they overlap)
         unsafe void DrawHexNames(Graphics g, Index* hex, Index* pixel)
         {
-            Logic.Extention.Settlement* building = Module1.FindSettlement(Module1.GameDocData(), hex);
+            Logic.Extention.Settlement* building = Module1.FindSettlement(Module1.GetMapDocument(), hex);
             if (building != null && MapEditor.Get.ShowLocNames)
                 DrawName(g, MapEditor.Get.GetBuildingInfo(building, false), pixel);
             Logic.Extention.GameUnitInfo* unit = MapEditor.Get.CanShowUnits() ? MapEditor.Get.GetMapUnit(hex, MapEditor.Get.NeedShowAir()) : null;
@@ -679,7 +679,7 @@ namespace MapEditor2
         {
             if (rebuildLocked)
                 return;
-            UpdateViewHexes(hex => Module1.IsHexDeployed(Module1.GameDocData(), hex, fractionId));
+            UpdateViewHexes(hex => Module1.IsHexDeployed(Module1.GetMapDocument(), hex, fractionId));
         }
 
         unsafe delegate bool HexTest(Index* hex);
@@ -703,7 +703,7 @@ namespace MapEditor2
         {
             if (rebuildLocked)
                 return;
-            AreaOutline* o = &Module1.GameDocData()->UserAreas;
+            AreaOutline* o = &Module1.GetMapDocument()->UserAreas;
             int count = o->Points.Size == 0 ? 0 : (int)((o->Points.Last - o->Points.First) >> 4);
             BeginUpdateHex();
             for (int i = 0; i < count; i++)
@@ -715,7 +715,7 @@ namespace MapEditor2
         {
             if (rebuildLocked || (isAllUnitsUpdated && !force))
                 return;
-            UpdateViewHexes(hex => Module1.FindUnitInfo(Module1.GameDocData(), hex, false) != null || Module1.FindUnitInfo(Module1.GameDocData(), hex, true) != null);
+            UpdateViewHexes(hex => Module1.FindUnitInfo(Module1.GetMapDocument(), hex, false) != null || Module1.FindUnitInfo(Module1.GetMapDocument(), hex, true) != null);
             isAllUnitsUpdated = true;
         }
 
@@ -733,7 +733,7 @@ namespace MapEditor2
         {
             if (rebuildLocked)
                 return;
-            UpdateViewHexes(hex => buildings ? Module1.FindSettlement(Module1.GameDocData(), hex) != null : Module1.FindAltLocation(Module1.GameDocData(), hex) != null);
+            UpdateViewHexes(hex => buildings ? Module1.FindSettlement(Module1.GetMapDocument(), hex) != null : Module1.FindAltLocation(Module1.GetMapDocument(), hex) != null);
         }
 
         unsafe static public void DrawBuilding(Graphics g, Index* pixel_pos, Index* hex_size_half, Index* building_offset, Index* building_size, bool use_shade, Image townImage, int fraction_id, Color color, Image orientImage)

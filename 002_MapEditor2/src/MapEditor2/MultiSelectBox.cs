@@ -169,14 +169,14 @@ namespace MapEditor2
         {
             // The native characters are copied into a managed string, so the label does not depend
             // on the native string afterwards.
-            string strTitle = new string(Module1.fhl(title));
+            string strTitle = new string(Module1.GetCString(title));
             lSelected.Text = strTitle;
         }
 
         // Подобно первому. То, что известно.
         public unsafe void SetAllTitle(std.NativeString* title)
         {
-            string strTitle = new string(Module1.fhl(title));
+            string strTitle = new string(Module1.GetCString(title));
             lAll.Text = strTitle;
         }
 
@@ -646,7 +646,7 @@ namespace MapEditor2
             for (int i = 0; i < PerkList.Get.GetInfoCount(); i++)
             {
                 PerkInfo* pi = PerkList.Get.GetInfo(i);
-                AddItem(new string(Module1.fhl(Module1.IsEmpty(&pi->locName) ? &pi->name : &pi->locName)), pi->image, i);
+                AddItem(new string(Module1.GetCString(Module1.IsEmpty(&pi->locName) ? &pi->name : &pi->locName)), pi->image, i);
             }
             for (uint i = 0; i < unit->perks.size(); i++)
             {
@@ -660,7 +660,7 @@ namespace MapEditor2
 
         protected override unsafe void ShowItemDescription(int idx)
         {
-            tbPerkDesc.Text = new string(Module1.fhl(&PerkList.Get.GetInfo(GetItem(idx)->tag)->desc));
+            tbPerkDesc.Text = new string(Module1.GetCString(&PerkList.Get.GetInfo(GetItem(idx)->tag)->desc));
         }
 
         // Writes the selection into the unit's perks.
@@ -835,7 +835,7 @@ namespace MapEditor2
                 for (int i = 0; i < SpellList.Get.GetInfoCount(); i++)
                 {
                     SpellInfo* si = SpellList.Get.GetInfo(i);
-                    AddItem(new string(Module1.fhl(Module1.IsEmpty(&si->locName) ? &si->name : &si->locName)), si->image, i);
+                    AddItem(new string(Module1.GetCString(Module1.IsEmpty(&si->locName) ? &si->name : &si->locName)), si->image, i);
                 }
                 for (uint i = 0; have != null && i < have->size(); i++)
                 {
@@ -851,10 +851,10 @@ namespace MapEditor2
             protected override unsafe void ShowItemDescription(int idx)
             {
                 SpellInfo* si = SpellList.Get.GetInfo(GetItem(idx)->tag);
-                tbSpellName.Text = new string(Module1.fhl(&GetItem(idx)->name));
-                tbSpellTarget.Text = new string(Module1.fhl(&si->target));
+                tbSpellName.Text = new string(Module1.GetCString(&GetItem(idx)->name));
+                tbSpellTarget.Text = new string(Module1.GetCString(&si->target));
                 tbSpellUses.Text = si->uses.ToString();
-                tbSpellDesc.Text = new string(Module1.fhl(&si->desc));
+                tbSpellDesc.Text = new string(Module1.GetCString(&si->desc));
             }
 
             // Writes the names of the selected spells into v.
@@ -979,7 +979,7 @@ namespace MapEditor2
             }
             for (uint i = 0; i < unit->artefacts.size(); i++)
             {
-                int idx = names.IndexOf(new string(Module1.fhl(unit->artefacts._First + i)));
+                int idx = names.IndexOf(new string(Module1.GetCString(unit->artefacts._First + i)));
                 if (idx >= 0)
                     AddToSelection(idx);
             }
@@ -991,7 +991,7 @@ namespace MapEditor2
 
         protected override unsafe void ShowItemDescription(int idx)
         {
-            tbArName.Text = new string(Module1.fhl(&GetItem(idx)->name));
+            tbArName.Text = new string(Module1.GetCString(&GetItem(idx)->name));
             tbArDesc.Text = Localization.EditorLocManager.Get.GetLocalized("#" + names[GetItem(idx)->tag] + "_desc", false, true);
         }
 
@@ -1061,7 +1061,7 @@ namespace MapEditor2
             for (int i = 0; i < count; i++)
             {
                 MultiSelectReserveItem* item = (MultiSelectReserveItem*)VectorAt(vector, i);
-                Module1.fhk(&item->name);
+                Module1.DestroyString(&item->name);
                 Module1.delete(item);
             }
             if (count != 0)
@@ -1083,7 +1083,7 @@ namespace MapEditor2
         protected unsafe int AddItem(string name, int image, int tag)
         {
             MultiSelectReserveItem* item = (MultiSelectReserveItem*)Module1.@new(36u);
-            Module1.fhm(&item->name);
+            Module1.ConstructString(&item->name);
             Module1.AssignString(&item->name, name);
             item->image = image;
             item->tag = tag;
@@ -1150,7 +1150,7 @@ namespace MapEditor2
                 if (removeFromAll && !enableDuplicates && IsSelected(i))
                     continue;
                 MultiSelectReserveItem* item = GetItem(i);
-                string text = new string(Module1.fhl(&item->name));
+                string text = new string(Module1.GetCString(&item->name));
                 if (filter.Length != 0 && text.ToLowerInvariant().IndexOf(filter) < 0)
                     continue;
                 ListViewItem lvi = new ListViewItem(text, item->image);
@@ -1171,7 +1171,7 @@ namespace MapEditor2
         // Shows the description of an item of the "all" list; subclasses show their own info.
         protected virtual unsafe void ShowItemDescription(int idx)
         {
-            tbSimpleInfo.Text = new string(Module1.fhl(&GetItem(idx)->name));
+            tbSimpleInfo.Text = new string(Module1.GetCString(&GetItem(idx)->name));
         }
 
         protected virtual unsafe void AddToSelection(int idx)
@@ -1180,7 +1180,7 @@ namespace MapEditor2
                 InitComponents();
             VectorPush(selected, idx);
             MultiSelectReserveItem* item = GetItem(idx);
-            lvSelected.Items.Add(new ListViewItem(new string(Module1.fhl(&item->name)), item->image));
+            lvSelected.Items.Add(new ListViewItem(new string(Module1.GetCString(&item->name)), item->image));
             if (removeFromAll && !enableDuplicates)
                 for (int i = 0; i < lvAll.Items.Count; i++)
                     if ((int)lvAll.Items[i].Tag == idx)

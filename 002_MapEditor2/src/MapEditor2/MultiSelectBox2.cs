@@ -457,14 +457,14 @@ namespace MapEditor2
 	{
 		private static string ItemName(MultiSelectReserveItem* item)
 		{
-			return new string(Module1.fhl(&item->name));
+			return new string(Module1.GetCString(&item->name));
 		}
 
 		// Adds an entry to the reserve list; returns its index.
 		public int AddReserveItem(string name, int image, int tag)
 		{
 			MultiSelectReserveItem* item = (MultiSelectReserveItem*)Module1.@new(36u);
-			Module1.fhm(&item->name);
+			Module1.ConstructString(&item->name);
 			Module1.AssignString(&item->name, name);
 			item->image = image;
 			item->tag = tag;

@@ -238,7 +238,7 @@ namespace MapEditor2
 			this.data = data;
 			if (data.caption != null)
 			{
-				Text = Module1.fep(data.caption);
+				Text = Module1.LocalizeUI(data.caption);
 			}
 			if (data.icon != null)
 			{
@@ -247,7 +247,7 @@ namespace MapEditor2
 			}
 			if (data.title != null)
 			{
-				lName.Text = Module1.fep(data.title);
+				lName.Text = Module1.LocalizeUI(data.title);
 			}
 			if (data.value != null)
 			{
@@ -273,7 +273,7 @@ namespace MapEditor2
 				string error = data.validator.ValidateNameEdit(data.value, tbValue.Text);
 				if (error != null)
 				{
-					lError.Text = Module1.fep(error);
+					lError.Text = Module1.LocalizeUI(error);
 					DialogResult = DialogResult.None;
 				}
 			}
@@ -286,7 +286,7 @@ namespace MapEditor2
 				string error = data.validator.ValidateNameEdit(data.value, tbValue.Text);
 				if (error != null)
 				{
-					lError.Text = Module1.fep(error);
+					lError.Text = Module1.LocalizeUI(error);
 					bAccept.Enabled = false;
 				}
 				else

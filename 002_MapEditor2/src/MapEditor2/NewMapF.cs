@@ -795,7 +795,7 @@ namespace MapEditor2
         {
             string[] names = new string[v->size()];
             for (uint i = 0; i < v->size(); i++)
-                names[i] = new string(Module1.fhl(v->_First + i));
+                names[i] = new string(Module1.GetCString(v->_First + i));
             return names;
         }
 
@@ -812,7 +812,7 @@ namespace MapEditor2
         // Selects the entry with this text, adding it when the list does not have it.
         private static unsafe void Select(ComboBox cb, NativeString* value)
         {
-            string text = new string(Module1.fhl(value));
+            string text = new string(Module1.GetCString(value));
             int index = cb.Items.IndexOf(text);
             if (index < 0)
                 index = cb.Items.Add(text);
@@ -844,7 +844,7 @@ namespace MapEditor2
             Select(cbGrass, &mapInfo->grass);
             Select(cbSong, &mapInfo->startSong);
             Select(cbPlaylist, &mapInfo->playlist);
-            imageFile = new string(Module1.fhl(&mapInfo->image));
+            imageFile = new string(Module1.GetCString(&mapInfo->image));
             ShowImage();
         }
 

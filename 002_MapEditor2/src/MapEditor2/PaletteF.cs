@@ -2060,7 +2060,7 @@ namespace MapEditor2
 		{
 			T* f = (T*)Module1.@new((uint)sizeof(T));
 			*(int*)f = 0;
-			Module1.fhm((std.NativeString*)((byte*)f + 4));
+			Module1.ConstructString((std.NativeString*)((byte*)f + 4));
 			return f;
 		}
 
@@ -2264,7 +2264,7 @@ namespace MapEditor2
 			for(int i=0;i<list->Count;++i)
 			{
 				UserArea* ua = list->At(i);
-				lbUAs.Items.Add(new string(Module1.fhl(&ua->name)));
+				lbUAs.Items.Add(new string(Module1.GetCString(&ua->name)));
 				((MapEditor2.RawVector*)uaIndices)->Push(i);
 			}
 		}
@@ -2278,7 +2278,7 @@ namespace MapEditor2
 				type = 0;
 			NameEditData data = new NameEditData();
 			data.title = data.caption = Module1.LocalizeUI("#palUANew");
-			data.value = String.Format("{0} {1}", Module1.LocalizeUI(new string(Module1.fhl(&c->View(type)->Name))), lbUAs.Items.Count + 1);
+			data.value = String.Format("{0} {1}", Module1.LocalizeUI(new string(Module1.GetCString(&c->View(type)->Name))), lbUAs.Items.Count + 1);
 			if(!NameEditF.Show(this, data))
 				return;
 
@@ -2288,7 +2288,7 @@ namespace MapEditor2
 			{
 				ua->multi = type > 0 ? 1 : 0;
 				Module1.AddUserArea(Module1.GetMapDocument(), ua);
-				Module1.foy(ua, 1u);
+				Module1.DestroyUserArea(ua, 1u);
 			}
 			addingUA = false;
 			MapEditor.Get.ClearUAZone();

@@ -16,7 +16,7 @@ namespace MapEditor2
 
         private static ImageList categoryIcons;
         private static int defImageIndex;
-        private unsafe static std.sp* categories;
+        private unsafe static std.CategoryInfoVector* categories;
 
         /// <summary>
         /// A category that is not found falls back to defImageIndex, so categoryIcons must hold an
@@ -67,7 +67,7 @@ namespace MapEditor2
             {
                 text = Module1.GET_EMPTY_STRING();
             }
-            return new string(Module1.fhl(text));
+            return new string(Module1.GetCString(text));
         }
 
         public ParamEditorInfo()
@@ -99,13 +99,13 @@ namespace MapEditor2
             foreach (TriggerSystem.TriggerFunctionInfo f in TriggerSystem.TriggerCatalog.Functions)
                 if (!string.IsNullOrEmpty(f.category) && !names.Contains(f.category))
                     names.Add(f.category);
-            categories = (std.sp*)Module1.@new(16u);
+            categories = (std.CategoryInfoVector*)Module1.@new(16u);
             CategoryInfo* first = names.Count == 0 ? null : (CategoryInfo*)Module1.@new((uint)(60 * names.Count));
             for (int i = 0; i < names.Count; i++)
             {
                 CategoryInfo* info = first + i;
-                Module1.fhm(&info->name);
-                Module1.fhm(&info->text);
+                Module1.ConstructString(&info->name);
+                Module1.ConstructString(&info->text);
                 Module1.AssignString(&info->name, names[i]);
                 Module1.AssignString(&info->text, names[i]);
                 info->imageIndex = defImageIndex;
@@ -137,7 +137,7 @@ namespace MapEditor2
             int count = (int)Module1.GetCategoryInfoCount(categories);
             CategoryInfo* first = (CategoryInfo*)*(int*)((byte*)categories + 4);
             for (int i = 0; i < count; i++)
-                if (Module1.fhn(&first[i].name, uiCategory))
+                if (Module1.AreStringsEqual(&first[i].name, uiCategory))
                     return first + i;
             return null;
         }
@@ -149,7 +149,7 @@ namespace MapEditor2
 
         private static string Str(NativeString* s)
         {
-            return new string(Module1.fhl(s));
+            return new string(Module1.GetCString(s));
         }
 
         // Enum value keys of a parameter (by its key, from the function catalog).
@@ -181,7 +181,7 @@ namespace MapEditor2
                         return "#trPAnyPlayer";
                     if (v->intValue == TriggerPlayerF.ActivePlayer)
                         return "#trPActivPlayer";
-                    return Module1.GetFractionName(Module1.GameDocData(), v->intValue);
+                    return Module1.GetFractionName(Module1.GetMapDocument(), v->intValue);
                 case TriggerSystem.ParameterType.Unit:
                     return v->intValue > TriggerUnitF.Specified && v->intValue < unitKinds.Length ? unitKinds[v->intValue] : Str(&v->strValue);
                 case TriggerSystem.ParameterType.Town:
@@ -242,7 +242,7 @@ namespace MapEditor2
         private static string[] UnitNames()
         {
             System.Collections.Generic.List<string> names = new System.Collections.Generic.List<string>();
-            Logic.Extention.UnitManager* units = (Logic.Extention.UnitManager*)Module1.GameDocData()->unitManager;
+            Logic.Extention.UnitManager* units = (Logic.Extention.UnitManager*)Module1.GetMapDocument()->unitManager;
             for (int p = 0; units != null && p < Logic.Extention.UnitManager.MaxPlayers; p++)
             {
                 UnitList* list = units->Player(p);
@@ -259,7 +259,7 @@ namespace MapEditor2
 
         private static string[] LocationNames()
         {
-            MapDocument* doc = Module1.GameDocData();
+            MapDocument* doc = Module1.GetMapDocument();
             System.Collections.Generic.List<string> names = new System.Collections.Generic.List<string>();
             for (int i = 0; i < Module1.GetAltLocationCount(doc->map); i++)
             {
@@ -272,7 +272,7 @@ namespace MapEditor2
 
         private static string[] UserAreaNames()
         {
-            UAList* list = Module1.GetUAList(Module1.GameDocData()->map);
+            UAList* list = Module1.GetUAList(Module1.GetMapDocument()->map);
             string[] names = new string[list->Count];
             for (int i = 0; i < names.Length; i++)
                 names[i] = Str(&list->At(i)->name);
@@ -366,7 +366,7 @@ namespace MapEditor2
                 }
                 case TriggerSystem.ParameterType.Player:
                 {
-                    MapDocument* doc = Module1.GameDocData();
+                    MapDocument* doc = Module1.GetMapDocument();
                     Logic.ScenarioFractions* fractions = Module1.GetScenarioFractions(Module1.GetDocumentScenario(doc));
                     string[] names = new string[fractions->Count];
                     int[] ids = new int[fractions->Count];

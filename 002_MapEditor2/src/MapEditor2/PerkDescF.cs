@@ -230,8 +230,8 @@ namespace MapEditor2
 			{
 				f.Text = name;
 				f.tbName.Text = name;
-				f.tbLocName.Text = new string(Module1.fhl(&pi->locName));
-				f.tbDesc.Text = new string(Module1.fhl(&pi->desc));
+				f.tbLocName.Text = new string(Module1.GetCString(&pi->locName));
+				f.tbDesc.Text = new string(Module1.GetCString(&pi->desc));
 				if (pi->image >= 0)
 					f.pbIcon.Image = PerkList.Get.GetBigImages().Images[pi->image];
 				f.ShowDialog(owner);

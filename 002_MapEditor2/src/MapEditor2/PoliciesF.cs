@@ -138,7 +138,7 @@ namespace MapEditor2
                 policyNames[i] = Localization.EditorLocManager.Get.LocalizeEditorUI(policyNames[i]);
             Localization.EditorLocManager.Get.LocalizeForm(this, ttMain);
 
-            MapDocument* doc = Module1.GameDocData();
+            MapDocument* doc = Module1.GetMapDocument();
             Logic.Scenario* scenario = Module1.GetDocumentScenario(doc);
             int count = scenario->fractions.Count;
             DotNetLib.GridBuilder gb = new DotNetLib.GridBuilder();
@@ -181,7 +181,7 @@ namespace MapEditor2
         // Writes the matrix back (diagonal excluded) and marks the map changed when it differs.
         private void StorePolicies()
         {
-            MapDocument* doc = Module1.GameDocData();
+            MapDocument* doc = Module1.GetMapDocument();
             Logic.Scenario* scenario = Module1.GetDocumentScenario(doc);
             int count = scenario->fractions.Count;
             bool changed = false;

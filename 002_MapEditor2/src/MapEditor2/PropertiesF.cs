@@ -811,7 +811,7 @@ namespace MapEditor2
             {
                 if (z != null)
                 {
-                    this.upgradeTableName = Module1.fhm(z);
+                    this.upgradeTableName = Module1.ConstructString(z);
                 }
                 else
                 {
@@ -837,7 +837,7 @@ namespace MapEditor2
             {
                 do
                 {
-                    upgradeName = new string(Module1.fhl((NativeString*)PerkList.Get.GetInfo(i)));
+                    upgradeName = new string(Module1.GetCString((NativeString*)PerkList.Get.GetInfo(i)));
                     j = i + 1;
                     upgradeNames[j] = upgradeName;
                     i = j;
@@ -849,7 +849,7 @@ namespace MapEditor2
             {
                 do
                 {
-                    upgradeName = new string(Module1.fhl((NativeString*)SpellList.Get.GetInfo(i)));
+                    upgradeName = new string(Module1.GetCString((NativeString*)SpellList.Get.GetInfo(i)));
                     // Spells are offset by perksCount + 1 to skip the blank slot and the perk
                     // block.
                     upgradeNames[i + perksCount + 1] = upgradeName;
@@ -905,7 +905,7 @@ namespace MapEditor2
         {
             // The combo index is a position in the list and is mapped to a scenario entry ID
             // before selecting.
-            SelectFractionByID(Module1.GetScenarioEntry(Module1.dhv(), cbFraction.SelectedIndex));
+            SelectFractionByID(Module1.GetScenarioEntry(Module1.GetMapDocument(), cbFraction.SelectedIndex));
         }
         private void OnDivisionChanged(object sender, EventArgs e)
         {
@@ -1093,8 +1093,8 @@ namespace MapEditor2
             {
                 f.building = b;
                 f.InitVisibility((int)(Visibility.Direction | Visibility.LocName) | (b != null ? (int)Visibility.Fraction : 0));
-                f.eName.Text = new string(Module1.fhl(name));
-                f.eLocName.Text = new string(Module1.fhl(locName));
+                f.eName.Text = new string(Module1.GetCString(name));
+                f.eLocName.Text = new string(Module1.GetCString(locName));
                 f.SelectFractionByID(b != null ? b->fraction : 0);
                 f.orient = *orient;
                 f.ob.PushOrientButton(*orient);
@@ -1136,16 +1136,16 @@ namespace MapEditor2
             int count = units->Array->Count(4);
             typeNames = new string[count];
             for (int i = 0; i < count; i++)
-                typeNames[i] = new string(Module1.fhl(&units->View(i)->Name));
+                typeNames[i] = new string(Module1.GetCString(&units->View(i)->Name));
             foreach (ComboBox cb in new ComboBox[] { cbType, cbLevelEasy, cbLevelNormal, cbLevelHard })
             {
                 cb.Items.Clear();
                 cb.Items.AddRange(typeNames);
             }
 
-            eName.Text = new string(Module1.fhl(&c->name));
-            eLocName.Text = new string(Module1.fhl(&c->remoteName));
-            string type = new string(Module1.fhl(&c->type));
+            eName.Text = new string(Module1.GetCString(&c->name));
+            eLocName.Text = new string(Module1.GetCString(&c->remoteName));
+            string type = new string(Module1.GetCString(&c->type));
             SelectType(type);
             DocResource_Unit* res = units->findResource(&c->type);
             if (res != null && res->ImageIndex >= 0 && res->ImageIndex < DocResourceRepository.Get.GetBigImages().Images.Count)
@@ -1211,12 +1211,12 @@ namespace MapEditor2
         {
             cbFraction.Items.Clear();
             cbFraction.Items.Add(Localization.EditorLocManager.Get.GetLocalized("#propNeutral", false, false));
-            Logic.ScenarioFractions* fractions = Module1.GetScenarioFractions(Module1.GetDocumentScenario(Module1.dhv()));
+            Logic.ScenarioFractions* fractions = Module1.GetScenarioFractions(Module1.GetDocumentScenario(Module1.GetMapDocument()));
             for (int i = 0; i < fractions->Count; i++)
             {
                 Logic.Fraction* f = fractions->At(i);
                 string name = Localization.EditorLocManager.Get.GetLocalized(&f->locName, false, true);
-                cbFraction.Items.Add(name.Length != 0 ? name : new string(Module1.fhl(&f->name)));
+                cbFraction.Items.Add(name.Length != 0 ? name : new string(Module1.GetCString(&f->name)));
             }
         }
 
@@ -1237,13 +1237,13 @@ namespace MapEditor2
         {
             fractionID = id;
             for (int i = 0; i < cbFraction.Items.Count; i++)
-                if (Module1.GetScenarioEntry(Module1.dhv(), i) == id)
+                if (Module1.GetScenarioEntry(Module1.GetMapDocument(), i) == id)
                 {
                     if (cbFraction.SelectedIndex != i)
                         cbFraction.SelectedIndex = i;
                     break;
                 }
-            pFractionColor.BackColor = id == 0 ? SystemColors.Control : Module1.GetFractionColor(Module1.dhv(), id);
+            pFractionColor.BackColor = id == 0 ? SystemColors.Control : Module1.GetFractionColor(Module1.GetMapDocument(), id);
         }
 
         void SelectDivision(int division)
@@ -1289,7 +1289,7 @@ namespace MapEditor2
             idx = SpellList.Get.FindByName(name);
             if (idx >= 0)
                 return upgradeNames[perksCount + 1 + idx];
-            return new string(Module1.fhl(name));
+            return new string(Module1.GetCString(name));
         }
 
         private void OnLocNameSelect(object sender, EventArgs e)

@@ -51,7 +51,7 @@ namespace MapEditor2
             Text = "#mainPlay";
             Localization.EditorLocManager.Get.LocalizeForm(this, null);
 
-            MapDocument* doc = Module1.GameDocData();
+            MapDocument* doc = Module1.GetMapDocument();
             Logic.ScenarioFractions* fractions = Module1.GetScenarioFractions(Module1.GetDocumentScenario(doc));
             fractionIds = new int[fractions->Count];
             for (int i = 0; i < fractionIds.Length; i++)
@@ -66,10 +66,10 @@ namespace MapEditor2
         // The map must be saved first (the game reads the file).
         private void OnRun(object sender, EventArgs e)
         {
-            MapDocument* doc = Module1.GameDocData();
+            MapDocument* doc = Module1.GetMapDocument();
             if (Module1.HasDocumentChanges(doc) || Module1.IsEmpty(Module1.GetDocumentName(doc)))
                 MapEditor.Get.Save(true);
-            string file = new string(Module1.fhl(Module1.GetDocumentName(doc)));
+            string file = new string(Module1.GetCString(Module1.GetDocumentName(doc)));
             StringWriter log = new StringWriter();
             if (file.Length == 0 || Module1.HasDocumentChanges(doc))
                 log.WriteLine(Localization.EditorLocManager.Get.LocalizeEditorUI("#runNotSaved"));

@@ -439,7 +439,7 @@ namespace MapEditor2
 		// Missions live in <maps folder>Single and <maps folder>Multi (map files).
 		private static string MissionsFolder(int type)
 		{
-			string root = new string(Module1.fhl((NativeString*)((byte*)Module1.dzv() + 56)));
+			string root = new string(Module1.GetCString((NativeString*)((byte*)Module1.GetEditorConfig() + 56)));
 			return type == 2 ? root : System.IO.Path.Combine(root, type == 0 ? "Single" : "Multi");
 		}
 
@@ -485,7 +485,7 @@ namespace MapEditor2
 			}
 			foreach (string ext in new string[] { ".png", ".bmp" })
 			{
-				string picture = System.IO.Path.Combine(new string(Module1.fhl(missionsPath)), name + ext);
+				string picture = System.IO.Path.Combine(new string(Module1.GetCString(missionsPath)), name + ext);
 				if (System.IO.File.Exists(picture))
 				{
 					imgPreview.Image = Image.FromFile(picture);
@@ -507,7 +507,7 @@ namespace MapEditor2
 				f.FillMissions(f.rbSingle.Checked ? 0 : 1);
 				if (f.ShowDialog(owner) != DialogResult.OK)
 					return null;
-				string folder = new string(Module1.fhl(f.missionsPath));
+				string folder = new string(Module1.GetCString(f.missionsPath));
 				System.IO.Directory.CreateDirectory(folder);
 				return System.IO.Path.Combine(folder, f.eName.Text + ".xml");
 			}

@@ -17,12 +17,12 @@ namespace MapEditor2
 			}
 		}
 
-		// Loads the list file named in the config (dzv + 112); a missing file leaves it empty.
+		// Loads the list file named in the config (GetEditorConfig + 112); a missing file leaves it empty.
 		public unsafe SkyList()
 		{
 			Document *ptr = (Document *)Module1.@new(32u);
-			doc = Module1.fjn(ptr);
-			Module1.fjm(doc, (std.NativeString *)((byte *)Module1.dzv() + 112), 2, false);
+			doc = Module1.ConstructDocument(ptr);
+			Module1.LoadXmlDocument(doc, (std.NativeString *)((byte *)Module1.GetEditorConfig() + 112), 2, false);
 		}
 
 		public unsafe string[] Names()
@@ -31,13 +31,13 @@ namespace MapEditor2
 		}
 
 		/// <summary>
-		/// Does nothing when no native document was created; fjc runs before the memory is freed.
+		/// Does nothing when no native document was created; DestroyDocument runs before the memory is freed.
 		/// </summary>
 		public unsafe virtual void Dispose()
 		{
 			if (doc != null)
 			{
-				Module1.fjc(doc);
+				Module1.DestroyDocument(doc);
 				Module1.delete((void *)doc);
 			}
 		}

@@ -285,10 +285,10 @@ namespace MapEditor2
 			using (SpellInfoF f = new SpellInfoF())
 			{
 				f.tbName.Text = name;
-				f.tbLocName.Text = new string(Module1.fhl(&si->locName));
-				f.tbDesc.Text = new string(Module1.fhl(&si->desc));
+				f.tbLocName.Text = new string(Module1.GetCString(&si->locName));
+				f.tbDesc.Text = new string(Module1.GetCString(&si->desc));
 				f.tbUses.Text = si->uses.ToString();
-				f.tbTarget.Text = new string(Module1.fhl(&si->target));
+				f.tbTarget.Text = new string(Module1.GetCString(&si->target));
 				if (si->image >= 0)
 					f.pbIcon.Image = SpellList.Get.GetBigImages().Images[si->image];
 				f.ShowDialog(owner);

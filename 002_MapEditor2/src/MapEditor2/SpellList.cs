@@ -35,7 +35,7 @@ namespace MapEditor2
                     SpellInfo* info = (SpellInfo*)AddInfo(row[0], row.Length > 1 ? row[1] : null, 120u);
                     int uses;
                     info->uses = row.Length > 2 && int.TryParse(row[2], out uses) ? uses : 0;
-                    Module1.fhm(&info->target);
+                    Module1.ConstructString(&info->target);
                     Module1.AssignString(&info->target, row.Length > 3 ? row[3] : "");
                 }
             Localize();

@@ -27,7 +27,7 @@ namespace MapEditor2
         private static string Report()
         {
             MapEditor e = MapEditor.Get;
-            MapDocument* doc = Module1.GameDocData();
+            MapDocument* doc = Module1.GetMapDocument();
             StringBuilder sb = new StringBuilder();
             sb.AppendFormat("Units: {0}\r\n", e.GetUnitsResources()->Array->Count(4));
             sb.AppendFormat("Buildings: {0}\r\n", e.GetBuildingsResources()->Array->Count(4));

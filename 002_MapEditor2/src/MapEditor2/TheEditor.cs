@@ -9,12 +9,12 @@ namespace MapEditor2
     {
         public static Logic.Extention.PresetManager* PresetManager()
         {
-            return Module1.fju();
+            return Module1.GetPresetManager();
         }
 
         public static MapSmudges* Smudges()
         {
-            return (MapSmudges*)&Module1.GameDocData()->MapInfo.image;
+            return (MapSmudges*)&Module1.GetMapDocument()->MapInfo.image;
         }
     }
 

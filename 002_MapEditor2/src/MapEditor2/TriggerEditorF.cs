@@ -309,7 +309,7 @@ namespace MapEditor2
 			this.btItemDown.Name = "btItemDown";
 			this.btItemDown.Size = new System.Drawing.Size(32, 32);
 			this.btItemDown.TabIndex = 10;
-			this.ttMain.SetToolTip(this.btItemDown, Module1.fep("#trEExecuteLater"));
+			this.ttMain.SetToolTip(this.btItemDown, Module1.LocalizeUI("#trEExecuteLater"));
 			// 
 			// btItemUp
 			// 
@@ -320,7 +320,7 @@ namespace MapEditor2
 			this.btItemUp.Name = "btItemUp";
 			this.btItemUp.Size = new System.Drawing.Size(32, 32);
 			this.btItemUp.TabIndex = 9;
-			this.ttMain.SetToolTip(this.btItemUp, Module1.fep("#trEExecuteBefore"));
+			this.ttMain.SetToolTip(this.btItemUp, Module1.LocalizeUI("#trEExecuteBefore"));
 			// 
 			// btPropEdit
 			// 
@@ -331,7 +331,7 @@ namespace MapEditor2
 			this.btPropEdit.Name = "btPropEdit";
 			this.btPropEdit.Size = new System.Drawing.Size(32, 32);
 			this.btPropEdit.TabIndex = 8;
-			this.ttMain.SetToolTip(this.btPropEdit, Module1.fep("#trEPropertysChange"));
+			this.ttMain.SetToolTip(this.btPropEdit, Module1.LocalizeUI("#trEPropertysChange"));
 			// 
 			// btPropRemove
 			// 
@@ -342,7 +342,7 @@ namespace MapEditor2
 			this.btPropRemove.Name = "btPropRemove";
 			this.btPropRemove.Size = new System.Drawing.Size(32, 32);
 			this.btPropRemove.TabIndex = 7;
-			this.ttMain.SetToolTip(this.btPropRemove, Module1.fep("#edDelete"));
+			this.ttMain.SetToolTip(this.btPropRemove, Module1.LocalizeUI("#edDelete"));
 			// 
 			// btPropAdd
 			// 
@@ -353,7 +353,7 @@ namespace MapEditor2
 			this.btPropAdd.Name = "btPropAdd";
 			this.btPropAdd.Size = new System.Drawing.Size(32, 32);
 			this.btPropAdd.TabIndex = 6;
-			this.ttMain.SetToolTip(this.btPropAdd, Module1.fep("#edAdd"));
+			this.ttMain.SetToolTip(this.btPropAdd, Module1.LocalizeUI("#edAdd"));
 			// 
 			// grpTaskProperties
 			// 
@@ -422,7 +422,7 @@ namespace MapEditor2
 			this.btApplyTaskName.Name = "btApplyTaskName";
 			this.btApplyTaskName.Size = new System.Drawing.Size(30, 20);
 			this.btApplyTaskName.TabIndex = 19;
-			this.ttMain.SetToolTip(this.btApplyTaskName, Module1.fep("#edAdd"));
+			this.ttMain.SetToolTip(this.btApplyTaskName, Module1.LocalizeUI("#edAdd"));
 			// 
 			// edTaskName
 			// 
@@ -539,7 +539,7 @@ namespace MapEditor2
 			this.btTaskRemove.Name = "btTaskRemove";
 			this.btTaskRemove.Size = new System.Drawing.Size(32, 32);
 			this.btTaskRemove.TabIndex = 2;
-			this.ttMain.SetToolTip(this.btTaskRemove, Module1.fep("#trEDelCurrElement"));
+			this.ttMain.SetToolTip(this.btTaskRemove, Module1.LocalizeUI("#trEDelCurrElement"));
 			// 
 			// btTaskAdd
 			// 
@@ -550,7 +550,7 @@ namespace MapEditor2
 			this.btTaskAdd.Name = "btTaskAdd";
 			this.btTaskAdd.Size = new System.Drawing.Size(32, 32);
 			this.btTaskAdd.TabIndex = 1;
-			this.ttMain.SetToolTip(this.btTaskAdd, Module1.fep("#trEAddTask"));
+			this.ttMain.SetToolTip(this.btTaskAdd, Module1.LocalizeUI("#trEAddTask"));
 			// 
 			// btGroupAdd
 			// 
@@ -561,7 +561,7 @@ namespace MapEditor2
 			this.btGroupAdd.Name = "btGroupAdd";
 			this.btGroupAdd.Size = new System.Drawing.Size(32, 32);
 			this.btGroupAdd.TabIndex = 4;
-			this.ttMain.SetToolTip(this.btGroupAdd, Module1.fep("#trEAddGroupTask"));
+			this.ttMain.SetToolTip(this.btGroupAdd, Module1.LocalizeUI("#trEAddGroupTask"));
 			// 
 			// lbMissionType
 			// 
@@ -573,7 +573,7 @@ namespace MapEditor2
 			this.lbMissionType.Size = new System.Drawing.Size(240, 16);
 			this.lbMissionType.TabIndex = 0;
 			this.lbMissionType.Text = "lbMissionType";
-			this.ttMain.SetToolTip(this.lbMissionType, Module1.fep("#trECurrTypeMission"));
+			this.ttMain.SetToolTip(this.lbMissionType, Module1.LocalizeUI("#trECurrTypeMission"));
 			// 
 			// pictureBox3
 			// 
@@ -586,7 +586,7 @@ namespace MapEditor2
 			this.pictureBox3.SizeMode = System.Windows.Forms.PictureBoxSizeMode.StretchImage;
 			this.pictureBox3.TabIndex = 31;
 			this.pictureBox3.TabStop = false;
-			this.ttMain.SetToolTip(this.pictureBox3, Module1.fep("#trETimerSilverVictory"));
+			this.ttMain.SetToolTip(this.pictureBox3, Module1.LocalizeUI("#trETimerSilverVictory"));
 			// 
 			// pictureBox2
 			// 
@@ -599,7 +599,7 @@ namespace MapEditor2
 			this.pictureBox2.SizeMode = System.Windows.Forms.PictureBoxSizeMode.StretchImage;
 			this.pictureBox2.TabIndex = 30;
 			this.pictureBox2.TabStop = false;
-			this.ttMain.SetToolTip(this.pictureBox2, Module1.fep("#trETimerBronzeVictory"));
+			this.ttMain.SetToolTip(this.pictureBox2, Module1.LocalizeUI("#trETimerBronzeVictory"));
 			// 
 			// pictureBox1
 			// 
@@ -612,7 +612,7 @@ namespace MapEditor2
 			this.pictureBox1.SizeMode = System.Windows.Forms.PictureBoxSizeMode.StretchImage;
 			this.pictureBox1.TabIndex = 29;
 			this.pictureBox1.TabStop = false;
-			this.ttMain.SetToolTip(this.pictureBox1, Module1.fep("#trETimerGoldVictory"));
+			this.ttMain.SetToolTip(this.pictureBox1, Module1.LocalizeUI("#trETimerGoldVictory"));
 			// 
 			// lbBronze
 			// 
@@ -622,7 +622,7 @@ namespace MapEditor2
 			this.lbBronze.Size = new System.Drawing.Size(55, 15);
 			this.lbBronze.TabIndex = 28;
 			this.lbBronze.Text = "lbBronze";
-			this.ttMain.SetToolTip(this.lbBronze, Module1.fep("#trETimerBronzeVictory"));
+			this.ttMain.SetToolTip(this.lbBronze, Module1.LocalizeUI("#trETimerBronzeVictory"));
 			// 
 			// lbSilver
 			// 
@@ -632,7 +632,7 @@ namespace MapEditor2
 			this.lbSilver.Size = new System.Drawing.Size(55, 15);
 			this.lbSilver.TabIndex = 27;
 			this.lbSilver.Text = "lbSilver";
-			this.ttMain.SetToolTip(this.lbSilver, Module1.fep("#trETimerSilverVictory"));
+			this.ttMain.SetToolTip(this.lbSilver, Module1.LocalizeUI("#trETimerSilverVictory"));
 			// 
 			// lbGold
 			// 
@@ -642,7 +642,7 @@ namespace MapEditor2
 			this.lbGold.Size = new System.Drawing.Size(55, 15);
 			this.lbGold.TabIndex = 26;
 			this.lbGold.Text = "lbGold";
-			this.ttMain.SetToolTip(this.lbGold, Module1.fep("#trETimerGoldVictory"));
+			this.ttMain.SetToolTip(this.lbGold, Module1.LocalizeUI("#trETimerGoldVictory"));
 			// 
 			// btTaskCopy
 			// 
@@ -653,7 +653,7 @@ namespace MapEditor2
 			this.btTaskCopy.Name = "btTaskCopy";
 			this.btTaskCopy.Size = new System.Drawing.Size(32, 32);
 			this.btTaskCopy.TabIndex = 5;
-			this.ttMain.SetToolTip(this.btTaskCopy, Module1.fep("#trECopyActiveElement"));
+			this.ttMain.SetToolTip(this.btTaskCopy, Module1.LocalizeUI("#trECopyActiveElement"));
 			// 
 			// btTaskCut
 			// 
@@ -664,7 +664,7 @@ namespace MapEditor2
 			this.btTaskCut.Name = "btTaskCut";
 			this.btTaskCut.Size = new System.Drawing.Size(32, 32);
 			this.btTaskCut.TabIndex = 6;
-			this.ttMain.SetToolTip(this.btTaskCut, Module1.fep("#trEEraseActiveElement"));
+			this.ttMain.SetToolTip(this.btTaskCut, Module1.LocalizeUI("#trEEraseActiveElement"));
 			// 
 			// btTaskPaste
 			// 
@@ -675,7 +675,7 @@ namespace MapEditor2
 			this.btTaskPaste.Name = "btTaskPaste";
 			this.btTaskPaste.Size = new System.Drawing.Size(32, 32);
 			this.btTaskPaste.TabIndex = 7;
-			this.ttMain.SetToolTip(this.btTaskPaste, Module1.fep("#trEInsertTask"));
+			this.ttMain.SetToolTip(this.btTaskPaste, Module1.LocalizeUI("#trEInsertTask"));
 			// 
 			// tbbSave
 			// 

@@ -44,11 +44,11 @@ namespace MapEditor2
         // Names of the named buildings of the map.
         public static unsafe string[] TownNames()
         {
-            MapDocument* doc = Module1.GameDocData();
+            MapDocument* doc = Module1.GetMapDocument();
             List<string> names = new List<string>();
             for (int i = 0; i < Module1.GetSettlementCount(doc->map); i++)
             {
-                string name = new string(Module1.fhl(&Module1.GetSettlementAt(doc->map, i)->name));
+                string name = new string(Module1.GetCString(&Module1.GetSettlementAt(doc->map, i)->name));
                 if (name.Length != 0 && !names.Contains(name))
                     names.Add(name);
             }
@@ -59,12 +59,12 @@ namespace MapEditor2
         // name as stored.
         public static unsafe string GetUIValue(std.NativeString* town)
         {
-            string name = new string(Module1.fhl(town));
-            MapDocument* doc = Module1.GameDocData();
+            string name = new string(Module1.GetCString(town));
+            MapDocument* doc = Module1.GetMapDocument();
             for (int i = 0; i < Module1.GetSettlementCount(doc->map); i++)
             {
                 Logic.Extention.Settlement* s = Module1.GetSettlementAt(doc->map, i);
-                if (new string(Module1.fhl(&s->name)) == name && !Module1.IsEmpty(&s->locName))
+                if (new string(Module1.GetCString(&s->name)) == name && !Module1.IsEmpty(&s->locName))
                     return Localization.EditorLocManager.Get.GetLocalized(&s->locName, false, false);
             }
             return name;
@@ -83,7 +83,7 @@ namespace MapEditor2
             {
                 if (title.Length != 0)
                     f.Text = Localization.EditorLocManager.Get.LocalizeEditorUI(title);
-                string current = new string(Module1.fhl(value));
+                string current = new string(Module1.GetCString(value));
                 TriggerDialogNameSelectF.AddItems(f.cbEnum, names, current);
                 if (f.ShowDialog(owner) != DialogResult.OK || f.cbEnum.SelectedIndex < 0)
                     return false;

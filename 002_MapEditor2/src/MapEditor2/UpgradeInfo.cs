@@ -55,7 +55,7 @@ namespace MapEditor2
             NativeString* first = (NativeString*)Module1.@new((uint)(28 * names.Length));
             for (int i = 0; i < names.Length; i++)
             {
-                Module1.fhm(first + i);
+                Module1.ConstructString(first + i);
                 Module1.AssignString(first + i, names[i]);
             }
             header[1] = (int)first;
@@ -66,7 +66,7 @@ namespace MapEditor2
         public std.LevelList* Find(NativeString* tableName)
         {
             IntPtr table;
-            if (tableName == null || !tables.TryGetValue(new string(Module1.fhl(tableName)), out table))
+            if (tableName == null || !tables.TryGetValue(new string(Module1.GetCString(tableName)), out table))
                 return null;
             return (std.LevelList*)table;
         }
@@ -89,9 +89,9 @@ namespace MapEditor2
             {
                 bool have = false;
                 for (uint j = 0; havePerks != null && j < havePerks->size() && !have; j++)
-                    have = Module1.fhn(havePerks->_First + j, offered->_First + i);
+                    have = Module1.AreStringsEqual(havePerks->_First + j, offered->_First + i);
                 if (!have)
-                    names.Add(new string(Module1.fhl(offered->_First + i)));
+                    names.Add(new string(Module1.GetCString(offered->_First + i)));
             }
             CommandBase* result = (CommandBase*)Module1.@new(16u);
             FillStrings(result, names.ToArray());

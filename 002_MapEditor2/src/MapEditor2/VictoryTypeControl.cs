@@ -68,7 +68,7 @@ namespace MapEditor2
         {
             string[] names = new string[v->size()];
             for (uint i = 0; i < v->size(); i++)
-                names[i] = new string(Module1.fhl(v->_First + i));
+                names[i] = new string(Module1.GetCString(v->_First + i));
             return String.Join(", ", names);
         }
 
@@ -92,7 +92,7 @@ namespace MapEditor2
                 lbTasks.Items.Add(task);
             for (uint i = 0; i < vt->tasks.size(); i++)
             {
-                string task = new string(Module1.fhl(vt->tasks._First + i));
+                string task = new string(Module1.GetCString(vt->tasks._First + i));
                 int index = lbTasks.Items.IndexOf(task);
                 if (index < 0)
                     index = lbTasks.Items.Add(task);

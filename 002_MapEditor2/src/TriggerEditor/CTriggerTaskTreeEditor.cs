@@ -1069,7 +1069,7 @@ namespace TriggerEditor
 				int count = loc != 0 ? task->QuestmarkLocCount : task->QuestmarkUnitCount;
 				for( int i = 0; i < count; i++ )
 				{
-					string name = new string( Module1.fhl( loc != 0 ? task->QuestmarkLoc( i ) : task->QuestmarkUnit( i ) ) );
+					string name = new string( Module1.GetCString( loc != 0 ? task->QuestmarkLoc( i ) : task->QuestmarkUnit( i ) ) );
 					list.Add( new TriggerEditor.TaskTree.QuestMarkInfo( name, loc != 0 ) );
 				}
 			}
@@ -1165,8 +1165,8 @@ namespace TriggerEditor
 			byte* raw = (byte*)pQuestType;
 			for( int i = 0; i < sizeof( ParameterValue ); i++ )
 				raw[i] = 0;
-			Module1.fhm( &pQuestType->strValue );
-			Module1.fhm( &pQuestType->name );
+			Module1.ConstructString( &pQuestType->strValue );
+			Module1.ConstructString( &pQuestType->name );
 			pQuestType->type = ParameterType.QuestType;
 			editorF.cbQuestTurns.CheckedChanged += new EventHandler( form_TaskTimer_Checked );
 			editorF.edQuestTurns.ValueChanged += new EventHandler( form_TaskTimer_Changed );
@@ -1191,8 +1191,8 @@ namespace TriggerEditor
 				ClearQuestViews();
 				return;
 			}
-			SetText( editorF.edTaskName, new string( Module1.fhl( &tree_item->name ) ) );
-			SetText( editorF.txtComment, new string( Module1.fhl( &tree_item->comment ) ) );
+			SetText( editorF.edTaskName, new string( Module1.GetCString( &tree_item->name ) ) );
+			SetText( editorF.txtComment, new string( Module1.GetCString( &tree_item->comment ) ) );
 
 			Task* task = controller.TryGetTask();
 			editorF.grpQuest.Enabled = editorF.grpTaskItems.Enabled = editorF.pParamControls.Enabled = task != null;
@@ -1208,12 +1208,12 @@ namespace TriggerEditor
 			{
 				StrView view = editorF.taskStrView;
 				view.ClearData();
-				view.AddHRef( Module1.fep( isActive ? "#trETaskActive" : "#trETaskDisabled" ), new OnReferenceClick( form_ChangeActive ) );
+				view.AddHRef( Module1.LocalizeUI( isActive ? "#trETaskActive" : "#trETaskDisabled" ), new OnReferenceClick( form_ChangeActive ) );
 				view.AddNewLine();
-				view.AddText( Module1.fep( "#trEPlayer" ) + " " );
+				view.AddText( Module1.LocalizeUI( "#trEPlayer" ) + " " );
 				view.AddHRef( task->playerType.ToString(), new OnReferenceClick( form_SwitchPlayer ) );
 				view.AddNewLine();
-				view.AddText( Module1.fep( "#trEQuestType" ) + " " );
+				view.AddText( Module1.LocalizeUI( "#trEQuestType" ) + " " );
 				view.AddHRef( MissionCompleteF.MissionTypeToStr( &task->questType ), new OnReferenceClick( form_SelectQuestType ) );
 				view.Invalidate();
 			}
@@ -1221,11 +1221,11 @@ namespace TriggerEditor
 			{
 				StrView view = editorF.qObjectStrView;
 				view.ClearData();
-				view.AddHRef( Module1.fep( "#trEAddUnit" ), new OnReferenceClick( form_AddQuestmark ), false );
+				view.AddHRef( Module1.LocalizeUI( "#trEAddUnit" ), new OnReferenceClick( form_AddQuestmark ), false );
 				view.AddNewLine();
-				view.AddHRef( Module1.fep( "#trEAddLocation" ), new OnReferenceClick( form_AddQuestmark ), true );
+				view.AddHRef( Module1.LocalizeUI( "#trEAddLocation" ), new OnReferenceClick( form_AddQuestmark ), true );
 				view.AddNewLine();
-				view.AddHRef( Module1.fep( "#trEDelCurrElement" ), new OnReferenceClick( form_DeleteQuestmark ) );
+				view.AddHRef( Module1.LocalizeUI( "#trEDelCurrElement" ), new OnReferenceClick( form_DeleteQuestmark ) );
 				view.Invalidate();
 			}
 			UpdateQuestMarkList();

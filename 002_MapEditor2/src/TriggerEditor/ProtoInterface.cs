@@ -30,14 +30,14 @@ namespace TriggerEditor
             TreeNode node = FindNode(param_info.itemHolder);
             if (node != null && param_info.caption != null)
             {
-                node.Text = Module1.fep(param_info.caption);
+                node.Text = Module1.LocalizeUI(param_info.caption);
                 node.ImageIndex = node.SelectedImageIndex = param_info.imageIndex;
             }
         }
 
         protected TreeNode CreateNode(TreeItemInfo item_info)
         {
-            TreeNode node = new TreeNode(Module1.fep(item_info.caption));
+            TreeNode node = new TreeNode(Module1.LocalizeUI(item_info.caption));
             node.ImageIndex = node.SelectedImageIndex = item_info.imageIndex;
             node.Tag = item_info.itemHolder;
             return node;
@@ -322,7 +322,7 @@ namespace TriggerEditor
                 string str;
                 // The flag at this offset inside the mission type picks the format. When it is set
                 // the time is shown as is; otherwise a "+" is appended, so 90 shows as "90+".
-                if (Module1.fjd((byte*)controller.GetTriggerSystem()->missionType + 0xBC))
+                if (Module1.IsEmpty((byte*)controller.GetTriggerSystem()->missionType + 0xBC))
                 {
                     str = String.Format("{0}", victory->time);
                 }

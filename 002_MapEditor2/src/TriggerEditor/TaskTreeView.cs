@@ -133,7 +133,7 @@ namespace TriggerEditor
 
 		protected void UpdateNode( TaskTreeNode node )
 		{
-			string text = new string( Module1.fhl( &node.TreeItem->name ) );
+			string text = new string( Module1.GetCString( &node.TreeItem->name ) );
 			if( node.Text != text )
 				node.Text = text;
 			node.AssignImage();

@@ -79,7 +79,7 @@ namespace TriggerEditor
 		{
 			if( form != null )
 			{
-				form.Text = Module1.fep( "#trECaption" ) + " - " + MapEditor.Get.GetMainF().Text;
+				form.Text = Module1.LocalizeUI( "#trECaption" ) + " - " + MapEditor.Get.GetMainF().Text;
 			}
 		}
 
@@ -102,7 +102,7 @@ namespace TriggerEditor
 		private void OnSave( object sender, EventArgs e )
 		{
 			controller.OnSaveDocument();
-			Module1.GameDocData()->triggers.Copy( triggers );
+			Module1.GetMapDocument()->triggers.Copy( triggers );
 			MapEditor.Get.Save( true );
 		}
 
@@ -137,7 +137,7 @@ namespace TriggerEditor
 		/// </summary>
 		public static void FreeString( NativeString* str )
 		{
-			Module1.fhk( str );
+			Module1.DestroyString( str );
 			Module1.delete( str );
 		}
 	}

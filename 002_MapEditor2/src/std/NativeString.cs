@@ -13,18 +13,18 @@ namespace std
 
 		public sbyte* c_str()
 		{
-			fixed (NativeString* s = &this) return Module1.fhl(s);
+			fixed (NativeString* s = &this) return Module1.GetCString(s);
 		}
 		public sbyte* name { get { return c_str(); } }
 		public sbyte* C_Str { get { return c_str(); } }
 		public bool empty { get { return _Mysize == 0; } }
 		public bool Equals(NativeString* other)
 		{
-			fixed (NativeString* s = &this) return Module1.fhn(s, other);
+			fixed (NativeString* s = &this) return Module1.AreStringsEqual(s, other);
 		}
 		public void assign(NativeString* other)
 		{
-			fixed (NativeString* s = &this) Module1.fho(s, other);
+			fixed (NativeString* s = &this) Module1.AssignString(s, other);
 		}
 	}
 
@@ -61,7 +61,7 @@ namespace std
 
 	/// <summary>vector&lt;GameUnitInfo&gt; of a player (16 bytes); First is the typed first element.</summary>
 	[StructLayout(LayoutKind.Explicit, Size = 16)]
-	public unsafe struct cy
+	public unsafe struct UnitList
 	{
 		[FieldOffset(4)] public int _Myfirst;
 		[FieldOffset(8)] public int _Mylast;

@@ -27,13 +27,13 @@ namespace std
 	public struct NativeBlockOne { }
 	public struct NativeBlockTwo { }
 	public struct NativeSlot { }
-	public struct ac { }
-	public struct gx { }
-	public struct gz { }
-	public struct sc { }
-	public struct st { }
-	public struct tw { }
-	public struct mw { }
+	public struct XmlValueAllocator { }
+	public struct PerkPropertyAllocator { }
+	public struct LoadResultAllocator { }
+	public struct PairTreeNodeAllocator { }
+	public struct CategoryInfoAllocator { }
+	public struct DialogAllocator { }
+	public struct UserAreaAllocator { }
 	public struct NativeValue { }
 	[StructLayout(LayoutKind.Explicit, Size = 16)] public struct AttackInfoVector { [FieldOffset(4)] public int _Myfirst; [FieldOffset(8)] public int _Mylast; [FieldOffset(12)] public int _Myend; }
 	[StructLayout(LayoutKind.Explicit, Size = 16)] public struct ChangeItemVectorBase { [FieldOffset(4)] public int _Myfirst; [FieldOffset(8)] public int _Mylast; [FieldOffset(12)] public int _Myend; }
@@ -53,28 +53,22 @@ namespace std
 	[StructLayout(LayoutKind.Explicit, Size = 16)] public struct UidArrayBase { [FieldOffset(4)] public int _Myfirst; [FieldOffset(8)] public int _Mylast; [FieldOffset(12)] public int _Myend; }
 	[StructLayout(LayoutKind.Explicit, Size = 16)] public struct UidListBase { [FieldOffset(4)] public int _Myfirst; [FieldOffset(8)] public int _Mylast; [FieldOffset(12)] public int _Myend; }
 	[StructLayout(LayoutKind.Explicit, Size = 16)] public struct UidVectorBase { [FieldOffset(4)] public int _Myfirst; [FieldOffset(8)] public int _Mylast; [FieldOffset(12)] public int _Myend; }
-	[StructLayout(LayoutKind.Explicit, Size = 16)] public struct cv { [FieldOffset(4)] public int _Myfirst; [FieldOffset(8)] public int _Mylast; [FieldOffset(12)] public int _Myend; }
-	[StructLayout(LayoutKind.Explicit, Size = 16)] public struct cx { [FieldOffset(4)] public int _Myfirst; [FieldOffset(8)] public int _Mylast; [FieldOffset(12)] public int _Myend; }
-	[StructLayout(LayoutKind.Explicit, Size = 16)] public struct cz { [FieldOffset(4)] public int _Myfirst; [FieldOffset(8)] public int _Mylast; [FieldOffset(12)] public int _Myend; }
-	[StructLayout(LayoutKind.Explicit, Size = 16)] public struct ej { [FieldOffset(4)] public int _Myfirst; [FieldOffset(8)] public int _Mylast; [FieldOffset(12)] public int _Myend; }
-	[StructLayout(LayoutKind.Explicit, Size = 16)] public struct fn { [FieldOffset(4)] public int _Myfirst; [FieldOffset(8)] public int _Mylast; [FieldOffset(12)] public int _Myend; }
-	[StructLayout(LayoutKind.Explicit, Size = 16)] public struct ge { [FieldOffset(4)] public int _Myfirst; [FieldOffset(8)] public int _Mylast; [FieldOffset(12)] public int _Myend; }
-	[StructLayout(LayoutKind.Explicit, Size = 16)] public struct gj { [FieldOffset(4)] public int _Myfirst; [FieldOffset(8)] public int _Mylast; [FieldOffset(12)] public int _Myend; }
-	[StructLayout(LayoutKind.Explicit, Size = 16)] public struct gu { [FieldOffset(4)] public int _Myfirst; [FieldOffset(8)] public int _Mylast; [FieldOffset(12)] public int _Myend; }
-	[StructLayout(LayoutKind.Explicit, Size = 16)] public struct ia { [FieldOffset(4)] public int _Myfirst; [FieldOffset(8)] public int _Mylast; [FieldOffset(12)] public int _Myend; }
-	[StructLayout(LayoutKind.Explicit, Size = 16)] public struct ms { [FieldOffset(4)] public int _Myfirst; [FieldOffset(8)] public int _Mylast; [FieldOffset(12)] public int _Myend; }
-	[StructLayout(LayoutKind.Explicit, Size = 16)] public struct qb { [FieldOffset(4)] public int _Myfirst; [FieldOffset(8)] public int _Mylast; [FieldOffset(12)] public int _Myend; }
-	[StructLayout(LayoutKind.Explicit, Size = 16)] public struct sj { [FieldOffset(4)] public int _Myfirst; [FieldOffset(8)] public int _Mylast; [FieldOffset(12)] public int _Myend; }
-	[StructLayout(LayoutKind.Explicit, Size = 16)] public struct sm { [FieldOffset(4)] public int _Myfirst; [FieldOffset(8)] public int _Mylast; [FieldOffset(12)] public int _Myend; }
-	[StructLayout(LayoutKind.Explicit, Size = 16)] public struct sp { [FieldOffset(4)] public int _Myfirst; [FieldOffset(8)] public int _Mylast; [FieldOffset(12)] public int _Myend; }
-	[StructLayout(LayoutKind.Explicit, Size = 16)] public struct tq { [FieldOffset(4)] public int _Myfirst; [FieldOffset(8)] public int _Mylast; [FieldOffset(12)] public int _Myend; }
-	[StructLayout(LayoutKind.Explicit, Size = 16)] public struct tr { [FieldOffset(4)] public int _Myfirst; [FieldOffset(8)] public int _Mylast; [FieldOffset(12)] public int _Myend; }
+	[StructLayout(LayoutKind.Explicit, Size = 16)] public struct Record16Vector { [FieldOffset(4)] public int _Myfirst; [FieldOffset(8)] public int _Mylast; [FieldOffset(12)] public int _Myend; }
+	[StructLayout(LayoutKind.Explicit, Size = 16)] public struct PlainIntVector { [FieldOffset(4)] public int _Myfirst; [FieldOffset(8)] public int _Mylast; [FieldOffset(12)] public int _Myend; }
+	[StructLayout(LayoutKind.Explicit, Size = 16)] public struct WrongMoveVector { [FieldOffset(4)] public int _Myfirst; [FieldOffset(8)] public int _Mylast; [FieldOffset(12)] public int _Myend; }
+	[StructLayout(LayoutKind.Explicit, Size = 16)] public struct XmlValueVector { [FieldOffset(4)] public int _Myfirst; [FieldOffset(8)] public int _Mylast; [FieldOffset(12)] public int _Myend; }
+	[StructLayout(LayoutKind.Explicit, Size = 16)] public struct LoadResultVector { [FieldOffset(4)] public int _Myfirst; [FieldOffset(8)] public int _Mylast; [FieldOffset(12)] public int _Myend; }
+	[StructLayout(LayoutKind.Explicit, Size = 16)] public struct Record4Vector { [FieldOffset(4)] public int _Myfirst; [FieldOffset(8)] public int _Mylast; [FieldOffset(12)] public int _Myend; }
+	[StructLayout(LayoutKind.Explicit, Size = 16)] public struct OpaqueVector { [FieldOffset(4)] public int _Myfirst; [FieldOffset(8)] public int _Mylast; [FieldOffset(12)] public int _Myend; }
+	[StructLayout(LayoutKind.Explicit, Size = 16)] public struct TuvItemVector { [FieldOffset(4)] public int _Myfirst; [FieldOffset(8)] public int _Mylast; [FieldOffset(12)] public int _Myend; }
+	[StructLayout(LayoutKind.Explicit, Size = 16)] public struct PlainVector { [FieldOffset(4)] public int _Myfirst; [FieldOffset(8)] public int _Mylast; [FieldOffset(12)] public int _Myend; }
+	[StructLayout(LayoutKind.Explicit, Size = 16)] public struct TaskGroupVector { [FieldOffset(4)] public int _Myfirst; [FieldOffset(8)] public int _Mylast; [FieldOffset(12)] public int _Myend; }
+	[StructLayout(LayoutKind.Explicit, Size = 16)] public struct CategoryInfoVector { [FieldOffset(4)] public int _Myfirst; [FieldOffset(8)] public int _Mylast; [FieldOffset(12)] public int _Myend; }
+	[StructLayout(LayoutKind.Explicit, Size = 16)] public struct DialogSlotVector { [FieldOffset(4)] public int _Myfirst; [FieldOffset(8)] public int _Mylast; [FieldOffset(12)] public int _Myend; }
+	[StructLayout(LayoutKind.Explicit, Size = 16)] public struct DialogMessageVector { [FieldOffset(4)] public int _Myfirst; [FieldOffset(8)] public int _Mylast; [FieldOffset(12)] public int _Myend; }
 	[StructLayout(LayoutKind.Explicit, Size = 12)] public struct NodeListBase { [FieldOffset(4)] public int _Myhead; [FieldOffset(8)] public uint _Mysize; }
 	[StructLayout(LayoutKind.Explicit, Size = 12)] public struct TreeRootHolder { [FieldOffset(4)] public int _Myhead; [FieldOffset(8)] public uint _Mysize; }
-	[StructLayout(LayoutKind.Explicit, Size = 12)] public struct cl { [FieldOffset(4)] public int _Myhead; [FieldOffset(8)] public uint _Mysize; }
-	[StructLayout(LayoutKind.Explicit, Size = 12)] public struct hm { [FieldOffset(4)] public int _Myhead; [FieldOffset(8)] public uint _Mysize; }
-	[StructLayout(LayoutKind.Explicit, Size = 12)] public struct ho { [FieldOffset(4)] public int _Myhead; [FieldOffset(8)] public uint _Mysize; }
-	[StructLayout(LayoutKind.Explicit, Size = 12)] public struct rx { [FieldOffset(4)] public int _Myhead; [FieldOffset(8)] public uint _Mysize; }
+	[StructLayout(LayoutKind.Explicit, Size = 12)] public struct PairTree { [FieldOffset(4)] public int _Myhead; [FieldOffset(8)] public uint _Mysize; }
 	[StructLayout(LayoutKind.Explicit, Size = 12)] public struct StringMap
 	{
 		[FieldOffset(4)] public int _Myhead; [FieldOffset(8)] public uint _Mysize;
@@ -89,13 +83,12 @@ namespace std
 	[StructLayout(LayoutKind.Explicit, Size = 12)] public struct ConfigNameBase
 	{
 		[FieldOffset(4)] public int _Myhead; [FieldOffset(8)] public uint _Mysize;
-		public struct mg { public int _Ptr; }
+		public struct SettlementIterator { public int _Ptr; }
 	}
 	[StructLayout(LayoutKind.Explicit, Size = 12)] public struct ConfigPathBase
 	{
 		[FieldOffset(4)] public int _Myhead; [FieldOffset(8)] public uint _Mysize;
 		public struct MapIterator { public int _Ptr; }
-		public struct mf { public int _Ptr; }
 	}
 	[StructLayout(LayoutKind.Explicit, Size = 12)] public struct ConfigStringBase
 	{
@@ -109,35 +102,35 @@ namespace std
 	public struct PairVectorIterator { public int _Ptr; }
 	public struct ResourceInfoIterator { public int _Ptr; }
 	public struct BitReference { public int _Ptr; }
-	public struct bn { public int _Ptr; }
-	public struct cb { public int _Ptr; }
-	public struct cc { public int _Ptr; }
-	public struct cd { public int _Ptr; }
-	public struct et { public int _Ptr; }
-	public struct fw { public int _Ptr; }
-	public struct gr { public int _Ptr; }
-	public struct gv { public int _Ptr; }
-	public struct gw { public int _Ptr; }
-	public struct hn { public int _Ptr; }
-	public struct hp { public int _Ptr; }
-	public struct iq { public int _Ptr; }
-	public struct iz { public int _Ptr; }
-	public struct kv { public int _Ptr; }
-	public struct ml { public int _Ptr; }
-	public struct rj { public int _Ptr; }
-	public struct rk { public int _Ptr; }
-	public struct sd { public int _Ptr; }
-	public struct se { public int _Ptr; }
-	public struct sn { public int _Ptr; }
-	public struct sq { public int _Ptr; }
-	public struct ss { public int _Ptr; }
-	[StructLayout(LayoutKind.Explicit, Size = 16)] public struct mq { [FieldOffset(4)] public int _Myfirst; [FieldOffset(8)] public int _Mylast; [FieldOffset(12)] public int _Myend; }
+	public struct StringIterator { public int _Ptr; }
+	public struct StringConstIterator { public int _Ptr; }
+	public struct OpaqueIteratorA { public int _Ptr; }
+	public struct OpaqueIteratorB { public int _Ptr; }
+	public struct OpaqueIteratorC { public int _Ptr; }
+	public struct IntIterator { public int _Ptr; }
+	public struct OpaqueIteratorD { public int _Ptr; }
+	public struct LoadResultIterator { public int _Ptr; }
+	public struct LoadResultConstIterator { public int _Ptr; }
+	public struct OpaqueIteratorE { public int _Ptr; }
+	public struct OpaqueIteratorF { public int _Ptr; }
+	public struct OpaqueIteratorG { public int _Ptr; }
+	public struct OpaqueIteratorH { public int _Ptr; }
+	public struct KeyIterator { public int _Ptr; }
+	public struct UserAreaIterator { public int _Ptr; }
+	public struct OpaqueIteratorI { public int _Ptr; }
+	public struct HistoryEntryConstIterator { public int _Ptr; }
+	public struct StateIterator { public int _Ptr; }
+	public struct TuvItemConstIterator { public int _Ptr; }
+	public struct NodeIterator { public int _Ptr; }
+	public struct CategoryInfoConstIterator { public int _Ptr; }
+	public struct SpanIterator { public int _Ptr; }
+	[StructLayout(LayoutKind.Explicit, Size = 16)] public struct OpaqueIteratorGBase { [FieldOffset(4)] public int _Myfirst; [FieldOffset(8)] public int _Mylast; [FieldOffset(12)] public int _Myend; }
 	/// <summary>vector&lt;bool&gt; iterator: word pointer 0, bit offset 4.</summary>
 	public struct BitIterator { public int _Ptr; public int _Myoff; }
 	/// <summary>Tree node: links at 0/4/8, value from 12.</summary>
 	public struct StringMapNodes { public struct _Node { public int _Left, _Parent, _Right; } }
 	public struct TreeNodeBase { public struct _Node { public int _Left, _Parent, _Right; } }
-	public struct sb { public struct _Node { public int _Left, _Parent, _Right; } }
+	public struct PairTreeNodes { public struct _Node { public int _Left, _Parent, _Right; } }
 	[StructLayout(LayoutKind.Explicit, Size = 32)] public struct NamedItem { [FieldOffset(0)] public NativeString name; }
 	[StructLayout(LayoutKind.Explicit, Size = 20)] public struct OutlineItem { [FieldOffset(0)] public int id; [FieldOffset(4)] public IntVector points; }
 	[StructLayout(LayoutKind.Explicit, Size = 28)] public struct MapKey { [FieldOffset(0)] public NativeString key; }
