@@ -92,46 +92,46 @@ internal partial class Module1
     /// throws InvalidCastException or ToString throws NullReferenceException.
     /// </summary>
     internal static 
-	string GetCellText(SourceGrid2.Grid g, int row, int col)  
+	string GetCellText(SourceGrid2.Grid grid, int row, int col)  
     {
-        return (((object)((SourceGrid2.Cells.Real.Cell)g.GetCell(row, col)).Value).ToString());
+        return (((SourceGrid2.Cells.Real.Cell)grid.GetCell(row, col)).Value.ToString());
     }
 
     /// <summary>
     /// Parsing for XML
     /// </summary>
     internal static 
-	unsafe void ApplyUnitResource(MapEditor2.UnitSelectSelectedItem* a, TXML.Node* node)  
+	unsafe void ApplyUnitResource(MapEditor2.UnitSelectSelectedItem* item, TXML.Node* node)  
     {
         // Read the unit data from XML
-        ReadUnitAttributes((Logic.Extention.GameUnitInfo*)(*(int*)((nint)a + 16)), node);
+        ReadUnitAttributes((Logic.Extention.GameUnitInfo*)(*(int*)((nint)item + 16)), node);
         // Set Owner Id
         MapEditor2.DocResource_Unit* unitDocRes = 
-            FindUnit(MapEditor2.MapEditor.Get.GetUnitsResources(), *(int*)((nint)a + 16));
-        *(int*)((nint)a + 8) = *(int*)((nint)unitDocRes + 40);
+            FindUnit(MapEditor2.MapEditor.Get.GetUnitsResources(), *(int*)((nint)item + 16));
+        *(int*)((nint)item + 8) = *(int*)((nint)unitDocRes + 40);
     }
 
     /// <summary>
-    /// Allocates a 20-byte item and copy-constructs it from a. If the constructor throws, the
+    /// Allocates a 20-byte item and copy-constructs it from item. If the constructor throws, the
     /// finally block frees the raw block so it does not leak. A null allocation yields a null
     /// result without calling the constructor.
     /// </summary>
     internal static 
-	unsafe MapEditor2.MultiSelectSelectedItem* CreateUnitSelectItem(MapEditor2.UnitSelectSelectedItem* a)  
+	unsafe MapEditor2.MultiSelectSelectedItem* CreateUnitSelectItem(MapEditor2.UnitSelectSelectedItem* item)  
     {
-        MapEditor2.UnitSelectSelectedItem* tmp = 
+        MapEditor2.UnitSelectSelectedItem* block = 
             (MapEditor2.UnitSelectSelectedItem*)@new(20u);
         bool constructed = false;
         MapEditor2.UnitSelectSelectedItem* result;
         try
         {
-            result = tmp != null ? CopyConstructUnitSelectItem(tmp, a) : null;
+            result = block != null ? CopyConstructUnitSelectItem(block, item) : null;
             constructed = true;
         }
         finally
         {
             if (!constructed)
-                delete(tmp);
+                delete(block);
         }
         return ((MapEditor2.MultiSelectSelectedItem*)result);
     	}
@@ -140,12 +140,12 @@ internal partial class Module1
     /// Property dialog
     /// </summary>
     internal static 
-	unsafe bool EditUnitDeployment(MapEditor2.UnitSelectSelectedItem* a)  
+	unsafe bool EditUnitDeployment(MapEditor2.UnitSelectSelectedItem* item)  
     {
-        if (MapEditor2.PropertiesF.ShowDeployUnitProperties(*(int*)((nint)a + 16), 880))
+        if (MapEditor2.PropertiesF.ShowDeployUnitProperties(*(int*)((nint)item + 16), 880))
         {
-            MapEditor2.DocResource_Unit* unitDocRes = FindUnit(MapEditor2.MapEditor.Get.GetUnitsResources(), *(int*)((nint)a + 16));
-            *(int*)((nint)a + 8) = *(int*)((nint)unitDocRes + 40);
+            MapEditor2.DocResource_Unit* unitDocRes = FindUnit(MapEditor2.MapEditor.Get.GetUnitsResources(), *(int*)((nint)item + 16));
+            *(int*)((nint)item + 8) = *(int*)((nint)unitDocRes + 40);
             return true;
         }
         return false;
@@ -158,9 +158,9 @@ internal partial class Module1
     internal static 
 	unsafe bool IsOutOfMapX(int x)  
     {
-        MapEditor2.MapInfo* a = (MapEditor2.MapInfo*)(&GetMapDocument()->MapInfo);
-        int _Left = a->MapLeft;
-        return ((!(x >= _Left && x < (int)a->FieldWidth + _Left) ? 1 : 0) != 0);
+        MapEditor2.MapInfo* mapInfo = &GetMapDocument()->MapInfo;
+        int _Left = mapInfo->MapLeft;
+        return !(x >= _Left && x < (int)mapInfo->FieldWidth + _Left);
     }
 
     /// <summary>
@@ -169,9 +169,9 @@ internal partial class Module1
     internal static 
 	unsafe bool IsOutOfMapY(int y)  
     {
-        MapEditor2.MapInfo* a = (MapEditor2.MapInfo*)(&GetMapDocument()->MapInfo);
-        int _Top = a->MapTop;
-        return ((!(y >= _Top && y < (int)a->FieldHeight + _Top) ? 1 : 0) != 0);
+        MapEditor2.MapInfo* mapInfo = &GetMapDocument()->MapInfo;
+        int _Top = mapInfo->MapTop;
+        return !(y >= _Top && y < (int)mapInfo->FieldHeight + _Top);
     }
 
     /// <summary>
@@ -180,18 +180,15 @@ internal partial class Module1
     internal static 
 	unsafe bool IsOutOfMap(int x, int y)  
     {
-        MapEditor2.MapInfo* a = (MapEditor2.MapInfo*)(&GetMapDocument()->MapInfo);
-        int _Left = a->MapLeft;
-        int result;
+        MapEditor2.MapInfo* mapInfo = &GetMapDocument()->MapInfo;
+        int _Left = mapInfo->MapLeft;
         if (x >= _Left) {
-            int _Top = a->MapTop;
-            if (y >= _Top && x < (int)a->FieldWidth + _Left && y < (int)a->FieldHeight + _Top) {
-                result = 0;
-                return ((result != 0));
+            int _Top = mapInfo->MapTop;
+            if (y >= _Top && x < (int)mapInfo->FieldWidth + _Left && y < (int)mapInfo->FieldHeight + _Top) {
+                return false;
             }
         }
-        result = 1;
-        return ((result != 0));
+        return true;
     }
 
     /// <summary>
@@ -200,44 +197,41 @@ internal partial class Module1
     internal static 
 	unsafe bool IsOutOfMap(MapEditor2.MapInfo* mapInfo, Base.Index* hex_index)  
     {
-        int result;
         int _Left = mapInfo->MapLeft;
         if (hex_index->x >= _Left) {
             int _Top = mapInfo->MapTop;
             int _Y = hex_index->y;
             if (_Y >= _Top && hex_index->x < (int)mapInfo->FieldWidth + _Left && _Y < (int)mapInfo->FieldHeight + _Top) {
-                result = 0;
-                return ((result != 0));
+                return false;
             }
         }
-        result = 1;
-        return ((result != 0));
+        return true;
     }
 
     /// <summary>
-    /// Writes a minus i into b and returns b, so the result can be chained.
+    /// Writes left minus right into result and returns result, so the call can be chained.
     /// </summary>
     internal static 
-	unsafe Base.Index* SubtractIndexes(Base.Index* a, Base.Index* b, Base.Index* i)  
+	unsafe Base.Index* SubtractIndexes(Base.Index* left, Base.Index* result, Base.Index* right)  
     {
-        b->x = (int)(a->x - i->x);
-        b->y = (int)(((Base.Index*)a)->y - i->y);
-        return b;
+        result->x = left->x - right->x;
+        result->y = left->y - right->y;
+        return result;
     }
 
     internal static 
-	unsafe int GetTerrainFlags(MapEditor2.DocResource_Terrain* a)  
+	unsafe int GetTerrainFlags(MapEditor2.DocResource_Terrain* terrain)  
     {
-        return (*(int*)((nint)a + 184));
+        return (*(int*)((nint)terrain + 184));
     }
 
     /// <summary>
     /// Change the transparency of color
     /// </summary>
     internal static 
-	System.Drawing.Color ScaleColorAlpha(System.Drawing.Color color, float a)  
+	System.Drawing.Color ScaleColorAlpha(System.Drawing.Color color, float factor)  
     {
-        return (System.Drawing.Color.FromArgb((int)(uint)(color.A * (double)a) & 255, 
+        return (System.Drawing.Color.FromArgb((int)(uint)(color.A * (double)factor) & 255, 
             color.R, 
             color.G, 
             color.B));
@@ -248,38 +242,38 @@ internal partial class Module1
     /// the iterator.
     /// </summary>
     internal static 
-	unsafe std.CommandStringBase.ListNodeLink* ReadListHead(std.CommandStringBase* a, std.CommandStringBase.ListNodeLink* b)  
+	unsafe std.CommandStringBase.ListNodeLink* ReadListHead(std.CommandStringBase* list, std.CommandStringBase.ListNodeLink* iterator)  
     {
-    	*(int*)b = *(int*)((nint)a + 4);
-    	return (b);
+    	*(int*)iterator = *(int*)((nint)list + 4);
+    	return (iterator);
     	}
 
     internal static 
-	unsafe std.ConfigStringBase.TreeIterator* ReadTreeRoot(std.ConfigStringBase* a, std.ConfigStringBase.TreeIterator* b)  
+	unsafe std.ConfigStringBase.TreeIterator* ReadTreeRoot(std.ConfigStringBase* tree, std.ConfigStringBase.TreeIterator* iterator)  
     {
-    	*(int*)b = *(int*)((nint)a + 4);
-    	return (b);
+    	*(int*)iterator = *(int*)((nint)tree + 4);
+    	return (iterator);
     	}
 
     internal static 
-	unsafe std.ConfigPathBase.MapIterator* ReadMapRoot(std.ConfigPathBase* a, std.ConfigPathBase.MapIterator* b)  
+	unsafe std.ConfigPathBase.MapIterator* ReadMapRoot(std.ConfigPathBase* map, std.ConfigPathBase.MapIterator* iterator)  
     {
-    	*(int*)b = *(int*)((nint)a + 4);
-    	return (b);
+    	*(int*)iterator = *(int*)((nint)map + 4);
+    	return (iterator);
     	}
 
     internal static 
-	unsafe std.PairVectorIterator* ReadFirstIterator(std.PairVector* a, std.PairVectorIterator* b)  
+	unsafe std.PairVectorIterator* ReadFirstIterator(std.PairVector* vector, std.PairVectorIterator* iterator)  
     {	// make begin iterator
-    	*(int*)b = *(int*)((nint)a + 4);
-    	return (b);
+    	*(int*)iterator = *(int*)((nint)vector + 4);
+    	return (iterator);
     	}
 
     internal static 
-	unsafe std.PairVectorIterator* ReadLastIterator(std.PairVector* a, std.PairVectorIterator* b)  
+	unsafe std.PairVectorIterator* ReadLastIterator(std.PairVector* vector, std.PairVectorIterator* iterator)  
     {	// make end iterator
-    	*(int*)b = *(int*)((nint)a + 8);
-    	return (b);
+    	*(int*)iterator = *(int*)((nint)vector + 8);
+    	return (iterator);
     	}
 
     /// <summary>
@@ -287,40 +281,38 @@ internal partial class Module1
     /// example, a 0x30-byte span holds 3. A null first pointer means no storage and a count of 0.
     /// </summary>
     internal static 
-	unsafe uint GetDelayedDrawCount(std.DelayedDrawVector* a)  
+	unsafe uint GetDelayedDrawCount(std.DelayedDrawVector* vector)  
     {	// return length of sequence
-    	uint _First = (uint)(*(int*)((nint)a + 4));
-    	int _Count;
+    	uint _First = (uint)(*(int*)((nint)vector + 4));
     	if (_First == 0u)
-    		_Count = 0;
+    		return (0u);
     	else
-    		_Count = *(int*)((nint)a + 8) - (int)_First >> 4;
-    	return ((uint)_Count);
+    		return ((uint)(*(int*)((nint)vector + 8) - (int)_First >> 4));
     	}
 
     internal static 
-	unsafe bool IsDelayedDrawEmpty(std.DelayedDrawVector* a)  
+	unsafe bool IsDelayedDrawEmpty(std.DelayedDrawVector* vector)  
     {	// test if sequence is empty
-    	uint _First = (uint)(*(int*)((nint)a + 4));
-    	return (_First == 0u || (*(int*)((nint)a + 8) - (int)_First >> 4) == 0);
+    	uint _First = (uint)(*(int*)((nint)vector + 4));
+    	return (_First == 0u || (*(int*)((nint)vector + 8) - (int)_First >> 4) == 0);
     	}
 
     /// <summary>
     /// No bounds check is made, so _Pos must be below the count. The address is first + _Pos * 16.
     /// </summary>
     internal static 
-	unsafe MapEditor2.MapView.DelayedDraw* GetDelayedDrawAt(std.DelayedDrawVector* a, uint _Pos)  
+	unsafe MapEditor2.MapView.DelayedDraw* GetDelayedDrawAt(std.DelayedDrawVector* vector, uint _Pos)  
     {	// subscript sequence
-    	return ((MapEditor2.MapView.DelayedDraw*)((nint)(*(int*)((nint)a + 4)) + (nint)(_Pos * 16u)));
+    	return ((MapEditor2.MapView.DelayedDraw*)((nint)(*(int*)((nint)vector + 4)) + (nint)(_Pos * 16u)));
     	}
 
     /// <summary>
     /// The stored value sits 8 bytes past the start of the node the iterator points at.
     /// </summary>
     internal static 
-	unsafe Logic.Extention.River* GetRiverFromIterator(std.ConfigStringBase.TreeIterator* a)  
+	unsafe Logic.Extention.River* GetRiverFromIterator(std.ConfigStringBase.TreeIterator* iterator)  
     {	// return reference to value
-    	return ((Logic.Extention.River*)(*(int*)a + 8));
+    	return ((Logic.Extention.River*)(*(int*)iterator + 8));
     	}
 
     /// <summary>
@@ -333,9 +325,9 @@ internal partial class Module1
     	}
 
     internal static 
-	unsafe Logic.Extention.Road* GetRoadFromIterator(std.CommandStringBase.ListNodeLink* a)  
+	unsafe Logic.Extention.Road* GetRoadFromIterator(std.CommandStringBase.ListNodeLink* iterator)  
     {	// return reference to value
-    	return ((Logic.Extention.Road*)(*(int*)a + 8));
+    	return ((Logic.Extention.Road*)(*(int*)iterator + 8));
     	}
 
     internal static 
@@ -345,9 +337,9 @@ internal partial class Module1
     	}
 
     internal static 
-	unsafe Logic.Extention.AltLocation* GetAltLocationFromIterator(std.ConfigPathBase.MapIterator* a)  
+	unsafe Logic.Extention.AltLocation* GetAltLocationFromIterator(std.ConfigPathBase.MapIterator* iterator)  
     {	// return reference to value
-    	return ((Logic.Extention.AltLocation*)(*(int*)a + 8));
+    	return ((Logic.Extention.AltLocation*)(*(int*)iterator + 8));
     	}
 
     internal static 
@@ -380,9 +372,9 @@ internal partial class Module1
     /// offset 4.
     /// </summary>
     internal static 
-	unsafe std.TreeNodeBase._Node** GetRootLink(std.TreeRootHolder* a)  
+	unsafe std.TreeNodeBase._Node** GetRootLink(std.TreeRootHolder* tree)  
     {	// return pointer to root link of head node
-    	return ((std.TreeNodeBase._Node**)(*(int*)((nint)a + 4) + 4));
+    	return ((std.TreeNodeBase._Node**)(*(int*)((nint)tree + 4) + 4));
     	}
 
     internal static 
@@ -493,36 +485,36 @@ internal partial class Module1
     	}
 
     internal static 
-	unsafe MapEditor2.AreaOutline* ResetAreaOutline(MapEditor2.AreaOutline* a)  
+	unsafe MapEditor2.AreaOutline* ResetAreaOutline(MapEditor2.AreaOutline* outline)  
     {
-        *(int*)((nint)a + 4) = 0;
-        *(int*)((nint)a + 8) = 0;
-        *(int*)((nint)a + 12) = 0;
-        return (a);
+        *(int*)((nint)outline + 4) = 0;
+        *(int*)((nint)outline + 8) = 0;
+        *(int*)((nint)outline + 12) = 0;
+        return (outline);
     }
 
     /// <summary>
     /// The three pointers are zeroed after the free, so a second clear sees null and frees nothing.
     /// </summary>
     internal static 
-	unsafe void ClearAreaOutline(MapEditor2.AreaOutline* a)  
+	unsafe void ClearAreaOutline(MapEditor2.AreaOutline* outline)  
     {
-        uint _Ptr = (uint)(*(int*)((nint)a + 4));
+        uint _Ptr = (uint)(*(int*)((nint)outline + 4));
         if (_Ptr != 0u)
             delete((void*)_Ptr);
-        *(int*)((nint)a + 4) = 0;
-        *(int*)((nint)a + 8) = 0;
-        *(int*)((nint)a + 12) = 0;
+        *(int*)((nint)outline + 4) = 0;
+        *(int*)((nint)outline + 8) = 0;
+        *(int*)((nint)outline + 12) = 0;
     }
 
     /// <summary>
     /// Pair elements are 8 bytes, hence the shift by 3.
     /// </summary>
     internal static 
-	unsafe bool IsPairVectorEmpty(std.PairVector* a)  
+	unsafe bool IsPairVectorEmpty(std.PairVector* vector)  
     {	// test if vector is empty
-    	uint _First = (uint)(*(int*)((nint)a + 4));
-    	return (_First == 0u || (*(int*)((nint)a + 8) - (int)_First >> 3) == 0);
+    	uint _First = (uint)(*(int*)((nint)vector + 4));
+    	return (_First == 0u || (*(int*)((nint)vector + 8) - (int)_First >> 3) == 0);
     	}
 
     /// <summary>
@@ -530,31 +522,30 @@ internal partial class Module1
     /// release their buffers first.
     /// </summary>
     internal static 
-	unsafe void ClearOutlineVector(std.OutlineVector* a)  
+	unsafe void ClearOutlineVector(std.OutlineVector* vector)  
     {	// destroy and deallocate array
-    	uint _Ptr = (uint)(*(int*)((nint)a + 4));
+    	uint _Ptr = (uint)(*(int*)((nint)vector + 4));
     	if (_Ptr != 0u)
     		{	// something to deallocate
-    		std._Nonscalar_ptr_iterator_tag _Cat = default(std._Nonscalar_ptr_iterator_tag);
-    		DestroyOutlineItems((std.OutlineItem*)_Ptr, (std.OutlineItem*)(*(int*)((nint)a + 8)), (std.OutlineAllocator*)a, _Cat);
-    		delete((void*)(*(int*)((nint)a + 4)));
+    		DestroyOutlineItems((std.OutlineItem*)_Ptr, (std.OutlineItem*)(*(int*)((nint)vector + 8)), (std.OutlineAllocator*)vector, default(std._Nonscalar_ptr_iterator_tag));
+    		delete((void*)(*(int*)((nint)vector + 4)));
     		}
-    	*(int*)((nint)a + 4) = 0;
-    	*(int*)((nint)a + 8) = 0;
-    	*(int*)((nint)a + 12) = 0;
+    	*(int*)((nint)vector + 4) = 0;
+    	*(int*)((nint)vector + 8) = 0;
+    	*(int*)((nint)vector + 12) = 0;
     	}
 
     internal static 
-	unsafe void ClearIntVector(std.IntVector* a)  
+	unsafe void ClearIntVector(std.IntVector* vector)  
     {	// destroy and deallocate array
-    	uint _Ptr = (uint)(*(int*)((nint)a + 4));
+    	uint _Ptr = (uint)(*(int*)((nint)vector + 4));
     	if (_Ptr != 0u)
     		{
     		delete((void*)_Ptr);
     		}
-    	*(int*)((nint)a + 4) = 0;
-    	*(int*)((nint)a + 8) = 0;
-    	*(int*)((nint)a + 12) = 0;
+    	*(int*)((nint)vector + 4) = 0;
+    	*(int*)((nint)vector + 8) = 0;
+    	*(int*)((nint)vector + 12) = 0;
     	}
 
     internal static 
@@ -568,22 +559,19 @@ internal partial class Module1
     /// example, a 60-byte span holds 3 items.
     /// </summary>
     internal static 
-	unsafe uint GetOutlineCount(std.OutlineVector* a)  
+	unsafe uint GetOutlineCount(std.OutlineVector* vector)  
     {	// return length of sequence
-    	uint _First = (uint)(*(int*)((nint)a + 4));
-    	int _Count;
+    	uint _First = (uint)(*(int*)((nint)vector + 4));
     	if (_First == 0u)
-    		_Count = 0;
+    		return (0u);
     	else
-    		_Count = (*(int*)((nint)a + 8) - (int)_First) / 20;
-    	return ((uint)_Count);
+    		return ((uint)((*(int*)((nint)vector + 8) - (int)_First) / 20));
     	}
 
     internal static 
-	unsafe void AssignOutlineRange(std.OutlineVector* a, std.OutlineItem* _First, std.OutlineItem* _Last)  
+	unsafe void AssignOutlineRange(std.OutlineVector* vector, std.OutlineItem* _First, std.OutlineItem* _Last)  
     {	// destroy [_First, _Last)
-    	std._Nonscalar_ptr_iterator_tag _Cat = default(std._Nonscalar_ptr_iterator_tag);
-    	DestroyOutlineItems(_First, _Last, (std.OutlineAllocator*)a, _Cat);
+    	DestroyOutlineItems(_First, _Last, (std.OutlineAllocator*)vector, default(std._Nonscalar_ptr_iterator_tag));
     	}
 
     internal static 
@@ -593,13 +581,13 @@ internal partial class Module1
     	}
 
     internal static 
-	unsafe uint GetIntVectorCount(std.IntVector* a)  
+	unsafe uint GetIntVectorCount(std.IntVector* vector)  
     {	// return length of sequence
-    	uint _First = (uint)(*(int*)((nint)a + 4));
+    	uint _First = (uint)(*(int*)((nint)vector + 4));
     	if (_First == 0u)
     		return (0u);
     	else
-    		return ((uint)(*(int*)((nint)a + 8) - (int)_First >> 2));
+    		return ((uint)(*(int*)((nint)vector + 8) - (int)_First >> 2));
     	}
 
     /// <summary>
@@ -609,35 +597,35 @@ internal partial class Module1
     /// capacity.
     /// </summary>
     internal static 
-	unsafe bool AllocateIntVector(std.IntVector* a, uint _Capacity)  
+	unsafe bool AllocateIntVector(std.IntVector* vector, uint _Capacity)  
     {	// allocate array with _Capacity elements
-    	*(int*)((nint)a + 4) = 0;
-    	*(int*)((nint)a + 8) = 0;
-    	*(int*)((nint)a + 12) = 0;
+    	*(int*)((nint)vector + 4) = 0;
+    	*(int*)((nint)vector + 8) = 0;
+    	*(int*)((nint)vector + 12) = 0;
     	if (_Capacity == 0u)
     		return (false);
     	if (1073741823u < _Capacity)
     		ThrowLengthError();
     		// result too long
-    	uint* _Ptr = AllocateUintBuffer((std.UintAllocator*)a, _Capacity);
-    	*(int*)((nint)a + 4) = (int)_Ptr;
-    	*(int*)((nint)a + 8) = (int)_Ptr;
-    	*(int*)((nint)a + 12) = (int)(_Ptr + _Capacity);
+    	uint* _Ptr = AllocateUintBuffer((std.UintAllocator*)vector, _Capacity);
+    	*(int*)((nint)vector + 4) = (int)_Ptr;
+    	*(int*)((nint)vector + 8) = (int)_Ptr;
+    	*(int*)((nint)vector + 12) = (int)(_Ptr + _Capacity);
     		// allocated _Ptr array, then set end
     	return (true);
     	}
 
     internal static 
-	unsafe void FreeIntVector(std.IntVector* a)  
+	unsafe void FreeIntVector(std.IntVector* vector)  
     {	// destroy and deallocate array
-    	uint _Ptr = (uint)(*(int*)((nint)a + 4));
+    	uint _Ptr = (uint)(*(int*)((nint)vector + 4));
     	if (_Ptr != 0u)
     		{	// something to deallocate
     		delete((void*)_Ptr);
     		}
-    	*(int*)((nint)a + 4) = 0;
-    	*(int*)((nint)a + 8) = 0;
-    	*(int*)((nint)a + 12) = 0;
+    	*(int*)((nint)vector + 4) = 0;
+    	*(int*)((nint)vector + 8) = 0;
+    	*(int*)((nint)vector + 12) = 0;
     	}
 
     internal static 

@@ -154,7 +154,7 @@ internal partial class Module1
 
 	internal static unsafe void ReleaseBuffer(std.TreeRootHolder* tree)
 	{
-		ReleaseTree((std.TreeRootHolder*)tree);
+		ReleaseTree(tree);
 	}
 
 	internal static unsafe MapEditor2.MapLoadResultInfo* InitLoadResult(MapEditor2.MapLoadResultInfo* info)
@@ -211,26 +211,10 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe bool ConfirmBigMap(MapEditor2.MapInfo* map_info)
 	{
-		bool bigBorder;
 		// The border dimensions are at offsets 8 and 12, and the map width and height at 0 and 4.
-		if (*(int*)((nint)map_info + 8L) > 16 || *(int*)((nint)map_info + 12L) > 16)
-		{
-			bigBorder = true;
-		}
-		else
-		{
-			bigBorder = false;
-		}
+		bool bigBorder = *(int*)((nint)map_info + 8L) > 16 || *(int*)((nint)map_info + 12L) > 16;
 		int width = *(int*)map_info;
-		bool bigMap;
-		if (width > 32 || *(int*)((nint)map_info + 4L) > 32)
-		{
-			bigMap = true;
-		}
-		else
-		{
-			bigMap = false;
-		}
+		bool bigMap = width > 32 || *(int*)((nint)map_info + 4L) > 32;
 		if (bigBorder || bigMap)
 		{
 			// Format arguments follow the message placeholders in order: map width x height, then
@@ -562,10 +546,10 @@ internal partial class Module1
 		int index = 0;
 		if (index < count)
 		{
-			Logic.Extention.Settlement* name = (Logic.Extention.Settlement*)((nint)building + 28L);
+			std.NativeString* name = (std.NativeString*)((nint)building + 28L);
 			do
 			{
-				if (AreStringsEqual((std.NativeString*)((nint)GetBuildingResource(buildingsResources, index) + 56L), (std.NativeString*)name))
+				if (AreStringsEqual((std.NativeString*)((nint)GetBuildingResource(buildingsResources, index) + 56L), name))
 				{
 					*(int*)((nint)building + 120L) = index;
 					break;
@@ -651,9 +635,9 @@ internal partial class Module1
 		}
 	}
 
-	internal static unsafe void SetDocumentId(MapEditor2.MapDocument* document, int d)
+	internal static unsafe void SetDocumentId(MapEditor2.MapDocument* document, int id)
 	{
-		*(int*)document = d;
+		*(int*)document = id;
 	}
 
 	internal static unsafe std.UnitList* GetPlayerState(MapEditor2.MapDocument* document)
@@ -662,9 +646,9 @@ internal partial class Module1
 		return GetPlayerUnits(*(int*)((nint)document + 376L), player);
 	}
 
-	internal static unsafe std.UnitList* GetPlayerStateAt(MapEditor2.MapDocument* document, int d)
+	internal static unsafe std.UnitList* GetPlayerStateAt(MapEditor2.MapDocument* document, int player)
 	{
-		return GetPlayerUnits(*(int*)((nint)document + 376L), d);
+		return GetPlayerUnits(*(int*)((nint)document + 376L), player);
 	}
 
 	internal static unsafe void ClearPlayerStates(MapEditor2.MapDocument* document)
@@ -978,32 +962,30 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe bool AreListPairAEmpty(MapEditor2.ZoneListPairA* pair)
 	{
-		int result = 0;
 		uint secondFirst = *(uint*)((nint)pair + (nint)68 + 4L);
 		if (secondFirst == 0U || ((*(int*)((nint)pair + (nint)68 + 8L) - (int)secondFirst) >> 2) == 0)
 		{
 			uint firstFirst = *(uint*)((nint)pair + (nint)36 + 4L);
 			if (firstFirst == 0U || ((*(int*)((nint)pair + (nint)36 + 8L) - (int)firstFirst) >> 2) == 0)
 			{
-				result = 1;
+				return true;
 			}
 		}
-		return (byte)result != 0;
+		return false;
 	}
 
 	internal static unsafe bool AreListPairBEmpty(MapEditor2.ZoneListPairB* pair)
 	{
-		int result = 0;
 		uint secondFirst = *(uint*)((nint)pair + (nint)68 + 4L);
 		if (secondFirst == 0U || ((*(int*)((nint)pair + (nint)68 + 8L) - (int)secondFirst) >> 2) == 0)
 		{
 			uint firstFirst = *(uint*)((nint)pair + (nint)36 + 4L);
 			if (firstFirst == 0U || ((*(int*)((nint)pair + (nint)36 + 8L) - (int)firstFirst) >> 2) == 0)
 			{
-				result = 1;
+				return true;
 			}
 		}
-		return (byte)result != 0;
+		return false;
 	}
 
 	internal static unsafe std.UserAreaIterator* GetFirstOf(std.NodeListBase* list, std.UserAreaIterator* iterator)
@@ -1023,7 +1005,6 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe bool AllocateUserAreas(std.NodeListBase* list, uint _Capacity)
 	{
-		bool allocated = false;
 		*(int*)((nint)list + 4L) = 0;
 		*(int*)((nint)list + 8L) = 0;
 		*(int*)((nint)list + 12L) = 0;
@@ -1039,9 +1020,9 @@ internal partial class Module1
 			*(int*)((nint)list + 4L) = (int)areas;
 			*(int*)((nint)list + 8L) = (int)areas;
 			*(int*)((nint)list + 12L) = (int)((int)_Capacity * 68 + (nint)areas);
-			allocated = true;
+			return true;
 		}
-		return allocated;
+		return false;
 	}
 
 	/// <summary>

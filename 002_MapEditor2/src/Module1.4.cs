@@ -64,10 +64,9 @@ internal partial class Module1
         return start;
     }
 
-    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
     internal static unsafe bool ResourceInfoIteratorsDiffer(std.ResourceInfoIterator* self, std.ResourceInfoIterator* _Right)
     {
-        return (byte)(*(int*)self != *(int*)_Right ? 1 : 0) != 0;
+        return *(int*)self != *(int*)_Right;
     }
 
     internal static unsafe void DestroyFractionTemplateProxy(MapEditor2.FractionTemplateProxy* self)
@@ -82,20 +81,16 @@ internal partial class Module1
     internal static unsafe uint CountFractionTemplates(std.FractionTemplateVector* self)
     {
         uint first = (uint)(*(int*)((nint)self + 4));
-        int count;
         if (first == 0u) {
-            count = 0;
-        } else {
-            count = (*(int*)((nint)self + 8) - (int)first) / 92;
+            return 0u;
         }
 
-        return (uint)count;
+        return (uint)((*(int*)((nint)self + 8) - (int)first) / 92);
     }
 
-    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
     internal static unsafe bool FractionTemplateIteratorsDiffer(std.FractionTemplateIterator* self, std.FractionTemplateIterator* _Right)
     {
-        return (byte)(*(int*)self != *(int*)_Right ? 1 : 0) != 0;
+        return *(int*)self != *(int*)_Right;
     }
 
     internal static unsafe void DestroyFractionTemplateRange(std.FractionTemplateVector* self, MapEditor2.FractionTemplateProxy* _First, MapEditor2.FractionTemplateProxy* _Last)
@@ -225,18 +220,11 @@ internal partial class Module1
         return self;
     }
 
-    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
     internal static unsafe bool IsPerkPropertyVectorEmpty(std.PerkPropertyVector* self)
     {
-        int empty;
         uint first = (uint)(*(int*)((nint)self + 4));
         // A null first pointer, or a span shorter than one 84-byte element, counts as empty.
-        if (first == 0u || (*(int*)((nint)self + 8) - (int)first) / 84 == 0)
-            empty = 1;
-        else
-            empty = 0;
-
-        return (byte)empty != 0;
+        return first == 0u || (*(int*)((nint)self + 8) - (int)first) / 84 == 0;
     }
 
     /// <summary>
@@ -390,14 +378,11 @@ internal partial class Module1
     internal static unsafe uint CountNamedItems(std.NamedItemVector* self)
     {
         uint first = (uint)(*(int*)((nint)self + 4));
-        int count;
         if (first == 0u) {
-            count = 0;
-        } else {
-            count = *(int*)((nint)self + 8) - (int)first >> 5;
+            return 0u;
         }
 
-        return (uint)count;
+        return (uint)(*(int*)((nint)self + 8) - (int)first >> 5);
     }
 
     internal static unsafe void ClearNamedItems(std.NamedItemVector* self)
@@ -495,10 +480,9 @@ internal partial class Module1
         return result;
     }
 
-    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
     internal static unsafe bool MapIteratorsDiffer(std.StringMap.const_iterator* self, std.StringMap.const_iterator* _Right)
     {
-        return (byte)(*(int*)(self) != *(int*)(_Right) ? 1 : 0) != 0;
+        return *(int*)self != *(int*)_Right;
     }
 
     /// <summary>
@@ -561,10 +545,9 @@ internal partial class Module1
         return self;
     }
 
-    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
     internal static unsafe bool MapIteratorsEqual(std.StringMap.const_iterator* self, std.StringMap.const_iterator* _Right)
     {
-        return (byte)(*(int*)(self) == *(int*)(_Right) ? 1 : 0) != 0;
+        return *(int*)self == *(int*)_Right;
     }
 
     internal static unsafe std.StringMapNodes._Node* GetIteratorNode(std.StringMap.const_iterator* self)
@@ -692,7 +675,7 @@ internal partial class Module1
         return (std.CommandBase*)((nint)self + 212);
     }
 
-    internal static unsafe void SetUnitLayer(MapEditor2.UnitInfo2* self, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool air)
+    internal static unsafe void SetUnitLayer(MapEditor2.UnitInfo2* self, bool air)
     {
         AssignString((std.NativeString*)(self), GetLayerName(air));
     }
@@ -812,17 +795,13 @@ internal partial class Module1
     internal static unsafe uint CountAttackInfos(std.AttackInfoVector* self)
     {
         uint first = (uint)(*(int*)((nint)self + 4));
-        int count;
         if (first == 0u) {
-            count = 0;
-        } else {
-            count = (*(int*)((nint)self + 8) - (int)first) / 44;
+            return 0u;
         }
 
-        return (uint)count;
+        return (uint)((*(int*)((nint)self + 8) - (int)first) / 44);
     }
 
-    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
     internal static unsafe bool AllocateAttackInfoVector(std.AttackInfoVector* self, uint _Capacity)
     {
         *(int*)((nint)self + 4) = 0;
@@ -948,10 +927,9 @@ internal partial class Module1
         return FindUnit(self, (std.NativeString*)((nint)unit + 140));
     }
 
-    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
     internal static unsafe bool DocResourceIteratorsDiffer(std.DocResourceIterator* self, std.DocResourceIterator* _Right)
     {
-        return (byte)(*(int*)self != *(int*)_Right ? 1 : 0) != 0;
+        return *(int*)self != *(int*)_Right;
     }
 
     /// <summary>

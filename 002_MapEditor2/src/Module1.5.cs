@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.InteropServices;
 using Base;
 using Logic.Extention;
 using MapEditor2;
@@ -9,13 +8,12 @@ using StdLib;
 internal unsafe partial class Module1
 {
     /// <summary>
-    /// The string's data and length are passed to TryParseInt, which writes through v and returns whether
+    /// The string's data and length are passed to TryParseInt, which writes through value and returns whether
     /// it succeeded.
     /// </summary>
-    [return: MarshalAs(UnmanagedType.U1)]
-    internal static bool FindEntry(NativeString* str, int* v)
+    internal static bool FindEntry(NativeString* str, int* value)
     {
-        return TryParseInt(GetCString(str), (int) GetStringLength(str), v);
+        return TryParseInt(GetCString(str), (int) GetStringLength(str), value);
     }
     
     /// <summary>
@@ -56,10 +54,9 @@ internal unsafe partial class Module1
         return;
     }
     
-    [return: MarshalAs(UnmanagedType.U1)]
     internal static bool AreFolderIteratorsEqual(FolderIterator* iterator, FolderIterator* _Right)
     {
-        return (byte) ((byte) ((*((int*) iterator) == *((int*) _Right) ? 1 : 0) == 0 ? 1 : 0)) != 0;
+        return *((int*) iterator) != *((int*) _Right);
     }
     
     internal static uint FolderVectorSize(FolderVectorBase* vector)
@@ -67,17 +64,12 @@ internal unsafe partial class Module1
         // A null first pointer marks an unallocated vector. The size is then 0 without reading the
         // last pointer.
         uint first = (uint) (*((int*) ((byte*) vector + 4)));
-        int count;
         if (first == 0)
         {
-            count = 0;
-        }
-        else
-        {
-            count = (*((int*) ((byte*) vector + 8)) - (int) first) >> 2;
+            return 0;
         }
         
-        return (uint) count;
+        return (uint) ((*((int*) ((byte*) vector + 8)) - (int) first) >> 2);
     }
     
     /// <summary>
@@ -85,7 +77,6 @@ internal unsafe partial class Module1
     /// and returns false. 1073741823 is the largest count whose 4-byte total still fits in 32 bits;
     /// above it, ThrowLengthError is called.
     /// </summary>
-    [return: MarshalAs(UnmanagedType.U1)]
     internal static bool ReserveFolderVector(FolderVectorBase* vector, uint _Capacity)
     {
         *((int*) ((byte*) vector + 4)) = 0;
@@ -138,7 +129,6 @@ internal unsafe partial class Module1
         return (DocResourceFolder**) ((byte*) _Ptr + (int) (_Count * 4));
     }
     
-    [return: MarshalAs(UnmanagedType.U1)]
     internal static bool ReserveResourceVector(ResourceVectorBase* vector, uint _Capacity)
     {
         *((int*) ((byte*) vector + 4)) = 0;
@@ -354,18 +344,13 @@ internal unsafe partial class Module1
     internal static uint NodeVectorSize(NodeVectorBase* vector)
     {
         uint first = (uint) (*((int*) ((byte*) vector + 4)));
-        int count;
         if (first == 0)
         {
-            count = 0;
-        }
-        else
-        {
-            // Node entries are 8 bytes, hence >> 3. For example, a 24-byte span is 3 nodes.
-            count = (*((int*) ((byte*) vector + 8)) - (int) first) >> 3;
+            return 0;
         }
         
-        return (uint) count;
+        // Node entries are 8 bytes, hence >> 3. For example, a 24-byte span is 3 nodes.
+        return (uint) ((*((int*) ((byte*) vector + 8)) - (int) first) >> 3);
     }
     
     internal static void FreeNodePointers(NodeAllocator* allocator, NodePointer* _Ptr, uint count)
@@ -413,39 +398,23 @@ internal unsafe partial class Module1
         return range;
     }
     
-    [return: MarshalAs(UnmanagedType.U1)]
     internal static bool IsUnitAttributeListEmpty(UAList* list)
     {
-        int empty;
         uint first = (uint) (*((int*) ((byte*) list + 4)));
         // A null first pointer means the list was never allocated and counts as empty. Elements
         // are 68 bytes, so any span under 68 also reads as empty.
-        if (first == 0 || (*((int*) ((byte*) list + 8)) - (int) first) / 68 == 0)
-        {
-            empty = 1;
-        }
-        else
-        {
-            empty = 0;
-        }
-        
-        return (byte) empty != 0;
+        return first == 0 || (*((int*) ((byte*) list + 8)) - (int) first) / 68 == 0;
     }
     
     internal static int UnitAttributeCount(UAList* list)
     {
         uint first = (uint) (*((int*) ((byte*) list + 4)));
-        int count;
         if (first == 0)
         {
-            count = 0;
-        }
-        else
-        {
-            count = (*((int*) ((byte*) list + 8)) - (int) first) / 68;
+            return 0;
         }
         
-        return count;
+        return (*((int*) ((byte*) list + 8)) - (int) first) / 68;
     }
     
     internal static void ClearCommandLine(CommandLine* commandLine)
@@ -457,35 +426,19 @@ internal unsafe partial class Module1
     internal static int CommandLineArgCount(CommandLine* commandLine)
     {
         uint first = (uint) (*((int*) ((byte*) commandLine + 4)));
-        int count;
         if (first == 0)
         {
-            count = 0;
-        }
-        else
-        {
-            // Command-line entries are 28 bytes, so 56 bytes of span is 2 arguments.
-            count = (*((int*) ((byte*) commandLine + 8)) - (int) first) / 28;
+            return 0;
         }
         
-        return count;
+        // Command-line entries are 28 bytes, so 56 bytes of span is 2 arguments.
+        return (*((int*) ((byte*) commandLine + 8)) - (int) first) / 28;
     }
     
-    [return: MarshalAs(UnmanagedType.U1)]
     internal static bool IsNodeListEmpty(NodeListBase* list)
     {
-        int empty;
         uint first = (uint) (*((int*) ((byte*) list + 4)));
-        if (first == 0 || (*((int*) ((byte*) list + 8)) - (int) first) / 68 == 0)
-        {
-            empty = 1;
-        }
-        else
-        {
-            empty = 0;
-        }
-        
-        return (byte) empty != 0;
+        return first == 0 || (*((int*) ((byte*) list + 8)) - (int) first) / 68 == 0;
     }
     
     internal static void ReleaseUidVector(UidVectorBase* vector)
@@ -519,35 +472,25 @@ internal unsafe partial class Module1
     internal static uint ActionRecordCount(ActionRecordVector* vector)
     {
         uint first = (uint) (*((int*) ((byte*) vector + 4)));
-        int count;
         if (first == 0)
         {
-            count = 0;
-        }
-        else
-        {
-            // Action records are 12 bytes each.
-            count = (*((int*) ((byte*) vector + 8)) - (int) first) / 12;
+            return 0;
         }
         
-        return (uint) count;
+        // Action records are 12 bytes each.
+        return (uint) ((*((int*) ((byte*) vector + 8)) - (int) first) / 12);
     }
     
     internal static uint PointerVectorCount(PointerVectorBase* vector)
     {
         uint first = (uint) (*((int*) ((byte*) vector + 4)));
-        int count;
         if (first == 0)
         {
-            count = 0;
-        }
-        else
-        {
-            // Elements here are 16 bytes, so the span is shifted right by 4.
-            count = (*((int*) ((byte*) vector + 8)) - (int) first) >> 4;
+            return 0;
         }
         
-        return (uint) count;
+        // Elements here are 16 bytes, so the span is shifted right by 4.
+        return (uint) ((*((int*) ((byte*) vector + 8)) - (int) first) >> 4);
     }
     
     /// <summary>
@@ -642,23 +585,11 @@ internal unsafe partial class Module1
         return;
     }
     
-    [return: MarshalAs(UnmanagedType.U1)]
     internal static bool CanUndo(UndoStack* stack)
     {
-        int result;
-        if (*((int*) ((byte*) stack + 20)) < 0)
-        {
-            result = 0;
-        }
-        else
-        {
-            result = 1;
-        }
-        
-        return (byte) result != 0;
+        return *((int*) ((byte*) stack + 20)) >= 0;
     }
     
-    [return: MarshalAs(UnmanagedType.U1)]
     internal static bool CanRedo(UndoStack* stack)
     {
         int count;
@@ -674,23 +605,13 @@ internal unsafe partial class Module1
             count = (*((int*) ((byte*) stack + 4 + 8)) - (int) first) >> 2;
         }
         
-        return (byte) ((*((int*) ((byte*) stack + 20)) < count - 1) ? 1 : 0) != 0;
+        return *((int*) ((byte*) stack + 20)) < count - 1;
     }
     
     internal static void UpdateUndoSavePoint(UndoStack* stack)
     {
-        int busy;
         MapDocument* document = GetMapDocument();
         if (*((byte*) document + 333) == 0 && *((byte*) document + 334) == 0)
-        {
-            busy = 0;
-        }
-        else
-        {
-            busy = 1;
-        }
-        
-        if ((byte) busy == 0)
         {
             *((int*) ((byte*) stack + 28)) = *((int*) ((byte*) stack + 20));
         }
@@ -762,17 +683,12 @@ internal unsafe partial class Module1
     internal static uint EditorActionCount(EditorActionVectorBase* vector)
     {
         uint first = (uint) (*((int*) ((byte*) vector + 4)));
-        int count;
         if (first == 0)
         {
-            count = 0;
-        }
-        else
-        {
-            count = (*((int*) ((byte*) vector + 8)) - (int) first) >> 2;
+            return 0;
         }
         
-        return (uint) count;
+        return (uint) ((*((int*) ((byte*) vector + 8)) - (int) first) >> 2);
     }
     
     internal static EditorAction** FillEditorActions(EditorActionVectorBase* vector, EditorAction** _Ptr, uint _Count, EditorAction** _Val)
@@ -819,39 +735,31 @@ internal unsafe partial class Module1
         return start;
     }
     
-    [return: MarshalAs(UnmanagedType.U1)]
     internal static bool ApplyTerrainAction(ActionExtTerrain* action, Index* start, Index* end)
     {
         int mode = *((int*) ((byte*) action + 4));
-        bool hexResult;
-        bool pathResult;
         if (mode == 1)
         {
-            bool roadResult;
             if (*((byte*) action + 8) != 0)
             {
-                roadResult = TryUnlinkRoads(GetMapDocument(), start, end);
+                return TryUnlinkRoads(GetMapDocument(), start, end);
             }
             else
             {
-                roadResult = TryLinkRoads(GetMapDocument(), start, end);
+                return TryLinkRoads(GetMapDocument(), start, end);
             }
-            
-            return roadResult;
         }
         
         if (mode == 0)
         {
             if (*((byte*) action + 8) != 0)
             {
-                pathResult = TryUnlinkPaths(GetMapDocument(), start, end);
+                return TryUnlinkPaths(GetMapDocument(), start, end);
             }
             else
             {
-                pathResult = TryLinkPaths(GetMapDocument(), start, end);
+                return TryLinkPaths(GetMapDocument(), start, end);
             }
-            
-            return pathResult;
         }
         
         // Hex flag changes use only the end index and ignore start.
@@ -859,14 +767,12 @@ internal unsafe partial class Module1
         {
             if (*((byte*) action + 8) != 0)
             {
-                hexResult = TrySetHexFlagOn(GetMapDocument(), end);
+                return TrySetHexFlagOn(GetMapDocument(), end);
             }
             else
             {
-                hexResult = TrySetHexFlagOff(GetMapDocument(), end);
+                return TrySetHexFlagOff(GetMapDocument(), end);
             }
-            
-            return hexResult;
         }
         
         return false;
@@ -1055,29 +961,22 @@ internal unsafe partial class Module1
         return;
     }
     
-    [return: MarshalAs(UnmanagedType.U1)]
     internal static bool AreHistoryIteratorsEqual(HistoryIterator* iterator, HistoryIterator* _Right)
     {
-        return (byte) ((byte) ((*((int*) iterator) == *((int*) _Right) ? 1 : 0) == 0 ? 1 : 0)) != 0;
+        return *((int*) iterator) != *((int*) _Right);
     }
     
     internal static uint ChangeItemCount(ChangeItemVectorBase* vector)
     {
         uint first = (uint) (*((int*) ((byte*) vector + 4)));
-        int count;
         if (first == 0)
         {
-            count = 0;
-        }
-        else
-        {
-            count = (*((int*) ((byte*) vector + 8)) - (int) first) >> 5;
+            return 0;
         }
         
-        return (uint) count;
+        return (uint) ((*((int*) ((byte*) vector + 8)) - (int) first) >> 5);
     }
     
-    [return: MarshalAs(UnmanagedType.U1)]
     internal static bool ReserveChangeItems(ChangeItemVectorBase* vector, uint _Capacity)
     {
         *((int*) ((byte*) vector + 4)) = 0;
@@ -1133,19 +1032,14 @@ internal unsafe partial class Module1
     internal static uint HistoryEntryCount(HistoryEntryVectorBase* entries)
     {
         uint first = (uint) (*((int*) ((byte*) entries + 4)));
-        int count;
         if (first == 0)
         {
-            count = 0;
-        }
-        else
-        {
-            // History entries are 36 bytes, so for example 72 bytes between first and last means 2
-            // entries.
-            count = (*((int*) ((byte*) entries + 8)) - (int) first) / 36;
+            return 0;
         }
         
-        return (uint) count;
+        // History entries are 36 bytes, so for example 72 bytes between first and last means 2
+        // entries.
+        return (uint) ((*((int*) ((byte*) entries + 8)) - (int) first) / 36);
     }
     
     /// <summary>

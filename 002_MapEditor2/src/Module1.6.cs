@@ -1,6 +1,5 @@
 using System;
 using System.Reflection;
-using System.Runtime.InteropServices;
 using GameDialogs;
 using MapEditor2;
 using TriggerSystem;
@@ -25,7 +24,6 @@ internal sealed partial class Module1
         @delete((void*)item);
     }
 
-    [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool AreEqual(std.OpaqueIteratorI* left, std.OpaqueIteratorI* right)
     {
         return *(int*)left != *(int*)right;
@@ -116,22 +114,21 @@ internal sealed partial class Module1
     /// holds a non-null value, and that value compares unequal. A property that is null now is
     /// never set by this method.
     /// </summary>
-    internal static void SetStringProperty(object obj, string propName, string newValue)
+    internal static void SetStringProperty(object instance, string propName, string newValue)
     {
-        PropertyInfo property = obj.GetType().GetProperty(propName);
-        if ((object)property != null && property.PropertyType.Equals(typeof(string)))
+        PropertyInfo property = instance.GetType().GetProperty(propName);
+        if (property != null && property.PropertyType.Equals(typeof(string)))
         {
-            string current = property.GetValue(obj, null) as string;
+            string current = property.GetValue(instance, null) as string;
             // CompareTo is a culture-sensitive comparison, so strings that differ only in ways the
             // culture treats as equal count as unchanged.
             if (current != null && current.CompareTo(newValue) != 0)
             {
-                property.SetValue(obj, newValue, null);
+                property.SetValue(instance, newValue, null);
             }
         }
     }
 
-    [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool AreEqualIterators(std.OpaqueIteratorH* left, std.OpaqueIteratorH* right)
     {
         return *(int*)left != *(int*)right;
@@ -193,7 +190,6 @@ internal sealed partial class Module1
         }
     }
 
-    [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool AreEqualKeys(std.KeyIterator* left, std.KeyIterator* right)
     {
         return *(int*)left != *(int*)right;
@@ -204,7 +200,6 @@ internal sealed partial class Module1
         DestroyString((std.NativeString*)tex);
     }
 
-    [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool AreEqualStates(std.StateIterator* left, std.StateIterator* right)
     {
         return *(int*)left != *(int*)right;
@@ -429,7 +424,6 @@ internal sealed partial class Module1
         *(int*)((byte*)vector + 12) = 0;
     }
 
-    [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool AreEqualSpans(std.SpanIterator* left, std.SpanIterator* right)
     {
         return *(int*)left != *(int*)right;
@@ -500,20 +494,17 @@ internal sealed partial class Module1
         return (Logic.ScenarioFractions*)((byte*)scenario + 4);
     }
 
-    [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool IsEmptyQueue(std.ConfigNameBase* queue)
     {
         // Only the int at offset 8 is tested for zero.
         return *(int*)((byte*)queue + 8) == 0;
     }
 
-    [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool IsEmptyStack(std.ConfigPathBase* stack)
     {
         return *(int*)((byte*)stack + 8) == 0;
     }
 
-    [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool AreEqualNodes(std.NodeIterator* left, std.NodeIterator* right)
     {
         return *(int*)left != *(int*)right;
@@ -524,7 +515,6 @@ internal sealed partial class Module1
     /// the result is true only when both strings reach the terminator at the same position. For
     /// example, "ab" against "abc" gives false.
     /// </summary>
-    [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool NameEquals(TXMLItem* item, sbyte* otherName)
     {
         if (otherName == null)
@@ -549,16 +539,16 @@ internal sealed partial class Module1
     /// Follows the same rules as the managed overload. The native string is turned into a managed
     /// string before the comparison, even when the write is then skipped.
     /// </summary>
-    internal static unsafe void SetStringProperty(object obj, string propName, std.NativeString* newValue)
+    internal static unsafe void SetStringProperty(object instance, string propName, std.NativeString* newValue)
     {
-        PropertyInfo property = obj.GetType().GetProperty(propName);
-        if ((object)property != null && property.PropertyType.Equals(typeof(string)))
+        PropertyInfo property = instance.GetType().GetProperty(propName);
+        if (property != null && property.PropertyType.Equals(typeof(string)))
         {
-            string current = property.GetValue(obj, null) as string;
+            string current = property.GetValue(instance, null) as string;
             string value = new string(GetCString(newValue));
             if (current != null && current.CompareTo(value) != 0)
             {
-                property.SetValue(obj, value, null);
+                property.SetValue(instance, value, null);
             }
         }
     }
@@ -579,7 +569,6 @@ internal sealed partial class Module1
     /// The three pointers are cleared first, so the record is left empty even when the method
     /// returns false.
     /// </summary>
-    [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool AllocateTaskGroups(std.TaskGroupVector* storage, uint capacity)
     {
         *(int*)((byte*)storage + 4) = 0;
@@ -702,7 +691,6 @@ internal sealed partial class Module1
         @delete((void*)dialog);
     }
 
-    [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool AllocateDialogSlots(std.DialogSlotVector* vector, uint capacity)
     {
         *(int*)((byte*)vector + 4) = 0;
@@ -738,7 +726,6 @@ internal sealed partial class Module1
         *(int*)((byte*)vector + 12) = 0;
     }
 
-    [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool AllocateDialogMessages(std.DialogMessageVector* vector, uint capacity)
     {
         *(int*)((byte*)vector + 4) = 0;

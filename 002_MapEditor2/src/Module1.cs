@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.InteropServices;
 
 internal partial class Module1
 {
@@ -35,25 +34,23 @@ internal partial class Module1
 
 	internal static unsafe uint CountEntries28(std.CommandBase* self)
 	{
-		uint num = (uint)(*(int*)((long)self + 4L));
+		uint first = (uint)(*(int*)((long)self + 4L));
 		// A null first pointer means nothing was ever allocated, so the count is zero without
 		// reading the end pointer. Otherwise the byte span is divided by the 28-byte entry size,
 		// e.g. a span of 84 bytes gives 3 entries.
-		return (uint)((num != 0U) ? ((*(int*)((long)self + 8L) - (int)num) / 28) : 0);
+		return (uint)((first != 0U) ? ((*(int*)((long)self + 8L) - (int)first) / sizeof(std.NativeString)) : 0);
 	}
 
 	internal static unsafe void ClearAndFreeBuffer(std.LevelList* self)
 	{
-		uint num = (uint)(*(int*)((long)self + 4L));
-		if (num != 0U)
+		uint first = (uint)(*(int*)((long)self + 4L));
+		if (first != 0U)
 		{
-			std._Nonscalar_ptr_iterator_tag tag = default(std._Nonscalar_ptr_iterator_tag);
-			std._Nonscalar_ptr_iterator_tag tagCopy = tag;
 			// Each element is destroyed before the block is released, because every 16-byte
 			// element owns its own buffer of 28-byte entries.
-			Module1.FreeRangeBuffers((std.CommandBase*)num, (std.CommandBase*)(*(int*)((long)self + 8L)), (std.NativeBlockV*)self, tagCopy);
+			Module1.FreeRangeBuffers((std.CommandBase*)first, (std.CommandBase*)(*(int*)((long)self + 8L)), (std.NativeBlockV*)self, default(std._Nonscalar_ptr_iterator_tag));
 			// The block is released through the first pointer, which is reread from the header and
-			// not taken from num.
+			// not taken from the local first.
 			Module1.delete((void*)(*(int*)((long)self + 4L)));
 		}
 		*(int*)((long)self + 4L) = 0;
@@ -61,23 +58,20 @@ internal partial class Module1
 		*(int*)((long)self + 12L) = 0;
 	}
 
-	[return: MarshalAs(UnmanagedType.U1)]
 	internal static unsafe bool NotEqualStringConstIterator(std.StringConstIterator* self, std.StringConstIterator* _Right)
 	{
 		return *(int*)self != *(int*)_Right;
 	}
 
-	[return: MarshalAs(UnmanagedType.U1)]
 	internal static unsafe bool AllocateEntries28(std.CommandBase* self, uint _Capacity)
 	{
 		*(int*)((long)self + 4L) = 0;
 		*(int*)((long)self + 8L) = 0;
 		*(int*)((long)self + 12L) = 0;
-		bool result;
 		// A zero capacity leaves the header zeroed and returns false, and nothing is allocated.
 		if (_Capacity == 0U)
 		{
-			result = false;
+			return false;
 		}
 		else
 		{
@@ -92,22 +86,21 @@ internal partial class Module1
 			*(int*)((long)self + 4L) = (int)entries;
 			*(int*)((long)self + 8L) = (int)entries;
 			*(int*)((long)self + 12L) = (int)((long)(_Capacity * 28U) + (long)entries);
-			result = true;
+			return true;
 		}
-		return result;
 	}
 
 	internal static unsafe void DestroyRange28(std.CommandBase* self, std.NativeString* _First, std.NativeString* _Last)
 	{
-		std.NativeString* ptr = _First;
+		std.NativeString* current = _First;
 		if (_First != _Last)
 		{
 			do
 			{
-				Module1.DestroyString(ptr);
-				ptr = (std.NativeString*)((long)ptr + 28L);
+				Module1.DestroyString(current);
+				current = (std.NativeString*)((long)current + 28L);
 			}
-			while (ptr != _Last);
+			while (current != _Last);
 		}
 	}
 
@@ -116,19 +109,19 @@ internal partial class Module1
 		// Entries are destroyed in order from first to last before the storage is deleted. The
 		// header is zeroed even when nothing was allocated, so calling this twice does nothing
 		// more.
-		uint num = (uint)(*(int*)((long)self + 4L));
-		if (num != 0U)
+		uint first = (uint)(*(int*)((long)self + 4L));
+		if (first != 0U)
 		{
-			std.NativeString* ptr = (std.NativeString*)(*(int*)((long)self + 8L));
-			std.NativeString* current = (std.NativeString*)num;
-			if (current != ptr)
+			std.NativeString* last = (std.NativeString*)(*(int*)((long)self + 8L));
+			std.NativeString* current = (std.NativeString*)first;
+			if (current != last)
 			{
 				do
 				{
 					Module1.DestroyString(current);
 					current = (std.NativeString*)((long)current + 28L);
 				}
-				while (current != ptr);
+				while (current != last);
 			}
 			Module1.delete((void*)(*(int*)((long)self + 4L)));
 		}
@@ -144,20 +137,18 @@ internal partial class Module1
 
 	internal static unsafe uint CountEntries16(std.LevelList* self)
 	{
-		uint num = (uint)(*(int*)((long)self + 4L));
-		return (uint)((num != 0U) ? ((int)((*(int*)((long)self + 8L) - (int)num) >> 4)) : 0);
+		uint first = (uint)(*(int*)((long)self + 4L));
+		return (uint)((first != 0U) ? ((*(int*)((long)self + 8L) - (int)first) >> 4) : 0);
 	}
 
-	[return: MarshalAs(UnmanagedType.U1)]
 	internal static unsafe bool AllocateEntries16(std.LevelList* self, uint _Capacity)
 	{
 		*(int*)((long)self + 4L) = 0;
 		*(int*)((long)self + 8L) = 0;
 		*(int*)((long)self + 12L) = 0;
-		bool result;
 		if (_Capacity == 0U)
 		{
-			result = false;
+			return false;
 		}
 		else
 		{
@@ -170,26 +161,21 @@ internal partial class Module1
 			*(int*)((long)self + 4L) = (int)entries;
 			*(int*)((long)self + 8L) = (int)entries;
 			*(int*)((long)self + 12L) = (int)((long)(_Capacity * 16U) + (long)entries);
-			result = true;
+			return true;
 		}
-		return result;
 	}
 
 	internal static unsafe void AssignRange16(std.LevelList* self, std.CommandBase* _First, std.CommandBase* _Last)
 	{
-		std._Nonscalar_ptr_iterator_tag tag = default(std._Nonscalar_ptr_iterator_tag);
-		std._Nonscalar_ptr_iterator_tag tagCopy = tag;
-		Module1.FreeRangeBuffers(_First, _Last, (std.NativeBlockV*)self, tagCopy);
+		Module1.FreeRangeBuffers(_First, _Last, (std.NativeBlockV*)self, default(std._Nonscalar_ptr_iterator_tag));
 	}
 
 	internal static unsafe void ClearAndFreeBuffer16(std.LevelList* self)
 	{
-		uint num = (uint)(*(int*)((long)self + 4L));
-		if (num != 0U)
+		uint first = (uint)(*(int*)((long)self + 4L));
+		if (first != 0U)
 		{
-			std._Nonscalar_ptr_iterator_tag tag = default(std._Nonscalar_ptr_iterator_tag);
-			std._Nonscalar_ptr_iterator_tag tagCopy = tag;
-			Module1.FreeRangeBuffers((std.CommandBase*)num, (std.CommandBase*)(*(int*)((long)self + 8L)), (std.NativeBlockV*)self, tagCopy);
+			Module1.FreeRangeBuffers((std.CommandBase*)first, (std.CommandBase*)(*(int*)((long)self + 8L)), (std.NativeBlockV*)self, default(std._Nonscalar_ptr_iterator_tag));
 			Module1.delete((void*)(*(int*)((long)self + 4L)));
 		}
 		*(int*)((long)self + 4L) = 0;
@@ -209,8 +195,7 @@ internal partial class Module1
 
 	internal static unsafe std.StringConstIterator* AdvancePointer28(std.StringConstIterator* self)
 	{
-		std.StringConstIterator* ptr = self;
-		*(int*)ptr += 28;
+		*(int*)self += 28;
 		return self;
 	}
 
@@ -225,19 +210,19 @@ internal partial class Module1
 		{
 			do
 			{
-				uint num = (uint)(*(int*)((long)_First + 4L));
-				if (num != 0U)
+				uint firstEntry = (uint)(*(int*)((long)_First + 4L));
+				if (firstEntry != 0U)
 				{
-					std.NativeString* ptr = (std.NativeString*)(*(int*)((long)_First + 8L));
-					std.NativeString* current = (std.NativeString*)num;
-					if (current != ptr)
+					std.NativeString* lastEntry = (std.NativeString*)(*(int*)((long)_First + 8L));
+					std.NativeString* current = (std.NativeString*)firstEntry;
+					if (current != lastEntry)
 					{
 						do
 						{
 							Module1.DestroyString(current);
 							current = (std.NativeString*)((long)current + 28L);
 						}
-						while (current != ptr);
+						while (current != lastEntry);
 					}
 					Module1.delete((void*)(*(int*)((long)_First + 4L)));
 				}
@@ -252,20 +237,18 @@ internal partial class Module1
 
 	internal static unsafe uint CountEntries4(std.PlainIntVector* self)
 	{
-		uint num = (uint)(*(int*)((long)self + 4L));
-		return (uint)((num != 0U) ? ((int)((*(int*)((long)self + 8L) - (int)num) >> 2)) : 0);
+		uint first = (uint)(*(int*)((long)self + 4L));
+		return (uint)((first != 0U) ? ((*(int*)((long)self + 8L) - (int)first) >> 2) : 0);
 	}
 
-	[return: MarshalAs(UnmanagedType.U1)]
 	internal static unsafe bool AllocateEntries4(std.PlainIntVector* self, uint _Capacity)
 	{
 		*(int*)((long)self + 4L) = 0;
 		*(int*)((long)self + 8L) = 0;
 		*(int*)((long)self + 12L) = 0;
-		bool result;
 		if (_Capacity == 0U)
 		{
-			result = false;
+			return false;
 		}
 		else
 		{
@@ -274,16 +257,14 @@ internal partial class Module1
 			{
 				Module1.ThrowLengthError();
 			}
-			int* ptr = Module1.AllocateIntBuffer((std.NativeBlockE*)self, _Capacity);
-			*(int*)((long)self + 4L) = (int)ptr;
-			*(int*)((long)self + 8L) = (int)ptr;
-			*(int*)((long)self + 12L) = (int)((long)(_Capacity * 4U) + (long)ptr);
-			result = true;
+			int* entries = Module1.AllocateIntBuffer((std.NativeBlockE*)self, _Capacity);
+			*(int*)((long)self + 4L) = (int)entries;
+			*(int*)((long)self + 8L) = (int)entries;
+			*(int*)((long)self + 12L) = (int)((long)(_Capacity * 4U) + (long)entries);
+			return true;
 		}
-		return result;
 	}
 
-	[return: MarshalAs(UnmanagedType.U1)]
 	internal static unsafe bool NotEqualOpaqueIteratorA(std.OpaqueIteratorA* self, std.OpaqueIteratorA* _Right)
 	{
 		return *(int*)self != *(int*)_Right;
@@ -291,9 +272,8 @@ internal partial class Module1
 
 	internal static unsafe void ConstructEntry28(std.NativeBlockA* self, std.NativeString* _Ptr, std.NativeString* _Val)
 	{
-		void* value = (void*)_Ptr;
-		bool flag = false;
-		// The flag is set only after construction returns. If ConstructString throws, the finally block calls
+		bool constructed = false;
+		// constructed is set only after construction returns. If ConstructString throws, the finally block calls
 		// the placement delete, which does nothing, so the exception passes on with no memory
 		// released here.
 		try
@@ -303,39 +283,37 @@ internal partial class Module1
 			{
 				Module1.ConstructString(_Ptr, _Val);
 			}
-			flag = true;
+			constructed = true;
 		}
 		finally
 		{
-			if (!flag)
+			if (!constructed)
 			{
-				Module1.delete((void*)_Ptr, value);
+				Module1.delete((void*)_Ptr, (void*)_Ptr);
 			}
 		}
 	}
 
 	internal static unsafe void ConstructEntry16(std.NativeBlockV* self, std.CommandBase* _Ptr, std.CommandBase* _Val)
 	{
-		void* value = (void*)_Ptr;
-		bool flag = false;
+		bool constructed = false;
 		try
 		{
 			if (_Ptr != null)
 			{
 				Module1.CopyConstructStringVector(_Ptr, _Val);
 			}
-			flag = true;
+			constructed = true;
 		}
 		finally
 		{
-			if (!flag)
+			if (!constructed)
 			{
-				Module1.delete((void*)_Ptr, value);
+				Module1.delete((void*)_Ptr, (void*)_Ptr);
 			}
 		}
 	}
 
-	[return: MarshalAs(UnmanagedType.U1)]
 	internal static unsafe bool NotEqualOpaqueIteratorB(std.OpaqueIteratorB* self, std.OpaqueIteratorB* _Right)
 	{
 		return *(int*)self != *(int*)_Right;
@@ -343,12 +321,12 @@ internal partial class Module1
 
 	internal static unsafe void ClearAndFreeBuffer4(std.PlainIntVector* self)
 	{
-		uint num = (uint)(*(int*)((long)self + 4L));
+		uint first = (uint)(*(int*)((long)self + 4L));
 		// Elements are plain 4-byte values, so the block is freed without destroying anything
 		// first.
-		if (num != 0U)
+		if (first != 0U)
 		{
-			Module1.delete((void*)num);
+			Module1.delete((void*)first);
 		}
 		*(int*)((long)self + 4L) = 0;
 		*(int*)((long)self + 8L) = 0;
@@ -388,22 +366,21 @@ internal partial class Module1
 
 	internal static unsafe void ClearAndFreeBuffer4Fr(std.IndexVector* self)
 	{
-		uint num = (uint)(*(int*)((long)self + 4L));
-		if (num != 0U)
+		uint first = (uint)(*(int*)((long)self + 4L));
+		if (first != 0U)
 		{
-			Module1.delete((void*)num);
+			Module1.delete((void*)first);
 		}
 		*(int*)((long)self + 4L) = 0;
 		*(int*)((long)self + 8L) = 0;
 		*(int*)((long)self + 12L) = 0;
 	}
 
-	[return: MarshalAs(UnmanagedType.U1)]
 	internal static unsafe bool IsEmptyEntries28(std.CommandBase* self)
 	{
-		uint num = (uint)(*(int*)((long)self + 4L));
+		uint first = (uint)(*(int*)((long)self + 4L));
 		// The vector counts as empty when it was never allocated or when first and last are equal.
-		return num == 0U || (*(int*)((long)self + 8L) - (int)num) / 28 == 0;
+		return first == 0U || (*(int*)((long)self + 8L) - (int)first) / sizeof(std.NativeString) == 0;
 	}
 
 	internal static unsafe std.NativeString* GetEntryAt28(std.CommandBase* self, uint _Pos)
@@ -415,23 +392,22 @@ internal partial class Module1
 
 	internal static unsafe uint CountWrongMoves(std.WrongMoveVector* self)
 	{
-		uint num = (uint)(*(int*)((long)self + 4L));
-		return (uint)((num != 0U) ? ((int)((*(int*)((long)self + 8L) - (int)num) >> 2)) : 0);
+		uint first = (uint)(*(int*)((long)self + 4L));
+		return (uint)((first != 0U) ? ((*(int*)((long)self + 8L) - (int)first) >> 2) : 0);
 	}
 
 	internal static unsafe uint CountEntries4Fl(std.UidVectorBase* self)
 	{
-		uint num = (uint)(*(int*)((long)self + 4L));
-		return (uint)((num != 0U) ? ((int)((*(int*)((long)self + 8L) - (int)num) >> 2)) : 0);
+		uint first = (uint)(*(int*)((long)self + 4L));
+		return (uint)((first != 0U) ? ((*(int*)((long)self + 8L) - (int)first) >> 2) : 0);
 	}
 
 	internal static unsafe uint CountEntries4Fm(std.UidListBase* self)
 	{
-		uint num = (uint)(*(int*)((long)self + 4L));
-		return (uint)((num != 0U) ? ((int)((*(int*)((long)self + 8L) - (int)num) >> 2)) : 0);
+		uint first = (uint)(*(int*)((long)self + 4L));
+		return (uint)((first != 0U) ? ((*(int*)((long)self + 8L) - (int)first) >> 2) : 0);
 	}
 
-	[return: MarshalAs(UnmanagedType.U1)]
 	internal static unsafe bool NotEqualIntIterator(std.IntIterator* self, std.IntIterator* _Right)
 	{
 		return *(int*)self != *(int*)_Right;
@@ -439,20 +415,18 @@ internal partial class Module1
 
 	internal static unsafe uint CountEntries4Fr(std.IndexVector* self)
 	{
-		uint num = (uint)(*(int*)((long)self + 4L));
-		return (uint)((num != 0U) ? ((int)((*(int*)((long)self + 8L) - (int)num) >> 2)) : 0);
+		uint first = (uint)(*(int*)((long)self + 4L));
+		return (uint)((first != 0U) ? ((*(int*)((long)self + 8L) - (int)first) >> 2) : 0);
 	}
 
-	[return: MarshalAs(UnmanagedType.U1)]
 	internal static unsafe bool AllocateEntries4Fr(std.IndexVector* self, uint _Capacity)
 	{
 		*(int*)((long)self + 4L) = 0;
 		*(int*)((long)self + 8L) = 0;
 		*(int*)((long)self + 12L) = 0;
-		bool result;
 		if (_Capacity == 0U)
 		{
-			result = false;
+			return false;
 		}
 		else
 		{
@@ -461,21 +435,20 @@ internal partial class Module1
 			{
 				Module1.ThrowLengthError();
 			}
-			int* ptr = Module1.AllocateIntBuffer((std.NativeBlockF*)self, _Capacity);
-			*(int*)((long)self + 4L) = (int)ptr;
-			*(int*)((long)self + 8L) = (int)ptr;
-			*(int*)((long)self + 12L) = (int)((long)(_Capacity * 4U) + (long)ptr);
-			result = true;
+			int* entries = Module1.AllocateIntBuffer((std.NativeBlockF*)self, _Capacity);
+			*(int*)((long)self + 4L) = (int)entries;
+			*(int*)((long)self + 8L) = (int)entries;
+			*(int*)((long)self + 12L) = (int)((long)(_Capacity * 4U) + (long)entries);
+			return true;
 		}
-		return result;
 	}
 
 	internal static unsafe void ClearAndFreeBuffer4Fr2(std.IndexVector* self)
 	{
-		uint num = (uint)(*(int*)((long)self + 4L));
-		if (num != 0U)
+		uint first = (uint)(*(int*)((long)self + 4L));
+		if (first != 0U)
 		{
-			Module1.delete((void*)num);
+			Module1.delete((void*)first);
 		}
 		*(int*)((long)self + 4L) = 0;
 		*(int*)((long)self + 8L) = 0;
@@ -484,17 +457,17 @@ internal partial class Module1
 
 	internal static unsafe int* FillInts(std.IndexVector* self, int* _Ptr, uint _Count, int* _Val)
 	{
-		uint num = _Count;
-		int* ptr = _Ptr;
+		uint remaining = _Count;
+		int* current = _Ptr;
 		if (0U < _Count)
 		{
 			do
 			{
-				*ptr = *_Val;
-				num -= 1U;
-				ptr = (int*)((long)ptr + 4L);
+				*current = *_Val;
+				remaining -= 1U;
+				current = (int*)((long)current + 4L);
 			}
-			while (num > 0U);
+			while (remaining > 0U);
 		}
 		// The end pointer is computed from _Count and not from the loop pointer. With a zero count
 		// it equals _Ptr.
@@ -503,8 +476,7 @@ internal partial class Module1
 
 	internal static unsafe std.IntIterator* AdvanceInt(std.IntIterator* self)
 	{
-		std.IntIterator* ptr = self;
-		*(int*)ptr += 4;
+		*(int*)self += 4;
 		return self;
 	}
 
@@ -518,10 +490,10 @@ internal partial class Module1
 		// Element count is the byte distance divided by 4, and the copy runs as one memmove_s.
 		// This is correct even when the ranges overlap, and the return value is the end of the
 		// destination.
-		uint num = (uint)((long)_Last - (long)_First >> 2);
-		int byteCount = (int)num * 4;
+		uint count = (uint)((long)_Last - (long)_First >> 2);
+		int byteCount = (int)count * 4;
 		long end = byteCount + (long)_Ptr;
-		if (num != 0U)
+		if (count != 0U)
 		{
 			memmove_s((void*)_Ptr, (uint)byteCount, (void*)_First, (uint)byteCount);
 		}
@@ -533,14 +505,14 @@ internal partial class Module1
 		// Copies into the block that ends at _Dest, so the return value is its new start, e.g. 3
 		// ints ending at 1012 start at 1000. memmove_s allows the source and destination to
 		// overlap.
-		int num = (int)((long)_Last - (long)_First >> 2);
-		int byteCount = num * 4;
-		int* ptr = (int*)((long)_Dest - (long)byteCount);
-		if (num > 0)
+		int count = (int)((long)_Last - (long)_First >> 2);
+		int byteCount = count * 4;
+		int* start = (int*)((long)_Dest - (long)byteCount);
+		if (count > 0)
 		{
-			memmove_s((void*)ptr, (uint)byteCount, (void*)_First, (uint)byteCount);
+			memmove_s((void*)start, (uint)byteCount, (void*)_First, (uint)byteCount);
 		}
-		return ptr;
+		return start;
 	}
 
 	/// <summary>
@@ -549,19 +521,19 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe std.NativeString* MoveEntriesBackward28(std.NativeString* _First, std.NativeString* _Last, std.NativeString* _Dest)
 	{
-		std.NativeString* ptr = _Dest;
+		std.NativeString* dest = _Dest;
 		std.NativeString* source = _Last;
 		if (_First != _Last)
 		{
 			do
 			{
 				source = (std.NativeString*)((long)source - 28L);
-				ptr = (std.NativeString*)((long)ptr - 28L);
-				Module1.AssignString(ptr, source);
+				dest = (std.NativeString*)((long)dest - 28L);
+				Module1.AssignString(dest, source);
 			}
 			while (source != _First);
 		}
-		return ptr;
+		return dest;
 	}
 
 	internal static unsafe string ToStringFromBytes(sbyte* s)
@@ -571,16 +543,16 @@ internal partial class Module1
 
 	internal static unsafe uint CountXmlValues(std.XmlValueVector* self)
 	{
-		uint num = (uint)(*(int*)((long)self + 4L));
-		return (uint)((num != 0U) ? ((int)((*(int*)((long)self + 8L) - (int)num) >> 2)) : 0);
+		uint first = (uint)(*(int*)((long)self + 4L));
+		return (uint)((first != 0U) ? ((*(int*)((long)self + 8L) - (int)first) >> 2) : 0);
 	}
 
 	internal static unsafe int CountChildNodes(TXML.Node* self)
 	{
-		uint num = (uint)(*(int*)((long)self + 36L));
+		uint first = (uint)(*(int*)((long)self + 36L));
 		// This child list sits at offsets 36 and 40 inside the node and not in the usual 4 and 8
 		// slots.
-		return (num != 0U) ? ((int)((*(int*)((long)self + 40L) - (int)num) >> 2)) : 0;
+		return (first != 0U) ? ((*(int*)((long)self + 40L) - (int)first) >> 2) : 0;
 	}
 
 	internal static unsafe Logic.Extention.Map* GetDocumentMap(MapEditor2.MapDocument* self)
@@ -593,7 +565,6 @@ internal partial class Module1
 		return (MapEditor2.MapInfo*)((long)self + 4L);
 	}
 
-	[return: MarshalAs(UnmanagedType.U1)]
 	internal static unsafe bool HasDocumentChanges(MapEditor2.MapDocument* self)
 	{
 		// Either of the two flag bytes at 333 and 334 being nonzero counts as a change.
@@ -617,10 +588,10 @@ internal partial class Module1
 
 	internal static unsafe int CountResources(MapEditor2.DocResourceCollection* self)
 	{
-		uint num = (uint)(*(int*)((long)self + 184L));
+		uint first = (uint)(*(int*)((long)self + 184L));
 		// The resource list header sits at offsets 184 and 188 of the collection, and its entries
 		// are 4 bytes each.
-		return (num != 0U) ? ((int)((*(int*)((long)self + 188L) - (int)num) >> 2)) : 0;
+		return (first != 0U) ? ((*(int*)((long)self + 188L) - (int)first) >> 2) : 0;
 	}
 
 	internal static unsafe int GetResourceId(MapEditor2.DocResource* self)
@@ -652,8 +623,8 @@ internal partial class Module1
 
 	internal static unsafe uint CountEntries4Gh(std.NativeList* self)
 	{
-		uint num = (uint)(*(int*)((long)self + 4L));
-		return (uint)((num != 0U) ? ((int)((*(int*)((long)self + 8L) - (int)num) >> 2)) : 0);
+		uint first = (uint)(*(int*)((long)self + 4L));
+		return (uint)((first != 0U) ? ((*(int*)((long)self + 8L) - (int)first) >> 2) : 0);
 	}
 
 	internal static unsafe void ClearAndFreePerks(std.PerkPropertyVector* self)
@@ -663,8 +634,8 @@ internal partial class Module1
 
 	internal static unsafe uint CountEntries4Gt(std.ResourceVectorBase* self)
 	{
-		uint num = (uint)(*(int*)((long)self + 4L));
-		return (uint)((num != 0U) ? ((int)((*(int*)((long)self + 8L) - (int)num) >> 2)) : 0);
+		uint first = (uint)(*(int*)((long)self + 4L));
+		return (uint)((first != 0U) ? ((*(int*)((long)self + 8L) - (int)first) >> 2) : 0);
 	}
 
 	internal static unsafe std.LoadResultVector* InitEmptyLoadResults(std.LoadResultVector* self)
@@ -692,12 +663,11 @@ internal partial class Module1
 		return result;
 	}
 
-	[return: MarshalAs(UnmanagedType.U1)]
 	internal static unsafe bool IsLoadResultsEmpty(std.LoadResultVector* self)
 	{
-		uint num = (uint)(*(int*)((long)self + 4L));
+		uint first = (uint)(*(int*)((long)self + 4L));
 		// Load-result entries are 32 bytes (shift by 5).
-		return num == 0U || (*(int*)((long)self + 8L) - (int)num) >> 5 == 0;
+		return first == 0U || (*(int*)((long)self + 8L) - (int)first) >> 5 == 0;
 	}
 
 	internal static unsafe MapEditor2.MapLoadResultInfo* GetLoadResultPointer(std.LoadResultConstIterator* self)
@@ -708,12 +678,10 @@ internal partial class Module1
 	internal static unsafe std.LoadResultConstIterator* AdvanceLoadResult(std.LoadResultConstIterator* self)
 	{
 		// Moves the iterator forward by one 32-byte load result.
-		std.LoadResultConstIterator* ptr = self;
-		*(int*)ptr += 32;
+		*(int*)self += 32;
 		return self;
 	}
 
-	[return: MarshalAs(UnmanagedType.U1)]
 	internal static unsafe bool NotEqualLoadResultConstIterator(std.LoadResultConstIterator* self, std.LoadResultConstIterator* _Right)
 	{
 		return *(int*)self != *(int*)_Right;
@@ -721,21 +689,19 @@ internal partial class Module1
 
 	internal static unsafe uint CountPerks(std.PerkPropertyVector* self)
 	{
-		uint num = (uint)(*(int*)((long)self + 4L));
+		uint first = (uint)(*(int*)((long)self + 4L));
 		// Perk entries are 84 bytes, so the byte span is divided by 84.
-		return (uint)((num != 0U) ? ((*(int*)((long)self + 8L) - (int)num) / 84) : 0);
+		return (uint)((first != 0U) ? ((*(int*)((long)self + 8L) - (int)first) / sizeof(MapEditor2.PerkProperty)) : 0);
 	}
 
-	[return: MarshalAs(UnmanagedType.U1)]
 	internal static unsafe bool AllocatePerks(std.PerkPropertyVector* self, uint _Capacity)
 	{
 		*(int*)((long)self + 4L) = 0;
 		*(int*)((long)self + 8L) = 0;
 		*(int*)((long)self + 12L) = 0;
-		bool result;
 		if (_Capacity == 0U)
 		{
-			result = false;
+			return false;
 		}
 		else
 		{
@@ -745,23 +711,20 @@ internal partial class Module1
 			{
 				Module1.ThrowLengthError();
 			}
-			MapEditor2.PerkProperty* perkProperty = Module1.AllocatePerkPropertyBuffer((std.PerkPropertyAllocator*)self, _Capacity);
-			*(int*)((long)self + 4L) = (int)perkProperty;
-			*(int*)((long)self + 8L) = (int)perkProperty;
-			*(int*)((long)self + 12L) = (int)((long)(_Capacity * 84U) + (long)perkProperty);
-			result = true;
+			MapEditor2.PerkProperty* perks = Module1.AllocatePerkPropertyBuffer((std.PerkPropertyAllocator*)self, _Capacity);
+			*(int*)((long)self + 4L) = (int)perks;
+			*(int*)((long)self + 8L) = (int)perks;
+			*(int*)((long)self + 12L) = (int)((long)(_Capacity * 84U) + (long)perks);
+			return true;
 		}
-		return result;
 	}
 
 	internal static unsafe void ClearAndFreePerksBuffer(std.PerkPropertyVector* self)
 	{
-		uint num = (uint)(*(int*)((long)self + 4L));
-		if (num != 0U)
+		uint first = (uint)(*(int*)((long)self + 4L));
+		if (first != 0U)
 		{
-			std._Nonscalar_ptr_iterator_tag tag = default(std._Nonscalar_ptr_iterator_tag);
-			std._Nonscalar_ptr_iterator_tag tagCopy = tag;
-			Module1.DestroyPerkProperties((MapEditor2.PerkProperty*)num, (MapEditor2.PerkProperty*)(*(int*)((long)self + 8L)), (std.PerkPropertyAllocator*)self, tagCopy);
+			Module1.DestroyPerkProperties((MapEditor2.PerkProperty*)first, (MapEditor2.PerkProperty*)(*(int*)((long)self + 8L)), (std.PerkPropertyAllocator*)self, default(std._Nonscalar_ptr_iterator_tag));
 			Module1.delete((void*)(*(int*)((long)self + 4L)));
 		}
 		*(int*)((long)self + 4L) = 0;
@@ -771,19 +734,18 @@ internal partial class Module1
 
 	internal static unsafe uint CountLoadResults(std.LoadResultVector* self)
 	{
-		uint num = (uint)(*(int*)((long)self + 4L));
-		return (uint)((num != 0U) ? ((int)((*(int*)((long)self + 8L) - (int)num) >> 5)) : 0);
+		uint first = (uint)(*(int*)((long)self + 4L));
+		return (uint)((first != 0U) ? ((*(int*)((long)self + 8L) - (int)first) >> 5) : 0);
 	}
 
 	internal static unsafe void FreeLoadResults(std.LoadResultVector* self)
 	{
-		uint num = (uint)(*(int*)((long)self + 4L));
-		if (num != 0U)
+		uint first = (uint)(*(int*)((long)self + 4L));
+		if (first != 0U)
 		{
-			MapEditor2.MapLoadResultInfo* ptr = (MapEditor2.MapLoadResultInfo*)(*(int*)((long)self + 8L));
-			MapEditor2.MapLoadResultInfo* first = (MapEditor2.MapLoadResultInfo*)num;
-			MapEditor2.MapLoadResultInfo* current = first;
-			if (first != ptr)
+			MapEditor2.MapLoadResultInfo* last = (MapEditor2.MapLoadResultInfo*)(*(int*)((long)self + 8L));
+			MapEditor2.MapLoadResultInfo* current = (MapEditor2.MapLoadResultInfo*)first;
+			if (current != last)
 			{
 				do
 				{
@@ -792,7 +754,7 @@ internal partial class Module1
 					Module1.DestroyString((std.NativeString*)((long)current + 4L));
 					current = (MapEditor2.MapLoadResultInfo*)((long)current + 32L);
 				}
-				while (current != ptr);
+				while (current != last);
 			}
 			Module1.delete((void*)(*(int*)((long)self + 4L)));
 		}
@@ -803,9 +765,7 @@ internal partial class Module1
 
 	internal static unsafe void AssignPerkRange(std.PerkPropertyVector* self, MapEditor2.PerkProperty* _First, MapEditor2.PerkProperty* _Last)
 	{
-		std._Nonscalar_ptr_iterator_tag tag = default(std._Nonscalar_ptr_iterator_tag);
-		std._Nonscalar_ptr_iterator_tag tagCopy = tag;
-		Module1.DestroyPerkProperties(_First, _Last, (std.PerkPropertyAllocator*)self, tagCopy);
+		Module1.DestroyPerkProperties(_First, _Last, (std.PerkPropertyAllocator*)self, default(std._Nonscalar_ptr_iterator_tag));
 	}
 
 	internal static unsafe void DeallocatePerks(std.PerkPropertyAllocator* self, MapEditor2.PerkProperty* _Ptr, uint count)
@@ -815,15 +775,15 @@ internal partial class Module1
 
 	internal static unsafe void DestroyLoadResultRange(std.LoadResultVector* self, MapEditor2.MapLoadResultInfo* _First, MapEditor2.MapLoadResultInfo* _Last)
 	{
-		MapEditor2.MapLoadResultInfo* ptr = _First;
+		MapEditor2.MapLoadResultInfo* current = _First;
 		if (_First != _Last)
 		{
 			do
 			{
-				Module1.DestroyString((std.NativeString*)((long)ptr + 4L));
-				ptr = (MapEditor2.MapLoadResultInfo*)((long)ptr + 32L);
+				Module1.DestroyString((std.NativeString*)((long)current + 4L));
+				current = (MapEditor2.MapLoadResultInfo*)((long)current + 32L);
 			}
-			while (ptr != _Last);
+			while (current != _Last);
 		}
 	}
 
@@ -842,7 +802,6 @@ internal partial class Module1
 		Module1.DestroyString((std.NativeString*)((long)self + 4L));
 	}
 
-	[return: MarshalAs(UnmanagedType.U1)]
 	internal static unsafe bool NotEqualOpaqueIteratorD(std.OpaqueIteratorD* self, std.OpaqueIteratorD* _Right)
 	{
 		return *(int*)self != *(int*)_Right;
@@ -857,17 +816,17 @@ internal partial class Module1
 
 	internal static unsafe TXML.IValue** FillValues(std.XmlValueVector* self, TXML.IValue** _Ptr, uint _Count, TXML.IValue** _Val)
 	{
-		uint num = _Count;
-		TXML.IValue** ptr = _Ptr;
+		uint remaining = _Count;
+		TXML.IValue** current = _Ptr;
 		if (0U < _Count)
 		{
 			do
 			{
-				*(int*)ptr = *(int*)_Val;
-				num -= 1U;
-				ptr = (TXML.IValue**)((long)ptr + 4L);
+				*(int*)current = *(int*)_Val;
+				remaining -= 1U;
+				current = (TXML.IValue**)((long)current + 4L);
 			}
-			while (num > 0U);
+			while (remaining > 0U);
 		}
 		return (TXML.IValue**)((long)(_Count * 4U) + (long)_Ptr);
 	}
@@ -879,10 +838,10 @@ internal partial class Module1
 
 	internal static unsafe TXML.IValue** MoveValues(std.XmlValueVector* self, TXML.IValue** _First, TXML.IValue** _Last, TXML.IValue** _Ptr)
 	{
-		uint num = (uint)((long)_Last - (long)_First >> 2);
-		int byteCount = (int)num * 4;
+		uint count = (uint)((long)_Last - (long)_First >> 2);
+		int byteCount = (int)count * 4;
 		long end = byteCount + (long)_Ptr;
-		if (num != 0U)
+		if (count != 0U)
 		{
 			memmove_s((void*)_Ptr, (uint)byteCount, (void*)_First, (uint)byteCount);
 		}
@@ -891,17 +850,16 @@ internal partial class Module1
 
 	internal static unsafe TXML.IValue** MoveValuesBackward(TXML.IValue** _First, TXML.IValue** _Last, TXML.IValue** _Dest)
 	{
-		int num = (int)((long)_Last - (long)_First >> 2);
-		int byteCount = num * 4;
-		TXML.IValue** ptr = (TXML.IValue**)((long)_Dest - (long)byteCount);
-		if (num > 0)
+		int count = (int)((long)_Last - (long)_First >> 2);
+		int byteCount = count * 4;
+		TXML.IValue** start = (TXML.IValue**)((long)_Dest - (long)byteCount);
+		if (count > 0)
 		{
-			memmove_s((void*)ptr, (uint)byteCount, (void*)_First, (uint)byteCount);
+			memmove_s((void*)start, (uint)byteCount, (void*)_First, (uint)byteCount);
 		}
-		return ptr;
+		return start;
 	}
 
-	[return: MarshalAs(UnmanagedType.U1)]
 	internal static unsafe bool IndexNotEquals(Base.Index* self, Base.Index* i)
 	{
 		// Two indices are equal only if both 4-byte components match, so this returns true when
@@ -909,7 +867,6 @@ internal partial class Module1
 		return *(int*)i != *(int*)self || *(int*)((long)i + 4L) != *(int*)((long)self + 4L);
 	}
 
-	[return: MarshalAs(UnmanagedType.U1)]
 	internal static unsafe bool IndexEquals(Base.Index* self, Base.Index* i)
 	{
 		return *(int*)i == *(int*)self && *(int*)((long)i + 4L) == *(int*)((long)self + 4L);
@@ -922,19 +879,16 @@ internal partial class Module1
 		return self;
 	}
 
-	[return: MarshalAs(UnmanagedType.U1)]
 	internal static unsafe bool NotEqualOpaqueIteratorE(std.OpaqueIteratorE* self, std.OpaqueIteratorE* _Right)
 	{
 		return *(int*)self != *(int*)_Right;
 	}
 
-	[return: MarshalAs(UnmanagedType.U1)]
 	internal static unsafe bool NotEqualOpaqueIteratorF(std.OpaqueIteratorF* self, std.OpaqueIteratorF* _Right)
 	{
 		return *(int*)self != *(int*)_Right;
 	}
 
-	[return: MarshalAs(UnmanagedType.U1)]
 	internal static unsafe bool NotEqualOpaqueIteratorC(std.OpaqueIteratorC* self, std.OpaqueIteratorC* _Right)
 	{
 		return *(int*)self != *(int*)_Right;
@@ -965,7 +919,6 @@ internal partial class Module1
 		return (std.NativeString*)((long)self + 4L);
 	}
 
-	[return: MarshalAs(UnmanagedType.U1)]
 	internal static unsafe bool UnitsFilterMatches(MapEditor2.UnitsFilter* self, MapEditor2.DocResource_Unit* item)
 	{
 		// The filter's own value is not used. The item's string at offset 56 is checked against
@@ -978,7 +931,6 @@ internal partial class Module1
 		return (std.NativeString*)((long)self + 4L);
 	}
 
-	[return: MarshalAs(UnmanagedType.U1)]
 	internal static unsafe bool BirdsFilterMatches(MapEditor2.BirdsFilter* self, MapEditor2.DocResource_Unit* item)
 	{
 		return Module1.IsFlyingUnitAllowed(Module1.GetMapDocument(), (std.NativeString*)((long)item + 56L));
@@ -989,7 +941,6 @@ internal partial class Module1
 		return (std.NativeString*)((long)self + 4L);
 	}
 
-	[return: MarshalAs(UnmanagedType.U1)]
 	internal static unsafe bool UnitsTrueFilterMatches(MapEditor2.UnitsTrueFilter* self, MapEditor2.DocResource_Unit* item)
 	{
 		// Every unit passes this filter.
@@ -998,23 +949,23 @@ internal partial class Module1
 
 	internal static unsafe uint CountEntries184(std.FractionVector* self)
 	{
-		uint num = (uint)(*(int*)((long)self + 4L));
+		uint first = (uint)(*(int*)((long)self + 4L));
 		// Entries of this vector are 184 bytes each.
-		return (uint)((num != 0U) ? ((*(int*)((long)self + 8L) - (int)num) / 184) : 0);
+		return (uint)((first != 0U) ? ((*(int*)((long)self + 8L) - (int)first) / 184) : 0);
 	}
 
 	internal static unsafe uint CountRecord16Entries(std.Record16Vector* self)
 	{
-		uint num = (uint)(*(int*)((long)self + 4L));
-		return (uint)((num != 0U) ? ((int)((*(int*)((long)self + 8L) - (int)num) >> 4)) : 0);
+		uint first = (uint)(*(int*)((long)self + 4L));
+		return (uint)((first != 0U) ? ((*(int*)((long)self + 8L) - (int)first) >> 4) : 0);
 	}
 
 	internal static unsafe int* MoveIntsForward(int* _First, int* _Last, int* _Dest)
 	{
-		int num = (int)((long)_Last - (long)_First >> 2);
-		int byteCount = num * 4;
+		int count = (int)((long)_Last - (long)_First >> 2);
+		int byteCount = count * 4;
 		long end = byteCount + (long)_Dest;
-		if (num > 0)
+		if (count > 0)
 		{
 			memmove_s((void*)_Dest, (uint)byteCount, (void*)_First, (uint)byteCount);
 		}
@@ -1023,10 +974,10 @@ internal partial class Module1
 
 	internal static unsafe void ClearAndFreeRecord4Buffer(std.Record4Vector* self)
 	{
-		uint num = (uint)(*(int*)((long)self + 4L));
-		if (num != 0U)
+		uint first = (uint)(*(int*)((long)self + 4L));
+		if (first != 0U)
 		{
-			Module1.delete((void*)num);
+			Module1.delete((void*)first);
 		}
 		*(int*)((long)self + 4L) = 0;
 		*(int*)((long)self + 8L) = 0;
@@ -1035,7 +986,7 @@ internal partial class Module1
 
 	internal static unsafe uint CountRecord4Entries(std.Record4Vector* self)
 	{
-		uint num = (uint)(*(int*)((long)self + 4L));
-		return (uint)((num != 0U) ? ((int)((*(int*)((long)self + 8L) - (int)num) >> 2)) : 0);
+		uint first = (uint)(*(int*)((long)self + 4L));
+		return (uint)((first != 0U) ? ((*(int*)((long)self + 8L) - (int)first) >> 2) : 0);
 	}
 }
