@@ -8,7 +8,6 @@ namespace MapEditor2
     using System.IO;
     using System.Runtime;
     using System.Runtime.CompilerServices;
-    using System.Runtime.InteropServices;
     using System.Windows.Forms;
 
     [DesignerCategory("Form")]
@@ -195,22 +194,17 @@ namespace MapEditor2
         private Image ctxLandUnit;
         private Image ctxAirUnit;
 
-        // Métodos
         public MainF()
         {
             this.InitializeComponent();
             this.__MainF();
         }
 
-        protected override unsafe void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        protected override unsafe void Dispose(bool disposing)
         {
-            if (disposing)
+            if (disposing && this.components != null)
             {
-                IContainer components = this.components;
-                if (components != null)
-                {
-                    components.Dispose();
-                }
+                this.components.Dispose();
             }
             base.Dispose(disposing);
         }
@@ -1081,15 +1075,13 @@ namespace MapEditor2
             }
             else if (ReferenceEquals(e.Button, this.tbShowDeploy))
             {
-                bool forceShowDeploy = !MapEditor.Get.ForceShowDeploy ? true : false;
-                MapEditor.Get.ForceShowDeploy = forceShowDeploy != false;
+                MapEditor.Get.ForceShowDeploy = !MapEditor.Get.ForceShowDeploy;
             }
         }
 
-        [return: MarshalAs(UnmanagedType.U1)]
         private bool CheckClosing()
         {
-            return ((int) MapEditor.Get.CheckSave() == 2);
+            return MapEditor.Get.CheckSave() == 2;
         }
 
         private void OnAppClose()
@@ -1097,16 +1089,16 @@ namespace MapEditor2
             MapEditor.Get.UserCfg.SaveForm(this);
         }
 
-        private unsafe int MenuImage(string n)
+        private unsafe int MenuImage(string name)
         {
-            string[] strArray = new string[] { "png", "gif", "bmp", "jpg" };
+            string[] extensions = new string[] { "png", "gif", "bmp", "jpg" };
             int index = 0;
             string filename;
             while (true)
             {
                 if (index < 4)
                 {
-                    filename = string.Format("DataTools/MapEditor2/Menu/{0}.{1}", n, strArray[index]);
+                    filename = string.Format("DataTools/MapEditor2/Menu/{0}.{1}", name, extensions[index]);
                     if (File.Exists(filename))
                     {
                         Image image = Image.FromFile(filename);
@@ -1135,69 +1127,46 @@ namespace MapEditor2
 
         private void OnMapScaleChanged(int scale)
         {
-            bool flagX = (scale == 0) ? true : false;
-            this.mnZoom1x.Checked = flagX != false;
-            bool flagY = (scale == 1) ? true : false;
-            this.mnZoom2x.Checked = flagY != false;
+            this.mnZoom1x.Checked = scale == 0;
+            this.mnZoom2x.Checked = scale == 1;
             this.tbZoom1x.Pushed = this.mnZoom1x.Checked;
             this.tbZoom2x.Pushed = this.mnZoom2x.Checked;
         }
 
         private void OnDifficultyChanged(int difficulty)
         {
-            bool flagX = (difficulty == 0) ? true : false;
-            this.tbDiffEasy.Pushed = flagX != false;
-            bool flagY = (difficulty == 1) ? true : false;
-            this.tbDiffNormal.Pushed = flagY != false;
-            bool flagZ = (difficulty == 2) ? true : false;
-            this.tbDiffHard.Pushed = flagZ != false;
+            this.tbDiffEasy.Pushed = difficulty == 0;
+            this.tbDiffNormal.Pushed = difficulty == 1;
+            this.tbDiffHard.Pushed = difficulty == 2;
             this.UpdateUnitCount();
         }
 
-        private void OnShowNamesChanged([MarshalAs(UnmanagedType.U1)] bool show_names)
+        private void OnShowNamesChanged(bool show_names)
         {
             this.mnShowNames.Checked = show_names;
             this.tbShowNames.Pushed = show_names;
         }
 
-        private void OnShowLocNamesChanged([MarshalAs(UnmanagedType.U1)] bool show_names)
+        private void OnShowLocNamesChanged(bool show_loc_names)
         {
-            this.tbShowLocNames.Pushed = show_names;
+            this.tbShowLocNames.Pushed = show_loc_names;
         }
 
-        private void OnShowDeployChanged([MarshalAs(UnmanagedType.U1)] bool show_names)
+        private void OnShowDeployChanged(bool show_deploy)
         {
-            this.tbShowDeploy.Pushed = show_names;
+            this.tbShowDeploy.Pushed = show_deploy;
         }
 
         private void OnUndoChanged()
         {
-            string undoText;
-            string redoText;
             string undoName = null;
             string redoName = null;
             this.tbUndo.Enabled = MapEditor.Get.IsCanUndoAction(ref undoName);
             this.tbRedo.Enabled = MapEditor.Get.IsCanRedoAction(ref redoName);
             this.mnUndo.Enabled = this.tbUndo.Enabled;
             this.mnRedo.Enabled = this.tbRedo.Enabled;
-            if (this.mnUndo.Enabled)
-            {
-                undoText = string.Format("#edUndo: {0}", undoName);
-            }
-            else
-            {
-                undoText = "#edUndo";
-            }
-            this.mnUndo.Text = Module1.LocalizeUI(undoText);
-            if (this.mnRedo.Enabled)
-            {
-                redoText = string.Format("#edRedo: {0}", redoName);
-            }
-            else
-            {
-                redoText = "#edRedo";
-            }
-            this.mnRedo.Text = Module1.LocalizeUI(redoText);
+            this.mnUndo.Text = Module1.LocalizeUI(this.mnUndo.Enabled ? string.Format("#edUndo: {0}", undoName) : "#edUndo");
+            this.mnRedo.Text = Module1.LocalizeUI(this.mnRedo.Enabled ? string.Format("#edRedo: {0}", redoName) : "#edRedo");
             this.tbUndo.ToolTipText = this.mnUndo.Text;
             this.tbRedo.ToolTipText = this.mnRedo.Text;
             this.UpdateUnitCount();
@@ -1235,8 +1204,7 @@ namespace MapEditor2
 
         private void OnBorderChanged(int border)
         {
-            bool flagX = (border == 0) ? true : false;
-            this.mnShowBorder.Checked = flagX != false;
+            this.mnShowBorder.Checked = border == 0;
             this.tbShowBorder.Pushed = this.mnShowBorder.Checked;
         }
 
@@ -1247,19 +1215,19 @@ namespace MapEditor2
 
         private ToolBarButton AddTBButton(string icon, string tooltip)
         {
-            ToolBarButton button1 = new ToolBarButton();
-            button1.ImageIndex = this.MenuImage(icon);
-            button1.ToolTipText = Module1.LocalizeUI(tooltip);
-            button1.Style = ToolBarButtonStyle.PushButton;
-            this.tbMain.Buttons.Add(button1);
-            return button1;
+            ToolBarButton button = new ToolBarButton();
+            button.ImageIndex = this.MenuImage(icon);
+            button.ToolTipText = Module1.LocalizeUI(tooltip);
+            button.Style = ToolBarButtonStyle.PushButton;
+            this.tbMain.Buttons.Add(button);
+            return button;
         }
 
         private void AddTBSeparator()
         {
-            ToolBarButton button1 = new ToolBarButton();
-            button1.Style = ToolBarButtonStyle.Separator;
-            this.tbMain.Buttons.Add(button1);
+            ToolBarButton separator = new ToolBarButton();
+            separator.Style = ToolBarButtonStyle.Separator;
+            this.tbMain.Buttons.Add(separator);
         }
 
         private unsafe void RebuildMRUList(object sender, EventArgs e)
@@ -1268,7 +1236,7 @@ namespace MapEditor2
             CommandBase* mruList = (CommandBase*) (((IntPtr) MapEditor.Get.AppMRUList) + 4);
             MenuItem item = null;
             uint first = (uint) *(((int*) mruList) + 1);
-            if ((first == 0) || (((*(((int*) mruList) + 2) - ((int) first)) / 0x1c) == 0))
+            if ((first == 0) || (((*(((int*) mruList) + 2) - ((int) first)) / sizeof(NativeString)) == 0))
             {
                 item = new MenuItem(Module1.LocalizeUI("#edNone"));
                 item.Enabled = false;
@@ -1286,7 +1254,7 @@ namespace MapEditor2
                         item.Click += new EventHandler(this.MenuFileRecentItem);
                         this.mnMRUList.MenuItems.Add(item);
                         index++;
-                        offset += 0x1c;
+                        offset += sizeof(NativeString);
                     }
                     while (index < Module1.CountEntries28(mruList));
                 }
@@ -1325,30 +1293,13 @@ namespace MapEditor2
 
         private unsafe void MenuEditOptions(object sender, EventArgs e)
         {
-            uint count;
             CommandBase* listBefore = (CommandBase*) (((IntPtr) MapEditor.Get.AppMRUList) + 4);
             int firstBefore = *(((int*) listBefore) + 1);
-            if (firstBefore == 0)
-            {
-                count = 0;
-            }
-            else
-            {
-                count = (uint) ((*(((int*) listBefore) + 2) - firstBefore) / 0x1c);
-            }
-            uint countBefore = count;
+            uint countBefore = firstBefore == 0 ? 0 : (uint) ((*(((int*) listBefore) + 2) - firstBefore) / sizeof(NativeString));
             SettingsF.ShowSettings();
             CommandBase* listAfter = (CommandBase*) (((IntPtr) MapEditor.Get.AppMRUList) + 4);
             int firstAfter = *(((int*) listAfter) + 1);
-            if (firstAfter == 0)
-            {
-                count = 0;
-            }
-            else
-            {
-                count = (uint) ((*(((int*) listAfter) + 2) - firstAfter) / 0x1c);
-            }
-            uint countAfter = count;
+            uint countAfter = firstAfter == 0 ? 0 : (uint) ((*(((int*) listAfter) + 2) - firstAfter) / sizeof(NativeString));
             if (countBefore != countAfter)
             {
                 this.RebuildMRUList(sender, e);
@@ -1386,17 +1337,7 @@ namespace MapEditor2
 
         private void MenuViewBorder(object sender, EventArgs e)
         {
-            int mode;
-            if (!this.mnShowBorder.Checked)
-            {
-                mode = 0;
-            }
-            else
-            {
-                mode = 1;
-            }
-            int borderMode = mode;
-            MapEditor.Get.BorderMode = borderMode;
+            MapEditor.Get.BorderMode = this.mnShowBorder.Checked ? 1 : 0;
         }
 
         private void MenuViewZoom1x(object sender, EventArgs e)
@@ -1416,17 +1357,15 @@ namespace MapEditor2
 
         private void MenuViewNames(object sender, EventArgs e)
         {
-            bool showNames = !MapEditor.Get.ShowNames ? true : false;
-            MapEditor.Get.ShowNames = showNames != false;
+            MapEditor.Get.ShowNames = !MapEditor.Get.ShowNames;
         }
 
         private void MenuViewLocNames(object sender, EventArgs e)
         {
-            bool showLocNames = !MapEditor.Get.ShowLocNames ? true : false;
-            MapEditor.Get.ShowLocNames = showLocNames != false;
+            MapEditor.Get.ShowLocNames = !MapEditor.Get.ShowLocNames;
         }
 
-        private void ShowPalette([MarshalAs(UnmanagedType.U1)] bool v)
+        private void ShowPalette(bool v)
         {
             PaletteF palette = new PaletteF();
             this.AddOwnedForm(palette);
@@ -1504,15 +1443,15 @@ namespace MapEditor2
         public unsafe void SelectResourceNode(DocResourceNode* node)
         {
             int count = this.tvResources.Nodes.Count;
-            bool flag = false;
+            bool found = false;
             int index = 0;
             if (0 < count)
             {
                 do
                 {
-                    if (!flag && this.SelectResourceNode(node, this.tvResources.Nodes[index]))
+                    if (!found && this.SelectResourceNode(node, this.tvResources.Nodes[index]))
                     {
-                        flag = true;
+                        found = true;
                     }
                     else
                     {
@@ -1524,7 +1463,6 @@ namespace MapEditor2
             }
         }
 
-        [return: MarshalAs(UnmanagedType.U1)]
         private unsafe bool SelectResourceNode(DocResourceNode* node, TreeNode parent)
         {
             if (((TreeNodeResourceTag) parent.Tag).node == node)
@@ -1578,7 +1516,7 @@ namespace MapEditor2
             this.UpdateUnit(false);
         }
 
-        public void SetReloadEnabled([MarshalAs(UnmanagedType.U1)] bool enabled)
+        public void SetReloadEnabled(bool enabled)
         {
             this.mnFileReopen.Enabled = enabled;
         }

@@ -258,7 +258,7 @@ namespace MapEditor2
             }
         }
 
-        private unsafe void UpdateUnit([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool air)
+        private unsafe void UpdateUnit(bool air)
         {
             fixed (Index* hex = &this.msHex)
             {

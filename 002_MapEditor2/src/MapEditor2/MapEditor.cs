@@ -1,14 +1,12 @@
 using System;
 using System.IO;
 using System.Drawing;
-using System.Runtime.InteropServices;
 using FormUtils;
 using StdLib;
 using Logic;
 using Logic.Extention;
 using DataStorage;
 using Base;
-using FormUtils;
 using Math3d;
 using DotNetLib;
 
@@ -22,15 +20,15 @@ enum t_tool { TERRAIN, EXTRA_TERRAIN, BUILDINGS, LOCATIONS, UNIT, BIRD, ORIENT, 
 
 // event handler types
 delegate void NotifyEvent();
-delegate void BorderChangedEvent(int i1);
-unsafe delegate void LayerChangedEvent(StdLib.MapLayer* i1);
-delegate void MapScaleChangedEvent(int i1);
-delegate void TerrainBrushChangedEvent(int i1);
-delegate void ToolItemChangedEvent(int i1, int i2);
-delegate void FractionChangedEvent(int i1);
-delegate void DifficultyChangedEvent(int i1);
-delegate void ShowItemsChangedEvent([MarshalAs(UnmanagedType.U1)] bool i1);
-unsafe delegate void NameChangedEvent(std.NativeString* i1, std.NativeString* i2);
+delegate void BorderChangedEvent(int border);
+unsafe delegate void LayerChangedEvent(StdLib.MapLayer* layer);
+delegate void MapScaleChangedEvent(int scale);
+delegate void TerrainBrushChangedEvent(int brush);
+delegate void ToolItemChangedEvent(int tool_id, int item_id);
+delegate void FractionChangedEvent(int fractionId);
+delegate void DifficultyChangedEvent(int difficulty);
+delegate void ShowItemsChangedEvent(bool show);
+unsafe delegate void NameChangedEvent(std.NativeString* oldName, std.NativeString* newName);
 
 ///////////////////////////////////////////////////////////////////////////////////////////
 // class MapEditor
@@ -207,7 +205,7 @@ partial class MapEditor : IDisposable {
 		ClearUAZone();
 	}
 
-	public unsafe void Save([MarshalAs(UnmanagedType.U1)] bool isMessageBox)
+	public unsafe void Save(bool isMessageBox)
 	{
 		// The file is written first. The triggers and dialogs held by the editors are then copied
 		// back into the document. The copy happens whatever ExecuteSave reports.
@@ -582,7 +580,7 @@ partial class MapEditor : IDisposable {
 	}
 
 	public unsafe void RemoveBuilding(Index *hex_pos,
-		[MarshalAs(UnmanagedType.U1)] bool full_map_update)
+		bool full_map_update)
 	{
 		// When no building is found at the hex, nothing is recorded and no event is raised.
 		Settlement *bld = Module1.FindSettlement(Module1.GetMapDocument(), hex_pos);
@@ -602,7 +600,7 @@ partial class MapEditor : IDisposable {
 	}
 
 	public unsafe void RemoveLocation(Index *hex_pos,
-		[MarshalAs(UnmanagedType.U1)] bool full_map_update)
+		bool full_map_update)
 	{
 		// When no location is found at the hex, nothing is recorded and no event is raised.
 		AltLocation *loc = Module1.FindAltLocation(Module1.GetMapDocument(), hex_pos);
@@ -621,10 +619,9 @@ partial class MapEditor : IDisposable {
 		}
 	}
 
-	[return: MarshalAs(UnmanagedType.U1)]
 	public unsafe bool IsUnitBufferExists()
 	{
-		return Convert.ToBoolean(unitCopyBuffer != null);
+		return unitCopyBuffer != null;
 	}
 
 	public unsafe EditorUnitInfo* GetBufferedUnit()
@@ -632,10 +629,9 @@ partial class MapEditor : IDisposable {
 		return unitCopyBuffer;
 	}
 
-	[return: MarshalAs(UnmanagedType.U1)]
 	public unsafe bool IsLocationBufferExists()
 	{
-		return Convert.ToBoolean(locCopyBuffer != null);
+		return locCopyBuffer != null;
 	}
 
 	public unsafe AltLocation* GetBufferedLocation()
@@ -643,10 +639,9 @@ partial class MapEditor : IDisposable {
 		return locCopyBuffer;
 	}
 
-	[return: MarshalAs(UnmanagedType.U1)]
 	public unsafe bool IsBirdBufferExists()
 	{
-		return Convert.ToBoolean(birdCopyBuffer != null);
+		return birdCopyBuffer != null;
 	}
 
 	public unsafe EditorUnitInfo* GetBufferedBird()
@@ -654,9 +649,8 @@ partial class MapEditor : IDisposable {
 		return birdCopyBuffer;
 	}
 
-	[return: MarshalAs(UnmanagedType.U1)]
 	public unsafe bool IsBuildingBufferExists() {
-		return Convert.ToBoolean(buildingCopyBuffer != null);
+		return buildingCopyBuffer != null;
 	}
 
 	public unsafe Settlement* GetBufferedBuilding() {
@@ -682,8 +676,7 @@ partial class MapEditor : IDisposable {
 	}
 
 	// Run random map generation
-	[return: MarshalAs(UnmanagedType.U1)]
-	public unsafe bool RunGenerator([MarshalAs(UnmanagedType.U1)] bool isDefault, [MarshalAs(UnmanagedType.U1)] bool autoclose, bool *run_in_game)
+	public unsafe bool RunGenerator(bool isDefault, bool autoclose, bool *run_in_game)
 	{
 		return GenerateProcessF.GenerateMap(isDefault, autoclose, run_in_game);
 	}
@@ -747,7 +740,7 @@ partial class MapEditor : IDisposable {
 	public unsafe void UndoAction()
 	{
 		// Listeners are notified only when the stack reports that something was undone.
-		if (undoStack->Undo() == true) {
+		if (undoStack->Undo()) {
 
 			if (OnUndoChanged != null)
 				OnUndoChanged();
@@ -757,7 +750,7 @@ partial class MapEditor : IDisposable {
 	public unsafe void RedoAction()
 	{
 		// Listeners are notified only when the stack reports that something was redone.
-		if (undoStack->Redo() == true) {
+		if (undoStack->Redo()) {
 
 			if (OnUndoChanged != null)
 				OnUndoChanged();
@@ -825,7 +818,6 @@ partial class MapEditor : IDisposable {
 		return extraParams;
 	}
 
-	[return: MarshalAs(UnmanagedType.U1)]
 	public bool IsSilentMode() {
 		return silentMode;
 	}
@@ -889,20 +881,14 @@ partial class MapEditor : IDisposable {
 	{
 		// Allocates raw memory and copy-constructs the building into it. The caller owns the
 		// returned copy.
-		Settlement* result = (Settlement*)Module1.@new((uint)sizeof(Settlement));
-		result = Module1.ConstructSettlement(result, building);
-
-		return result;
+		return Module1.ConstructSettlement((Settlement*)Module1.@new((uint)sizeof(Settlement)), building);
 	}
 
 	unsafe AltLocation *LocClone(AltLocation *loc)
 	{
 		// Allocates raw memory and copy-constructs the location into it. The caller owns the
 		// returned copy.
-		AltLocation* result = (AltLocation*)Module1.@new((uint)sizeof(AltLocation));
-		result = Module1.ConstructAltLocation(result, loc);
-		
-		return result;
+		return Module1.ConstructAltLocation((AltLocation*)Module1.@new((uint)sizeof(AltLocation)), loc);
 	}
 
 	private void InitScaleTable() {
@@ -1051,7 +1037,7 @@ partial class MapEditor : IDisposable {
 		toolItemValue[(int)t_tool.EXTRA_TERRAIN] = -1;
 		InitScaleTable();
 
-		undoStack = Module1.ConstructUndoStack((UndoStack*)Module1.@new(36u), userConfig.GetInt("undoCount", 100));
+		undoStack = Module1.ConstructUndoStack((UndoStack*)Module1.@new((uint)sizeof(UndoStack)), userConfig.GetInt("undoCount", 100));
 		atnSave = new ActionSave();
 
 		resUnits = DocResource_UnitCollection.Create();
@@ -1173,7 +1159,7 @@ partial class MapEditor : IDisposable {
 	}
 
 	// brings the editor state back to its start for a new document
-	public unsafe void Reset([MarshalAs(UnmanagedType.U1)] bool silent_mode) {
+	public unsafe void Reset(bool silent_mode) {
 
 		silentMode = silent_mode;
 		drawing = false;
@@ -1214,7 +1200,7 @@ partial class MapEditor : IDisposable {
 			OnUAZoneChanged();
 	}
 
-	public void UpdateUnitView([MarshalAs(UnmanagedType.U1)] bool force) {
+	public void UpdateUnitView(bool force) {
 
 		if (canShowUnits)
 			MapView.Get.UpdateAllUnits(force);
@@ -1260,7 +1246,7 @@ partial class MapEditor : IDisposable {
 		return LayerId == 4;
 	}
 
-	public unsafe GameUnitInfo* GetMapUnit(Index* hex_pos, [MarshalAs(UnmanagedType.U1)] bool air) {
+	public unsafe GameUnitInfo* GetMapUnit(Index* hex_pos, bool air) {
 
 		return Module1.FindUnitInfo(Module1.GetMapDocument(), hex_pos, air);
 	}
@@ -1281,7 +1267,7 @@ partial class MapEditor : IDisposable {
 	}
 
 	// text shown beside a building: its name, with the owner faction when full
-	public unsafe string GetBuildingInfo(Settlement* building, [MarshalAs(UnmanagedType.U1)] bool full) {
+	public unsafe string GetBuildingInfo(Settlement* building, bool full) {
 
 		string s = new string(Module1.GetCString(Module1.IsEmpty(&building->name) ? &building->type : &building->name));
 
@@ -1473,9 +1459,9 @@ partial class MapEditor : IDisposable {
 		if (Module1.OutlineContains(o, hex))
 			return false;
 
-		((AreaOutline.HexAndNeighbours*)o->Points.Push(16u))->hex = *hex;
+		((AreaOutline.HexAndNeighbours*)o->Points.Push((uint)sizeof(AreaOutline.HexAndNeighbours)))->hex = *hex;
 
-		for (int i = 0; i < o->Points.Count(16); i++) {
+		for (int i = 0; i < o->Points.Count(sizeof(AreaOutline.HexAndNeighbours)); i++) {
 
 			AreaOutline.HexAndNeighbours* h = (AreaOutline.HexAndNeighbours*)o->Points.First + i;
 			int odd = h->hex.x & 1;
@@ -1497,7 +1483,7 @@ partial class MapEditor : IDisposable {
 	//////////////////////////////////////////////////////////////////////////////
 	// map context menu operations
 
-	public unsafe void RemoveUnit(Index* hex_pos, [MarshalAs(UnmanagedType.U1)] bool air) {
+	public unsafe void RemoveUnit(Index* hex_pos, bool air) {
 
 		GameUnitInfo* unit = GetMapUnit(hex_pos, air);
 
@@ -1509,7 +1495,7 @@ partial class MapEditor : IDisposable {
 		}
 	}
 
-	public unsafe void CopyUnit(Index* hex_pos, [MarshalAs(UnmanagedType.U1)] bool air, [MarshalAs(UnmanagedType.U1)] bool cut) {
+	public unsafe void CopyUnit(Index* hex_pos, bool air, bool cut) {
 
 		GameUnitInfo* unit = GetMapUnit(hex_pos, air);
 
@@ -1526,7 +1512,7 @@ partial class MapEditor : IDisposable {
 		}
 	}
 
-	public unsafe void PasteUnit(Index* hex_pos, [MarshalAs(UnmanagedType.U1)] bool air) {
+	public unsafe void PasteUnit(Index* hex_pos, bool air) {
 
 		EditorUnitInfo* src = air ? birdCopyBuffer : unitCopyBuffer;
 
@@ -1541,7 +1527,7 @@ partial class MapEditor : IDisposable {
 		}
 	}
 
-	public unsafe void CopyStruct(Index* hex_pos, [MarshalAs(UnmanagedType.U1)] bool building, [MarshalAs(UnmanagedType.U1)] bool cut) {
+	public unsafe void CopyStruct(Index* hex_pos, bool building, bool cut) {
 
 		if (building) {
 
@@ -1568,7 +1554,7 @@ partial class MapEditor : IDisposable {
 		}
 	}
 
-	public unsafe void PasteStruct(Index* hex_pos, [MarshalAs(UnmanagedType.U1)] bool building) {
+	public unsafe void PasteStruct(Index* hex_pos, bool building) {
 
 		MapDocument* doc = Module1.GetMapDocument();
 		Settlement* bld = building && buildingCopyBuffer != null ? Module1.PlaceSettlementCopy(doc, hex_pos, buildingCopyBuffer) : null;
@@ -1588,7 +1574,7 @@ partial class MapEditor : IDisposable {
 	}
 
 	// building/location properties: the name is edited; listeners learn the old and new name
-	public unsafe void EditStructProperties(Index* hex_pos, [MarshalAs(UnmanagedType.U1)] bool building) {
+	public unsafe void EditStructProperties(Index* hex_pos, bool building) {
 
 		MapDocument* doc = Module1.GetMapDocument();
 		Settlement* bld = building ? Module1.FindSettlement(doc, hex_pos) : null;

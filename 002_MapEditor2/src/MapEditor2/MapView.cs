@@ -72,7 +72,7 @@ namespace MapEditor2
             MapEditor.Get.OnShowDeployChanged += new ShowItemsChangedEvent(OnShowDeployChanged);
 
             // create draw structures		
-            delayedStack = (std.DelayedDrawVector*)Module1.new_cppmem(16u);
+            delayedStack = (std.DelayedDrawVector*)Module1.new_cppmem((uint)sizeof(std.DelayedDrawVector));
             if (delayedStack != null)
             {
                 *(int*)((byte*)delayedStack + 4) = 0;
@@ -125,24 +125,22 @@ namespace MapEditor2
                 if (!Module1.isPointInRect(map, hex_index))
                     return;
             }
-            DelayedDraw* array = AddHexToUpdate(hex_index);
-            Index* pixel_pos = &array->pixel_pos;
+            DelayedDraw* queued = AddHexToUpdate(hex_index);
+            Index* pixel_pos = &queued->pixel_pos;
             CollectHexRect(pixel_pos);
             // Building and unit labels can extend beyond the hex, so their text rectangles are
             // added to the dirty area as well.
-            Logic.Extention.Settlement* building = Module1.FindSettlement(Module1.GetMapDocument(), (Index*)array);
+            Logic.Extention.Settlement* building = Module1.FindSettlement(Module1.GetMapDocument(), &queued->index);
 	        if (building != null) 
             {
 		        string buildingInfo = MapEditor.Get.GetBuildingInfo(building, false);
-		        Rectangle nameTextRect = GetNameTextRect(buildingInfo, pixel_pos);
-		        CollectRect(nameTextRect);
+		        CollectRect(GetNameTextRect(buildingInfo, pixel_pos));
 	        }
-	        Logic.Extention.GameUnitInfo* mapUnit = MapEditor.Get.GetMapUnit((Index*)array, MapEditor.Get.NeedShowAir());
+	        Logic.Extention.GameUnitInfo* mapUnit = MapEditor.Get.GetMapUnit(&queued->index, MapEditor.Get.NeedShowAir());
 	        if (mapUnit != null) 
             {
 		        string unitInfo = MapEditor.Get.GetUnitInfo(mapUnit);
-		        Rectangle nameTextRect2 = GetNameTextRect(unitInfo, pixel_pos);
-		        CollectRect(nameTextRect2);
+		        CollectRect(GetNameTextRect(unitInfo, pixel_pos));
 	        }
         }
 
@@ -277,7 +275,7 @@ namespace MapEditor2
 
         static void DrawInt(Graphics g, int x, int y, int val)
         {
-            string str = String.Format(val.ToString());
+            string str = val.ToString();
             SizeF strSize = g.MeasureString(str, textFont);
             // The number is placed with its bottom-right corner at (x, y), over a translucent dark
             // box.
@@ -646,18 +644,18 @@ namespace MapEditor2
             {
                 int count = v[1] == 0 ? 0 : (v[2] - v[1]) >> 4;
                 int capacity = count == 0 ? 16 : count * 2;
-                byte* mem = (byte*)Module1.@new((uint)(capacity * 16));
+                byte* mem = (byte*)Module1.@new((uint)(capacity * sizeof(DelayedDraw)));
                 if (count != 0)
                 {
-                    Buffer.MemoryCopy((void*)v[1], mem, capacity * 16, count * 16);
+                    Buffer.MemoryCopy((void*)v[1], mem, capacity * sizeof(DelayedDraw), count * sizeof(DelayedDraw));
                     Module1.delete((void*)v[1]);
                 }
                 v[1] = (int)mem;
-                v[2] = (int)(mem + count * 16);
-                v[3] = (int)(mem + capacity * 16);
+                v[2] = (int)(mem + count * sizeof(DelayedDraw));
+                v[3] = (int)(mem + capacity * sizeof(DelayedDraw));
             }
             DelayedDraw* d = (DelayedDraw*)v[2];
-            v[2] += 16;
+            v[2] += sizeof(DelayedDraw);
             Index.AssignIndex(&d->index, hex);
             HexToPixel(hex, &d->pixel_pos);
             return d;
@@ -707,7 +705,7 @@ namespace MapEditor2
             int count = o->Points.Size == 0 ? 0 : (int)((o->Points.Last - o->Points.First) >> 4);
             BeginUpdateHex();
             for (int i = 0; i < count; i++)
-                UpdateHex((Index*)((byte*)o->Points.First + i * 16));
+                UpdateHex((Index*)((byte*)o->Points.First + i * sizeof(AreaOutline.HexAndNeighbours)));
             EndUpdateHex();
         }
 
