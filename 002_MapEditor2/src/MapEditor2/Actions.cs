@@ -113,7 +113,7 @@ namespace MapEditor2
 			Undo = a => ((ActionDrawTerrain*)a)->Apply(true),
 			Destroy = a => ((ActionDrawTerrain*)a)->hexes.Free(),
 			GetName = a => "#undoTerrain",
-			IsEmpty = a => ((ActionDrawTerrain*)a)->hexes.Count(12) == 0 });
+			IsEmpty = a => ((ActionDrawTerrain*)a)->hexes.Count(sizeof(HexInfo)) == 0 });
 
 		public static ActionDrawTerrain* Create(int terrain, int brush)
 		{
@@ -138,7 +138,7 @@ namespace MapEditor2
 				int old = Module1.FindTerrainIndex(res, &cell->type, &cell->subType);
 				if (Module1.TryPlaceTerrain(doc, &hex, &t->Name, &t->SubType))
 				{
-					HexInfo* rec = (HexInfo*)hexes.Push(12u);
+					HexInfo* rec = (HexInfo*)hexes.Push((uint)sizeof(HexInfo));
 					rec->hex = hex;
 					rec->terrain = old;
 				}
@@ -149,11 +149,11 @@ namespace MapEditor2
 		{
 			MapDocument* doc = Module1.GetMapDocument();
 			DocResource_TerrainCollection* res = MapEditor.Get.GetTerrainResources();
-			int n = hexes.Count(12);
+			int n = hexes.Count(sizeof(HexInfo));
 			MapView.Get.BeginUpdateHex();
 			for (int i = 0; i < n; i++)
 			{
-				HexInfo* rec = (HexInfo*)(hexes.First + 12 * (undo ? n - 1 - i : i));
+				HexInfo* rec = (HexInfo*)(hexes.First + sizeof(HexInfo) * (undo ? n - 1 - i : i));
 				int idx = undo ? rec->terrain : terrain;
 				if (idx < 0)
 					continue;
@@ -172,7 +172,7 @@ namespace MapEditor2
 			Undo = a => ((ActionExtTerrain*)a)->Apply(true),
 			Destroy = a => ((ActionExtTerrain*)a)->segments.Free(),
 			GetName = a => ((ActionExtTerrain*)a)->mode == 0 ? "#undoRiver" : ((ActionExtTerrain*)a)->mode == 1 ? "#undoRoad" : "#undoImpassable",
-			IsEmpty = a => ((ActionExtTerrain*)a)->segments.Count(16) == 0 });
+			IsEmpty = a => ((ActionExtTerrain*)a)->segments.Count(sizeof(SegmentInfo)) == 0 });
 
 		public static ActionExtTerrain* Create(int mode, bool erase)
 		{
@@ -188,7 +188,7 @@ namespace MapEditor2
 			fixed (ActionExtTerrain* self = &this)
 				if (Module1.ApplyTerrainAction(self, from, to))
 				{
-					SegmentInfo* s = (SegmentInfo*)segments.Push(16u);
+					SegmentInfo* s = (SegmentInfo*)segments.Push((uint)sizeof(SegmentInfo));
 					s->from = *from;
 					s->to = *to;
 				}
@@ -197,14 +197,14 @@ namespace MapEditor2
 		// undo applies the opposite operation, last segment first
 		void Apply(bool undo)
 		{
-			int n = segments.Count(16);
+			int n = segments.Count(sizeof(SegmentInfo));
 			if (undo)
 				flag ^= 1;
 			MapView.Get.BeginUpdateHex();
 			fixed (ActionExtTerrain* self = &this)
 				for (int i = 0; i < n; i++)
 				{
-					SegmentInfo* s = (SegmentInfo*)(segments.First + 16 * (undo ? n - 1 - i : i));
+					SegmentInfo* s = (SegmentInfo*)(segments.First + sizeof(SegmentInfo) * (undo ? n - 1 - i : i));
 					Module1.ApplyTerrainAction(self, &s->from, &s->to);
 					MapView.Get.UpdateHex(&s->from);
 					MapView.Get.UpdateHex(&s->to);
@@ -222,7 +222,7 @@ namespace MapEditor2
 			Undo = a => ((ActionDeploy*)a)->Apply(true),
 			Destroy = a => ((ActionDeploy*)a)->records.v.Free(),
 			GetName = a => "#undoDeploy",
-			IsEmpty = a => ((ActionDeploy*)a)->records.v.Count(12) == 0 });
+			IsEmpty = a => ((ActionDeploy*)a)->records.v.Count(sizeof(ActionDrawTerrain.HexInfo)) == 0 });
 
 		/// <summary>Deploy painting for a fraction; fraction 0 erases the deploy zone.</summary>
 		public static ActionDeploy* Create(int fraction)
@@ -240,7 +240,7 @@ namespace MapEditor2
 			int prev = ZoneFraction(doc, hex);
 			if (SetFraction(doc, hex, prev, fraction))
 			{
-				ActionDrawTerrain.HexInfo* rec = (ActionDrawTerrain.HexInfo*)records.v.Push(12u);
+				ActionDrawTerrain.HexInfo* rec = (ActionDrawTerrain.HexInfo*)records.v.Push((uint)sizeof(ActionDrawTerrain.HexInfo));
 				rec->hex = *hex;
 				rec->terrain = prev;
 			}
@@ -274,11 +274,11 @@ namespace MapEditor2
 		void Apply(bool undo)
 		{
 			MapDocument* doc = Module1.GetMapDocument();
-			int n = records.v.Count(12);
+			int n = records.v.Count(sizeof(ActionDrawTerrain.HexInfo));
 			MapView.Get.BeginUpdateHex();
 			for (int i = 0; i < n; i++)
 			{
-				ActionDrawTerrain.HexInfo* rec = (ActionDrawTerrain.HexInfo*)(records.v.First + 12 * (undo ? n - 1 - i : i));
+				ActionDrawTerrain.HexInfo* rec = (ActionDrawTerrain.HexInfo*)(records.v.First + sizeof(ActionDrawTerrain.HexInfo) * (undo ? n - 1 - i : i));
 				SetFraction(doc, &rec->hex, undo ? fraction : rec->terrain, undo ? rec->terrain : fraction);
 				MapView.Get.UpdateHex(&rec->hex);
 			}

@@ -20,7 +20,7 @@ namespace MapEditor2
         public unsafe BaseResourceList()
         {
             // create list
-            list = (std.NativeList*)Module1.new_cppmem(16u);
+            list = (std.NativeList*)Module1.new_cppmem((uint)sizeof(std.NativeList));
             // Offsets 4, 8 and 12 are zeroed so the list starts empty and GetInfoCount returns 0
             // before anything is added.
             if (list != null)
@@ -58,25 +58,20 @@ namespace MapEditor2
         public virtual unsafe void Dispose()
         {
             Localization.EditorLocManager.Get.OnAfterManagerReload -= new Localization.LocManagerEvent(Localize);
-            std.NativeList* i = list;
-            if (i != null)
+            if (list != null)
             {
                 // Iterators are invalidated before the storage at offset 4 is freed; after that
                 // the fields are zeroed and the list itself is released.
-                Module1.invalidate_iterators(i);
-                std.NativeList* j = list;
-                if (j != null)
+                Module1.invalidate_iterators(list);
+                void* storage = (void*)*(int*)((byte*)list + 4);
+                if (storage != null)
                 {
-                    void* k = (void*)*(int*)((byte*)j + 4);
-                    if (k != null)
-                    {
-                        Module1.delete_cppmem(k);
-                    }
-                    *(int*)((byte*)j + 4) = 0;
-                    *(int*)((byte*)j + 8) = 0;
-                    *(int*)((byte*)j + 12) = 0;
-                    Module1.delete_cppmem(j);
+                    Module1.delete_cppmem(storage);
                 }
+                *(int*)((byte*)list + 4) = 0;
+                *(int*)((byte*)list + 8) = 0;
+                *(int*)((byte*)list + 12) = 0;
+                Module1.delete_cppmem(list);
                 // Cleared so a second Dispose call finds null and does nothing.
                 list = (std.NativeList*)0;
             }
@@ -86,19 +81,12 @@ namespace MapEditor2
         {
             // Offset 4 holds the start pointer and offset 8 the end pointer of a native array of
             // 4-byte entries; a zero start means no storage yet, so the count is 0.
-            uint num = (uint)*(int*)((byte*)list + 4);
-            int result;
-            if (num == 0U)
-            {
-                result = 0;
-            }
-            else
-            {
-                // Bytes between end and start divided by 4, e.g. start 1000 and end 1012 give 3
-                // entries.
-                result = (*(int*)((byte*)list + 8) - (int)num) >> 2;
-            }
-            return result;
+            int start = *(int*)((byte*)list + 4);
+            if (start == 0)
+                return 0;
+            // Bytes between end and start divided by 4, e.g. start 1000 and end 1012 give 3
+            // entries.
+            return (*(int*)((byte*)list + 8) - start) >> 2;
         }
 
         // Record index (position in the list), or null when out of range.

@@ -135,7 +135,6 @@ namespace MapEditor2
 				Module1.TrimUndoStack(self);
 		}
 
-		[return: MarshalAs(UnmanagedType.U1)]
 		public bool Undo()
 		{
 			if (position < 0)
@@ -146,7 +145,6 @@ namespace MapEditor2
 			return true;
 		}
 
-		[return: MarshalAs(UnmanagedType.U1)]
 		public bool Redo()
 		{
 			if (position >= Count - 1)

@@ -17,7 +17,7 @@ namespace MapEditor2
         {
             // If the constructor throws, the raw block is freed before rethrowing so it does not
             // leak.
-            Logic.FractionTemplateList* mem = (Logic.FractionTemplateList*)Module1.@new( 16u );
+            Logic.FractionTemplateList* mem = (Logic.FractionTemplateList*)Module1.@new( (uint)sizeof(Logic.FractionTemplateList) );
             try
             {
                 templates = mem != null ? Module1.ConstructFractionTemplateList( mem ) : null;
@@ -29,7 +29,7 @@ namespace MapEditor2
             }
 
             // A 16-byte block whose last three slots are zeroed to form an empty vector.
-            std.FractionVector* vec = (std.FractionVector*)Module1.@new( 16u );
+            std.FractionVector* vec = (std.FractionVector*)Module1.@new( (uint)sizeof(std.FractionVector) );
             if( vec != null )
             {
                 // empty vector: first, last and end pointers
@@ -46,21 +46,17 @@ namespace MapEditor2
         /// </summary>
         public virtual unsafe void Dispose()
         {
-            Logic.FractionTemplateList* t1 = templates;
-            if( t1 != null )
+            if( templates != null )
             {
-                Logic.FractionTemplateList* t2 = t1;
-                Module1.DestructFractionTemplateList( t2 );
-                Module1.delete( t2 );
+                Module1.DestructFractionTemplateList( templates );
+                Module1.delete( templates );
                 templates = null;
             }
 
-            std.FractionVector* f1 = fractions;
-            if( f1 != null )
+            if( fractions != null )
             {
-                std.FractionVector* f2 = f1;
-                Module1.DestructFractionVector( f2 );
-                Module1.delete( f2 );
+                Module1.DestructFractionVector( fractions );
+                Module1.delete( fractions );
                 fractions = null;
             }
         }

@@ -20,17 +20,17 @@ namespace MapEditor2
 
 		public unsafe GrassList()
 		{
-			Document *ptr = (Document *)Module1.@new(32u);
+			Document *mem = (Document *)Module1.@new((uint)sizeof(Document));
 			Document *created;
 			// If ConstructDocument throws, the raw 32-byte block is freed and the exception rethrown. A failed
 			// allocation leaves created null.
 			try
 			{
-				created = (ptr != null) ? Module1.ConstructDocument(ptr) : null;
+				created = (mem != null) ? Module1.ConstructDocument(mem) : null;
 			}
 			catch
 			{
-				Module1.delete((void *)ptr);
+				Module1.delete((void *)mem);
 				throw;
 			}
 			doc = created;

@@ -367,8 +367,7 @@ namespace MapEditor2
 			
 			// Perk icons go in first and spell icons after them, and UpdateButton relies on this
 			// order. Example: 40 perk images put spell image 3 at index 43.
-			int count = PerkList.Get.GetBigImages().Images.Count;
-			perksCount = count;
+			perksCount = PerkList.Get.GetBigImages().Images.Count;
 			for( int i = 0; i < perksCount; ++i )
 				allImgs.Images.Add( PerkList.Get.GetBigImages().Images[i] );
 
@@ -396,8 +395,7 @@ namespace MapEditor2
 				if( idx >= 0 )
 				{
 					PerkInfo* pi = PerkList.Get.GetInfo( idx );
-					string s = new string( Module1.GetCString((NativeString*)((byte*)pi + 56)) );
-					tbDesc.Text = s;
+					tbDesc.Text = new string( Module1.GetCString((NativeString*)((byte*)pi + 56)) );
 					return;
 				}
 				else
@@ -406,8 +404,7 @@ namespace MapEditor2
 					if( idx >= 0 )
 					{
 						SpellInfo* si = SpellList.Get.GetInfo( idx );
-						string s = new string( Module1.GetCString((NativeString*)((byte*)si + 56)) );
-						tbDesc.Text = s;
+						tbDesc.Text = new string( Module1.GetCString((NativeString*)((byte*)si + 56)) );
 						return;
 					}
 				}
@@ -428,8 +425,7 @@ namespace MapEditor2
 				PerkInfo* pi = PerkList.Get.GetInfo( idx );
 				btn.ImageIndex = *(int*)((byte*)pi + 84);
 				NativeString* locName = (NativeString*)((byte*)pi + 28);
-				string s = new string( Module1.GetCString( Module1.IsEmpty(locName) ? (NativeString*)pi : locName ) );
-				l.Text = s;
+				l.Text = new string( Module1.GetCString( Module1.IsEmpty(locName) ? (NativeString*)pi : locName ) );
 			}
 			else
 			{
@@ -439,14 +435,12 @@ namespace MapEditor2
 					SpellInfo* spell = SpellList.Get.GetInfo( idx );
 					btn.ImageIndex = perksCount + *(int*)((byte*)spell + 84);
 					NativeString* locName = (NativeString*)((byte*)spell + 28);
-					string s = new string( Module1.GetCString( Module1.IsEmpty(locName) ? (NativeString*)spell : locName ) );
-					l.Text = s;
+					l.Text = new string( Module1.GetCString( Module1.IsEmpty(locName) ? (NativeString*)spell : locName ) );
 				}
 				else
 				{
 					btn.ImageIndex = -1;
-					string s = new string( Module1.GetCString(perk) );
-					l.Text = s;
+					l.Text = new string( Module1.GetCString(perk) );
 				}
 			}
 		}
@@ -465,10 +459,8 @@ namespace MapEditor2
 
 			if( selPerks != null )
 			{
-				CommandBase* pS = selPerks;
-
-				Module1.FreeEntries28( pS );
-				Module1.delete( pS );
+				Module1.FreeEntries28( selPerks );
+				Module1.delete( selPerks );
 				selPerks = null;
 			}
 			int count = 0;

@@ -216,10 +216,10 @@ namespace MapEditor2
         // Fills the list with every key of the localization table (kept in keyList too).
         private unsafe void FillKeys()
         {
-            keyList = (std.CommandBase*)Module1.@new( 16u );
+            keyList = (std.CommandBase*)Module1.@new( (uint)sizeof(std.CommandBase) );
             *(int*)((byte*)keyList + 4) = *(int*)((byte*)keyList + 8) = *(int*)((byte*)keyList + 12) = 0;
             string[] keys = Localization.EditorLocManager.Get.GetKeys();
-            std.NativeString* s = (std.NativeString*)Module1.@new( 28u );
+            std.NativeString* s = (std.NativeString*)Module1.@new( (uint)sizeof(std.NativeString) );
             Module1.ConstructString( s );
             foreach( string key in keys )
             {
@@ -258,7 +258,7 @@ namespace MapEditor2
                     // key entries are 28 bytes apart, the array start is held at offset 4
                     byte* entries = (byte*)*(int*)((byte*)keyList + 4);
                     // Each entry is 28 bytes, so index 3 starts 84 bytes past the array start.
-                    std.NativeString* k = (std.NativeString*)(entries + index * 28);
+                    std.NativeString* k = (std.NativeString*)(entries + index * sizeof(std.NativeString));
                     tbLoc.Text = Localization.EditorLocManager.Get.GetLocalized(k, false, true);
                 }
                 else

@@ -191,8 +191,7 @@ namespace MapEditor2
 				frame.FillLocations( data );
 				if( frame.grid.Rows.Count <= 1 )	// nothing unknown
 					return false;
-				DialogResult rslt = frame.ShowDialog();
-				if( rslt == DialogResult.OK )
+				if( frame.ShowDialog() == DialogResult.OK )
 				{
 					frame.ReplaceNames();
 					return true;
@@ -240,7 +239,7 @@ namespace MapEditor2
 
 		private static RawVector* NewVector()
 		{
-			RawVector* v = (RawVector*)Module1.@new(16u);
+			RawVector* v = (RawVector*)Module1.@new((uint)sizeof(RawVector));
 			v->First = v->Last = v->End = 0;
 			return v;
 		}

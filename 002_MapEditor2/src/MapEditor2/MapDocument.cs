@@ -302,8 +302,8 @@ namespace MapEditor2
 			}
 			pending = x.DocumentElement;
 			pendingPath = path;
-			pendingResults = (std.LoadResultVector*)Module1.@new(16);
-			RawVector.Zero(pendingResults, 16);
+			pendingResults = (std.LoadResultVector*)Module1.@new((uint)sizeof(std.LoadResultVector));
+			RawVector.Zero(pendingResults, sizeof(std.LoadResultVector));
 			return pendingResults;
 		}
 
@@ -349,7 +349,7 @@ namespace MapEditor2
 
 		static void AddResult(std.LoadResultVector* results, int code, string text)
 		{
-			MapLoadResultInfo* r = (MapLoadResultInfo*)((RawVector*)results)->Push(32u);
+			MapLoadResultInfo* r = (MapLoadResultInfo*)((RawVector*)results)->Push((uint)sizeof(MapLoadResultInfo));
 			Module1.InitLoadResult(r);
 			r->code = code;
 			Module1.SetString(&r->message, text);
@@ -360,8 +360,8 @@ namespace MapEditor2
 		{
 			RawVector* v = (RawVector*)results;
 			StringBuilder text = new StringBuilder();
-			for (int i = 0; i < v->Count(32); i++)
-				text.AppendLine(Module1.LocalizeUI(new string(Module1.GetCString(&((MapLoadResultInfo*)(v->First + 32 * i))->message))));
+			for (int i = 0; i < v->Count(sizeof(MapLoadResultInfo)); i++)
+				text.AppendLine(Module1.LocalizeUI(new string(Module1.GetCString(&((MapLoadResultInfo*)(v->First + sizeof(MapLoadResultInfo) * i))->message))));
 			if (text.Length != 0)
 				Module1.ShowMessageBox(text.ToString(), Module1.LocalizeUI("#mainLoadWarnings"), MessageBoxButtons.OK, MessageBoxIcon.Warning);
 			Free(results);
@@ -370,8 +370,8 @@ namespace MapEditor2
 		static void Free(std.LoadResultVector* results)
 		{
 			RawVector* v = (RawVector*)results;
-			for (int i = 0; i < v->Count(32); i++)
-				Module1.DestroyString(&((MapLoadResultInfo*)(v->First + 32 * i))->message);
+			for (int i = 0; i < v->Count(sizeof(MapLoadResultInfo)); i++)
+				Module1.DestroyString(&((MapLoadResultInfo*)(v->First + sizeof(MapLoadResultInfo) * i))->message);
 			v->Free();
 		}
 

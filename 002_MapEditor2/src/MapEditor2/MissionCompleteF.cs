@@ -550,14 +550,12 @@ public partial class MissionCompleteF : Form
     {
       MissionCompleteDialog* l_VictoryDialog = &missionType->victoryDialog;
       cbVictoryDialog.Checked = l_VictoryDialog->enabled;
-      String str = new string(l_VictoryDialog->englishDialog.dialog);
-      txtVictoryDialog.Text = str;
+      txtVictoryDialog.Text = new string(l_VictoryDialog->englishDialog.dialog);
       btVictoryDialog.Enabled = l_VictoryDialog->enabled;
 
       MissionCompleteMessage* l_VictoryMessage = &missionType->victoryMessage;
       cbVictoryMessage.Checked = l_VictoryMessage->enabled;
-      String str_2 = new string(l_VictoryMessage->englishMessage.message);
-      txtVictoryMessage.Text = str_2;
+      txtVictoryMessage.Text = new string(l_VictoryMessage->englishMessage.message);
       btVictoryMessage.Enabled = l_VictoryMessage->enabled;
 
     }
@@ -569,14 +567,12 @@ public partial class MissionCompleteF : Form
     {
       MissionCompleteDialog* l_CompleteDialog = &missionType->completeDialog;
       cbCompleteDialog.Checked = l_CompleteDialog->enabled;
-      String str = new string(l_CompleteDialog->englishDialog.dialog);
-      txtCompleteDialog.Text = str;
+      txtCompleteDialog.Text = new string(l_CompleteDialog->englishDialog.dialog);
       btCompleteDialog.Enabled = l_CompleteDialog->enabled;
 
       MissionCompleteMessage* l_CompleteMessage = &missionType->completeMessage;
       cbCompleteMessage.Checked = l_CompleteMessage->enabled;
-      String str_2 = new string(l_CompleteMessage->englishMessage.message);
-      txtCompleteMessage.Text = str_2;
+      txtCompleteMessage.Text = new string(l_CompleteMessage->englishMessage.message);
       btCompleteMessage.Enabled = l_CompleteMessage->enabled;
 
       MissionCompleteCutScene* l_CompleteCutScene = &missionType->completeCutScene;
@@ -613,7 +609,7 @@ public partial class MissionCompleteF : Form
 
       // Raw storage for one MissionType. It holds no object until CopyConstructMissionType builds
       // one in place.
-      TriggerSystem.MissionType* l_Memory = (TriggerSystem.MissionType*)Module1.@new(404u);
+      TriggerSystem.MissionType* l_Memory = (TriggerSystem.MissionType*)Module1.@new((uint)sizeof(TriggerSystem.MissionType));
       TriggerSystem.MissionType* l_NewType;
       try {
         // If allocation fails, the form is initialised with a null copy instead of throwing.

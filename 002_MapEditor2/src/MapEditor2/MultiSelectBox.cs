@@ -169,15 +169,13 @@ namespace MapEditor2
         {
             // The native characters are copied into a managed string, so the label does not depend
             // on the native string afterwards.
-            string strTitle = new string(Module1.GetCString(title));
-            lSelected.Text = strTitle;
+            lSelected.Text = new string(Module1.GetCString(title));
         }
 
         // Подобно первому. То, что известно.
         public unsafe void SetAllTitle(std.NativeString* title)
         {
-            string strTitle = new string(Module1.GetCString(title));
-            lAll.Text = strTitle;
+            lAll.Text = new string(Module1.GetCString(title));
         }
 
         // Включает/Выключает возможность удаления выбранных элементов
@@ -208,8 +206,7 @@ namespace MapEditor2
             {
                 // The result is inverted: leftResizeFixed becomes true when leftResize is false.
                 // In that case the selected list keeps its width and the "all" list stretches.
-                int i = leftResize ? 0 : 1;
-                leftResizeFixed = i == 1;
+                leftResizeFixed = !leftResize;
             }
         }
 
@@ -350,7 +347,6 @@ namespace MapEditor2
             eSearch = new TextBox();
 
             this.Dock = DockStyle.Fill;
-            Control comp = cCustom;
 
             this.Location = new Point(0, 0);
             this.Name = "pSelect";
@@ -460,12 +456,7 @@ namespace MapEditor2
             // bRemove
             // 
 
-            AnchorStyles anchorBRemove;
-            if (leftResizeFixed)
-                anchorBRemove = AnchorStyles.Left;
-            else
-                anchorBRemove = AnchorStyles.Right;
-            bRemove.Anchor = anchorBRemove;
+            bRemove.Anchor = leftResizeFixed ? AnchorStyles.Left : AnchorStyles.Right;
             bRemove.Location = new Point(selectedInitWidth + 10, 140);
             bRemove.Name = "bRemove";
             bRemove.TabIndex = 2;
@@ -476,12 +467,7 @@ namespace MapEditor2
             // bAdd
             // 
 
-            AnchorStyles anchorBAdd;
-            if (leftResizeFixed)
-                anchorBAdd = AnchorStyles.Left;
-            else
-                anchorBAdd = AnchorStyles.Right;
-            bAdd.Anchor = anchorBAdd;
+            bAdd.Anchor = leftResizeFixed ? AnchorStyles.Left : AnchorStyles.Right;
             bAdd.Location = new Point(selectedInitWidth + 10, 110);
             bAdd.Name = "bAdd";
             bAdd.TabIndex = 1;
@@ -502,8 +488,8 @@ namespace MapEditor2
             tbSimpleInfo.Text = "";
             // If a custom info control was supplied earlier, it replaces the plain description
             // box, and tbSimpleInfo is never shown.
-            if (comp != null)
-                gbInfo.Controls.Add(comp);
+            if (cCustom != null)
+                gbInfo.Controls.Add(cCustom);
             else
                 gbInfo.Controls.Add(tbSimpleInfo);
 
@@ -1082,7 +1068,7 @@ namespace MapEditor2
         // Adds an item to the "all" list; returns its index.
         protected unsafe int AddItem(string name, int image, int tag)
         {
-            MultiSelectReserveItem* item = (MultiSelectReserveItem*)Module1.@new(36u);
+            MultiSelectReserveItem* item = (MultiSelectReserveItem*)Module1.@new((uint)sizeof(MultiSelectReserveItem));
             Module1.ConstructString(&item->name);
             Module1.AssignString(&item->name, name);
             item->image = image;

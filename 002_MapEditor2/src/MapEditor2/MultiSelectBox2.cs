@@ -463,7 +463,7 @@ namespace MapEditor2
 		// Adds an entry to the reserve list; returns its index.
 		public int AddReserveItem(string name, int image, int tag)
 		{
-			MultiSelectReserveItem* item = (MultiSelectReserveItem*)Module1.@new(36u);
+			MultiSelectReserveItem* item = (MultiSelectReserveItem*)Module1.@new((uint)sizeof(MultiSelectReserveItem));
 			Module1.ConstructString(&item->name);
 			Module1.AssignString(&item->name, name);
 			item->image = image;
@@ -517,7 +517,7 @@ namespace MapEditor2
 		{
 			if (!initialized)
 				InitComponents();
-			MultiSelectSelectedItem* item = (MultiSelectSelectedItem*)Module1.@new(16u);
+			MultiSelectSelectedItem* item = (MultiSelectSelectedItem*)Module1.@new((uint)sizeof(MultiSelectSelectedItem));
 			item->kind = 0;
 			item->reserveIndex = reserveIndex;
 			item->owner = Reserve(reserveIndex)->tag;
@@ -558,7 +558,7 @@ namespace MapEditor2
 			snapshot.clear();
 			for (int i = 0; i < selected.size(); i++)
 			{
-				MultiSelectSelectedItem* copy = (MultiSelectSelectedItem*)Module1.@new(16u);
+				MultiSelectSelectedItem* copy = (MultiSelectSelectedItem*)Module1.@new((uint)sizeof(MultiSelectSelectedItem));
 				*copy = *Selected(i);
 				snapshot.push_back((int)copy);
 			}

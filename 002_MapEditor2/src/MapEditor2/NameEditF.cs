@@ -217,8 +217,8 @@ namespace MapEditor2
 				parent.AddOwnedForm(nameEditF);
 			}
 			nameEditF.Init(data);
-			bool result = nameEditF.ShowDialog() == DialogResult.OK;
-			if (result)
+			bool accepted = nameEditF.ShowDialog() == DialogResult.OK;
+			if (accepted)
 			{
 				data.value = nameEditF.tbValue.Text;
 				data.defaultSet = nameEditF.cbDefault.Checked;
@@ -228,7 +228,7 @@ namespace MapEditor2
 				parent.RemoveOwnedForm(nameEditF);
 			}
 			nameEditF.Dispose();
-			return result;
+			return accepted;
 		}
 
 		private void Init(NameEditData data)

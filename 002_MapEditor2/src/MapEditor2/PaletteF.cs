@@ -988,8 +988,7 @@ namespace MapEditor2
 					// entries. For example, First at 0x1000 and Last at 0x1010 gives 16 bytes,
 					// which is 4 entries. An empty array is checked first so the pointers are
 					// never subtracted then.
-					uint p0 = c->Array->Size==0 ? 0 : ((uint)(((c->Array->Last - c->Array->First)) >> 2));
-					int size = (int)p0;
+					int size = c->Array->Size==0 ? 0 : (int)((c->Array->Last - c->Array->First) >> 2);
 
 					for(int i=0;i!=size;++i)
 					{
@@ -1012,8 +1011,7 @@ namespace MapEditor2
 				{
 					DocResource_ExtraTerrainCollection* c = MapEditor.Get.GetExtraTerrainResources();
 			
-					uint p0 = c->Array->Size==0 ? 0 : ((uint)(((c->Array->Last - c->Array->First)) >> 2));
-					int size = (int)p0;
+					int size = c->Array->Size==0 ? 0 : (int)((c->Array->Last - c->Array->First) >> 2);
 
 					for(int i=0;i!=size;++i)
 					{
@@ -1035,8 +1033,7 @@ namespace MapEditor2
 				{
 					DocResource_BuildingCollection* c = MapEditor.Get.GetBuildingsResources();
 			
-					uint p0 = c->Array->Size==0 ? 0 : ((uint)(((c->Array->Last - c->Array->First)) >> 2));
-					int size = (int)p0;
+					int size = c->Array->Size==0 ? 0 : (int)((c->Array->Last - c->Array->First) >> 2);
 
 					for(int i=0;i!=size;++i)
 					{
@@ -1054,8 +1051,7 @@ namespace MapEditor2
 				{
 					DocResource_LocationCollection* c = MapEditor.Get.GetLocationsResources();
 			
-					uint p0 = c->Array->Size==0 ? 0 : ((uint)(((c->Array->Last - c->Array->First)) >> 2));
-					int size = (int)p0;
+					int size = c->Array->Size==0 ? 0 : (int)((c->Array->Last - c->Array->First) >> 2);
 
 					for(int i=0;i!=size;++i)
 					{
@@ -1111,8 +1107,7 @@ namespace MapEditor2
 				{
 					DocResource_DeployCollection* c = MapEditor.Get.GetDeployResources();
 			
-					uint p0 = c->Array->Size==0 ? 0 : ((uint)(((c->Array->Last - c->Array->First)) >> 2));
-					int size = (int)p0;
+					int size = c->Array->Size==0 ? 0 : (int)((c->Array->Last - c->Array->First) >> 2);
 
 					for(int i=0;i!=size;++i)
 					{
@@ -1130,8 +1125,7 @@ namespace MapEditor2
 				{
 					DocResource_UAZoneCollection* c = MapEditor.Get.GetUAZonesResources();
 			
-					uint p0 = c->Array->Size==0 ? 0 : ((uint)(((c->Array->Last - c->Array->First)) >> 2));
-					int size = (int)p0;
+					int size = c->Array->Size==0 ? 0 : (int)((c->Array->Last - c->Array->First) >> 2);
 
 					for(int i=0;i!=size;++i)
 					{
@@ -1240,7 +1234,7 @@ namespace MapEditor2
 		
 		void OnOrientChanged(int orient)
 		{
-			MapEditor.Get.SetToolItem((int)t_tool.ORIENT,(int)orient);
+			MapEditor.Get.SetToolItem((int)t_tool.ORIENT,orient);
 		}
 		
 		unsafe void FractionChanged(object sender, System.EventArgs e)
@@ -1373,8 +1367,7 @@ namespace MapEditor2
 
 			// The same 4-byte-entry count rule is used here. Button i corresponds to collection
 			// entry i, which SelectResource relies on.
-			uint p0 = c->Array->Size==0 ? 0 : ((uint)(((c->Array->Last - c->Array->First)) >> 2));
-			int size = (int)p0;
+			int size = c->Array->Size==0 ? 0 : (int)((c->Array->Last - c->Array->First) >> 2);
 
 			for(int i=0;i!=size;++i)
 			{
@@ -1439,8 +1432,7 @@ namespace MapEditor2
 			tbBuildings.Buttons.Clear();
 
 			DocResource_BuildingCollection* c = MapEditor.Get.GetBuildingsResources();
-			uint p0 = c->Array->Size==0 ? 0 : ((uint)(((c->Array->Last - c->Array->First)) >> 2));
-			int size = (int)p0;
+			int size = c->Array->Size==0 ? 0 : (int)((c->Array->Last - c->Array->First) >> 2);
 
 			ImageList l = DocResourceRepository.Get.GetBigImages();
 			// The image list is only assigned when it changed, to avoid resetting the toolbar's
@@ -1514,8 +1506,7 @@ namespace MapEditor2
 		
 			DocResource_LocationCollection* c = MapEditor.Get.GetLocationsResources();
 
-			uint p0 = c->Array->Size==0 ? 0 : ((uint)(((c->Array->Last - c->Array->First)) >> 2));
-			int size = (int)p0;
+			int size = c->Array->Size==0 ? 0 : (int)((c->Array->Last - c->Array->First) >> 2);
 
 			ImageList l = DocResourceRepository.Get.GetBigImages();
 			if(l != tbLocations.ImageList) tbLocations.ImageList = l;
@@ -1646,8 +1637,7 @@ namespace MapEditor2
 			DocResource_UnitCollection* c = MapEditor.Get.GetUnitsResources();
 			// Birds come from the Birds index list. Buttons follow its order after remapper
 			// filtering.
-			uint p0 = c->Birds.Size==0 ? 0 : ((uint)(((c->Birds.Last - c->Birds.First)) >> 2));
-			int size = (int)p0;
+			int size = c->Birds.Size==0 ? 0 : (int)((c->Birds.Last - c->Birds.First) >> 2);
 
 			for(int i=0;i!=size;++i)
 			{
@@ -1688,8 +1678,7 @@ namespace MapEditor2
 		
 			DocResource_DeployCollection* c = MapEditor.Get.GetDeployResources();
 
-			uint p0 = c->Array->Size==0 ? 0 : ((uint)(((c->Array->Last - c->Array->First)) >> 2));
-			int size = (int)p0;
+			int size = c->Array->Size==0 ? 0 : (int)((c->Array->Last - c->Array->First) >> 2);
 
 			ImageList l = DocResourceRepository.Get.GetBigImages();
 			if(l != tbDeploy.ImageList) tbDeploy.ImageList = l;
@@ -1759,8 +1748,7 @@ namespace MapEditor2
 		
 			DocResource_UAZoneCollection* c = MapEditor.Get.GetUAZonesResources();
 
-			uint p0 = c->Array->Size==0 ? 0 : ((uint)(((c->Array->Last - c->Array->First)) >> 2));
-			int size = (int)p0;
+			int size = c->Array->Size==0 ? 0 : (int)((c->Array->Last - c->Array->First) >> 2);
 
 			ImageList l = DocResourceRepository.Get.GetBigImages();
 			if(l != tbUAZone.ImageList) tbUAZone.ImageList = l;
@@ -1806,8 +1794,8 @@ namespace MapEditor2
 				// if we're creating an area and it is single
 				// delete temporal area, only allows one at a time
 				AreaOutline* o = &Module1.GetMapDocument()->UserAreas;
-				uint p0 = o->Points.Size==0 ? 0 : ((uint)(((o->Points.Last - o->Points.First)) >> 4));
-				if(p0 > 1)      // we already have the buffering point (+1)
+				uint pointCount = o->Points.Size==0 ? 0 : ((uint)(((o->Points.Last - o->Points.First)) >> 4));
+				if(pointCount > 1)      // we already have the buffering point (+1)
 					MapEditor.Get.ClearUAZone();
 			}
 		}
@@ -1872,9 +1860,9 @@ namespace MapEditor2
 		unsafe void OnUAZoneChanged()
 		{
 			AreaOutline* o = &Module1.GetMapDocument()->UserAreas;
-			uint p0 = o->Points.Size==0 ? 0 : ((uint)(((o->Points.Last - o->Points.First)) >> 4));
+			uint pointCount = o->Points.Size==0 ? 0 : ((uint)(((o->Points.Last - o->Points.First)) >> 4));
 			// Any point in the temporary outline counts as an outline.
-			bool hasOutlnie = p0 > 0;
+			bool hasOutlnie = pointCount > 0;
 
 			bool hasIndex = lbUAs.SelectedIndex>=0 && lbUAs.SelectedIndex < Module1.CountEntries4Fr(uaIndices);
 		
@@ -1950,8 +1938,8 @@ namespace MapEditor2
 		{
 			bool selected = this.lbUAs.SelectedIndex >= 0 && this.lbUAs.SelectedIndex < Module1.CountEntries4Fr(uaIndices);
 			AreaOutline* o = &Module1.GetMapDocument()->UserAreas;
-			uint p0 = o->Points.Size==0 ? 0 : ((uint)(((o->Points.Last - o->Points.First)) >> 4));
-			bool hasOutline = p0 > 0;
+			uint pointCount = o->Points.Size==0 ? 0 : ((uint)(((o->Points.Last - o->Points.First)) >> 4));
+			bool hasOutline = pointCount > 0;
 
 			gbAddedUAs.Visible=!addingUA && lbUAs.Items.Count>0;
 		
@@ -2014,7 +2002,7 @@ namespace MapEditor2
 			allFilter = NewFilter<UnitsTrueFilter>();
 			unitsRemaper->SetFilter(unitsFilter);
 			birdsRemaper->SetFilter(birdsFilter);
-			uaIndices = (std.IndexVector*)Module1.@new(16u);
+			uaIndices = (std.IndexVector*)Module1.@new((uint)sizeof(std.IndexVector));
 			*(int*)((byte*)uaIndices + 4) = *(int*)((byte*)uaIndices + 8) = *(int*)((byte*)uaIndices + 12) = 0;
 
 			// brushes 0..2, then ok, cancel, edit, remove at 4..7 (3 is the erase picture)
@@ -2158,8 +2146,8 @@ namespace MapEditor2
 			if(l != tbExtra.ImageList) tbExtra.ImageList = l;
 
 			DocResource_TerrainCollection* c = MapEditor.Get.GetTerrainResources();
-			uint p0 = c->Array->Size==0 ? 0 : ((uint)(((c->Array->Last - c->Array->First)) >> 2));
-			for(int i=0;i!=(int)p0;++i)
+			int size = c->Array->Size==0 ? 0 : (int)((c->Array->Last - c->Array->First) >> 2);
+			for(int i=0;i!=size;++i)
 			{
 				DocResource_Terrain* t = c->View(i);
 				ToolBarButton tbb = new ToolBarButton();

@@ -99,8 +99,8 @@ namespace MapEditor2
             foreach (TriggerSystem.TriggerFunctionInfo f in TriggerSystem.TriggerCatalog.Functions)
                 if (!string.IsNullOrEmpty(f.category) && !names.Contains(f.category))
                     names.Add(f.category);
-            categories = (std.CategoryInfoVector*)Module1.@new(16u);
-            CategoryInfo* first = names.Count == 0 ? null : (CategoryInfo*)Module1.@new((uint)(60 * names.Count));
+            categories = (std.CategoryInfoVector*)Module1.@new((uint)sizeof(std.CategoryInfoVector));
+            CategoryInfo* first = names.Count == 0 ? null : (CategoryInfo*)Module1.@new((uint)(sizeof(CategoryInfo) * names.Count));
             for (int i = 0; i < names.Count; i++)
             {
                 CategoryInfo* info = first + i;
@@ -302,7 +302,7 @@ namespace MapEditor2
 
         internal static string[] GameDialogNames()
         {
-            CommandBase* list = (CommandBase*)Module1.@new(16u);
+            CommandBase* list = (CommandBase*)Module1.@new((uint)sizeof(CommandBase));
             *(int*)((byte*)list + 4) = *(int*)((byte*)list + 8) = *(int*)((byte*)list + 12) = 0;
             MapEditor.Get.FillGameDialogNames(list);
             string[] names = new string[list->size()];

@@ -50,7 +50,7 @@ namespace MapEditor2
         {
             if (GetInfoCount() == 0)
                 foreach (string[] row in Module1.GetGameResources("perks"))
-                    AddInfo(row[0], row.Length > 1 ? row[1] : null, 88u);
+                    AddInfo(row[0], row.Length > 1 ? row[1] : null, (uint)sizeof(PerkInfo));
             Localize();
             return GetInfoCount() != 0;
         }

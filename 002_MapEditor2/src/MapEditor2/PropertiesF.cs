@@ -745,12 +745,11 @@ namespace MapEditor2
 
         unsafe private void __Init()
 		{
-            CommandBase* bi;
+            CommandBase* divNames;
             int i;
-            int upgradeCount;
+            int spellCount;
             string[] upgradeNames;
-            int j;
-            NativeString* z;
+            NativeString* tableNameMemory;
             string upgradeName;
 
             // Stored form layout is restored here and saved again in PropertiesF_Closed.
@@ -779,20 +778,20 @@ namespace MapEditor2
 			// Only offsets 4, 8 and 12 of the 16-byte block are zeroed here; offset 0 is left as
 			// the allocator returns it. If anything throws before the pointer is stored, the block
 			// is freed and the exception is rethrown.
-			bi = (CommandBase*)Module1.@new(16u); 
+			divNames = (CommandBase*)Module1.@new((uint)sizeof(CommandBase)); 
             try
 			{
-				if (bi != null)
+				if (divNames != null)
 				{
-					*(int*)((byte*)bi + 4) = 0;
-					*(int*)((byte*)bi + 8) = 0;
-					*(int*)((byte*)bi + 12) = 0;
+					*(int*)((byte*)divNames + 4) = 0;
+					*(int*)((byte*)divNames + 8) = 0;
+					*(int*)((byte*)divNames + 12) = 0;
 				}
-				divNameList = bi;
+				divNameList = divNames;
 			}
 			catch
 			{
-				Module1.delete((void*)bi);
+				Module1.delete((void*)divNames);
 				throw;
 			}
             // -1 means no division is selected yet.
@@ -806,12 +805,12 @@ namespace MapEditor2
 
             // A null allocation leaves upgradeTableName null rather than initialized; OnRestore
             // passes it on as is.
-            z = (NativeString*)Module1.@new(28u);
+            tableNameMemory = (NativeString*)Module1.@new((uint)sizeof(NativeString));
             try
             {
-                if (z != null)
+                if (tableNameMemory != null)
                 {
-                    this.upgradeTableName = Module1.ConstructString(z);
+                    this.upgradeTableName = Module1.ConstructString(tableNameMemory);
                 }
                 else
                 {
@@ -820,16 +819,16 @@ namespace MapEditor2
             }
             catch
             {
-                Module1.delete((void*)z);
+                Module1.delete((void*)tableNameMemory);
                 throw;
             }
             int perksCount = PerkList.Get.GetInfoCount();
             this.perksCount = perksCount;
-            upgradeCount = SpellList.Get.GetInfoCount();
-            this.spellsCount = upgradeCount;
+            spellCount = SpellList.Get.GetInfoCount();
+            this.spellsCount = spellCount;
             // Layout is slot 0 blank, then perks at 1..perksCount, then spells after them. For
             // example, 3 perks and 2 spells give 6 slots: perks at 1..3 and spells at 4..5.
-            upgradeNames = new string[upgradeCount + perksCount + 1];
+            upgradeNames = new string[spellCount + perksCount + 1];
             this.upgradeNames = upgradeNames;
             upgradeNames[0] = " ";
             i = 0;
@@ -838,14 +837,13 @@ namespace MapEditor2
                 do
                 {
                     upgradeName = new string(Module1.GetCString((NativeString*)PerkList.Get.GetInfo(i)));
-                    j = i + 1;
-                    upgradeNames[j] = upgradeName;
-                    i = j;
+                    upgradeNames[i + 1] = upgradeName;
+                    i = i + 1;
                 }
                 while (i < perksCount);
             }
             i = 0;
-            if (0 < upgradeCount)
+            if (0 < spellCount)
             {
                 do
                 {
@@ -855,7 +853,7 @@ namespace MapEditor2
                     upgradeNames[i + perksCount + 1] = upgradeName;
                     i = i + 1;
                 }
-                while (i < upgradeCount);
+                while (i < spellCount);
             }
             
             //
@@ -1302,7 +1300,7 @@ namespace MapEditor2
         // Tries the level-up table with the perks chosen on the Perks tab.
         private unsafe void OnTest(object sender, EventArgs e)
         {
-            CommandBase* perks = (CommandBase*)Module1.@new(16u);
+            CommandBase* perks = (CommandBase*)Module1.@new((uint)sizeof(CommandBase));
             *(int*)((byte*)perks + 4) = *(int*)((byte*)perks + 8) = *(int*)((byte*)perks + 12) = 0;
             for (int i = 0; i < perksBox.GetSelectedItemsCount(); i++)
                 Module1.StringVector_push(perks, &PerkList.Get.GetInfo(perksBox.GetSelectedTag(i))->name);

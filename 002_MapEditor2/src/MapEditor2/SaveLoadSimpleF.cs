@@ -315,7 +315,7 @@ namespace MapEditor2
 
 			// 28 raw bytes per native string. If ConstructString throws, the finally frees them;
 			// on success the string owns the memory.
-			NativeString* campaignMemory = (NativeString*)NativeModule.Allocate(28u);
+			NativeString* campaignMemory = (NativeString*)NativeModule.Allocate((uint)sizeof(NativeString));
 			NativeString* createdCampaign = null;
 			bool campaignDone = false;
 			try
@@ -331,7 +331,7 @@ namespace MapEditor2
 			}
 			campaignName = createdCampaign;
 
-			NativeString* pathMemory = (NativeString*)NativeModule.Allocate(28u);
+			NativeString* pathMemory = (NativeString*)NativeModule.Allocate((uint)sizeof(NativeString));
 			NativeString* createdPath = null;
 			bool pathDone = false;
 			try

@@ -20,8 +20,8 @@ namespace MapEditor2
 		// Loads the list file named in the config (GetEditorConfig + 112); a missing file leaves it empty.
 		public unsafe SkyList()
 		{
-			Document *ptr = (Document *)Module1.@new(32u);
-			doc = Module1.ConstructDocument(ptr);
+			Document *memory = (Document *)Module1.@new((uint)sizeof(Document));
+			doc = Module1.ConstructDocument(memory);
 			Module1.LoadXmlDocument(doc, (std.NativeString *)((byte *)Module1.GetEditorConfig() + 112), 2, false);
 		}
 

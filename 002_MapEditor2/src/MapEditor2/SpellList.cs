@@ -32,7 +32,7 @@ namespace MapEditor2
             if (GetInfoCount() == 0)
                 foreach (string[] row in Module1.GetGameResources("spells"))
                 {
-                    SpellInfo* info = (SpellInfo*)AddInfo(row[0], row.Length > 1 ? row[1] : null, 120u);
+                    SpellInfo* info = (SpellInfo*)AddInfo(row[0], row.Length > 1 ? row[1] : null, (uint)sizeof(SpellInfo));
                     int uses;
                     info->uses = row.Length > 2 && int.TryParse(row[2], out uses) ? uses : 0;
                     Module1.ConstructString(&info->target);

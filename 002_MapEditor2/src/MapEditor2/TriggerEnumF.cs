@@ -3,7 +3,6 @@ namespace MapEditor2
     using System.ComponentModel;
     using System.Drawing;
     using System.Resources;
-    using System.Runtime.InteropServices;
     using System.Windows.Forms;
 
     /// <summary>
@@ -24,11 +23,10 @@ namespace MapEditor2
             Localization.EditorLocManager.Get.LocalizeForm(this, null);
         }
 
-        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        protected override void Dispose(bool disposing)
         {
             if (disposing)
             {
-                Container components = this.components;
                 if (components != null)
                 {
                     components.Dispose();

@@ -4,7 +4,6 @@ namespace MapEditor2
     using System.ComponentModel;
     using System.Drawing;
     using System.Resources;
-    using System.Runtime.InteropServices;
     using System.Windows.Forms;
 
     public class TriggerIntF : Form
@@ -21,11 +20,10 @@ namespace MapEditor2
             Localization.EditorLocManager.Get.LocalizeForm(this, null);
         }
 
-        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        protected override void Dispose(bool disposing)
         {
             if (disposing)
             {
-                Container components = this.components;
                 if (components != null)
                 {
                     components.Dispose();
@@ -44,8 +42,7 @@ namespace MapEditor2
         {
             if (this.edNum.Value != this.tbNum.Value)
             {
-                decimal num = this.edNum.Value;
-                this.tbNum.Value = (int) num;
+                this.tbNum.Value = (int)this.edNum.Value;
             }
         }
 
@@ -115,8 +112,7 @@ namespace MapEditor2
         {
             if (this.edNum.Value != this.tbNum.Value)
             {
-                decimal num = this.tbNum.Value;
-                this.edNum.Value = num;
+                this.edNum.Value = this.tbNum.Value;
             }
         }
 

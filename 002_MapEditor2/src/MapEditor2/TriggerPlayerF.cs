@@ -4,7 +4,6 @@ namespace MapEditor2
     using System.ComponentModel;
     using System.Drawing;
     using System.Resources;
-    using System.Runtime.InteropServices;
     using System.Windows.Forms;
 
     public class TriggerPlayerF : Form
@@ -23,7 +22,7 @@ namespace MapEditor2
             Localization.EditorLocManager.Get.LocalizeForm(this, null);
         }
 
-        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        protected override void Dispose(bool disposing)
         {
             if (disposing && (this.components != null))
             {

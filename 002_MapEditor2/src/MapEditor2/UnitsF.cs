@@ -204,15 +204,15 @@ namespace MapEditor2
 				if (PropertiesF.ShowUnitProperties(NativeModule.GetUnitData(info), 245))
 				{
 					string name;
-					NativeString* ptr;
+					NativeString* shownName;
 
 					// The remote name is shown when set; the local name is only a fallback.
 					if (NativeModule.IsEmpty(&info->unitData.commonData.dataName.remote))
-						ptr = &info->unitData.commonData.dataName.local;
+						shownName = &info->unitData.commonData.dataName.local;
 					else
-						ptr = &info->unitData.commonData.dataName.remote;
+						shownName = &info->unitData.commonData.dataName.remote;
 
-					name = new string (NativeModule.CStr(ptr));
+					name = new string (NativeModule.CStr(shownName));
 					lv.Items[index].Text = name;
 				};
 			}
@@ -226,7 +226,7 @@ namespace MapEditor2
 				UnitList* units = NativeModule.GetPlayerState(NativeModule.GetMapDocument());
 				// 244 raw bytes hold the erase action. If construction throws, the finally frees
 				// them; once constructed, the action is handed to AddAndExecuteAction.
-				ActionEraseUnit *memory = (ActionEraseUnit*)NativeModule.Allocate(244u);
+				ActionEraseUnit *memory = (ActionEraseUnit*)NativeModule.Allocate((uint)sizeof(ActionEraseUnit));
 				ActionEraseUnit *action = null;
 				bool constructed = false;
 				try
@@ -271,10 +271,10 @@ namespace MapEditor2
 		// Shown name of a unit: the remote (localized) name when set, else the local one.
 		private static string UnitName(GameUnitInfo* info)
 		{
-			NativeString* ptr = &info->unitData.commonData.dataName.remote;
-			if (NativeModule.IsEmpty(ptr))
-				ptr = &info->unitData.commonData.dataName.local;
-			return new string(NativeModule.CStr(ptr));
+			NativeString* shownName = &info->unitData.commonData.dataName.remote;
+			if (NativeModule.IsEmpty(shownName))
+				shownName = &info->unitData.commonData.dataName.local;
+			return new string(NativeModule.CStr(shownName));
 		}
 
 		/// <summary>
@@ -336,7 +336,7 @@ namespace MapEditor2
 			UnitList* units = NativeModule.GetPlayerState(NativeModule.GetMapDocument());
 			for (int count = UnitCount(units), last = count + 1; count > 0 && count < last; last = count, count = UnitCount(units))
 			{
-				ActionEraseUnit* action = (ActionEraseUnit*)NativeModule.Allocate(244u);
+				ActionEraseUnit* action = (ActionEraseUnit*)NativeModule.Allocate((uint)sizeof(ActionEraseUnit));
 				action = NativeModule.ConstructActionEraseUnit(action, NativeModule.GetUnitData(units->First + (count - 1)));
 				MapEditor.Get.AddAndExecuteAction((EditorAction*)action);
 				units = NativeModule.GetPlayerState(NativeModule.GetMapDocument());

@@ -35,8 +35,8 @@ namespace MapEditor2
             }
             foreach (KeyValuePair<string, List<string[]>> table in rows)
             {
-                int* list = (int*)Module1.@new(16u);
-                int* buffer = (int*)Module1.@new((uint)(16 * table.Value.Count));
+                int* list = (int*)Module1.@new((uint)sizeof(std.LevelList));
+                int* buffer = (int*)Module1.@new((uint)(sizeof(CommandBase) * table.Value.Count));
                 for (int i = 0; i < table.Value.Count; i++)
                     FillStrings((CommandBase*)(buffer + 4 * i), table.Value[i]);
                 list[1] = (int)buffer;
@@ -52,7 +52,7 @@ namespace MapEditor2
             header[1] = header[2] = header[3] = 0;
             if (names.Length == 0)
                 return;
-            NativeString* first = (NativeString*)Module1.@new((uint)(28 * names.Length));
+            NativeString* first = (NativeString*)Module1.@new((uint)(sizeof(NativeString) * names.Length));
             for (int i = 0; i < names.Length; i++)
             {
                 Module1.ConstructString(first + i);
@@ -93,7 +93,7 @@ namespace MapEditor2
                 if (!have)
                     names.Add(new string(Module1.GetCString(offered->_First + i)));
             }
-            CommandBase* result = (CommandBase*)Module1.@new(16u);
+            CommandBase* result = (CommandBase*)Module1.@new((uint)sizeof(CommandBase));
             FillStrings(result, names.ToArray());
             return result;
         }
