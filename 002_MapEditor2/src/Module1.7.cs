@@ -58,28 +58,28 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe void* @new(uint size)
 	{
-		uint n = 8;
+		uint sizeClass = 8;
 		if (size > 512)
-			while (n < size) n <<= 1;
+			while (sizeClass < size) sizeClass <<= 1;
 		else if (size > 8)
-			n = (size + 7) & ~7u;
+			sizeClass = (size + 7) & ~7u;
 		lock (arenaLock)
 		{
 			Stack<uint> free;
-			if (freeBlocks.TryGetValue(n, out free) && free.Count > 0)
+			if (freeBlocks.TryGetValue(sizeClass, out free) && free.Count > 0)
 			{
 				ulong* p = (ulong*)free.Pop();
-				for (uint i = 0; i < n / 8; i++)
+				for (uint i = 0; i < sizeClass / 8; i++)
 					p[i] = 0;
 				return p;
 			}
 			if (arenaTop == null)
 				MapArena();
-			if ((ulong)(arenaEnd - arenaTop) < (ulong)n + 8)
+			if ((ulong)(arenaEnd - arenaTop) < (ulong)sizeClass + 8)
 				throw new OutOfMemoryException("native arena exhausted");
 			byte* block = arenaTop + 8;
-			*(uint*)arenaTop = n;
-			arenaTop = block + n;
+			*(uint*)arenaTop = sizeClass;
+			arenaTop = block + sizeClass;
 			return block;
 		}
 	}
@@ -89,12 +89,12 @@ internal partial class Module1
 	{
 		if (p == null)
 			return;
-		uint n = *(uint*)((byte*)p - 8);
+		uint sizeClass = *(uint*)((byte*)p - 8);
 		lock (arenaLock)
 		{
 			Stack<uint> free;
-			if (!freeBlocks.TryGetValue(n, out free))
-				freeBlocks[n] = free = new Stack<uint>();
+			if (!freeBlocks.TryGetValue(sizeClass, out free))
+				freeBlocks[sizeClass] = free = new Stack<uint>();
 			free.Push((uint)p);
 		}
 	}
@@ -160,7 +160,6 @@ internal partial class Module1
 		ConstructString(s);
 	}
 
-
 	internal static unsafe sbyte* GetCString(std.NativeString* s)
 	{
 		return *(uint*)((byte*)s + 24) < 16 ? (sbyte*)s + 4 : (sbyte*)*(uint*)((byte*)s + 4);
@@ -168,11 +167,7 @@ internal partial class Module1
 
 	internal static unsafe sbyte* GetCString(int s) { return GetCString((std.NativeString*)(uint)s); }
 
-
-
-
 	internal static unsafe uint GetStringLength(std.NativeString* s) { return *(uint*)((byte*)s + 20); }
-
 
 	/// <summary>
 	/// Replaces the contents with n characters from p. A longer text gets a new buffer (at least
@@ -206,8 +201,6 @@ internal partial class Module1
 		return s == src ? s : AssignChars(s, GetCString(src), GetStringLength(src));
 	}
 
-
-
 	/// <summary>Managed text into a constructed string, in the encoding new string(sbyte*) reads back.</summary>
 	internal static unsafe std.NativeString* AssignString(std.NativeString* s, string text)
 	{
@@ -236,12 +229,9 @@ internal partial class Module1
 		return true;
 	}
 
-
-
 	internal static unsafe bool IsStringDifferent(std.NativeString* a, std.NativeString* b) { return !AreStringsEqual(a, b); }
 
 	internal static unsafe bool IsEmpty(std.NativeString* s) { return GetStringLength(s) == 0; }
-
 
 	internal static unsafe bool IsEmpty(byte* s) { return IsEmpty((std.NativeString*)s); }
 
@@ -352,7 +342,7 @@ internal partial class Module1
 	/// <summary>_Tidy(): frees the buffer of plain records and leaves an empty vector.</summary>
 	internal static unsafe void ClearIndexVector(std.IndexVector* v) { NativeVector.Free(v); }
 
-	// length_error throwers of the vectors (_Xlen)
+	// length_error thrower of the vectors (_Xlen)
 	internal static void ThrowLengthError() { throw new InvalidOperationException("vector<T> too long"); }
 
 	// allocators: count elements of the element size
@@ -531,8 +521,6 @@ internal partial class Module1
 		return true;
 	}
 
-	// clear() of vectors of plain records: the buffer is kept
-
 	/// <summary>resize(newSize, value) of a vector of ints.</summary>
 	internal static unsafe void ResizeIntVector(std.WrongMoveVector* v, uint newSize, int value)
 	{
@@ -542,8 +530,6 @@ internal partial class Module1
 		for (; n < newSize; n++)
 			*(int*)NativeVector.Append(v, 4) = value;
 	}
-
-
 
 	/// <summary>Empties the undo stack's action vector, deleting every action it owns.</summary>
 	internal static unsafe void DeleteEditorActions(EditorActionVectorBase* v)
@@ -644,7 +630,6 @@ internal partial class Module1
 		*(int*)((byte*)tree + 4) = 0;
 		*(int*)((byte*)tree + 8) = 0;
 	}
-
 
 	// lists of roads and rivers (plain 16-byte links), settlements and locations (with strings)
 	internal static unsafe void ClearRoadList(std.CommandStringBase* list) { ClearList(list, null); }

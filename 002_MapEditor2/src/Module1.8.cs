@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
-using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using System.Xml;
 using Base;
@@ -25,7 +24,6 @@ internal unsafe partial class Module1
 			g_document = MapDocument.Create();
 		return g_document;
 	}
-
 
 	/// <summary>
 	/// The editor configuration block (native strings, 28 bytes apart): game type 0, data root 28,
@@ -80,7 +78,6 @@ internal unsafe partial class Module1
 	{
 		return Localization.EditorLocManager.Get.LocalizeEditorUI(text);
 	}
-
 
 	/// <summary>Message box over the main window.</summary>
 	internal static DialogResult ShowMessageBox(string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon)
@@ -196,10 +193,10 @@ internal unsafe partial class Module1
 			if (!bad && !air)
 			{
 				DocResource_Terrain* t = HexTerrain(document, &u->pos);
-				bad = ((HexCell*)GetHexCell(document->map, &u->pos))->blocked || t != null && (GetTerrainFlags(t) & 3) != 0;
+				bad = GetHexCell(document->map, &u->pos)->blocked || t != null && (GetTerrainFlags(t) & 3) != 0;
 			}
 			if (bad)
-				*(Index*)((MapEditor2.RawVector*)wrong)->Push(8u) = u->pos;
+				*(Index*)((MapEditor2.RawVector*)wrong)->Push((uint)sizeof(Index)) = u->pos;
 		}
 	}
 
@@ -281,7 +278,7 @@ internal unsafe partial class Module1
 	{
 		if (!IsHexOnGrid(document->map, hex))
 			return null;
-		HexCell* cell = (HexCell*)GetHexCell(document->map, hex);
+		HexCell* cell = GetHexCell(document->map, hex);
 		DocResource_TerrainCollection* terrain = MapEditor.Get.GetTerrainResources();
 		int i = FindTerrainIndex(terrain, &cell->type, &cell->subType);
 		return i < 0 ? null : terrain->View(i);
@@ -294,7 +291,7 @@ internal unsafe partial class Module1
 			return "";
 		DocResource_Terrain* t = HexTerrain(document, hex);
 		if (t == null)
-			return LocalizeUI("#res" + new string(GetCString(&((HexCell*)GetHexCell(document->map, hex))->type)));
+			return LocalizeUI("#res" + new string(GetCString(&GetHexCell(document->map, hex)->type)));
 		return LocalizeUI(new string(GetCString(&t->res.drNode.caption)));
 	}
 
@@ -308,7 +305,7 @@ internal unsafe partial class Module1
 	{
 		if (!IsHexOnGrid(document->map, hex))
 			return null;
-		HexCell* cell = (HexCell*)GetHexCell(document->map, hex);
+		HexCell* cell = GetHexCell(document->map, hex);
 		string file = string.Format("DataTools/MapEditor2/Terrain/{0}_{1}.bmp", new string(GetCString(&cell->type)), new string(GetCString(&cell->subType)));
 		Image image;
 		if (!terrainImages.TryGetValue(file, out image))

@@ -37,10 +37,9 @@ namespace DialogEditor
         {
             if (disposing)
             {
-                IContainer container = this.components;
-                if (container != null)
+                if (this.components != null)
                 {
-                    container.Dispose();
+                    this.components.Dispose();
                 }
             }
             base.Dispose(disposing);
@@ -70,8 +69,7 @@ namespace DialogEditor
         {
             // Stores the name as it was when the box gained focus.
             this.initTaskNameText = this.edDialogName.Text;
-            Color black = Color.Black;
-            this.edDialogName.ForeColor = black;
+            this.edDialogName.ForeColor = Color.Black;
         }
 
         private void form_TaskName_FocusLost(object sender, EventArgs e)

@@ -26,10 +26,9 @@ namespace DotNetLib
 
         public virtual unsafe void Dispose()
         {
-            TXML.Document* i = doc;
-            if (i != null)
+            TXML.Document* document = doc;
+            if (document != null)
             {
-                TXML.Document* document = i;
                 // The document's contents are released before its own memory is freed, and the
                 // field is cleared so a repeat Dispose does nothing.
                 Module1.DestroyDocument(document);

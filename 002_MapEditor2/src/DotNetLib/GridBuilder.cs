@@ -68,10 +68,8 @@ namespace DotNetLib
 		if( columnHeaderModel == null )
 		{
 		    columnHeaderModel = new SourceGrid2.VisualModels.Common( false );
- 			Color backColor = System.Drawing.Color.SteelBlue;
- 			columnHeaderModel.BackColor = backColor;
- 			Color foreColor = System.Drawing.Color.White;
- 			columnHeaderModel.ForeColor = foreColor;
+ 			columnHeaderModel.BackColor = System.Drawing.Color.SteelBlue;
+ 			columnHeaderModel.ForeColor = System.Drawing.Color.White;
  			columnHeaderModel.TextAlignment = System.Drawing.ContentAlignment.MiddleCenter;
 		}
 
@@ -79,8 +77,7 @@ namespace DotNetLib
 		{
  			fixedCellModel = new SourceGrid2.VisualModels.Common( false );
 			// Fixed cells take the grid's own background so they look like plain labels.
-			Color color = grid.BackColor;
- 			fixedCellModel.BackColor = color;
+			fixedCellModel.BackColor = grid.BackColor;
 		}
 
 		if( columnHeaderBehaviour == null )

@@ -129,11 +129,10 @@ namespace Localization
 				LocalizeMenu(control.ContextMenu.MenuItems);
 			ToolBar bar = control as ToolBar;
 			if (bar != null)
-				foreach (ToolBarButton b in bar.Buttons)
+				foreach (ToolBarButton button in bar.Buttons)
 				{
-					ToolBarButton button = b;
-					Set(b, "Text", b.Text, v => button.Text = v);
-					Set(b, "Tip", b.ToolTipText, v => button.ToolTipText = v);
+					Set(button, "Text", button.Text, v => button.Text = v);
+					Set(button, "Tip", button.ToolTipText, v => button.ToolTipText = v);
 				}
 			ToolStrip strip = control as ToolStrip;
 			if (strip != null)
@@ -141,33 +140,28 @@ namespace Localization
 			ListView list = control as ListView;
 
 			if (list != null)
-				foreach (ColumnHeader c in list.Columns)
-				{
-					ColumnHeader column = c;
-					Set(c, "Text", c.Text, v => column.Text = v);
-				}
+				foreach (ColumnHeader column in list.Columns)
+					Set(column, "Text", column.Text, v => column.Text = v);
 			foreach (Control child in control.Controls)
 				LocalizeControl(child, toolTip);
 		}
 
 		void LocalizeMenu(Menu.MenuItemCollection items)
 		{
-			foreach (MenuItem m in items)
+			foreach (MenuItem item in items)
 			{
-				MenuItem item = m;
-				Set(m, "Text", m.Text, v => item.Text = v);
-				LocalizeMenu(m.MenuItems);
+				Set(item, "Text", item.Text, v => item.Text = v);
+				LocalizeMenu(item.MenuItems);
 			}
 		}
 
 		void LocalizeItems(ToolStripItemCollection items)
 		{
-			foreach (ToolStripItem i in items)
+			foreach (ToolStripItem item in items)
 			{
-				ToolStripItem item = i;
-				Set(i, "Text", i.Text, v => item.Text = v);
-				Set(i, "Tip", i.ToolTipText, v => item.ToolTipText = v);
-				ToolStripDropDownItem drop = i as ToolStripDropDownItem;
+				Set(item, "Text", item.Text, v => item.Text = v);
+				Set(item, "Tip", item.ToolTipText, v => item.ToolTipText = v);
+				ToolStripDropDownItem drop = item as ToolStripDropDownItem;
 				if (drop != null)
 					LocalizeItems(drop.DropDownItems);
 			}

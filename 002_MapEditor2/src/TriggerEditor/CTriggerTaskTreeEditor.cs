@@ -5,7 +5,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.Diagnostics;
-using System.Runtime.InteropServices;
 using System.Security.Permissions;
 using System.Windows.Forms;
 
@@ -218,7 +217,7 @@ namespace TriggerEditor
 		/// Occurs when Task active status has been changed
 		/// </summary>
 		/// <param name="new_value">New value to set</param>
-		public unsafe void OnTaskActiveChanging( [MarshalAs( UnmanagedType.U1 )] bool new_value )
+		public unsafe void OnTaskActiveChanging( bool new_value )
 		{
 			Task* task_context = TryGetTask();
 			if( task_context != null &&
@@ -259,11 +258,10 @@ namespace TriggerEditor
 			Task* task_context = TryGetTask();
 			if( task_context != null )
 			{
-				int new_player_type = task_context->playerType;
 				Logic.Scenario* scenarioParams = &Module1.GetMainParams()->scenario;
 				// Maps the current player type to the head team's relation type in the scenario
 				// fractions. If the result is unchanged, the views are not told.
-				new_player_type = Module1.ScenarioTeam_get_head_team_rel_type( Module1.GetScenarioFractions( scenarioParams ), new_player_type );
+				int new_player_type = Module1.ScenarioTeam_get_head_team_rel_type( Module1.GetScenarioFractions( scenarioParams ), task_context->playerType );
 
 				if( new_player_type != task_context->playerType )
 				{
@@ -309,7 +307,7 @@ namespace TriggerEditor
 			}
 		}
 
-		public unsafe void OnQuestmarkDeleted( NativeString* name, [MarshalAs( UnmanagedType.U1 )] bool is_building )
+		public unsafe void OnQuestmarkDeleted( NativeString* name, bool is_building )
 		{
 			Task* task_context = TryGetTask();
 			if( task_context != null )
@@ -331,7 +329,6 @@ namespace TriggerEditor
 		/// Checks whether a task or group with the given name already exists
 		/// </summary>
 		/// <param name="new_name">Name to check</param>
-		[return: MarshalAs( UnmanagedType.U1 )]
 		public unsafe bool IsTaskNameExists( NativeString* new_name )
 		{
 			// The choice of table depends only on whether a group is selected: with a group it
@@ -350,7 +347,6 @@ namespace TriggerEditor
 		/// Occurs when Task item need to check if "paste" action is possible
 		/// </summary>
 		/// <returns>true if allowed; false otherwise</returns>
-		[return: MarshalAs( UnmanagedType.U1 )]
 		public bool IsCanPasteFromClipboard()
 		{
 			IDataObject iData = Clipboard.GetDataObject();
@@ -595,7 +591,7 @@ namespace TriggerEditor
 			ParameterValueList* param = task->compldPVL[ complete_type ];
 
 			item.caption = MapEditor2.ParamEditorInfo.CreateInfoString( param, true );
-			item.imageIndex = GetTaskParamImageIndex( param, 0 );
+			item.imageIndex = GetTaskParamImageIndex( param, LIST_CONDITIONS );
 			item.itemHolder = TaskParamTree.ItemHolder.CreateHeader( LIST_CONDITIONS, complete_type, param );
 			item.subItems = RecursiveFillPropNodes( param, LIST_CONDITIONS, complete_type );
 
@@ -774,7 +770,6 @@ namespace TriggerEditor
 					item_info.caption = MapEditor2.ParamEditorInfo.CreateInfoString( info.uid, true );
 				}
 
-				info = this.selectedParamDesc;
 				item_info.imageIndex = GetTaskParamImageIndex( info.uid, info.listType );
 			}
 
@@ -911,7 +906,6 @@ namespace TriggerEditor
 		/// <summary>
 		/// Renames the selected task or group; false when the name is empty or already used.
 		/// </summary>
-		[return: MarshalAs( UnmanagedType.U1 )]
 		public unsafe bool OnTaskRename( NativeString* new_name )
 		{
 			if( this.selectedItem == null || Module1.IsEmpty( new_name ) )
@@ -1129,7 +1123,7 @@ namespace TriggerEditor
 		/*	=========================================================
 			On Task Event functions
 			=========================================================	*/
-		public virtual void OnActiveParamChanged( TaskParamTree.ItemHolder task_info, int actions_enabled )
+		public virtual void OnActiveParamChanged( TaskParamTree.ItemHolder param_info, int actions_enabled )
 		{
 		}
 		public virtual void OnParamAction( TaskParamTree.ItemHolder root_info, TaskParamTree.TreeItemInfo item_info, int action )

@@ -63,7 +63,7 @@ namespace TriggerEditor
 
         public override unsafe void OnTaskAction(TriggerSystem.TaskTreeItem* root_item, TriggerSystem.TaskTreeItem* tree_item, int action) {}
 
-        public override void OnActiveParamChanged(ItemHolder task_info, int actions_enabled)
+        public override void OnActiveParamChanged(ItemHolder param_info, int actions_enabled)
         {
             // actions_enabled is a bit mask: 1 edit, 2 add, 4 remove, 8 move up, 16 move down. The
             // same values come back as the action codes in OnParamAction.
@@ -74,15 +74,14 @@ namespace TriggerEditor
             editorF.btItemDown.Enabled = (actions_enabled & 16) == 16;
 
             TreeView treeViewControl = editorF.tvTaskInfo;
-            TreeView node_src_root = treeViewControl;
-            TreeNode new_node = FindNode(node_src_root.Nodes, task_info);
-            if (new_node != treeViewControl.SelectedNode)
+            TreeNode node = FindNode(treeViewControl.Nodes, param_info);
+            if (node != treeViewControl.SelectedNode)
             {
                 // Setting SelectedNode raises AfterSelect, which would report the selection back
                 // to the controller. The flag makes form_TaskTreeAfterSelect ignore that event, so
                 // a controller-driven selection doesn't loop back into OnParamSelected.
                 lockSelectReporting = true;
-                treeViewControl.SelectedNode = new_node;
+                treeViewControl.SelectedNode = node;
                 lockSelectReporting = false;
             }
         }
@@ -90,35 +89,30 @@ namespace TriggerEditor
         public override void OnParamAction(ItemHolder root_info, TreeItemInfo item_info, int action)
         {
             TreeView view = editorF.tvTaskInfo;
-            TreeView viewControl = view;
             switch (action)
             {
                 case 2:
                     {
                         TreeNode new_node = CreateNode(item_info);
-                        TreeView node_src_root = view;
-                        TreeNode node_parent = FindNode(node_src_root.Nodes, root_info);
+                        TreeNode node_parent = FindNode(view.Nodes, root_info);
                         node_parent.Nodes.Add(new_node);
                     }
                     break;
                 case 4:
                     {
-                        TreeView node_src_root = view;
-                        TreeNode node_parent = FindNode(node_src_root.Nodes, root_info);
+                        TreeNode node_parent = FindNode(view.Nodes, root_info);
                         TreeNode node_child = FindNode(editorF.tvTaskInfo.Nodes, item_info.itemHolder);
                         node_parent.Nodes.Remove(node_child);
                     }
                     break;
                 case 8:
                     {
-                        TreeNode node_prev = null;
-                        TreeView node_src_root = view;
-                        TreeNode node_parent = FindNode(node_src_root.Nodes, root_info);
+                        TreeNode node_parent = FindNode(view.Nodes, root_info);
                         // The child is searched across the whole tree, not just under node_parent.
                         // FindNode returns the first match in depth-first order, so it relies on
                         // IsEqualTo matching only one node.
                         TreeNode node_src = FindNode(item_info.itemHolder);
-                        node_prev = node_src.PrevNode;
+                        TreeNode node_prev = node_src.PrevNode;
                         int i = node_parent.Nodes.IndexOf(node_prev);
                         node_parent.Nodes.Remove(node_src);
                         // Removing both nodes and reinserting them at the earlier index swaps
@@ -149,7 +143,7 @@ namespace TriggerEditor
 
             // Focus goes back to the tree after every action so the selection stays visible and
             // keyboard navigation carries on.
-            viewControl.Focus();
+            view.Focus();
         }
 
         /// <summary>
@@ -157,23 +151,21 @@ namespace TriggerEditor
         /// node's Tag must be an ItemHolder, or the cast throws. It returns null when nothing
         /// matches.
         /// </summary>
-        protected TreeNode FindNode(TreeNodeCollection root, ItemHolder task_info)
+        protected TreeNode FindNode(TreeNodeCollection root, ItemHolder param_info)
         {
             for (int i = 0; i < root.Count; i++)
             {
                 TreeNode viewNode = root[i];
-                if (((ItemHolder)viewNode.Tag).IsEqualTo(task_info)) return viewNode;
-                viewNode = FindNode(viewNode.Nodes, task_info);
+                if (((ItemHolder)viewNode.Tag).IsEqualTo(param_info)) return viewNode;
+                viewNode = FindNode(viewNode.Nodes, param_info);
                 if (viewNode != null) return viewNode;
             }
             return null;
         }
 
-        protected TreeNode FindNode(ItemHolder task_info)
+        protected TreeNode FindNode(ItemHolder param_info)
         {
-            TreeView treeViewControl = editorF.tvTaskInfo;
-            TreeView node_src_root = treeViewControl;
-            return FindNode(node_src_root.Nodes, task_info);
+            return FindNode(editorF.tvTaskInfo.Nodes, param_info);
         }
 
         protected void RecursiveFillTree(TreeNodeCollection root, TreeItemInfo[] descList)
@@ -320,8 +312,8 @@ namespace TriggerEditor
             if (victory->time > 0)
             {
                 string str;
-                // The flag at this offset inside the mission type picks the format. When it is set
-                // the time is shown as is; otherwise a "+" is appended, so 90 shows as "90+".
+                // The start task string at this offset inside the mission type picks the format. When
+                // it is empty the time is shown as is; otherwise a "+" is appended, so 90 shows as "90+".
                 if (Module1.IsEmpty((byte*)controller.GetTriggerSystem()->missionType + 0xBC))
                 {
                     str = String.Format("{0}", victory->time);
