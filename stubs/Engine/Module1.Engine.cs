@@ -104,21 +104,21 @@ internal unsafe partial class Module1
 	{
 		int* d = (int*)((byte*)dst + 4), s = (int*)((byte*)src + 4);
 		d[0] = d[1] = d[2] = 0;
-		for (int i = 0; i < VecCount(s, 28); i++)
-			ConstructString((std.NativeString*)VecPush(d, 28), (std.NativeString*)(s[0] + 28 * i));
+		for (int i = 0; i < VecCount(s, sizeof(std.NativeString)); i++)
+			ConstructString((std.NativeString*)VecPush(d, sizeof(std.NativeString)), (std.NativeString*)(s[0] + sizeof(std.NativeString) * i));
 	}
 
 	static void FreeStrings(std.CommandBase* v)
 	{
 		int* f = (int*)((byte*)v + 4);
-		for (int i = 0; i < VecCount(f, 28); i++)
-			DestroyString((std.NativeString*)(f[0] + 28 * i));
+		for (int i = 0; i < VecCount(f, sizeof(std.NativeString)); i++)
+			DestroyString((std.NativeString*)(f[0] + sizeof(std.NativeString) * i));
 		VecFree(f);
 	}
 
 	static void AddString(std.CommandBase* v, string text)
 	{
-		std.NativeString* s = (std.NativeString*)VecPush((int*)((byte*)v + 4), 28);
+		std.NativeString* s = (std.NativeString*)VecPush((int*)((byte*)v + 4), sizeof(std.NativeString));
 		ConstructString(s);
 		AssignString(s, text);
 	}
@@ -391,9 +391,9 @@ internal unsafe partial class Module1
 	/// <summary>Moves the hexes of an Index vector (first at f) and drops those off the grid.</summary>
 	static void ShiftIndexVector(Map* m, int* f, int dx, int dy)
 	{
-		for (int i = VecCount(f, 8) - 1; i >= 0; i--)
+		for (int i = VecCount(f, sizeof(Index)) - 1; i >= 0; i--)
 			if (!ShiftIndex(m, (Index*)f[0] + i, dx, dy))
-				VecErase(f, 8, i);
+				VecErase(f, sizeof(Index), i);
 	}
 
 	// ---------------------------------------------------------------- presets
@@ -677,24 +677,24 @@ internal unsafe partial class Module1
 	/// <summary>Appends a copy of the area.</summary>
 	internal static void AppendUserArea(UAList* list, UserArea* ua)
 	{
-		CopyUserArea((UserArea*)VecPush(&list->first, 68), ua);
+		CopyUserArea((UserArea*)VecPush(&list->first, sizeof(UserArea)), ua);
 	}
 
 	/// <summary>Removes area i.</summary>
 	internal static void RemoveUserAreaAt(UAList* list, int i)
 	{
 		DestroyUserArea(list->At(i), 0u);
-		VecErase(&list->first, 68, i);
+		VecErase(&list->first, sizeof(UserArea), i);
 	}
 
 	/// <summary>Copy constructor of a user area.</summary>
 	static void CopyUserArea(UserArea* dst, UserArea* src)
 	{
-		Buffer.MemoryCopy(src, dst, 68, 68);
+		Buffer.MemoryCopy(src, dst, sizeof(UserArea), sizeof(UserArea));
 		ConstructString(&dst->name, &src->name);
 		dst->hexFirst = dst->hexLast = dst->hexEnd = 0;
 		for (int i = 0; i < src->HexCount; i++)
-			*(Index*)VecPush(&dst->hexFirst, 8) = *src->Hex(i);
+			*(Index*)VecPush(&dst->hexFirst, sizeof(Index)) = *src->Hex(i);
 	}
 
 	/// <summary>Destructor of a user area; bit 0 of flags frees the area itself too.</summary>
@@ -714,14 +714,14 @@ internal unsafe partial class Module1
 	internal static UserArea* CreateUserAreaFromOutline(MapEditor2.MapDocument* doc, std.NativeString* name)
 	{
 		MapEditor2.AreaOutline* o = &doc->UserAreas;
-		int n = o->Points.Count(16);
+		int n = o->Points.Count(sizeof(MapEditor2.AreaOutline.HexAndNeighbours));
 		if (n == 0)
 			return null;
-		UserArea* ua = (UserArea*)EngAlloc(68);
+		UserArea* ua = (UserArea*)EngAlloc(sizeof(UserArea));
 		ConstructString(&ua->name, name);
 		ua->id = GetUserAreaCount(doc) + 1;
 		for (int i = 0; i < n; i++)
-			*(Index*)VecPush(&ua->hexFirst, 8) = ((MapEditor2.AreaOutline.HexAndNeighbours*)o->Points.First + i)->hex;
+			*(Index*)VecPush(&ua->hexFirst, sizeof(Index)) = ((MapEditor2.AreaOutline.HexAndNeighbours*)o->Points.First + i)->hex;
 		return ua;
 	}
 
@@ -731,8 +731,8 @@ internal unsafe partial class Module1
 		UserArea* ua = GetUserArea(doc, idx);
 		MapEditor2.AreaOutline* o = &doc->UserAreas;
 		ua->hexLast = ua->hexFirst;
-		for (int i = 0; i < o->Points.Count(16); i++)
-			*(Index*)VecPush(&ua->hexFirst, 8) = ((MapEditor2.AreaOutline.HexAndNeighbours*)o->Points.First + i)->hex;
+		for (int i = 0; i < o->Points.Count(sizeof(MapEditor2.AreaOutline.HexAndNeighbours)); i++)
+			*(Index*)VecPush(&ua->hexFirst, sizeof(Index)) = ((MapEditor2.AreaOutline.HexAndNeighbours*)o->Points.First + i)->hex;
 		NextVersion(doc);
 		if (doc->modified != 1)
 		{
@@ -751,7 +751,7 @@ internal unsafe partial class Module1
 			return;
 		HashSet<long> set = new HashSet<long>();
 		for (int i = 0; i < n; i++) set.Add(HexKey(ua->Hex(i)));
-		MapEditor2.AreaOutline.HexAndNeighbours* buf = (MapEditor2.AreaOutline.HexAndNeighbours*)EngAlloc(16 * n);
+		MapEditor2.AreaOutline.HexAndNeighbours* buf = (MapEditor2.AreaOutline.HexAndNeighbours*)EngAlloc(sizeof(MapEditor2.AreaOutline.HexAndNeighbours) * n);
 		for (int i = 0; i < n; i++)
 		{
 			buf[i].hex = *ua->Hex(i);
@@ -768,7 +768,7 @@ internal unsafe partial class Module1
 
 	internal static bool OutlineContains(MapEditor2.AreaOutline* o, Index* hex)
 	{
-		for (int i = 0; i < o->Points.Count(16); i++)
+		for (int i = 0; i < o->Points.Count(sizeof(MapEditor2.AreaOutline.HexAndNeighbours)); i++)
 		{
 			Index* h = &((MapEditor2.AreaOutline.HexAndNeighbours*)o->Points.First + i)->hex;
 			if (h->x == hex->x && h->y == hex->y) return true;
@@ -819,7 +819,7 @@ internal unsafe partial class Module1
 
 	static int ZoneIndexOf(FractionZone* z, Index* hex)
 	{
-		for (int i = 0; i < VecCount(&z->first, 8); i++)
+		for (int i = 0; i < VecCount(&z->first, sizeof(Index)); i++)
 			if (((Index*)z->first)[i].x == hex->x && ((Index*)z->first)[i].y == hex->y) return i;
 		return -1;
 	}
@@ -830,7 +830,7 @@ internal unsafe partial class Module1
 	{
 		int i = ZoneIndexOf(z, hex);
 		if (i < 0) return false;
-		VecErase(&z->first, 8, i);
+		VecErase(&z->first, sizeof(Index), i);
 		return true;
 	}
 
@@ -840,7 +840,7 @@ internal unsafe partial class Module1
 		foreach (int other in StoreOf(z->handle).zones)
 			if ((FractionZone*)other != z) ZoneRemove((FractionZone*)other, hex);
 		if (!ZoneContains(z, hex))
-			*(Index*)VecPush(&z->first, 8) = *hex;
+			*(Index*)VecPush(&z->first, sizeof(Index)) = *hex;
 	}
 
 	internal static bool IsHexDeployed(MapEditor2.MapDocument* doc, Index* hex, int fraction)
@@ -1205,7 +1205,7 @@ internal unsafe partial class Module1
 		list->first = list->last = list->end = 0;
 		foreach (string[] row in GetGameResources("fractions"))
 		{
-			byte* p = VecPush(&list->first, 92);
+			byte* p = VecPush(&list->first, sizeof(MapEditor2.FractionTemplateProxy));
 			FractionTemplateID* id = (FractionTemplateID*)p;
 			ConstructString(&id->name); ConstructString(&id->locName); ConstructString(&id->side);
 			AssignString(&id->name, row[0]);
@@ -1287,8 +1287,8 @@ internal unsafe partial class Module1
 	{
 		StringBuilder b = new StringBuilder();
 		int* f = (int*)((byte*)v + 4);
-		for (int i = 0; i < VecCount(f, 28); i++)
-			b.Append(i == 0 ? "" : ",").Append(EngStr((std.NativeString*)(f[0] + 28 * i)));
+		for (int i = 0; i < VecCount(f, sizeof(std.NativeString)); i++)
+			b.Append(i == 0 ? "" : ",").Append(EngStr((std.NativeString*)(f[0] + sizeof(std.NativeString) * i)));
 		return Esc(b.ToString());
 	}
 
@@ -1338,7 +1338,7 @@ internal unsafe partial class Module1
 		foreach (int p in st.zones)
 		{
 			FractionZone* z = (FractionZone*)p;
-			w.WriteLine("zone\t{0}\t{1}", z->fraction, Hexes((Index*)z->first, VecCount(&z->first, 8)));
+			w.WriteLine("zone\t{0}\t{1}", z->fraction, Hexes((Index*)z->first, VecCount(&z->first, sizeof(Index))));
 		}
 		UnitManager* um = AsUnits(doc->unitManager);
 		w.WriteLine("units\t{0}", um->nextUid);
@@ -1376,7 +1376,7 @@ internal unsafe partial class Module1
 		{
 			string[] xy = p.Split(',');
 			if (xy.Length != 2) continue;
-			Index* h = (Index*)VecPush(vec, 8);
+			Index* h = (Index*)VecPush(vec, sizeof(Index));
 			h->x = I(xy, 0);
 			h->y = I(xy, 1);
 		}
@@ -1453,7 +1453,7 @@ internal unsafe partial class Module1
 			}
 			else if (f[0] == "area")
 			{
-				UserArea* ua = (UserArea*)VecPush(&AsMap(map)->userAreas.first, 68);
+				UserArea* ua = (UserArea*)VecPush(&AsMap(map)->userAreas.first, sizeof(UserArea));
 				ConstructString(&ua->name);
 				AssignString(&ua->name, T(f, 1));
 				ua->id = I(f, 2); ua->multi = I(f, 3); ua->color = I(f, 4);

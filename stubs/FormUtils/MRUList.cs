@@ -22,9 +22,9 @@ namespace FormUtils
 			return l;
 		}
 
-		public int Count { get { fixed (MRUList* self = &this) return NativeVector.Count((byte*)self + 4, 28); } }
+		public int Count { get { fixed (MRUList* self = &this) return NativeVector.Count((byte*)self + 4, sizeof(std.NativeString)); } }
 
-		public string this[int i] { get { fixed (MRUList* self = &this) return new string(Module1.GetCString((std.NativeString*)NativeVector.At((byte*)self + 4, 28, i))); } }
+		public string this[int i] { get { fixed (MRUList* self = &this) return new string(Module1.GetCString((std.NativeString*)NativeVector.At((byte*)self + 4, sizeof(std.NativeString), i))); } }
 
 		/// <summary>Puts path at the front (taken out of its old place), dropping the oldest beyond maxCount.</summary>
 		public void Add(sbyte* path)
@@ -39,7 +39,7 @@ namespace FormUtils
 				byte* vec = (byte*)self + 4;
 				for (int i = Count - 1; i >= 0; i--)
 					if (string.Equals(this[i], path, StringComparison.OrdinalIgnoreCase)) RemoveAt(i);
-				std.NativeString* s = (std.NativeString*)NativeVector.InsertAt(vec, 28, 0);
+				std.NativeString* s = (std.NativeString*)NativeVector.InsertAt(vec, sizeof(std.NativeString), 0);
 				Module1.ConstructString(s);
 				Module1.SetString(s, path);
 				while (maxCount > 0 && Count > maxCount) RemoveAt(Count - 1);
@@ -50,10 +50,10 @@ namespace FormUtils
 		{
 			fixed (MRUList* self = &this)
 			{
-				std.NativeString* s = (std.NativeString*)NativeVector.At((byte*)self + 4, 28, i);
+				std.NativeString* s = (std.NativeString*)NativeVector.At((byte*)self + 4, sizeof(std.NativeString), i);
 				if (s == null) return;
 				Module1.DestroyString(s);
-				NativeVector.RemoveAt((byte*)self + 4, 28, i);
+				NativeVector.RemoveAt((byte*)self + 4, sizeof(std.NativeString), i);
 			}
 		}
 

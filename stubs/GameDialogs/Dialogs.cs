@@ -30,17 +30,17 @@ namespace GameDialogs
 		[FieldOffset(28)] public int slotsVec;
 		[FieldOffset(44)] public int messagesVec;
 
-		public int SlotCount { get { fixed (Dialog* self = &this) return NativeVector.Count((byte*)self + 28, 56); } }
-		public DialogSlot* Slot(int i) { fixed (Dialog* self = &this) return (DialogSlot*)NativeVector.At((byte*)self + 28, 56, i); }
-		public int MessageCount { get { fixed (Dialog* self = &this) return NativeVector.Count((byte*)self + 44, 32); } }
-		public DialogMessage* Message(int i) { fixed (Dialog* self = &this) return (DialogMessage*)NativeVector.At((byte*)self + 44, 32, i); }
+		public int SlotCount { get { fixed (Dialog* self = &this) return NativeVector.Count((byte*)self + 28, sizeof(DialogSlot)); } }
+		public DialogSlot* Slot(int i) { fixed (Dialog* self = &this) return (DialogSlot*)NativeVector.At((byte*)self + 28, sizeof(DialogSlot), i); }
+		public int MessageCount { get { fixed (Dialog* self = &this) return NativeVector.Count((byte*)self + 44, sizeof(DialogMessage)); } }
+		public DialogMessage* Message(int i) { fixed (Dialog* self = &this) return (DialogMessage*)NativeVector.At((byte*)self + 44, sizeof(DialogMessage), i); }
 
 		/// <summary>Appends an empty slot (both names empty).</summary>
 		public DialogSlot* AddSlot()
 		{
 			fixed (Dialog* self = &this)
 			{
-				DialogSlot* s = (DialogSlot*)NativeVector.Append((byte*)self + 28, 56);
+				DialogSlot* s = (DialogSlot*)NativeVector.Append((byte*)self + 28, sizeof(DialogSlot));
 				Module1.ConstructString(&s->name);
 				Module1.ConstructString(&s->unitName);
 				return s;
@@ -55,7 +55,7 @@ namespace GameDialogs
 				if (s == null) return;
 				Module1.DestroyString(&s->name);
 				Module1.DestroyString(&s->unitName);
-				NativeVector.RemoveAt((byte*)self + 28, 56, i);
+				NativeVector.RemoveAt((byte*)self + 28, sizeof(DialogSlot), i);
 			}
 		}
 
@@ -69,7 +69,7 @@ namespace GameDialogs
 		{
 			fixed (Dialog* self = &this)
 			{
-				DialogMessage* m = (DialogMessage*)NativeVector.InsertAt((byte*)self + 44, 32, pos);
+				DialogMessage* m = (DialogMessage*)NativeVector.InsertAt((byte*)self + 44, sizeof(DialogMessage), pos);
 				Module1.ConstructString(&m->text);
 				return m;
 			}
@@ -82,20 +82,20 @@ namespace GameDialogs
 				DialogMessage* m = Message(i);
 				if (m == null) return;
 				Module1.DestroyString(&m->text);
-				NativeVector.RemoveAt((byte*)self + 44, 32, i);
+				NativeVector.RemoveAt((byte*)self + 44, sizeof(DialogMessage), i);
 			}
 		}
 
 		public void SwapMessages(int i, int j)
 		{
-			fixed (Dialog* self = &this) NativeVector.Swap((byte*)self + 44, 32, i, j);
+			fixed (Dialog* self = &this) NativeVector.Swap((byte*)self + 44, sizeof(DialogMessage), i, j);
 		}
 
 		/// <summary>Builds an empty dialog in raw memory of 60 bytes.</summary>
 		public static Dialog* Construct(Dialog* d)
 		{
 			byte* p = (byte*)d;
-			for (int k = 0; k < 60; k++) p[k] = 0;
+			for (int k = 0; k < sizeof(Dialog); k++) p[k] = 0;
 			Module1.ConstructString(&d->nameID);
 			return d;
 		}
@@ -130,7 +130,7 @@ namespace GameDialogs
 		[FieldOffset(8)] public int lastSlot;
 		[FieldOffset(12)] public int endSlot;
 
-		public int count { get { return firstSlot == 0 ? 0 : (lastSlot - firstSlot) / 60; } }
+		public int count { get { return firstSlot == 0 ? 0 : (lastSlot - firstSlot) / sizeof(Dialog); } }
 
 		public Dialog* dialogs { get { return (Dialog*)(uint)firstSlot; } }
 
@@ -158,14 +158,14 @@ namespace GameDialogs
 				if (copyFrom != null)
 				{
 					// copyFrom may live in this list and move when it grows: copy it aside first.
-					Dialog* tmp = (Dialog*)Module1.@new(60);
+					Dialog* tmp = (Dialog*)Module1.@new((uint)sizeof(Dialog));
 					Dialog.CopyConstruct(tmp, copyFrom);
-					Dialog* d = (Dialog*)NativeVector.InsertAt(self, 60, pos);
-					Buffer.MemoryCopy(tmp, d, 60, 60);
+					Dialog* d = (Dialog*)NativeVector.InsertAt(self, sizeof(Dialog), pos);
+					Buffer.MemoryCopy(tmp, d, sizeof(Dialog), sizeof(Dialog));
 					Module1.@delete(tmp);
 					return d;
 				}
-				return Dialog.Construct((Dialog*)NativeVector.InsertAt(self, 60, pos));
+				return Dialog.Construct((Dialog*)NativeVector.InsertAt(self, sizeof(Dialog), pos));
 			}
 		}
 
@@ -175,7 +175,7 @@ namespace GameDialogs
 			{
 				if (i < 0 || i >= count) return;
 				Module1.DestroyDialog(dialogs + i);
-				NativeVector.RemoveAt(self, 60, i);
+				NativeVector.RemoveAt(self, sizeof(Dialog), i);
 			}
 		}
 
@@ -202,7 +202,7 @@ namespace GameDialogs
 
 		public static DialogsList* Create()
 		{
-			return (DialogsList*)NativeVector.Alloc(16);
+			return (DialogsList*)NativeVector.Alloc(sizeof(DialogsList));
 		}
 	}
 }

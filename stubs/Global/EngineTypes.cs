@@ -10,8 +10,8 @@ public unsafe struct UAList
 	[FieldOffset(8)] public int last;
 	[FieldOffset(12)] public int end;
 
-	public int Count { get { return first == 0 ? 0 : (last - first) / 68; } }
-	public Logic.Extention.UserArea* At(int i) { return (Logic.Extention.UserArea*)(first + 68 * i); }
+	public int Count { get { return first == 0 ? 0 : (last - first) / sizeof(Logic.Extention.UserArea); } }
+	public Logic.Extention.UserArea* At(int i) { return (Logic.Extention.UserArea*)(first + sizeof(Logic.Extention.UserArea) * i); }
 }
 
 /// <summary>The command line: vector of std::string (28-byte entries).</summary>

@@ -21,8 +21,8 @@ namespace Logic
 		[FieldOffset(8)] public int last;
 		[FieldOffset(12)] public int end;
 
-		public int Count { get { return first == 0 ? 0 : (last - first) / 92; } }
-		public FractionTemplateID* At(int i) { return (FractionTemplateID*)(first + 92 * i); }
+		public int Count { get { return first == 0 ? 0 : (last - first) / sizeof(MapEditor2.FractionTemplateProxy); } }
+		public FractionTemplateID* At(int i) { return (FractionTemplateID*)(first + sizeof(MapEditor2.FractionTemplateProxy) * i); }
 	}
 
 	/// <summary>One faction of the scenario (184 bytes); team is the id of the team it belongs to.</summary>
@@ -49,8 +49,8 @@ namespace Logic
 		[FieldOffset(12)] public int last;
 		[FieldOffset(16)] public int end;
 
-		public int Count { get { return first == 0 ? 0 : (last - first) / 184; } }
-		public Fraction* At(int i) { return (Fraction*)(first + 184 * i); }
+		public int Count { get { return first == 0 ? 0 : (last - first) / sizeof(Fraction); } }
+		public Fraction* At(int i) { return (Fraction*)(first + sizeof(Fraction) * i); }
 	}
 
 	/// <summary>The scenario embedded in the map document at 396 (68 bytes up to the area outline).</summary>

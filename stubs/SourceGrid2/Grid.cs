@@ -120,11 +120,11 @@ namespace SourceGrid2
 		public void Redim(int rowsCount, int colsCount)
 		{
 			EndEdit(false);
-			Cells.Real.Cell[,] n = new Cells.Real.Cell[rowsCount, colsCount];
+			Cells.Real.Cell[,] resized = new Cells.Real.Cell[rowsCount, colsCount];
 			for (int r = 0; r < Math.Min(rowsCount, cells.GetLength(0)); r++)
 				for (int c = 0; c < Math.Min(colsCount, cells.GetLength(1)); c++)
-					n[r, c] = cells[r, c];
-			cells = n;
+					resized[r, c] = cells[r, c];
+			cells = resized;
 			while (rows.Count < rowsCount) rows.Add(new RowInfo { Height = Font.Height + 6 });
 			if (rows.Count > rowsCount) rows.RemoveRange(rowsCount, rows.Count - rowsCount);
 			while (columns.Count < colsCount) columns.Add(new ColumnInfo());

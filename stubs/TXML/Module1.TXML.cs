@@ -8,7 +8,7 @@ internal sealed partial class Module1
 	internal static unsafe Document* ConstructDocument(Document* doc)
 	{
 		byte* p = (byte*)doc;
-		for (int k = 0; k < 32; k++) p[k] = 0;
+		for (int k = 0; k < sizeof(Document); k++) p[k] = 0;
 		doc->root = Node.Create("root");
 		return doc;
 	}

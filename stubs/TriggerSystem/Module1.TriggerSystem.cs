@@ -3,7 +3,6 @@
 using System;
 using System.Text;
 using System.Xml;
-using System.Runtime.InteropServices;
 using TriggerSystem;
 using TriggerSystem.TaskTree;
 
@@ -20,7 +19,7 @@ internal sealed partial class Module1
 
 	static unsafe void TsStrVecAdd(std.CommandBase* vec, string text)
 	{
-		std.NativeString* s = (std.NativeString*)NativeVector.Append(vec, 28);
+		std.NativeString* s = (std.NativeString*)NativeVector.Append(vec, sizeof(std.NativeString));
 		ConstructString(s);
 		SetString(s, text);
 	}
@@ -129,20 +128,17 @@ internal sealed partial class Module1
 		return null;
 	}
 
-	[return: MarshalAs(UnmanagedType.U1)]
 	internal static unsafe bool ParameterValueList_canMoveItemUp(ParameterValueList* grp, ParameterValueList* item)
 	{
 		return ParameterValueList_indexOf(grp, item) > 0;
 	}
 
-	[return: MarshalAs(UnmanagedType.U1)]
 	internal static unsafe bool ParameterValueList_canMoveItemDown(ParameterValueList* grp, ParameterValueList* item)
 	{
 		int i = ParameterValueList_indexOf(grp, item);
 		return i >= 0 && i < ParameterValueList_count(grp) - 1;
 	}
 
-	[return: MarshalAs(UnmanagedType.U1)]
 	internal static unsafe bool ParameterValueList_moveItemUp(ParameterValueList* root, ParameterValueList* child)
 	{
 		int i = ParameterValueList_indexOf(root, child);
@@ -151,7 +147,6 @@ internal sealed partial class Module1
 		return true;
 	}
 
-	[return: MarshalAs(UnmanagedType.U1)]
 	internal static unsafe bool ParameterValueList_moveItemDown(ParameterValueList* root, ParameterValueList* child)
 	{
 		int i = ParameterValueList_indexOf(root, child);
@@ -177,14 +172,12 @@ internal sealed partial class Module1
 	}
 
 	/// <summary>add: appends the unit name unless present; !add: removes it. True when the list changed.</summary>
-	[return: MarshalAs(UnmanagedType.U1)]
-	internal static unsafe bool Task_addQuestmarkUnit(Task* task, std.NativeString* name, [MarshalAs(UnmanagedType.U1)] bool add)
+	internal static unsafe bool Task_addQuestmarkUnit(Task* task, std.NativeString* name, bool add)
 	{
 		return TaskAddMark(&task->questmarkUnits, name, add);
 	}
 
-	[return: MarshalAs(UnmanagedType.U1)]
-	internal static unsafe bool Task_addQuestmarkLoc(Task* task, std.NativeString* name, [MarshalAs(UnmanagedType.U1)] bool add)
+	internal static unsafe bool Task_addQuestmarkLoc(Task* task, std.NativeString* name, bool add)
 	{
 		return TaskAddMark(&task->questmarkLocs, name, add);
 	}
@@ -376,8 +369,7 @@ internal sealed partial class Module1
 		}
 	}
 
-	/// <summary>Renames references to a building (116), named location (115) or user area (97) in all tasks (parameter values of that kind and location quest marks).</summary>
-	[return: MarshalAs(UnmanagedType.U1)]
+	/// <summary>Renames references to a building (116), named location (115), game dialog (100) or user area (97) in all tasks (parameter values of that kind and, but for a dialog, location quest marks).</summary>
 	internal static unsafe bool EditorTriggerSystem_renameLocation(EditorTriggerSystem* ts, int kind, std.NativeString* oldName, std.NativeString* newName)
 	{
 		ParameterType pt = kind == 116 ? ParameterType.Building : kind == 115 ? ParameterType.Location : kind == 100 ? ParameterType.DialogName : ParameterType.UserArea;

@@ -238,7 +238,7 @@ internal sealed partial class Module1
 	static unsafe string UniqueName(EditorTriggerSystem* ts, string name, bool group)
 	{
 		string candidate = name;
-		std.NativeString* s = (std.NativeString*)@new(28);
+		std.NativeString* s = (std.NativeString*)@new((uint)sizeof(std.NativeString));
 		ConstructString(s);
 		for (int n = 2; ; n++)
 		{

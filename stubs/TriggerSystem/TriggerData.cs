@@ -112,10 +112,10 @@ namespace TriggerSystem
 		[FieldOffset(160)] public std.CommandBase questmarkUnits;
 		[FieldOffset(176)] public std.CommandBase questmarkLocs;
 
-		public int QuestmarkUnitCount { get { fixed (Task* self = &this) return NativeVector.Count((byte*)self + 160, 28); } }
-		public std.NativeString* QuestmarkUnit(int i) { fixed (Task* self = &this) return (std.NativeString*)NativeVector.At((byte*)self + 160, 28, i); }
-		public int QuestmarkLocCount { get { fixed (Task* self = &this) return NativeVector.Count((byte*)self + 176, 28); } }
-		public std.NativeString* QuestmarkLoc(int i) { fixed (Task* self = &this) return (std.NativeString*)NativeVector.At((byte*)self + 176, 28, i); }
+		public int QuestmarkUnitCount { get { fixed (Task* self = &this) return NativeVector.Count((byte*)self + 160, sizeof(std.NativeString)); } }
+		public std.NativeString* QuestmarkUnit(int i) { fixed (Task* self = &this) return (std.NativeString*)NativeVector.At((byte*)self + 160, sizeof(std.NativeString), i); }
+		public int QuestmarkLocCount { get { fixed (Task* self = &this) return NativeVector.Count((byte*)self + 176, sizeof(std.NativeString)); } }
+		public std.NativeString* QuestmarkLoc(int i) { fixed (Task* self = &this) return (std.NativeString*)NativeVector.At((byte*)self + 176, sizeof(std.NativeString), i); }
 	}
 
 	/// <summary>The interface part of a trigger system: the vector of TaskGroup* at 4.</summary>

@@ -101,7 +101,7 @@ public unsafe class DialogEditorTests
     {
         int n = Doc->count;
         var renames = new List<string>();
-        NameChangedEvent h = (o, nn) => renames.Add(S(o) + ">" + S(nn));
+        NameChangedEvent h = (from, to) => renames.Add(S(from) + ">" + S(to));
         MapEditor.Get.OnGameDialogNameChanged += h;
         try
         {

@@ -14,7 +14,7 @@ public unsafe class FileMenuTests : IDisposable
     readonly MainF main;
     readonly MapDocument* doc = Module1.GetMapDocument();
     readonly MapInfo* start;
-    readonly string dir = Path.Combine(Path.GetTempPath(), "i6-" + Guid.NewGuid().ToString("N").Substring(0, 8));
+    readonly string dir = Path.Combine(Path.GetTempPath(), "mapeditor-" + Guid.NewGuid().ToString("N").Substring(0, 8));
 
     public FileMenuTests(EditorFixture f)
     {
@@ -35,7 +35,7 @@ public unsafe class FileMenuTests : IDisposable
 
     T F<T>(string name) => (T)typeof(MainF).GetField(name, Any).GetValue(main);
     void Click(string item) => F<MenuItem>(item).PerformClick();
-    string File6(string name) => Path.Combine(dir, name);
+    string TempFile(string name) => Path.Combine(dir, name);
 
     static DocResource* Res(void* collection, string name)
     {
@@ -84,8 +84,8 @@ public unsafe class FileMenuTests : IDisposable
     string Saved(string name)
     {
         Build();
-        Assert.Null(Module1.SaveMapFile(doc, File6(name)));
-        return File6(name);
+        Assert.Null(Module1.SaveMapFile(doc, TempFile(name)));
+        return TempFile(name);
     }
 
     [Fact]
@@ -96,7 +96,7 @@ public unsafe class FileMenuTests : IDisposable
         Assert.True(Module1.EditorTriggerSystem_fromText(MapEditor.Get.TriggerEditorSys.Triggers, "<Triggers><Group name=\"edited6\" /></Triggers>"));
         Assert.True(Module1.DialogsList_fromText(MapEditor.Get.DialogEditorSys.Dialogs, "<Dialogs><Dialog name=\"spoken6\" /></Dialogs>"));
         Module1.SetModified(doc, true);
-        string engine = Engine(), file = File6("a.xml");
+        string engine = Engine(), file = TempFile("a.xml");
         int saved = 0;
         NotifyEvent count = () => saved++;
         MapEditor.Get.OnMapSaved += count;
@@ -170,7 +170,7 @@ public unsafe class FileMenuTests : IDisposable
     [Fact]
     public void Reopen_And_RecentItems_OpenTheirFile_NewestFirstOnce()
     {
-        string a = Saved("c1.xml"), b = File6("c2.xml");
+        string a = Saved("c1.xml"), b = TempFile("c2.xml");
         File.Copy(a, b);
         Assert.Single(Answer(() => Click("mnFileOpen"), Pick(b)));
         Assert.Single(Answer(() => Click("mnFileOpen"), Pick(a)));
@@ -204,7 +204,7 @@ public unsafe class FileMenuTests : IDisposable
         var mru = MapEditor.Get.AppMRUList;
         while (mru->Count > 0) mru->RemoveAt(0);
         mru->maxCount = 16;
-        var files = Enumerable.Range(1, 16).Select(i => File6("map" + i + ".xml")).ToList();
+        var files = Enumerable.Range(1, 16).Select(i => TempFile("map" + i + ".xml")).ToList();
         foreach (var f in files) mru->Add(f);
         files.Reverse();
         Assert.Equal(files, Recent());
@@ -215,7 +215,7 @@ public unsafe class FileMenuTests : IDisposable
     {
         string file = Saved("d.xml"), engine = Engine();
         Module1.SetModified(doc, true);
-        string gone = File6("gone.xml"), text = File6("text.xml"), other = File6("other.xml");
+        string gone = TempFile("gone.xml"), text = TempFile("text.xml"), other = TempFile("other.xml");
         File.WriteAllText(text, "not a map");
         File.WriteAllText(other, "<Other />");
         MapEditor.Get.AppMRUList->Add(gone);
@@ -257,7 +257,7 @@ public unsafe class FileMenuTests : IDisposable
         Build();
         Base.Index x = H(14, 8);                        // a ground unit listed after an air one: rows take ground units first
         Assert.True(Module1.PlaceUnit(doc, &x, (DocResource_Unit*)Res(MapEditor.Get.GetUnitsResources(), "swordsman"), 0, 0) != null);
-        string file = File6("f.xml");
+        string file = TempFile("f.xml");
         Assert.Null(Module1.SaveMapFile(doc, file));
         File.WriteAllText(file, File.ReadAllText(file).Replace("\tcastle\t", "\tfort\t").Replace("\tshrine\t", "\taltar\t")
             .Replace("\tswordsman\t", "\togre\t").Replace("\teagle\t", "\tdragon\t"));

@@ -163,7 +163,7 @@ public unsafe class GeneratePlayOptionsHelpTests
         });
     }
 
-    // Edit > Options with the values set by set (MRU count, undo count, [clear, startup, loc text]), then OK or cancel
+    // Edit > Options with these values (MRU count, undo count, then the checks: clear, startup, loc text), then OK or cancel
     static List<string> Options(MainF main, bool ok, int mru, int undo, params bool[] checks) =>
         Answer(Menu(main, "mnEditPreferences").PerformClick, d =>
         {
@@ -183,7 +183,7 @@ public unsafe class GeneratePlayOptionsHelpTests
         {
             try
             {
-                foreach (var p in new[] { "/i10/a.xml", "/i10/b.xml", "/i10/c.xml" }) e.AppMRUList->Add(p);
+                foreach (var p in new[] { "/recent/a.xml", "/recent/b.xml", "/recent/c.xml" }) e.AppMRUList->Add(p);
                 body();
             }
             finally
@@ -203,8 +203,8 @@ public unsafe class GeneratePlayOptionsHelpTests
         {
             bool startup = e.ShowStartupDialog, locText = e.ShowLocText;
             Assert.Single(Options(main, true, 2, 5, false, !startup, !locText));
-            Assert.Equal((2, 2, "/i10/c.xml"), (e.AppMRUList->maxCount, e.AppMRUList->Count, (*e.AppMRUList)[0]));
-            Assert.Equal(new[] { "/i10/c.xml", "/i10/b.xml" }, Get<MenuItem>(main, "mnMRUList").MenuItems.Cast<MenuItem>().Select(m => m.Text));
+            Assert.Equal((2, 2, "/recent/c.xml"), (e.AppMRUList->maxCount, e.AppMRUList->Count, (*e.AppMRUList)[0]));
+            Assert.Equal(new[] { "/recent/c.xml", "/recent/b.xml" }, Get<MenuItem>(main, "mnMRUList").MenuItems.Cast<MenuItem>().Select(m => m.Text));
             Assert.Equal(5, e.GetMaxUndoCount());
             Assert.Equal((!startup, !locText), (e.ShowStartupDialog, e.ShowLocText));
             // what the next start reads
@@ -279,21 +279,21 @@ public unsafe class GeneratePlayOptionsHelpTests
         Localization.EditorLocManager.Get.OnAfterManagerReload += h;
         try
         {
-            File.WriteAllText(table, keep + "menuFile\tFile i10\nresTerrain\tTerrain i10\n");
+            File.WriteAllText(table, keep + "menuFile\tFile reloaded\nresTerrain\tTerrain reloaded\n");
             Menu(main, "mnLocReload").PerformClick();
             Assert.Equal(1, fired);
-            Assert.Equal("File i10", Menu(main, "mFile").Text);
-            Assert.Equal("Terrain i10", tree.Nodes[0].Text);
+            Assert.Equal("File reloaded", Menu(main, "mFile").Text);
+            Assert.Equal("Terrain reloaded", tree.Nodes[0].Text);
             Assert.NotSame(top, tree.Nodes[0]);
             Assert.Equal(8, tree.Nodes.Count);
 
-            File.WriteAllText(table, keep + "trETListTasks\tTasks i10\n");
+            File.WriteAllText(table, keep + "trETListTasks\tTasks reloaded\n");
             Get<MenuItem>(tf, "mnLocReload").PerformClick();
-            Assert.Equal((2, "Tasks i10", "#menuFile"), (fired, tasks.Text, Menu(main, "mFile").Text));
+            Assert.Equal((2, "Tasks reloaded", "#menuFile"), (fired, tasks.Text, Menu(main, "mFile").Text));
 
-            File.WriteAllText(table, keep + "dlgDialogList\tDialogs i10\n");
+            File.WriteAllText(table, keep + "dlgDialogList\tDialogs reloaded\n");
             Get<MenuItem>(df, "mnLocReload").PerformClick();
-            Assert.Equal((3, "Dialogs i10", "#trETListTasks"), (fired, list.Text, tasks.Text));
+            Assert.Equal((3, "Dialogs reloaded", "#trETListTasks"), (fired, list.Text, tasks.Text));
         }
         finally
         {

@@ -27,7 +27,7 @@ public unsafe class MapEditingTests : IDisposable
     void Undo() => M("mnUndo").PerformClick();
     void Redo() => M("mnRedo").PerformClick();
 
-    // the modal-window answering of EditorTests (each window gets the next step)
+    // TestUi.Answer, counting the windows (each window gets the next step)
     static int Answer(Action act, params Action<Form>[] steps) => TestUi.Answer(act, steps).Count;
 
     // the map control gets a mouse event in the middle of the hex

@@ -97,10 +97,10 @@ public unsafe class MapObjectTests
     {
         // the shipped table is empty
         var table = Get<Dictionary<string, string>>(Localization.EditorLocManager.Get, "table");
-        string key = "i5TestKey", tbLoc = null;
+        string key = "propsTestKey", tbLoc = null;
         table[key] = "Preview";
         var renames = new List<string>();
-        NameChangedEvent rename = (a, b) => renames.Add(S(a) + ">" + S(b));
+        NameChangedEvent rename = (from, to) => renames.Add(S(from) + ">" + S(to));
         MapEditor.Get.OnBuildingNameChanged += rename;
         try
         {
