@@ -1,4 +1,4 @@
-// Unqualified native STL helper types of Module1.5 (32-bit MSVC shapes: allocators empty, vectors 16 bytes,
+// Unqualified native STL helper types of Module1.Undo.cs (32-bit MSVC shapes: allocators empty, vectors 16 bytes,
 // iterators a 4-byte pointer, std::string slots 28 bytes, id ranges 12 bytes).
 using System.Runtime.InteropServices;
 
