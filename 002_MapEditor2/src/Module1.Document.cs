@@ -374,7 +374,7 @@ internal unsafe partial class Module1
 		return action;
 	}
 
-	internal static ActionLocationProps* ConstructActionLocationProps(ActionLocationProps* action, ZoneListPairB* props)
+	internal static ActionLocationProps* ConstructActionLocationProps(ActionLocationProps* action, LocationPropsChange* props)
 	{
 		MapEditor2.RawVector.Zero(action, sizeof(ActionLocationProps));
 		action->action.vtbl = ActionLocationProps.Kind;
@@ -385,7 +385,7 @@ internal unsafe partial class Module1
 		return action;
 	}
 
-	internal static ActionBuildingProps* ConstructActionBuildingProps(ActionBuildingProps* action, ZoneListPairA* props)
+	internal static ActionBuildingProps* ConstructActionBuildingProps(ActionBuildingProps* action, BuildingPropsChange* props)
 	{
 		MapEditor2.RawVector.Zero(action, sizeof(ActionBuildingProps));
 		action->action.vtbl = ActionBuildingProps.Kind;

@@ -417,7 +417,7 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe bool TryLinkPaths(MapEditor2.MapDocument* document, Base.Index* from, Base.Index* to)
 	{
-		Logic.Extention.StringSlotB* paths = GetMapRivers(*(int*)((nint)document + 372L));
+		Logic.Extention.RiverLinks* paths = GetMapRivers(*(int*)((nint)document + 372L));
 		bool changed = false;
 		if (IsHexOnGrid(*(int*)((nint)document + 372L), from))
 		{
@@ -451,7 +451,7 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe bool TryLinkRoads(MapEditor2.MapDocument* document, Base.Index* from, Base.Index* to)
 	{
-		Logic.Extention.StringSlotA* roads = GetMapRoads(*(int*)((nint)document + 372L));
+		Logic.Extention.RoadLinks* roads = GetMapRoads(*(int*)((nint)document + 372L));
 		bool changed = false;
 		if (IsHexOnGrid(*(int*)((nint)document + 372L), from))
 		{
@@ -734,7 +734,7 @@ internal partial class Module1
 
 	internal static unsafe void AddUserArea(MapEditor2.MapDocument* document, Logic.Extention.UserArea* ua)
 	{
-		AppendUserArea(GetUAList(*(int*)((nint)document + 372L)), ua);
+		AppendUserArea(GetUserAreaVector(*(int*)((nint)document + 372L)), ua);
 		NextVersion(document);
 		if (*(byte*)((nint)document + 333L) != 1)
 		{
@@ -746,7 +746,7 @@ internal partial class Module1
 
 	internal static unsafe void RemoveUserArea(MapEditor2.MapDocument* document, int idx)
 	{
-		RemoveUserAreaAt(GetUAList(*(int*)((nint)document + 372L)), idx);
+		RemoveUserAreaAt(GetUserAreaVector(*(int*)((nint)document + 372L)), idx);
 		NextVersion(document);
 		if (*(byte*)((nint)document + 333L) != 1)
 		{
@@ -758,7 +758,7 @@ internal partial class Module1
 
 	internal static unsafe Logic.Extention.UserArea* GetUserArea(MapEditor2.MapDocument* document, int idx)
 	{
-		return GetUserAreaAt(GetUAList(*(int*)((nint)document + 372L)), idx);
+		return GetUserAreaAt(GetUserAreaVector(*(int*)((nint)document + 372L)), idx);
 	}
 
 	/// <summary>
@@ -811,37 +811,16 @@ internal partial class Module1
 		*(int*)((nint)buffer + 12L) = 0;
 	}
 
-	internal static unsafe void ReleaseListA(std.CommandStringBase* list)
-	{
-		ReleaseListAInner(list);
-	}
 
-	internal static unsafe void ReleaseListB(std.ConfigStringBase* list)
-	{
-		ReleaseCpBuffer(list);
-	}
 
-	internal static unsafe void ReleaseListC(std.ConfigNameBase* list)
-	{
-		ReleaseCqBuffer(list);
-	}
 
-	internal static unsafe std.ConfigNameBase.SettlementIterator* GetListCFirst(std.ConfigNameBase* list, std.ConfigNameBase.SettlementIterator* iterator)
+	internal static unsafe std.SettlementList.SettlementIterator* ReadSettlementListHead(std.SettlementList* list, std.SettlementList.SettlementIterator* iterator)
 	{
 		*(int*)iterator = *(int*)((nint)list + 4L);
 		return iterator;
 	}
 
-	internal static unsafe void ReleaseListD(std.ConfigPathBase* list)
-	{
-		ReleaseCrBuffer(list);
-	}
 
-	internal static unsafe std.ConfigPathBase.MapIterator* GetListDFirst(std.ConfigPathBase* list, std.ConfigPathBase.MapIterator* iterator)
-	{
-		*(int*)iterator = *(int*)((nint)list + 4L);
-		return iterator;
-	}
 
 	internal static unsafe std.PairVector* CopyAssignIndexList(std.PairVector* target, std.PairVector* source)
 	{
@@ -947,12 +926,12 @@ internal partial class Module1
 		*(int*)((nint)buffer + 12L) = 0;
 	}
 
-	internal static unsafe Logic.Extention.AltLocation* GetAltLocationOf(std.ConfigPathBase.MapIterator* iterator)
+	internal static unsafe Logic.Extention.AltLocation* GetAltLocationOf(std.AltLocationList.MapIterator* iterator)
 	{
 		return (Logic.Extention.AltLocation*)(*(int*)iterator + 8);
 	}
 
-	internal static unsafe Logic.Extention.Settlement* GetSettlementOf(std.ConfigNameBase.SettlementIterator* iterator)
+	internal static unsafe Logic.Extention.Settlement* GetSettlementOf(std.SettlementList.SettlementIterator* iterator)
 	{
 		return (Logic.Extention.Settlement*)(*(int*)iterator + 8);
 	}
@@ -960,7 +939,7 @@ internal partial class Module1
 	/// <summary>
 	/// True only when both inner lists, at offsets 68 and 36, are unallocated or have zero length.
 	/// </summary>
-	internal static unsafe bool AreListPairAEmpty(MapEditor2.ZoneListPairA* pair)
+	internal static unsafe bool AreBuildingPropsListsEmpty(MapEditor2.BuildingPropsChange* pair)
 	{
 		uint secondFirst = *(uint*)((nint)pair + (nint)68 + 4L);
 		if (secondFirst == 0U || ((*(int*)((nint)pair + (nint)68 + 8L) - (int)secondFirst) >> 2) == 0)
@@ -974,7 +953,7 @@ internal partial class Module1
 		return false;
 	}
 
-	internal static unsafe bool AreListPairBEmpty(MapEditor2.ZoneListPairB* pair)
+	internal static unsafe bool AreLocationPropsListsEmpty(MapEditor2.LocationPropsChange* pair)
 	{
 		uint secondFirst = *(uint*)((nint)pair + (nint)68 + 4L);
 		if (secondFirst == 0U || ((*(int*)((nint)pair + (nint)68 + 8L) - (int)secondFirst) >> 2) == 0)
@@ -1056,7 +1035,7 @@ internal partial class Module1
 	/// The list head at offset 4 is reset after deletion so later code does not touch the freed
 	/// node.
 	/// </summary>
-	internal static unsafe void ReleaseListAInner(std.CommandStringBase* list)
+	internal static unsafe void FreeRoadList(std.RoadList* list)
 	{
 		ClearRoadList(list);
 		delete(*(int*)((nint)list + 4L));

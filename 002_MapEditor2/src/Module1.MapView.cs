@@ -152,26 +152,26 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// The map spans the half-open range [MapLeft, MapLeft + FieldWidth). For example, with MapLeft
+    /// The map spans the half-open range [mapBorderWidth, mapBorderWidth + mapSize.width). For example, with mapBorderWidth
     /// 2 and width 10, x from 2 to 11 is inside and 12 is outside.
     /// </summary>
     internal static 
 	unsafe bool IsOutOfMapX(int x)  
     {
         MapEditor2.MapInfo* mapInfo = &GetMapDocument()->MapInfo;
-        int _Left = mapInfo->MapLeft;
-        return !(x >= _Left && x < (int)mapInfo->FieldWidth + _Left);
+        int _Left = mapInfo->mapBorderWidth;
+        return !(x >= _Left && x < (int)mapInfo->mapSize.width + _Left);
     }
 
     /// <summary>
-    /// The same half-open rule applies vertically, using MapTop and FieldHeight.
+    /// The same half-open rule applies vertically, using mapBorderHeight and mapSize.height.
     /// </summary>
     internal static 
 	unsafe bool IsOutOfMapY(int y)  
     {
         MapEditor2.MapInfo* mapInfo = &GetMapDocument()->MapInfo;
-        int _Top = mapInfo->MapTop;
-        return !(y >= _Top && y < (int)mapInfo->FieldHeight + _Top);
+        int _Top = mapInfo->mapBorderHeight;
+        return !(y >= _Top && y < (int)mapInfo->mapSize.height + _Top);
     }
 
     /// <summary>
@@ -181,10 +181,10 @@ internal partial class Module1
 	unsafe bool IsOutOfMap(int x, int y)  
     {
         MapEditor2.MapInfo* mapInfo = &GetMapDocument()->MapInfo;
-        int _Left = mapInfo->MapLeft;
+        int _Left = mapInfo->mapBorderWidth;
         if (x >= _Left) {
-            int _Top = mapInfo->MapTop;
-            if (y >= _Top && x < (int)mapInfo->FieldWidth + _Left && y < (int)mapInfo->FieldHeight + _Top) {
+            int _Top = mapInfo->mapBorderHeight;
+            if (y >= _Top && x < (int)mapInfo->mapSize.width + _Left && y < (int)mapInfo->mapSize.height + _Top) {
                 return false;
             }
         }
@@ -197,11 +197,11 @@ internal partial class Module1
     internal static 
 	unsafe bool IsOutOfMap(MapEditor2.MapInfo* mapInfo, Base.Index* hex_index)  
     {
-        int _Left = mapInfo->MapLeft;
+        int _Left = mapInfo->mapBorderWidth;
         if (hex_index->x >= _Left) {
-            int _Top = mapInfo->MapTop;
+            int _Top = mapInfo->mapBorderHeight;
             int _Y = hex_index->y;
-            if (_Y >= _Top && hex_index->x < (int)mapInfo->FieldWidth + _Left && _Y < (int)mapInfo->FieldHeight + _Top) {
+            if (_Y >= _Top && hex_index->x < (int)mapInfo->mapSize.width + _Left && _Y < (int)mapInfo->mapSize.height + _Top) {
                 return false;
             }
         }
@@ -242,21 +242,21 @@ internal partial class Module1
     /// the iterator.
     /// </summary>
     internal static 
-	unsafe std.CommandStringBase.ListNodeLink* ReadListHead(std.CommandStringBase* list, std.CommandStringBase.ListNodeLink* iterator)  
+	unsafe std.RoadList.ListNodeLink* ReadListHead(std.RoadList* list, std.RoadList.ListNodeLink* iterator)  
     {
     	*(int*)iterator = *(int*)((nint)list + 4);
     	return (iterator);
     	}
 
     internal static 
-	unsafe std.ConfigStringBase.TreeIterator* ReadTreeRoot(std.ConfigStringBase* tree, std.ConfigStringBase.TreeIterator* iterator)  
+	unsafe std.RiverList.TreeIterator* ReadTreeRoot(std.RiverList* tree, std.RiverList.TreeIterator* iterator)  
     {
     	*(int*)iterator = *(int*)((nint)tree + 4);
     	return (iterator);
     	}
 
     internal static 
-	unsafe std.ConfigPathBase.MapIterator* ReadMapRoot(std.ConfigPathBase* map, std.ConfigPathBase.MapIterator* iterator)  
+	unsafe std.AltLocationList.MapIterator* ReadMapRoot(std.AltLocationList* map, std.AltLocationList.MapIterator* iterator)  
     {
     	*(int*)iterator = *(int*)((nint)map + 4);
     	return (iterator);
@@ -310,7 +310,7 @@ internal partial class Module1
     /// The stored value sits 8 bytes past the start of the node the iterator points at.
     /// </summary>
     internal static 
-	unsafe Logic.Extention.River* GetRiverFromIterator(std.ConfigStringBase.TreeIterator* iterator)  
+	unsafe Logic.Extention.River* GetRiverFromIterator(std.RiverList.TreeIterator* iterator)  
     {	// return reference to value
     	return ((Logic.Extention.River*)(*(int*)iterator + 8));
     	}
@@ -319,31 +319,31 @@ internal partial class Module1
     /// Two iterators are equal exactly when they hold the same node pointer.
     /// </summary>
     internal static 
-	unsafe bool IsTreeIteratorNotEqual(std.ConfigStringBase.TreeIterator* a, std.ConfigStringBase.TreeIterator* _Right)  
+	unsafe bool IsTreeIteratorNotEqual(std.RiverList.TreeIterator* a, std.RiverList.TreeIterator* _Right)  
     {	// compare for non-equality
     	return (*(int*)a != *(int*)_Right);
     	}
 
     internal static 
-	unsafe Logic.Extention.Road* GetRoadFromIterator(std.CommandStringBase.ListNodeLink* iterator)  
+	unsafe Logic.Extention.Road* GetRoadFromIterator(std.RoadList.ListNodeLink* iterator)  
     {	// return reference to value
     	return ((Logic.Extention.Road*)(*(int*)iterator + 8));
     	}
 
     internal static 
-	unsafe bool IsListIteratorNotEqual(std.CommandStringBase.ListNodeLink* a, std.CommandStringBase.ListNodeLink* _Right)  
+	unsafe bool IsListIteratorNotEqual(std.RoadList.ListNodeLink* a, std.RoadList.ListNodeLink* _Right)  
     {	// compare for non-equality
     	return (*(int*)a != *(int*)_Right);
     	}
 
     internal static 
-	unsafe Logic.Extention.AltLocation* GetAltLocationFromIterator(std.ConfigPathBase.MapIterator* iterator)  
+	unsafe Logic.Extention.AltLocation* GetAltLocationFromIterator(std.AltLocationList.MapIterator* iterator)  
     {	// return reference to value
     	return ((Logic.Extention.AltLocation*)(*(int*)iterator + 8));
     	}
 
     internal static 
-	unsafe bool IsMapIteratorNotEqual(std.ConfigPathBase.MapIterator* a, std.ConfigPathBase.MapIterator* _Right)  
+	unsafe bool IsMapIteratorNotEqual(std.AltLocationList.MapIterator* a, std.AltLocationList.MapIterator* _Right)  
     {	// compare for non-equality
     	return (*(int*)a != *(int*)_Right);
     	}
@@ -664,7 +664,7 @@ internal partial class Module1
     	}
 
     internal static 
-	unsafe bool IsBitReferenceEqual(std.BitReference* a, std.BitReference* _Right)  
+	unsafe bool BitReferencesDiffer(std.BitReference* a, std.BitReference* _Right)  
     {	// compare pointers, inequality
     	return (*(int*)a != *(int*)_Right);
     	}
@@ -690,7 +690,7 @@ internal partial class Module1
     internal static 
 	unsafe Base.Index* MoveIndexRangeToBuffer(std.PairVector* a, std.IndexIterator _First, std.IndexIterator _Last, Base.Index* _Ptr)  
     {	// move [_First, _Last) to raw memory at _Ptr
-    	return (UninitializedCopyIndexes(_First, _Last, _Ptr, (std.NativeBlockT*)a));
+    	return (UninitializedCopyIndexes(_First, _Last, _Ptr, (std.HexIndexAllocator*)a));
     	}
 
     /// <summary>

@@ -103,9 +103,7 @@ internal partial class Module1
 
 	internal static unsafe void delete(uint p) { delete((void*)p); }
 
-	internal static unsafe void* new_cppmem(uint size) { return @new(size); }
 
-	internal static unsafe void delete_cppmem(void* p) { delete(p); }
 
 	/// <summary>memmove_s: 0 on success, EINVAL (22) for a null pointer, ERANGE (34) when count exceeds the destination.</summary>
 	internal static unsafe int memmove_s(void* dest, uint destSize, void* src, uint count)
@@ -252,26 +250,25 @@ internal partial class Module1
 	}
 
 	/// <summary>vector&lt;string&gt;::push_back (copy of s).</summary>
-	internal static unsafe void StringVector_push_back(std.CommandBase* v, std.NativeString* s)
+	internal static unsafe void StringVector_push_back(std.StringVector* v, std.NativeString* s)
 	{
 		ConstructString((std.NativeString*)NativeVector.Append(v, 28), s);
 	}
 
-	internal static unsafe void StringVector_push(std.CommandBase* v, std.NativeString* s) { StringVector_push_back(v, s); }
 
 	/// <summary>vector&lt;string&gt;::push_back of a copy of a managed string.</summary>
-	internal static unsafe void StringVector_push(std.CommandBase* v, string text)
+	internal static unsafe void StringVector_push_back(std.StringVector* v, string text)
 	{
 		std.NativeString* s = (std.NativeString*)@new(28u);
 		ConstructString(s);
 		AssignString(s, text);
-		StringVector_push(v, s);
+		StringVector_push_back(v, s);
 		DestroyString(s);
 		delete(s);
 	}
 
 	/// <summary>vector&lt;string&gt;::erase of the string at index.</summary>
-	internal static unsafe void StringVector_erase(std.CommandBase* v, int index)
+	internal static unsafe void StringVector_erase(std.StringVector* v, int index)
 	{
 		DestroyString((std.NativeString*)NativeVector.At(v, 28, index));
 		NativeVector.RemoveAt(v, 28, index);
@@ -346,19 +343,19 @@ internal partial class Module1
 	internal static void ThrowLengthError() { throw new InvalidOperationException("vector<T> too long"); }
 
 	// allocators: count elements of the element size
-	internal static unsafe std.NativeString* AllocateStringBuffer(std.NativeBlockA* a, uint count) { return (std.NativeString*)Allocate(count, 28); }
-	internal static unsafe std.CommandBase* AllocateStringVectorBuffer(std.NativeBlockV* a, uint count) { return (std.CommandBase*)Allocate(count, 16); }
-	internal static unsafe int* AllocateIntBuffer(std.NativeBlockE* a, uint count) { return (int*)Allocate(count, 4); }
-	internal static unsafe int* AllocateIntBuffer(std.NativeBlockF* a, uint count) { return (int*)Allocate(count, 4); }
+	internal static unsafe std.NativeString* AllocateStringBuffer(std.StringAllocator* a, uint count) { return (std.NativeString*)Allocate(count, 28); }
+	internal static unsafe std.StringVector* AllocateStringVectorBuffer(std.StringVectorAllocator* a, uint count) { return (std.StringVector*)Allocate(count, 16); }
+	internal static unsafe int* AllocateIntBuffer(std.PlainIntAllocator* a, uint count) { return (int*)Allocate(count, 4); }
+	internal static unsafe int* AllocateIntBuffer(std.IndexVectorAllocator* a, uint count) { return (int*)Allocate(count, 4); }
 	internal static unsafe uint* AllocateUintBuffer(std.UintAllocator* a, uint count) { return (uint*)Allocate(count, 4); }
 	internal static unsafe PerkProperty* AllocatePerkPropertyBuffer(std.PerkPropertyAllocator* a, uint count) { return (PerkProperty*)Allocate(count, 84); }
 	internal static unsafe Logic.Extention.UserArea* AllocateUserAreaBuffer(std.UserAreaAllocator* a, uint count) { return (Logic.Extention.UserArea*)Allocate(count, 68); }
 	internal static unsafe DocResource** AllocateDocResourcePointerBuffer(std.ResourceAllocator* a, uint count) { return (DocResource**)Allocate(count, 4); }
 	internal static unsafe DocResourceFolder** AllocateFolderPointerBuffer(FolderAllocator* a, uint count) { return (DocResourceFolder**)Allocate(count, 4); }
-	internal static unsafe TaskGroup** AllocateTaskGroupPointerBuffer(std.NativeValue* a, uint count) { return (TaskGroup**)Allocate(count, 4); }
+	internal static unsafe TaskGroup** AllocateTaskGroupPointerBuffer(std.TaskGroupPointerAllocator* a, uint count) { return (TaskGroup**)Allocate(count, 4); }
 	internal static unsafe ChangeItem* AllocateChangeItemBuffer(std.ChangeItemAllocator* a, uint count) { return (ChangeItem*)Allocate(count, 32); }
-	internal static unsafe DialogSlot* AllocateDialogSlotBuffer(std.NativeBlockOne* a, uint count) { return (DialogSlot*)Allocate(count, 56); }
-	internal static unsafe DialogMessage* AllocateDialogMessageBuffer(std.NativeBlockTwo* a, uint count) { return (DialogMessage*)Allocate(count, 32); }
+	internal static unsafe DialogSlot* AllocateDialogSlotBuffer(std.DialogSlotAllocator* a, uint count) { return (DialogSlot*)Allocate(count, 56); }
+	internal static unsafe DialogMessage* AllocateDialogMessageBuffer(std.DialogMessageAllocator* a, uint count) { return (DialogMessage*)Allocate(count, 32); }
 	internal static unsafe AttackInfo* AllocateAttackInfos(std.AttackInfoAllocator* a, uint count) { return (AttackInfo*)Allocate(count, 44); }
 
 	/// <summary>Destroys 84-byte perk properties: name 0, value text 36, child properties 64.</summary>
@@ -391,7 +388,7 @@ internal partial class Module1
 	}
 
 	// uninitialized copies of plain records (Base.Index 8, folder pointers 4, tuv items 16)
-	internal static unsafe Base.Index* UninitializedCopyIndexes(std.IndexIterator first, std.IndexIterator last, Base.Index* dest, std.NativeBlockT* a)
+	internal static unsafe Base.Index* UninitializedCopyIndexes(std.IndexIterator first, std.IndexIterator last, Base.Index* dest, std.HexIndexAllocator* a)
 	{
 		CopyBytes((byte*)(uint)first._Ptr, (byte*)(uint)last._Ptr, (byte*)dest);
 		return (Base.Index*)((byte*)dest + (last._Ptr - first._Ptr));
@@ -409,7 +406,7 @@ internal partial class Module1
 		return (DocResourceFolder**)((byte*)dest + (last._Ptr - first._Ptr));
 	}
 
-	internal static unsafe TuvItem* UninitializedCopyTuvItems(std.TuvItemConstIterator first, std.TuvItemConstIterator last, TuvItem* dest, std.NativeSlot* a)
+	internal static unsafe TuvItem* UninitializedCopyTuvItems(std.TuvItemConstIterator first, std.TuvItemConstIterator last, TuvItem* dest, std.TuvItemAllocator* a)
 	{
 		CopyBytes((byte*)(uint)first._Ptr, (byte*)(uint)last._Ptr, (byte*)dest);
 		return (TuvItem*)((byte*)dest + (last._Ptr - first._Ptr));
@@ -457,7 +454,7 @@ internal partial class Module1
 	}
 
 	/// <summary>Copy-constructs a vector of strings.</summary>
-	internal static unsafe void CopyConstructStringVector(std.CommandBase* dst, std.CommandBase* src)
+	internal static unsafe void CopyConstructStringVector(std.StringVector* dst, std.StringVector* src)
 	{
 		SetVector(dst, null, null, null);
 		AssignVector(dst, src, 28, null, AssignStrings);
@@ -471,7 +468,7 @@ internal partial class Module1
 	}
 
 	/// <summary>Assigns a vector of strings.</summary>
-	internal static unsafe std.CommandBase* AssignStringVector(std.CommandBase* dst, std.CommandBase* src)
+	internal static unsafe std.StringVector* AssignStringVector(std.StringVector* dst, std.StringVector* src)
 	{
 		AssignVector(dst, src, 28, DestroyStrings, AssignStrings);
 		return dst;
@@ -632,13 +629,13 @@ internal partial class Module1
 	}
 
 	// lists of roads and rivers (plain 16-byte links), settlements and locations (with strings)
-	internal static unsafe void ClearRoadList(std.CommandStringBase* list) { ClearList(list, null); }
-	internal static unsafe void ClearRiverList(std.ConfigStringBase* list) { ClearList(list, null); }
-	internal static unsafe void ClearSettlementList(std.ConfigNameBase* list) { ClearList(list, DestroySettlementValue); }
-	internal static unsafe void ClearAltLocationList(std.ConfigPathBase* list) { ClearList(list, DestroyAltLocationValue); }
-	internal static unsafe void ReleaseCpBuffer(std.ConfigStringBase* list) { FreeList(list, null); }
-	internal static unsafe void ReleaseCqBuffer(std.ConfigNameBase* list) { FreeList(list, DestroySettlementValue); }
-	internal static unsafe void ReleaseCrBuffer(std.ConfigPathBase* list) { FreeList(list, DestroyAltLocationValue); }
+	internal static unsafe void ClearRoadList(std.RoadList* list) { ClearList(list, null); }
+	internal static unsafe void ClearRiverList(std.RiverList* list) { ClearList(list, null); }
+	internal static unsafe void ClearSettlementList(std.SettlementList* list) { ClearList(list, DestroySettlementValue); }
+	internal static unsafe void ClearAltLocationList(std.AltLocationList* list) { ClearList(list, DestroyAltLocationValue); }
+	internal static unsafe void FreeRiverList(std.RiverList* list) { FreeList(list, null); }
+	internal static unsafe void FreeSettlementList(std.SettlementList* list) { FreeList(list, DestroySettlementValue); }
+	internal static unsafe void FreeAltLocationList(std.AltLocationList* list) { FreeList(list, DestroyAltLocationValue); }
 
 	static unsafe void DestroySettlementValue(IntPtr p)
 	{

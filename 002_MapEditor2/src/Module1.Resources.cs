@@ -651,9 +651,9 @@ internal partial class Module1
         return *(int*)((nint)self + 112);
     }
 
-    internal static unsafe std.CommandBase* GetSeparatorCommand(StdLib.StringSeparator* self)
+    internal static unsafe std.StringVector* GetSeparatorCommand(StdLib.StringSeparator* self)
     {
-        return (std.CommandBase*)((nint)self + 56);
+        return (std.StringVector*)((nint)self + 56);
     }
 
     /// <summary>
@@ -665,14 +665,14 @@ internal partial class Module1
         SeparateString(self, GetCString(str), (int)GetStringLength(str));
     }
 
-    internal static unsafe std.CommandBase* GetPrimarySoundCommand(MapEditor2.DocResource_SoundCollection* self)
+    internal static unsafe std.StringVector* GetPrimarySoundCommand(MapEditor2.DocResource_SoundCollection* self)
     {
-        return (std.CommandBase*)((nint)self + 196);
+        return (std.StringVector*)((nint)self + 196);
     }
 
-    internal static unsafe std.CommandBase* GetSecondarySoundCommand(MapEditor2.DocResource_SoundCollection* self)
+    internal static unsafe std.StringVector* GetSecondarySoundCommand(MapEditor2.DocResource_SoundCollection* self)
     {
-        return (std.CommandBase*)((nint)self + 212);
+        return (std.StringVector*)((nint)self + 212);
     }
 
     internal static unsafe void SetUnitLayer(MapEditor2.UnitInfo2* self, bool air)
@@ -759,22 +759,22 @@ internal partial class Module1
                     // overwrites the live elements, and the rest is appended at last.
                     if ((uint)rightCount <= (uint)capacity)
                     {
-                        // middle is rightFirst advanced by CountEntries4Fr(self) elements, at 4
+                        // middle is rightFirst advanced by GetIndexVectorCount(self) elements, at 4
                         // bytes each. It splits the source into a part that overwrites and a part
                         // that is appended.
-                        int* middle = (int*)((nint)rightFirst + (nint)(CountEntries4Fr(self) * 4u));
+                        int* middle = (int*)((nint)rightFirst + (nint)(GetIndexVectorCount(self) * 4u));
                         MoveIntsForward(rightFirst, middle, first);
                         *(int*)((nint)self + 8) = (int)CopyInts(self, middle, (int*)*(int*)((nint)_Right + 8), (int*)*(int*)((nint)self + 8));
                     }
                     else
                     {
                         // The capacity is too small, so the old buffer is released before new
-                        // storage is allocated. If AllocateEntries4Fr returns false, nothing is
+                        // storage is allocated. If AllocateIndexVector returns false, nothing is
                         // copied.
                         if (first != null)
                             delete(first);
 
-                        if (AllocateEntries4Fr(self, CountEntries4Fr(_Right)))
+                        if (AllocateIndexVector(self, GetIndexVectorCount(_Right)))
                             *(int*)((nint)self + 8) = (int)CopyInts(self, (int*)*(int*)((nint)_Right + 4), (int*)*(int*)((nint)_Right + 8), (int*)*(int*)((nint)self + 4));
                     }
                 }

@@ -24,7 +24,7 @@ internal sealed partial class Module1
         @delete((void*)item);
     }
 
-    internal static unsafe bool AreEqual(std.OpaqueIteratorI* left, std.OpaqueIteratorI* right)
+    internal static unsafe bool NotEqualOpaqueIteratorI(std.OpaqueIteratorI* left, std.OpaqueIteratorI* right)
     {
         return *(int*)left != *(int*)right;
     }
@@ -129,7 +129,7 @@ internal sealed partial class Module1
         }
     }
 
-    internal static unsafe bool AreEqualIterators(std.OpaqueIteratorH* left, std.OpaqueIteratorH* right)
+    internal static unsafe bool NotEqualOpaqueIteratorH(std.OpaqueIteratorH* left, std.OpaqueIteratorH* right)
     {
         return *(int*)left != *(int*)right;
     }
@@ -190,7 +190,7 @@ internal sealed partial class Module1
         }
     }
 
-    internal static unsafe bool AreEqualKeys(std.KeyIterator* left, std.KeyIterator* right)
+    internal static unsafe bool KeyIteratorsDiffer(std.KeyIterator* left, std.KeyIterator* right)
     {
         return *(int*)left != *(int*)right;
     }
@@ -200,7 +200,7 @@ internal sealed partial class Module1
         DestroyString((std.NativeString*)tex);
     }
 
-    internal static unsafe bool AreEqualStates(std.StateIterator* left, std.StateIterator* right)
+    internal static unsafe bool StateIteratorsDiffer(std.StateIterator* left, std.StateIterator* right)
     {
         return *(int*)left != *(int*)right;
     }
@@ -247,14 +247,14 @@ internal sealed partial class Module1
         return (uint)((int)((byte*)*(int*)((byte*)vector + 8) - begin) >> 4);
     }
 
-    internal static unsafe void DeallocateTuvItem(std.NativeSlot* allocator, TuvItem* item, uint count)
+    internal static unsafe void DeallocateTuvItem(std.TuvItemAllocator* allocator, TuvItem* item, uint count)
     {
         @delete((void*)item);
     }
 
     internal static unsafe TuvItem* InsertTuvItemRange(std.TuvItemVector* vector, std.TuvItemConstIterator first, std.TuvItemConstIterator last, TuvItem* dest)
     {
-        return UninitializedCopyTuvItems(first, last, dest, (std.NativeSlot*)vector);
+        return UninitializedCopyTuvItems(first, last, dest, (std.TuvItemAllocator*)vector);
     }
 
     /// <summary>
@@ -308,7 +308,7 @@ internal sealed partial class Module1
         return target;
     }
 
-    internal static unsafe void ConstructTuvItem(std.NativeSlot* allocator, TuvItem* item, TuvItem* value)
+    internal static unsafe void ConstructTuvItem(std.TuvItemAllocator* allocator, TuvItem* item, TuvItem* value)
     {
         bool constructed = false;
         try
@@ -403,12 +403,12 @@ internal sealed partial class Module1
     {
         *(int*)target = *(int*)source;
         *(int*)((byte*)target + 4) = *(int*)((byte*)source + 4);
-        AssignStringVector((std.CommandBase*)((byte*)target + 8), (std.CommandBase*)((byte*)source + 8));
+        AssignStringVector((std.StringVector*)((byte*)target + 8), (std.StringVector*)((byte*)source + 8));
         VictoryReward* sourceReward = (VictoryReward*)((byte*)source + 24);
         VictoryReward* targetReward = (VictoryReward*)((byte*)target + 24);
         *(int*)targetReward = *(int*)sourceReward;
-        AssignStringVector((std.CommandBase*)((byte*)targetReward + 4), (std.CommandBase*)((byte*)sourceReward + 4));
-        AssignStringVector((std.CommandBase*)((byte*)targetReward + 20), (std.CommandBase*)((byte*)sourceReward + 20));
+        AssignStringVector((std.StringVector*)((byte*)targetReward + 4), (std.StringVector*)((byte*)sourceReward + 4));
+        AssignStringVector((std.StringVector*)((byte*)targetReward + 20), (std.StringVector*)((byte*)sourceReward + 20));
         return target;
     }
 
@@ -424,7 +424,7 @@ internal sealed partial class Module1
         *(int*)((byte*)vector + 12) = 0;
     }
 
-    internal static unsafe bool AreEqualSpans(std.SpanIterator* left, std.SpanIterator* right)
+    internal static unsafe bool SpanIteratorsDiffer(std.SpanIterator* left, std.SpanIterator* right)
     {
         return *(int*)left != *(int*)right;
     }
@@ -494,18 +494,18 @@ internal sealed partial class Module1
         return (Logic.ScenarioFractions*)((byte*)scenario + 4);
     }
 
-    internal static unsafe bool IsEmptyQueue(std.ConfigNameBase* queue)
+    internal static unsafe bool IsEmptyQueue(std.SettlementList* queue)
     {
         // Only the int at offset 8 is tested for zero.
         return *(int*)((byte*)queue + 8) == 0;
     }
 
-    internal static unsafe bool IsEmptyStack(std.ConfigPathBase* stack)
+    internal static unsafe bool IsEmptyStack(std.AltLocationList* stack)
     {
         return *(int*)((byte*)stack + 8) == 0;
     }
 
-    internal static unsafe bool AreEqualNodes(std.NodeIterator* left, std.NodeIterator* right)
+    internal static unsafe bool NodeIteratorsDiffer(std.NodeIterator* left, std.NodeIterator* right)
     {
         return *(int*)left != *(int*)right;
     }
@@ -588,7 +588,7 @@ internal sealed partial class Module1
         }
         // Begin and last both start at the buffer, which means no elements yet. The end pointer
         // marks the capacity, for example 10 entries gives buffer + 40.
-        TaskGroup** groups = AllocateTaskGroupPointerBuffer((std.NativeValue*)storage, capacity);
+        TaskGroup** groups = AllocateTaskGroupPointerBuffer((std.TaskGroupPointerAllocator*)storage, capacity);
         *(int*)((byte*)storage + 4) = (int)groups;
         *(int*)((byte*)storage + 8) = (int)groups;
         *(int*)((byte*)storage + 12) = (int)((byte*)groups + capacity * 4u);
@@ -676,12 +676,12 @@ internal sealed partial class Module1
         *(int*)((byte*)vector + 12) = 0;
     }
 
-    internal static unsafe void DeallocateDialogSlot(std.NativeBlockOne* allocator, DialogSlot* slot, uint count)
+    internal static unsafe void DeallocateDialogSlot(std.DialogSlotAllocator* allocator, DialogSlot* slot, uint count)
     {
         @delete((void*)slot);
     }
 
-    internal static unsafe void DeallocateDialogMessage(std.NativeBlockTwo* allocator, DialogMessage* message, uint count)
+    internal static unsafe void DeallocateDialogMessage(std.DialogMessageAllocator* allocator, DialogMessage* message, uint count)
     {
         @delete((void*)message);
     }
@@ -706,7 +706,7 @@ internal sealed partial class Module1
         {
             ThrowLengthError();
         }
-        DialogSlot* slots = AllocateDialogSlotBuffer((std.NativeBlockOne*)vector, capacity);
+        DialogSlot* slots = AllocateDialogSlotBuffer((std.DialogSlotAllocator*)vector, capacity);
         *(int*)((byte*)vector + 4) = (int)slots;
         *(int*)((byte*)vector + 8) = (int)slots;
         *(int*)((byte*)vector + 12) = (int)((byte*)slots + capacity * 56u);
@@ -741,7 +741,7 @@ internal sealed partial class Module1
         {
             ThrowLengthError();
         }
-        DialogMessage* messages = AllocateDialogMessageBuffer((std.NativeBlockTwo*)vector, capacity);
+        DialogMessage* messages = AllocateDialogMessageBuffer((std.DialogMessageAllocator*)vector, capacity);
         *(int*)((byte*)vector + 4) = (int)messages;
         *(int*)((byte*)vector + 8) = (int)messages;
         *(int*)((byte*)vector + 12) = (int)((byte*)messages + capacity * 32u);

@@ -11,7 +11,7 @@ internal unsafe partial class Module1
     /// The string's data and length are passed to TryParseInt, which writes through value and returns whether
     /// it succeeded.
     /// </summary>
-    internal static bool FindEntry(NativeString* str, int* value)
+    internal static bool TryParseStringAsInt(NativeString* str, int* value)
     {
         return TryParseInt(GetCString(str), (int) GetStringLength(str), value);
     }
@@ -54,7 +54,7 @@ internal unsafe partial class Module1
         return;
     }
     
-    internal static bool AreFolderIteratorsEqual(FolderIterator* iterator, FolderIterator* _Right)
+    internal static bool FolderIteratorsDiffer(FolderIterator* iterator, FolderIterator* _Right)
     {
         return *((int*) iterator) != *((int*) _Right);
     }
@@ -398,7 +398,7 @@ internal unsafe partial class Module1
         return range;
     }
     
-    internal static bool IsUnitAttributeListEmpty(UAList* list)
+    internal static bool IsUserAreaVectorEmpty(UserAreaVector* list)
     {
         uint first = (uint) (*((int*) ((byte*) list + 4)));
         // A null first pointer means the list was never allocated and counts as empty. Elements
@@ -406,7 +406,7 @@ internal unsafe partial class Module1
         return first == 0 || (*((int*) ((byte*) list + 8)) - (int) first) / 68 == 0;
     }
     
-    internal static int UnitAttributeCount(UAList* list)
+    internal static int CountUserAreas(UserAreaVector* list)
     {
         uint first = (uint) (*((int*) ((byte*) list + 4)));
         if (first == 0)
@@ -419,7 +419,7 @@ internal unsafe partial class Module1
     
     internal static void ClearCommandLine(CommandLine* commandLine)
     {
-        FreeEntries28((CommandBase*) commandLine);
+        FreeEntries28((StringVector*) commandLine);
         return;
     }
     
@@ -493,45 +493,9 @@ internal unsafe partial class Module1
         return (uint) ((*((int*) ((byte*) vector + 8)) - (int) first) >> 4);
     }
     
-    /// <summary>
-    /// ClearRoadList runs on the slot before its buffer at offset 4 is freed. The pointer is then zeroed so a
-    /// second release frees nothing.
-    /// </summary>
-    internal static void ReleaseStringSlotA(StringSlotA* slot)
-    {
-        ClearRoadList((CommandStringBase*) slot);
-        byte* buffer = (((byte*) slot) + 4);
-        delete(*((int*) buffer));
-        *((int*) buffer) = 0;
-        return;
-    }
     
-    internal static void ReleaseStringSlotB(StringSlotB* slot)
-    {
-        ClearRiverList((ConfigStringBase*) slot);
-        byte* buffer = (((byte*) slot) + 4);
-        delete(*((int*) buffer));
-        *((int*) buffer) = 0;
-        return;
-    }
     
-    internal static void ReleaseStringSlotC(StringSlotC* slot)
-    {
-        ClearSettlementList((ConfigNameBase*) slot);
-        byte* buffer = (((byte*) slot) + 4);
-        delete(*((int*) buffer));
-        *((int*) buffer) = 0;
-        return;
-    }
     
-    internal static void ReleaseStringSlotD(StringSlotD* slot)
-    {
-        ClearAltLocationList((ConfigPathBase*) slot);
-        byte* buffer = (((byte*) slot) + 4);
-        delete(*((int*) buffer));
-        *((int*) buffer) = 0;
-        return;
-    }
     
     /// <summary>
     /// Plain fields are copied as ints. The strings go through AssignString one by one, so each keeps its
@@ -961,7 +925,7 @@ internal unsafe partial class Module1
         return;
     }
     
-    internal static bool AreHistoryIteratorsEqual(HistoryIterator* iterator, HistoryIterator* _Right)
+    internal static bool HistoryIteratorsDiffer(HistoryIterator* iterator, HistoryIterator* _Right)
     {
         return *((int*) iterator) != *((int*) _Right);
     }

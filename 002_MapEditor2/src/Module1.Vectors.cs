@@ -7,7 +7,7 @@ internal partial class Module1
 	/// one past the last, offset 12 the end of capacity. Zeroing all three marks the buffer as
 	/// empty and unallocated.
 	/// </summary>
-	internal static unsafe std.CommandBase* ResetPointers(std.CommandBase* self)
+	internal static unsafe std.StringVector* ResetPointers(std.StringVector* self)
 	{
 		*(int*)((long)self + 4L) = 0;
 		*(int*)((long)self + 8L) = 0;
@@ -15,24 +15,24 @@ internal partial class Module1
 		return self;
 	}
 
-	internal static unsafe void DisposeBuffer(std.CommandBase* self)
+	internal static unsafe void DisposeBuffer(std.StringVector* self)
 	{
 		FreeEntries28(self);
 	}
 
-	internal static unsafe std.StringIterator* GetBeginPointer(std.CommandBase* self, std.StringIterator* result)
+	internal static unsafe std.StringIterator* GetBeginPointer(std.StringVector* self, std.StringIterator* result)
 	{
 		*(int*)result = *(int*)((long)self + 4L);
 		return result;
 	}
 
-	internal static unsafe std.StringIterator* GetEndPointer(std.CommandBase* self, std.StringIterator* result)
+	internal static unsafe std.StringIterator* GetEndPointer(std.StringVector* self, std.StringIterator* result)
 	{
 		*(int*)result = *(int*)((long)self + 8L);
 		return result;
 	}
 
-	internal static unsafe uint CountEntries28(std.CommandBase* self)
+	internal static unsafe uint CountEntries28(std.StringVector* self)
 	{
 		uint first = (uint)(*(int*)((long)self + 4L));
 		// A null first pointer means nothing was ever allocated, so the count is zero without
@@ -48,7 +48,7 @@ internal partial class Module1
 		{
 			// Each element is destroyed before the block is released, because every 16-byte
 			// element owns its own buffer of 28-byte entries.
-			Module1.FreeRangeBuffers((std.CommandBase*)first, (std.CommandBase*)(*(int*)((long)self + 8L)), (std.NativeBlockV*)self, default(std._Nonscalar_ptr_iterator_tag));
+			Module1.FreeRangeBuffers((std.StringVector*)first, (std.StringVector*)(*(int*)((long)self + 8L)), (std.StringVectorAllocator*)self, default(std._Nonscalar_ptr_iterator_tag));
 			// The block is released through the first pointer, which is reread from the header and
 			// not taken from the local first.
 			Module1.delete((void*)(*(int*)((long)self + 4L)));
@@ -63,7 +63,7 @@ internal partial class Module1
 		return *(int*)self != *(int*)_Right;
 	}
 
-	internal static unsafe bool AllocateEntries28(std.CommandBase* self, uint _Capacity)
+	internal static unsafe bool AllocateEntries28(std.StringVector* self, uint _Capacity)
 	{
 		*(int*)((long)self + 4L) = 0;
 		*(int*)((long)self + 8L) = 0;
@@ -82,7 +82,7 @@ internal partial class Module1
 			{
 				Module1.ThrowLengthError();
 			}
-			std.NativeString* entries = Module1.AllocateStringBuffer((std.NativeBlockA*)self, _Capacity);
+			std.NativeString* entries = Module1.AllocateStringBuffer((std.StringAllocator*)self, _Capacity);
 			*(int*)((long)self + 4L) = (int)entries;
 			*(int*)((long)self + 8L) = (int)entries;
 			*(int*)((long)self + 12L) = (int)((long)(_Capacity * 28U) + (long)entries);
@@ -90,7 +90,7 @@ internal partial class Module1
 		}
 	}
 
-	internal static unsafe void DestroyRange28(std.CommandBase* self, std.NativeString* _First, std.NativeString* _Last)
+	internal static unsafe void DestroyRange28(std.StringVector* self, std.NativeString* _First, std.NativeString* _Last)
 	{
 		std.NativeString* current = _First;
 		if (_First != _Last)
@@ -104,7 +104,7 @@ internal partial class Module1
 		}
 	}
 
-	internal static unsafe void FreeEntries28(std.CommandBase* self)
+	internal static unsafe void FreeEntries28(std.StringVector* self)
 	{
 		// Entries are destroyed in order from first to last before the storage is deleted. The
 		// header is zeroed even when nothing was allocated, so calling this twice does nothing
@@ -130,7 +130,7 @@ internal partial class Module1
 		*(int*)((long)self + 12L) = 0;
 	}
 
-	internal static unsafe void DeallocateEntries28(std.NativeBlockA* self, std.NativeString* _Ptr, uint count)
+	internal static unsafe void DeallocateEntries28(std.StringAllocator* self, std.NativeString* _Ptr, uint count)
 	{
 		Module1.delete((void*)_Ptr);
 	}
@@ -157,7 +157,7 @@ internal partial class Module1
 			{
 				Module1.ThrowLengthError();
 			}
-			std.CommandBase* entries = Module1.AllocateStringVectorBuffer((std.NativeBlockV*)self, _Capacity);
+			std.StringVector* entries = Module1.AllocateStringVectorBuffer((std.StringVectorAllocator*)self, _Capacity);
 			*(int*)((long)self + 4L) = (int)entries;
 			*(int*)((long)self + 8L) = (int)entries;
 			*(int*)((long)self + 12L) = (int)((long)(_Capacity * 16U) + (long)entries);
@@ -165,9 +165,9 @@ internal partial class Module1
 		}
 	}
 
-	internal static unsafe void AssignRange16(std.LevelList* self, std.CommandBase* _First, std.CommandBase* _Last)
+	internal static unsafe void AssignRange16(std.LevelList* self, std.StringVector* _First, std.StringVector* _Last)
 	{
-		Module1.FreeRangeBuffers(_First, _Last, (std.NativeBlockV*)self, default(std._Nonscalar_ptr_iterator_tag));
+		Module1.FreeRangeBuffers(_First, _Last, (std.StringVectorAllocator*)self, default(std._Nonscalar_ptr_iterator_tag));
 	}
 
 	internal static unsafe void ClearAndFreeBuffer16(std.LevelList* self)
@@ -175,7 +175,7 @@ internal partial class Module1
 		uint first = (uint)(*(int*)((long)self + 4L));
 		if (first != 0U)
 		{
-			Module1.FreeRangeBuffers((std.CommandBase*)first, (std.CommandBase*)(*(int*)((long)self + 8L)), (std.NativeBlockV*)self, default(std._Nonscalar_ptr_iterator_tag));
+			Module1.FreeRangeBuffers((std.StringVector*)first, (std.StringVector*)(*(int*)((long)self + 8L)), (std.StringVectorAllocator*)self, default(std._Nonscalar_ptr_iterator_tag));
 			Module1.delete((void*)(*(int*)((long)self + 4L)));
 		}
 		*(int*)((long)self + 4L) = 0;
@@ -183,7 +183,7 @@ internal partial class Module1
 		*(int*)((long)self + 12L) = 0;
 	}
 
-	internal static unsafe void DeallocateEntries16(std.NativeBlockV* self, std.CommandBase* _Ptr, uint count)
+	internal static unsafe void DeallocateEntries16(std.StringVectorAllocator* self, std.StringVector* _Ptr, uint count)
 	{
 		Module1.delete((void*)_Ptr);
 	}
@@ -204,7 +204,7 @@ internal partial class Module1
 	/// 28-byte entries, frees the block and zeroes the header, so a range that is processed twice
 	/// finds empty headers.
 	/// </summary>
-	internal static unsafe void FreeRangeBuffers(std.CommandBase* _First, std.CommandBase* _Last, std.NativeBlockV* _Al, std._Nonscalar_ptr_iterator_tag tag)
+	internal static unsafe void FreeRangeBuffers(std.StringVector* _First, std.StringVector* _Last, std.StringVectorAllocator* _Al, std._Nonscalar_ptr_iterator_tag tag)
 	{
 		if (_First != _Last)
 		{
@@ -229,7 +229,7 @@ internal partial class Module1
 				*(int*)((long)_First + 4L) = 0;
 				*(int*)((long)_First + 8L) = 0;
 				*(int*)((long)_First + 12L) = 0;
-				_First = (std.CommandBase*)((long)_First + 16L);
+				_First = (std.StringVector*)((long)_First + 16L);
 			}
 			while (_First != _Last);
 		}
@@ -257,7 +257,7 @@ internal partial class Module1
 			{
 				Module1.ThrowLengthError();
 			}
-			int* entries = Module1.AllocateIntBuffer((std.NativeBlockE*)self, _Capacity);
+			int* entries = Module1.AllocateIntBuffer((std.PlainIntAllocator*)self, _Capacity);
 			*(int*)((long)self + 4L) = (int)entries;
 			*(int*)((long)self + 8L) = (int)entries;
 			*(int*)((long)self + 12L) = (int)((long)(_Capacity * 4U) + (long)entries);
@@ -270,7 +270,7 @@ internal partial class Module1
 		return *(int*)self != *(int*)_Right;
 	}
 
-	internal static unsafe void ConstructEntry28(std.NativeBlockA* self, std.NativeString* _Ptr, std.NativeString* _Val)
+	internal static unsafe void ConstructEntry28(std.StringAllocator* self, std.NativeString* _Ptr, std.NativeString* _Val)
 	{
 		bool constructed = false;
 		// constructed is set only after construction returns. If ConstructString throws, the finally block calls
@@ -294,7 +294,7 @@ internal partial class Module1
 		}
 	}
 
-	internal static unsafe void ConstructEntry16(std.NativeBlockV* self, std.CommandBase* _Ptr, std.CommandBase* _Val)
+	internal static unsafe void ConstructEntry16(std.StringVectorAllocator* self, std.StringVector* _Ptr, std.StringVector* _Val)
 	{
 		bool constructed = false;
 		try
@@ -333,13 +333,13 @@ internal partial class Module1
 		*(int*)((long)self + 12L) = 0;
 	}
 
-	internal static unsafe std.StringConstIterator* GetBeginPointer(std.CommandBase* self, std.StringConstIterator* result)
+	internal static unsafe std.StringConstIterator* GetBeginPointer(std.StringVector* self, std.StringConstIterator* result)
 	{
 		*(int*)result = *(int*)((long)self + 4L);
 		return result;
 	}
 
-	internal static unsafe std.StringConstIterator* GetEndPointer(std.CommandBase* self, std.StringConstIterator* result)
+	internal static unsafe std.StringConstIterator* GetEndPointer(std.StringVector* self, std.StringConstIterator* result)
 	{
 		*(int*)result = *(int*)((long)self + 8L);
 		return result;
@@ -364,26 +364,15 @@ internal partial class Module1
 		return self;
 	}
 
-	internal static unsafe void ClearAndFreeBuffer4Fr(std.IndexVector* self)
-	{
-		uint first = (uint)(*(int*)((long)self + 4L));
-		if (first != 0U)
-		{
-			Module1.delete((void*)first);
-		}
-		*(int*)((long)self + 4L) = 0;
-		*(int*)((long)self + 8L) = 0;
-		*(int*)((long)self + 12L) = 0;
-	}
 
-	internal static unsafe bool IsEmptyEntries28(std.CommandBase* self)
+	internal static unsafe bool IsEmptyEntries28(std.StringVector* self)
 	{
 		uint first = (uint)(*(int*)((long)self + 4L));
 		// The vector counts as empty when it was never allocated or when first and last are equal.
 		return first == 0U || (*(int*)((long)self + 8L) - (int)first) / sizeof(std.NativeString) == 0;
 	}
 
-	internal static unsafe std.NativeString* GetEntryAt28(std.CommandBase* self, uint _Pos)
+	internal static unsafe std.NativeString* GetEntryAt28(std.StringVector* self, uint _Pos)
 	{
 		// No bounds check is made; _Pos must be below CountEntries28. The address is the base plus
 		// _Pos times 28, e.g. position 2 is base + 56.
@@ -396,13 +385,13 @@ internal partial class Module1
 		return (uint)((first != 0U) ? ((*(int*)((long)self + 8L) - (int)first) >> 2) : 0);
 	}
 
-	internal static unsafe uint CountEntries4Fl(std.UidVectorBase* self)
+	internal static unsafe uint GetUidVectorCount(std.UidVectorBase* self)
 	{
 		uint first = (uint)(*(int*)((long)self + 4L));
 		return (uint)((first != 0U) ? ((*(int*)((long)self + 8L) - (int)first) >> 2) : 0);
 	}
 
-	internal static unsafe uint CountEntries4Fm(std.UidListBase* self)
+	internal static unsafe uint GetUidListCount(std.UidListBase* self)
 	{
 		uint first = (uint)(*(int*)((long)self + 4L));
 		return (uint)((first != 0U) ? ((*(int*)((long)self + 8L) - (int)first) >> 2) : 0);
@@ -413,13 +402,13 @@ internal partial class Module1
 		return *(int*)self != *(int*)_Right;
 	}
 
-	internal static unsafe uint CountEntries4Fr(std.IndexVector* self)
+	internal static unsafe uint GetIndexVectorCount(std.IndexVector* self)
 	{
 		uint first = (uint)(*(int*)((long)self + 4L));
 		return (uint)((first != 0U) ? ((*(int*)((long)self + 8L) - (int)first) >> 2) : 0);
 	}
 
-	internal static unsafe bool AllocateEntries4Fr(std.IndexVector* self, uint _Capacity)
+	internal static unsafe bool AllocateIndexVector(std.IndexVector* self, uint _Capacity)
 	{
 		*(int*)((long)self + 4L) = 0;
 		*(int*)((long)self + 8L) = 0;
@@ -435,7 +424,7 @@ internal partial class Module1
 			{
 				Module1.ThrowLengthError();
 			}
-			int* entries = Module1.AllocateIntBuffer((std.NativeBlockF*)self, _Capacity);
+			int* entries = Module1.AllocateIntBuffer((std.IndexVectorAllocator*)self, _Capacity);
 			*(int*)((long)self + 4L) = (int)entries;
 			*(int*)((long)self + 8L) = (int)entries;
 			*(int*)((long)self + 12L) = (int)((long)(_Capacity * 4U) + (long)entries);
@@ -443,17 +432,6 @@ internal partial class Module1
 		}
 	}
 
-	internal static unsafe void ClearAndFreeBuffer4Fr2(std.IndexVector* self)
-	{
-		uint first = (uint)(*(int*)((long)self + 4L));
-		if (first != 0U)
-		{
-			Module1.delete((void*)first);
-		}
-		*(int*)((long)self + 4L) = 0;
-		*(int*)((long)self + 8L) = 0;
-		*(int*)((long)self + 12L) = 0;
-	}
 
 	internal static unsafe int* FillInts(std.IndexVector* self, int* _Ptr, uint _Count, int* _Val)
 	{
@@ -480,7 +458,7 @@ internal partial class Module1
 		return self;
 	}
 
-	internal static unsafe void DeallocateInts(std.NativeBlockF* self, int* _Ptr, uint count)
+	internal static unsafe void DeallocateInts(std.IndexVectorAllocator* self, int* _Ptr, uint count)
 	{
 		Module1.delete((void*)_Ptr);
 	}
@@ -599,12 +577,12 @@ internal partial class Module1
 		return *(int*)((long)self + 52L);
 	}
 
-	internal static unsafe void ReleaseNodeGl(MapEditor2.ZoneListPairA* self)
+	internal static unsafe void DestroyBuildingPropsChange(MapEditor2.BuildingPropsChange* self)
 	{
 		Module1.DestroyNode((TXML.Node*)((long)self + 4L));
 	}
 
-	internal static unsafe void* DestroyNodeGk(MapEditor2.ZoneListPairB* self, uint flags)
+	internal static unsafe void* DeleteLocationPropsChange(MapEditor2.LocationPropsChange* self, uint flags)
 	{
 		Module1.DestroyNode((TXML.Node*)((long)self + 4L));
 		// Bit 0 of flags asks for the object itself to be freed after its node is released.
@@ -616,12 +594,12 @@ internal partial class Module1
 		return (void*)self;
 	}
 
-	internal static unsafe void ReleaseNodeGk(MapEditor2.ZoneListPairB* self)
+	internal static unsafe void DestroyLocationPropsChange(MapEditor2.LocationPropsChange* self)
 	{
 		Module1.DestroyNode((TXML.Node*)((long)self + 4L));
 	}
 
-	internal static unsafe uint CountEntries4Gh(std.NativeList* self)
+	internal static unsafe uint CountResourceInfos(std.NativeList* self)
 	{
 		uint first = (uint)(*(int*)((long)self + 4L));
 		return (uint)((first != 0U) ? ((*(int*)((long)self + 8L) - (int)first) >> 2) : 0);
@@ -632,7 +610,7 @@ internal partial class Module1
 		Module1.ClearAndFreePerksBuffer(self);
 	}
 
-	internal static unsafe uint CountEntries4Gt(std.ResourceVectorBase* self)
+	internal static unsafe uint CountDocResources(std.ResourceVectorBase* self)
 	{
 		uint first = (uint)(*(int*)((long)self + 4L));
 		return (uint)((first != 0U) ? ((*(int*)((long)self + 8L) - (int)first) >> 2) : 0);
@@ -899,12 +877,12 @@ internal partial class Module1
 		return (MapEditor2.AreaOutline*)((long)self + 464L);
 	}
 
-	internal static unsafe int GetResourceField48(MapEditor2.DocResource* self)
+	internal static unsafe int GetResourceUid(MapEditor2.DocResource* self)
 	{
 		return *(int*)((long)self + 48L);
 	}
 
-	internal static unsafe std.NativeString* GetResourceField56(MapEditor2.DocResource* self)
+	internal static unsafe std.NativeString* GetResourceName(MapEditor2.DocResource* self)
 	{
 		return (std.NativeString*)((long)self + 56L);
 	}

@@ -100,7 +100,7 @@ internal unsafe partial class Module1
 	}
 
 	/// <summary>Constructs dst as a copy of the string vector src.</summary>
-	static void CopyStrings(std.CommandBase* dst, std.CommandBase* src)
+	static void CopyStrings(std.StringVector* dst, std.StringVector* src)
 	{
 		int* d = (int*)((byte*)dst + 4), s = (int*)((byte*)src + 4);
 		d[0] = d[1] = d[2] = 0;
@@ -108,7 +108,7 @@ internal unsafe partial class Module1
 			ConstructString((std.NativeString*)VecPush(d, sizeof(std.NativeString)), (std.NativeString*)(s[0] + sizeof(std.NativeString) * i));
 	}
 
-	static void FreeStrings(std.CommandBase* v)
+	static void FreeStrings(std.StringVector* v)
 	{
 		int* f = (int*)((byte*)v + 4);
 		for (int i = 0; i < VecCount(f, sizeof(std.NativeString)); i++)
@@ -116,7 +116,7 @@ internal unsafe partial class Module1
 		VecFree(f);
 	}
 
-	static void AddString(std.CommandBase* v, string text)
+	static void AddString(std.StringVector* v, string text)
 	{
 		std.NativeString* s = (std.NativeString*)VecPush((int*)((byte*)v + 4), sizeof(std.NativeString));
 		ConstructString(s);
@@ -227,7 +227,7 @@ internal unsafe partial class Module1
 		foreach (int l in st.locations) { DestroyAltLocation((AltLocation*)l); delete((void*)l); }
 		foreach (int z in st.zones) { VecFree(&((FractionZone*)z)->first); delete((void*)z); }
 		mapStores[m->handle - 1] = new MapStore();
-		UAList* ua = &m->userAreas;
+		UserAreaVector* ua = &m->userAreas;
 		for (int i = 0; i < ua->Count; i++) DestroyUserArea(ua->At(i), 0u);
 		VecFree(&ua->first);
 		DestroyString(&m->preset);
@@ -278,15 +278,15 @@ internal unsafe partial class Module1
 	/// <summary>The map's preset name.</summary>
 	internal static std.NativeString* GetMapPresetName(int map) { return &AsMap(map)->preset; }
 
-	internal static Logic.Extention.StringSlotA* GetMapRoads(int map) { return &AsMap(map)->roads; }
-	internal static Logic.Extention.StringSlotB* GetMapRivers(int map) { return &AsMap(map)->rivers; }
+	internal static Logic.Extention.RoadLinks* GetMapRoads(int map) { return &AsMap(map)->roads; }
+	internal static Logic.Extention.RiverLinks* GetMapRivers(int map) { return &AsMap(map)->rivers; }
 
 	/// <summary>Adds the road link from -> to; false when it is there already.</summary>
-	internal static bool AddRoadLink(Logic.Extention.StringSlotA* roads, Index* from, Index* to) { return StoreOf(roads->handle).roads.Add(LinkKey(from, to)); }
+	internal static bool AddRoadLink(Logic.Extention.RoadLinks* roads, Index* from, Index* to) { return StoreOf(roads->handle).roads.Add(LinkKey(from, to)); }
 	/// <summary>Adds the river link from -> to; false when it is there already.</summary>
-	internal static bool AddRiverLink(Logic.Extention.StringSlotB* rivers, Index* from, Index* to) { return StoreOf(rivers->handle).rivers.Add(LinkKey(from, to)); }
-	internal static bool RemoveRoadLink(Logic.Extention.StringSlotA* roads, Index* from, Index* to) { return StoreOf(roads->handle).roads.Remove(LinkKey(from, to)); }
-	internal static bool RemoveRiverLink(Logic.Extention.StringSlotB* rivers, Index* from, Index* to) { return StoreOf(rivers->handle).rivers.Remove(LinkKey(from, to)); }
+	internal static bool AddRiverLink(Logic.Extention.RiverLinks* rivers, Index* from, Index* to) { return StoreOf(rivers->handle).rivers.Add(LinkKey(from, to)); }
+	internal static bool RemoveRoadLink(Logic.Extention.RoadLinks* roads, Index* from, Index* to) { return StoreOf(roads->handle).roads.Remove(LinkKey(from, to)); }
+	internal static bool RemoveRiverLink(Logic.Extention.RiverLinks* rivers, Index* from, Index* to) { return StoreOf(rivers->handle).rivers.Remove(LinkKey(from, to)); }
 
 	internal static bool HasRoad(MapEditor2.MapDocument* doc, Index* a, Index* b)
 	{
@@ -671,17 +671,17 @@ internal unsafe partial class Module1
 
 	// ---------------------------------------------------------------- user areas
 
-	internal static UAList* GetUAList(int map) { return &AsMap(map)->userAreas; }
-	internal static UserArea* GetUserAreaAt(UAList* list, int i) { return list->At(i); }
+	internal static UserAreaVector* GetUserAreaVector(int map) { return &AsMap(map)->userAreas; }
+	internal static UserArea* GetUserAreaAt(UserAreaVector* list, int i) { return list->At(i); }
 
 	/// <summary>Appends a copy of the area.</summary>
-	internal static void AppendUserArea(UAList* list, UserArea* ua)
+	internal static void AppendUserArea(UserAreaVector* list, UserArea* ua)
 	{
 		CopyUserArea((UserArea*)VecPush(&list->first, sizeof(UserArea)), ua);
 	}
 
 	/// <summary>Removes area i.</summary>
-	internal static void RemoveUserAreaAt(UAList* list, int i)
+	internal static void RemoveUserAreaAt(UserAreaVector* list, int i)
 	{
 		DestroyUserArea(list->At(i), 0u);
 		VecErase(&list->first, sizeof(UserArea), i);
@@ -707,7 +707,7 @@ internal unsafe partial class Module1
 		return ua;
 	}
 
-	internal static int GetUserAreaCount(MapEditor2.MapDocument* doc) { return UnitAttributeCount(GetUAList(doc->UserAreaList)); }
+	internal static int GetUserAreaCount(MapEditor2.MapDocument* doc) { return CountUserAreas(GetUserAreaVector(doc->map)); }
 	internal static std.NativeString* GetUserAreaName(UserArea* ua) { return &ua->name; }
 
 	/// <summary>A new area (arena) with that name and the hexes of the drawn outline; null for no hexes.</summary>
@@ -1056,7 +1056,7 @@ internal unsafe partial class Module1
 			int.TryParse(parts[i], out fields[i]);
 	}
 
-	static void ReadNames(string text, std.CommandBase* list)
+	static void ReadNames(string text, std.StringVector* list)
 	{
 		if (text == null) return;
 		FreeStrings(list);
@@ -1283,7 +1283,7 @@ internal unsafe partial class Module1
 		return b.ToString();
 	}
 
-	static string Names(std.CommandBase* v)
+	static string Names(std.StringVector* v)
 	{
 		StringBuilder b = new StringBuilder();
 		int* f = (int*)((byte*)v + 4);

@@ -13,7 +13,7 @@ namespace FormUtils
 	public unsafe struct MRUList
 	{
 		[FieldOffset(0)] public int maxCount;
-		[FieldOffset(4)] public std.CommandBase files;
+		[FieldOffset(4)] public std.StringVector files;
 
 		public static MRUList* Create(int maxCount)
 		{

@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 
 /// <summary>The map's user areas: vector of 68-byte Logic.Extention.UserArea.</summary>
 [StructLayout(LayoutKind.Explicit, Size = 16)]
-public unsafe struct UAList
+public unsafe struct UserAreaVector
 {
 	[FieldOffset(4)] public int first;
 	[FieldOffset(8)] public int last;

@@ -18,10 +18,10 @@ namespace Logic.Extention
 		[FieldOffset(16)] public int hexes;
 		/// <summary>Index of the managed store (roads, rivers, settlements, locations, zones).</summary>
 		[FieldOffset(20)] public int handle;
-		[FieldOffset(24)] public StringSlotA roads;
-		[FieldOffset(28)] public StringSlotB rivers;
+		[FieldOffset(24)] public RoadLinks roads;
+		[FieldOffset(28)] public RiverLinks rivers;
 		/// <summary>The user areas (vector of 68-byte UserArea).</summary>
-		[FieldOffset(32)] public UAList userAreas;
+		[FieldOffset(32)] public UserAreaVector userAreas;
 		[FieldOffset(48)] public std.NativeString preset;
 		[FieldOffset(76)] public int nextUid;
 	}
@@ -41,14 +41,14 @@ namespace Logic.Extention
 
 	/// <summary>The roads of a map (links between neighbour hexes); holds the map's handle.</summary>
 	[StructLayout(LayoutKind.Explicit, Size = 4)]
-	public unsafe struct StringSlotA
+	public unsafe struct RoadLinks
 	{
 		[FieldOffset(0)] public int handle;
 	}
 
 	/// <summary>The rivers (paths) of a map; holds the map's handle.</summary>
 	[StructLayout(LayoutKind.Explicit, Size = 4)]
-	public unsafe struct StringSlotB
+	public unsafe struct RiverLinks
 	{
 		[FieldOffset(0)] public int handle;
 	}

@@ -43,9 +43,9 @@ namespace Logic.Extention
 		[FieldOffset(84)] public std.NativeString name;
 		[FieldOffset(112)] public std.NativeString remoteName;
 		[FieldOffset(140)] public std.NativeString type;
-		[FieldOffset(168)] public std.CommandBase perks;
-		[FieldOffset(184)] public std.CommandBase spells;
-		[FieldOffset(200)] public std.CommandBase artefacts;
+		[FieldOffset(168)] public std.StringVector perks;
+		[FieldOffset(184)] public std.StringVector spells;
+		[FieldOffset(200)] public std.StringVector artefacts;
 	}
 
 	/// <summary>The editable view of a unit record.</summary>

@@ -1,5 +1,5 @@
 // Stand-in for the game engine library (StdLib): its log streams and number parsing, as Module1
-// calls them (LogToStdLog, ReportToStdErr, FindEntry).
+// calls them (LogToStdLog, ReportToStdErr, TryParseStringAsInt).
 using System.IO;
 
 internal unsafe partial class Module1

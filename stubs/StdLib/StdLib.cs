@@ -35,11 +35,11 @@ namespace StdLib
 	{
 		[FieldOffset(0)] public std.NativeString separators;
 		[FieldOffset(28)] public std.NativeString source;
-		[FieldOffset(56)] public std.CommandBase parts;
+		[FieldOffset(56)] public std.StringVector parts;
 	}
 
 	/// <summary>
-	/// Keeps the items that pass a palette filter, in order: FindIndexic(item) adds a passing item
+	/// Keeps the items that pass a palette filter, in order: AddIfMatches(item) adds a passing item
 	/// and returns its new position, or -1. At(i) gives the item (DocResource_Unit*) of position i.
 	/// Items: vector of 4-byte pointers (first 12, last 16, end 20).
 	/// </summary>
@@ -71,7 +71,7 @@ namespace StdLib
 
 		public int At(int i) { return ((int*)first)[i]; }
 
-		public int FindIndexic(MapEditor2.DocResource_Unit* item)
+		public int AddIfMatches(MapEditor2.DocResource_Unit* item)
 		{
 			bool pass;
 			if (filterKind == FilterUnits) pass = Module1.UnitsFilterMatches((MapEditor2.UnitsFilter*)filter, item);

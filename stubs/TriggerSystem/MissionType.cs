@@ -10,8 +10,8 @@ namespace TriggerSystem
 	public unsafe struct VictoryReward
 	{
 		[FieldOffset(0)] public int gold;
-		[FieldOffset(4)] public std.CommandBase artefacts;
-		[FieldOffset(20)] public std.CommandBase units;
+		[FieldOffset(4)] public std.StringVector artefacts;
+		[FieldOffset(20)] public std.StringVector units;
 	}
 
 	/// <summary>A victory level (60 bytes): type 0, time (turns) 4, tasks 8 (names), reward 24.</summary>
@@ -20,7 +20,7 @@ namespace TriggerSystem
 	{
 		[FieldOffset(0)] public int type;
 		[FieldOffset(4)] public int time;
-		[FieldOffset(8)] public std.CommandBase tasks;
+		[FieldOffset(8)] public std.StringVector tasks;
 		[FieldOffset(24)] public VictoryReward reward;
 	}
 

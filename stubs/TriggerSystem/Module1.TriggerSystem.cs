@@ -10,14 +10,14 @@ internal sealed partial class Module1
 {
 	// ---- strings and string vectors (28-byte std::string records) ----
 
-	static unsafe int TsStrVecFind(std.CommandBase* vec, std.NativeString* name)
+	static unsafe int TsStrVecFind(std.StringVector* vec, std.NativeString* name)
 	{
 		for (uint i = 0; i < CountEntries28(vec); i++)
 			if (AreStringsEqual(GetEntryAt28(vec, i), name)) return (int)i;
 		return -1;
 	}
 
-	static unsafe void TsStrVecAdd(std.CommandBase* vec, string text)
+	static unsafe void TsStrVecAdd(std.StringVector* vec, string text)
 	{
 		std.NativeString* s = (std.NativeString*)NativeVector.Append(vec, sizeof(std.NativeString));
 		ConstructString(s);
@@ -157,7 +157,7 @@ internal sealed partial class Module1
 
 	// ---- tasks ----
 
-	static unsafe bool TaskAddMark(std.CommandBase* vec, std.NativeString* name, bool add)
+	static unsafe bool TaskAddMark(std.StringVector* vec, std.NativeString* name, bool add)
 	{
 		int i = TsStrVecFind(vec, name);
 		if (add)
@@ -463,9 +463,4 @@ internal sealed partial class Module1
 		return teams[(teams.IndexOf(playerType) + 1) % teams.Count];
 	}
 
-	/// <summary>The parameters of the map being edited: the document (its scenario is at 396).</summary>
-	internal static unsafe MapEditor2.MapDocument* GetMainParams()
-	{
-		return GetMapDocument();
-	}
 }

@@ -141,7 +141,7 @@ internal sealed partial class Module1
 
 	// ---- mission type ----
 
-	static unsafe void StrVecToXml(std.CommandBase* vec, XmlElement e, string tag)
+	static unsafe void StrVecToXml(std.StringVector* vec, XmlElement e, string tag)
 	{
 		for (uint i = 0; i < CountEntries28(vec); i++)
 		{
@@ -151,7 +151,7 @@ internal sealed partial class Module1
 		}
 	}
 
-	static unsafe void StrVecFromXml(std.CommandBase* vec, XmlElement e, string tag)
+	static unsafe void StrVecFromXml(std.StringVector* vec, XmlElement e, string tag)
 	{
 		FreeEntries28(vec);
 		foreach (XmlNode c in e.ChildNodes)

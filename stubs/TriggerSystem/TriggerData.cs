@@ -109,8 +109,8 @@ namespace TriggerSystem
 		[FieldOffset(116)] public std.NativeString locDesc;
 		[FieldOffset(144)] public PVLPair compldPVL;
 		[FieldOffset(152)] public PVLPair actPVL;
-		[FieldOffset(160)] public std.CommandBase questmarkUnits;
-		[FieldOffset(176)] public std.CommandBase questmarkLocs;
+		[FieldOffset(160)] public std.StringVector questmarkUnits;
+		[FieldOffset(176)] public std.StringVector questmarkLocs;
 
 		public int QuestmarkUnitCount { get { fixed (Task* self = &this) return NativeVector.Count((byte*)self + 160, sizeof(std.NativeString)); } }
 		public std.NativeString* QuestmarkUnit(int i) { fixed (Task* self = &this) return (std.NativeString*)NativeVector.At((byte*)self + 160, sizeof(std.NativeString), i); }

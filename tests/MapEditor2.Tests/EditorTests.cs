@@ -65,8 +65,8 @@ public unsafe class EditorTests
         var scale = MapEditor.Get.CurrentScaleInfo;
         int drawn = 0;
         Base.Index hex, px;
-        for (hex.x = info->MapLeft; hex.x < info->MapLeft + info->FieldWidth; hex.x++)
-            for (hex.y = info->MapTop; hex.y < info->MapTop + info->FieldHeight; hex.y++)
+        for (hex.x = info->mapBorderWidth; hex.x < info->mapBorderWidth + info->mapSize.width; hex.x++)
+            for (hex.y = info->mapBorderHeight; hex.y < info->mapBorderHeight + info->mapSize.height; hex.y++)
             {
                 MapView.Get.HexToPixel(&hex, &px);
                 if (buf.GetPixel(px.x + scale.hexSize.Width / 2, px.y + scale.hexSize.Height / 2).ToArgb() != Color.Black.ToArgb()) drawn++;

@@ -75,8 +75,8 @@ public unsafe class GeneratePlayOptionsHelpTests
     {
         var kinds = new HashSet<string>();
         Base.Index h;
-        for (h.x = doc->MapInfo.MapLeft; h.x < doc->MapInfo.MapLeft + doc->MapInfo.FieldWidth; h.x++)
-            for (h.y = doc->MapInfo.MapTop; h.y < doc->MapInfo.MapTop + doc->MapInfo.FieldHeight; h.y++)
+        for (h.x = doc->MapInfo.mapBorderWidth; h.x < doc->MapInfo.mapBorderWidth + doc->MapInfo.mapSize.width; h.x++)
+            for (h.y = doc->MapInfo.mapBorderHeight; h.y < doc->MapInfo.mapBorderHeight + doc->MapInfo.mapSize.height; h.y++)
                 kinds.Add(MapView.HexTerrainName(&h));
         return kinds.Count;
     }
@@ -100,7 +100,7 @@ public unsafe class GeneratePlayOptionsHelpTests
                 Assert.Equal(3, seen.Count);
                 Assert.Contains("seed 7", log.Text);
                 Assert.Equal(1, newMaps);
-                Assert.Equal((16u, 12u), (doc->MapInfo.FieldWidth, doc->MapInfo.FieldHeight));
+                Assert.Equal((16, 12), (doc->MapInfo.mapSize.width, doc->MapInfo.mapSize.height));
                 Assert.True(TerrainKinds() > 1);
                 Assert.True(Module1.HasDocumentChanges(doc));
                 Assert.EndsWith("*", main.Text);
@@ -115,7 +115,7 @@ public unsafe class GeneratePlayOptionsHelpTests
         KeepMap(() =>
         {
             Assert.Equal(3, Answer(Menu(main, "mnFileGenerate").PerformClick, Accept, d => d.Close(), d => d.Close()).Count);
-            Assert.Equal((32u, 32u), (doc->MapInfo.FieldWidth, doc->MapInfo.FieldHeight));
+            Assert.Equal((32, 32), (doc->MapInfo.mapSize.width, doc->MapInfo.mapSize.height));
             Assert.False(Module1.HasDocumentChanges(doc));
             Assert.Equal(1, TerrainKinds());
 

@@ -70,7 +70,7 @@ public unsafe class MapEditingTests : IDisposable
         {
             // the toolbar button, cancelled
             Assert.Equal(1, Answer(() => Bar("tbNew"), d => d.Close()));
-            Assert.Equal((0, 32u), (newMaps, doc->MapInfo.FieldWidth));
+            Assert.Equal((0, 32), (newMaps, doc->MapInfo.mapSize.width));
 
             Assert.Equal(1, Answer(M("mnFileNew").PerformClick, d =>
             {
@@ -82,7 +82,7 @@ public unsafe class MapEditingTests : IDisposable
                 ((NumericUpDown)d.Controls.Find("textYSize", true)[0]).Value = 12;
                 ((Button)d.Controls.Find("bOk", true)[0]).PerformClick();
             }));
-            Assert.Equal((1, 16u, 12u), (newMaps, doc->MapInfo.FieldWidth, doc->MapInfo.FieldHeight));
+            Assert.Equal((1, 16, 12), (newMaps, doc->MapInfo.mapSize.width, doc->MapInfo.mapSize.height));
             var s = MapEditor.Get.CurrentScaleInfo;
             Assert.Equal(12 * s.hexSize.Height + s.hexSize.Height / 2 + 4, MapView.Get.GetDrawControl().Height);
             Assert.DoesNotContain("*", main.Text);

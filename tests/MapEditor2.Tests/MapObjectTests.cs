@@ -193,7 +193,7 @@ public unsafe class MapObjectTests
         finally { Clean(); }
     }
 
-    static string[] Names(std.CommandBase* v) =>
+    static string[] Names(std.StringVector* v) =>
         Enumerable.Range(0, (int)v->size()).Select(i => S(v->_First + i)).ToArray();
 
     [Fact]

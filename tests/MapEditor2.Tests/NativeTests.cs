@@ -54,14 +54,14 @@ public unsafe class NativeTests
     [Fact]
     public void StringVector_PushCopyErase()
     {
-        var v = (std.CommandBase*)Module1.@new(16);
+        var v = (std.StringVector*)Module1.@new(16);
         S* s = Module1.NewNativeString("");
         string[] items = { "one", "a string of the heap kind", "three", "four", "five, also longer than 15" };
         foreach (var t in items) { Module1.AssignString(s, t); Module1.StringVector_push_back(v, s); }
         Module1.AssignString(s, "changed");                          // the vector holds copies
         Assert.Equal(items, Strings(v));
 
-        var c = (std.CommandBase*)Module1.@new(16);
+        var c = (std.StringVector*)Module1.@new(16);
         Module1.CopyConstructStringVector(c, v);
         Assert.True(Module1.GetCString(c->_First + 1) != Module1.GetCString(v->_First + 1));   // own heap buffers
         Module1.StringVector_erase(v, 1);
@@ -82,7 +82,7 @@ public unsafe class NativeTests
         for (int i = 0; i < 24; i++) Assert.Equal(i + 1, b[i + 4]);
     }
 
-    static string[] Strings(std.CommandBase* v)
+    static string[] Strings(std.StringVector* v)
     {
         var r = new string[v->size()];
         for (int i = 0; i < r.Length; i++) r[i] = Str(v->_First + i);

@@ -17,15 +17,15 @@ namespace DialogEditor
         // Methods
         public DialogEditorF(EditorController _controller)
         {
-            // The controller must be set before __DialogEditorF runs, because that method
+            // The controller must be set before BuildListsAndWireEvents runs, because that method
             // subscribes to controller events.
             this.controller = _controller;
-            // InitializeComponent must run first: __DialogEditorF adds the list controls to
+            // InitializeComponent must run first: BuildListsAndWireEvents adds the list controls to
             // grpSlots and grpMessages and uses ttMain and imageList1, which are created there.
             this.InitializeComponent();
-            this.__DialogEditorF();
+            this.BuildListsAndWireEvents();
             // Localization runs last so it also reaches the list controls added by
-            // __DialogEditorF; design-time texts like "#dlgName" are keys, not display text.
+            // BuildListsAndWireEvents; design-time texts like "#dlgName" are keys, not display text.
             EditorLocManager.Get.LocalizeForm(this, this.ttMain);
         }
 
@@ -65,14 +65,14 @@ namespace DialogEditor
             }
         }
 
-        private void form_TaskName_FocusGained(object sender, EventArgs e)
+        private void OnDialogNameFocusGained(object sender, EventArgs e)
         {
             // Stores the name as it was when the box gained focus.
-            this.initTaskNameText = this.edDialogName.Text;
+            this.initDialogNameText = this.edDialogName.Text;
             this.edDialogName.ForeColor = Color.Black;
         }
 
-        private void form_TaskName_FocusLost(object sender, EventArgs e)
+        private void OnDialogNameFocusLost(object sender, EventArgs e)
         {
         }
 
@@ -80,9 +80,9 @@ namespace DialogEditor
         /// Builds the slot and line lists in code and wires every event; running it twice would
         /// subscribe each handler twice and fire every action twice.
         /// </summary>
-        private void __DialogEditorF()
+        private void BuildListsAndWireEvents()
         {
-            this.initTaskNameText = "";
+            this.initDialogNameText = "";
             // The slot list is built with 3 as an extra argument and has up/down turned off, so
             // slot order cannot be changed here, while lines can be moved.
             this.lstSlots = new ListViewControl(this.ttMain, 3);
@@ -112,11 +112,11 @@ namespace DialogEditor
             this.btTaskCut.Click += new EventHandler(this.OnDialogCut);
             this.btTaskCopy.Click += new EventHandler(this.OnDialogCopy);
             this.btTaskPaste.Click += new EventHandler(this.OnDialogPaste);
-            this.edDialogName.GotFocus += new EventHandler(this.form_TaskName_FocusGained);
-            this.edDialogName.LostFocus += new EventHandler(this.form_TaskName_FocusLost);
-            this.edDialogName.KeyPress += new KeyPressEventHandler(this.form_TaskName_KeyPress);
-            this.edDialogName.TextChanged += new EventHandler(this.form_TaskName_TextChanged);
-            this.btApplyTaskName.Click += new EventHandler(this.form_TaskNameApply);
+            this.edDialogName.GotFocus += new EventHandler(this.OnDialogNameFocusGained);
+            this.edDialogName.LostFocus += new EventHandler(this.OnDialogNameFocusLost);
+            this.edDialogName.KeyPress += new KeyPressEventHandler(this.OnDialogNameKeyPress);
+            this.edDialogName.TextChanged += new EventHandler(this.OnDialogNameTextChanged);
+            this.btApplyTaskName.Click += new EventHandler(this.OnDialogNameApply);
             this.lstDialogs.SelectedIndexChanged += new EventHandler(this.DialogSelectedIndexChanged);
         }
 
@@ -150,12 +150,12 @@ namespace DialogEditor
             this.grpAllProperties = new GroupBox();
             this.grpMessages = new GroupBox();
             this.grpSlots = new GroupBox();
-            this.pTaskProperty = new Panel();
+            this.pDialogProperty = new Panel();
             this.edDialogName = new TextBox();
             this.label2 = new Label();
             this.groupBox2.SuspendLayout();
             this.grpAllProperties.SuspendLayout();
-            this.pTaskProperty.SuspendLayout();
+            this.pDialogProperty.SuspendLayout();
             base.SuspendLayout();
             // 
             // groupBox2
@@ -340,7 +340,7 @@ namespace DialogEditor
             // 
             this.grpAllProperties.Controls.Add(this.grpMessages);
             this.grpAllProperties.Controls.Add(this.grpSlots);
-            this.grpAllProperties.Controls.Add(this.pTaskProperty);
+            this.grpAllProperties.Controls.Add(this.pDialogProperty);
             this.grpAllProperties.Dock = DockStyle.Fill;
             this.grpAllProperties.Location = new Point(283, 0);
             this.grpAllProperties.Name = "grpAllProperties";
@@ -369,16 +369,16 @@ namespace DialogEditor
             this.grpSlots.TabStop = false;
             this.grpSlots.Text = "#dlgActors";
             // 
-            // pTaskProperty
+            // pDialogProperty
             // 
-            this.pTaskProperty.Controls.Add(this.btApplyTaskName);
-            this.pTaskProperty.Controls.Add(this.edDialogName);
-            this.pTaskProperty.Controls.Add(this.label2);
-            this.pTaskProperty.Dock = DockStyle.Top;
-            this.pTaskProperty.Location = new Point(3, 16);
-            this.pTaskProperty.Name = "pTaskProperty";
-            this.pTaskProperty.Size = new Size(503, 24);
-            this.pTaskProperty.TabIndex = 9;
+            this.pDialogProperty.Controls.Add(this.btApplyTaskName);
+            this.pDialogProperty.Controls.Add(this.edDialogName);
+            this.pDialogProperty.Controls.Add(this.label2);
+            this.pDialogProperty.Dock = DockStyle.Top;
+            this.pDialogProperty.Location = new Point(3, 16);
+            this.pDialogProperty.Name = "pDialogProperty";
+            this.pDialogProperty.Size = new Size(503, 24);
+            this.pDialogProperty.TabIndex = 9;
             // 
             // edDialogName
             // 
@@ -410,7 +410,7 @@ namespace DialogEditor
             base.Closing += new CancelEventHandler(this.DialogEditorF_Closing);
             this.groupBox2.ResumeLayout(false);
             this.grpAllProperties.ResumeLayout(false);
-            this.pTaskProperty.ResumeLayout(false);
+            this.pDialogProperty.ResumeLayout(false);
             base.ResumeLayout(false);
         }
 
@@ -542,7 +542,7 @@ namespace DialogEditor
             GameDialogs.Dialog* dialog = this.controller.GetSelectedDialog();
             string name = dialog != null ? new string(dialog->nameID.c_str()) : "";
             this.edDialogName.Text = name;
-            this.initTaskNameText = name;
+            this.initDialogNameText = name;
             this.edDialogName.ForeColor = Color.Black;
             if (dialog != null)
             {
@@ -680,11 +680,11 @@ namespace DialogEditor
             }
         }
 
-        private void form_TaskName_KeyPress(object sender, KeyPressEventArgs e)
+        private void OnDialogNameKeyPress(object sender, KeyPressEventArgs e)
         {
             if (e.KeyChar == (char)13)
             {
-                this.form_TaskNameApply(sender, e);
+                this.OnDialogNameApply(sender, e);
                 e.Handled = true;
             }
         }
@@ -692,15 +692,15 @@ namespace DialogEditor
         /// <summary>
         /// An edited name shows red while another dialog already has it.
         /// </summary>
-        private unsafe void form_TaskName_TextChanged(object sender, EventArgs e)
+        private unsafe void OnDialogNameTextChanged(object sender, EventArgs e)
         {
             NativeString* name = Module1.NewNativeString(this.edDialogName.Text);
-            bool used = this.edDialogName.Text != this.initTaskNameText && GameDialogs.DialogsList.IndexOf(this.controller.GetDialogList(), name) != null;
+            bool used = this.edDialogName.Text != this.initDialogNameText && GameDialogs.DialogsList.IndexOf(this.controller.GetDialogList(), name) != null;
             TriggerEditor.TriggerEditorSystem.FreeString(name);
             this.edDialogName.ForeColor = used ? Color.Red : Color.Black;
         }
 
-        private unsafe void form_TaskNameApply(object sender, EventArgs e)
+        private unsafe void OnDialogNameApply(object sender, EventArgs e)
         {
             NativeString* name = Module1.NewNativeString(this.edDialogName.Text);
             this.controller.OnDialogNameChanging(name);
@@ -719,7 +719,7 @@ namespace DialogEditor
         public GroupBox grpMessages;
         public GroupBox grpSlots;
         private GroupBox groupBox2;
-        private string initTaskNameText;
+        private string initDialogNameText;
         private ListViewControl lstMessages;
         private ListViewControl lstSlots;
         private Splitter splitter1;
@@ -746,6 +746,6 @@ namespace DialogEditor
         private MenuItem menuItem3;
         private MenuItem menuItem5;
         private MenuItem menuItem9;
-        private Panel pTaskProperty;
+        private Panel pDialogProperty;
     }
 }

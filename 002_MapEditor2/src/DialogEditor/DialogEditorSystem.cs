@@ -72,7 +72,7 @@ namespace DialogEditor
 		/// <summary>
 		/// Appends the names of the edited dialogs to a vector of strings.
 		/// </summary>
-		public void FillGameDialogNames( std.CommandBase* names )
+		public void FillGameDialogNames( std.StringVector* names )
 		{
 			for( int i = 0; i < dialogs->count; i++ )
 			{

@@ -10,7 +10,7 @@ namespace DotNetLib
         public unsafe AppConfig(std.NativeString* cfg_filename)
         {
             cfgFilename = new String(Module1.GetCString(cfg_filename));
-            TXML.Document* mem = (TXML.Document*)Module1.new_cppmem(32u);
+            TXML.Document* mem = (TXML.Document*)Module1.@new(32u);
             try
             {
                 // Native memory of 32 bytes is built in place; if the constructor throws, the
@@ -19,7 +19,7 @@ namespace DotNetLib
             }
             catch
             {
-                Module1.delete_cppmem(mem);
+                Module1.delete(mem);
                 throw;
             }
         }
@@ -32,7 +32,7 @@ namespace DotNetLib
                 // The document's contents are released before its own memory is freed, and the
                 // field is cleared so a repeat Dispose does nothing.
                 Module1.DestroyDocument(document);
-                Module1.delete_cppmem(document);
+                Module1.delete(document);
                 doc = (TXML.Document*)0;
             }
         }

@@ -9,14 +9,14 @@ namespace Draw2D
     class FastDrawControl : Panel
     {
         public delegate void DrawHandler(Graphics g);
-        public delegate void ParitalDrawHandler(Graphics g_front, Graphics g_back);
+        public delegate void PartialDrawHandler(Graphics g_front, Graphics g_back);
 
         // private data
         DrawHandler onDraw;
-        ParitalDrawHandler onParitalDraw;
+        PartialDrawHandler onPartialDraw;
         protected Bitmap backBuffer;
         protected Graphics backBufferGraphics;
-        protected bool needParitalDraw;
+        protected bool needPartialDraw;
         protected Point scrollPos;
 
         protected Size additionalSize = new Size(4, 4);
@@ -25,10 +25,10 @@ namespace Draw2D
         public FastDrawControl()
         {
             this.onDraw = null;
-            this.onParitalDraw = null;
+            this.onPartialDraw = null;
             this.backBuffer = null;
             this.backBufferGraphics = null;
-            this.needParitalDraw = false;
+            this.needPartialDraw = false;
             SetStyle(ControlStyles.UserPaint, true);
             SetStyle(ControlStyles.AllPaintingInWmPaint, true);
             // Opaque with background painting skipped and no built-in double buffering: the
@@ -74,7 +74,7 @@ namespace Draw2D
                 }
             }
             scrollPos = new Point(0, 0);
-            needParitalDraw = false;
+            needPartialDraw = false;
         }
 
         public void FullDraw()
@@ -82,11 +82,11 @@ namespace Draw2D
             this.Invalidate();
         }
 
-        public void ParitalDraw(Rectangle rect)
+        public void PartialDraw(Rectangle rect)
         {
             // The rectangle argument is not stored: the whole control is invalidated and the
             // partial handler draws just its queued hexes.
-            needParitalDraw = true;
+            needPartialDraw = true;
             this.Invalidate();
         }
 
@@ -110,11 +110,11 @@ namespace Draw2D
             {
                 // The partial handler always runs first; when no partial draw was asked for, the
                 // full draw then repaints the buffer and copies all of it to the screen.
-                if (onParitalDraw != null)
+                if (onPartialDraw != null)
                 {
-                    raise_OnParitalDraw(e.Graphics, backBufferGraphics);
+                    raise_OnPartialDraw(e.Graphics, backBufferGraphics);
                 }
-                if (!needParitalDraw)
+                if (!needPartialDraw)
                 {
                     if (onDraw != null)
                     {
@@ -123,7 +123,7 @@ namespace Draw2D
                     e.Graphics.DrawImageUnscaled(backBuffer, 0, 0);
                 }
                 // Reset after each paint so an unrelated later invalidation performs a full draw.
-                needParitalDraw = false;
+                needPartialDraw = false;
             }
         }
 
@@ -152,22 +152,22 @@ namespace Draw2D
                 handler(g);
             }
         }
-        public event ParitalDrawHandler OnParitalDraw
+        public event PartialDrawHandler OnPartialDraw
         {
             [MethodImpl(MethodImplOptions.Synchronized)]
             add
             {
-                onParitalDraw = (ParitalDrawHandler)Delegate.Combine(onParitalDraw, value);
+                onPartialDraw = (PartialDrawHandler)Delegate.Combine(onPartialDraw, value);
             }
             [MethodImpl(MethodImplOptions.Synchronized)]
             remove
             {
-                onParitalDraw = (ParitalDrawHandler)Delegate.Remove(onParitalDraw, value);
+                onPartialDraw = (PartialDrawHandler)Delegate.Remove(onPartialDraw, value);
             }
         }
-        protected void raise_OnParitalDraw(Graphics g_front, Graphics g_back)
+        protected void raise_OnPartialDraw(Graphics g_front, Graphics g_back)
         {
-            ParitalDrawHandler handler = onParitalDraw;
+            PartialDrawHandler handler = onPartialDraw;
             if (handler != null)
             {
                 handler(g_front, g_back);

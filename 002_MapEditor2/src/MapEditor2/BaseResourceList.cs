@@ -20,7 +20,7 @@ namespace MapEditor2
         public unsafe BaseResourceList()
         {
             // create list
-            list = (std.NativeList*)Module1.new_cppmem((uint)sizeof(std.NativeList));
+            list = (std.NativeList*)Module1.@new((uint)sizeof(std.NativeList));
             // Offsets 4, 8 and 12 are zeroed so the list starts empty and GetInfoCount returns 0
             // before anything is added.
             if (list != null)
@@ -66,12 +66,12 @@ namespace MapEditor2
                 void* storage = (void*)*(int*)((byte*)list + 4);
                 if (storage != null)
                 {
-                    Module1.delete_cppmem(storage);
+                    Module1.delete(storage);
                 }
                 *(int*)((byte*)list + 4) = 0;
                 *(int*)((byte*)list + 8) = 0;
                 *(int*)((byte*)list + 12) = 0;
-                Module1.delete_cppmem(list);
+                Module1.delete(list);
                 // Cleared so a second Dispose call finds null and does nothing.
                 list = (std.NativeList*)0;
             }

@@ -20,14 +20,14 @@ namespace MapEditor2
 		/// </summary>
 		public DivUnitSelectBox()
 		{
-			_Init();
+			AddAllUnitTypes();
 		}
 
 		// Offers every unit type of the resources (tag: index in the unit collection); the same
 		// type may be picked more than once.
-		private unsafe void _Init()
+		private unsafe void AddAllUnitTypes()
 		{
-			SetDublicateEnabled(true);
+			SetDuplicatesEnabled(true);
 			SetRemoveFromAll(false);
 			SetImages(DocResourceRepository.Get.GetSmallImages());
 			DocResource_UnitCollection* units = MapEditor.Get.GetUnitsResources();

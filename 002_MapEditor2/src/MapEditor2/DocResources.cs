@@ -203,16 +203,16 @@ namespace MapEditor2
 	/// map) 0, node 4, two lists at 36 and 68.
 	/// </summary>
 	[StructLayout(LayoutKind.Explicit, Size = 84)]
-	public unsafe partial struct ZoneListPairA
+	public unsafe partial struct BuildingPropsChange
 	{
 		[FieldOffset(0)] public int props;
 		[FieldOffset(36)] public RawVector first;
 		[FieldOffset(68)] public RawVector second;
 	}
 
-	/// <summary>New properties of a location: the edited AltLocation* 0, as ZoneListPairA.</summary>
+	/// <summary>New properties of a location: the edited AltLocation* 0, as BuildingPropsChange.</summary>
 	[StructLayout(LayoutKind.Explicit, Size = 84)]
-	public unsafe partial struct ZoneListPairB
+	public unsafe partial struct LocationPropsChange
 	{
 		[FieldOffset(0)] public int props;
 		[FieldOffset(36)] public RawVector first;
@@ -340,8 +340,8 @@ namespace MapEditor2
 	{
 		[FieldOffset(0)] public DocResourceCollection Base;
 		[FieldOffset(180)] public RawVector vec;
-		[FieldOffset(196)] public std.CommandBase primary;
-		[FieldOffset(212)] public std.CommandBase secondary;
+		[FieldOffset(196)] public std.StringVector primary;
+		[FieldOffset(212)] public std.StringVector secondary;
 		public RawVector* Array { get { fixed (RawVector* p = &vec) return p; } }
 		public DocResource* View(int i) { return (DocResource*)vec.At(i); }
 	}

@@ -22,10 +22,10 @@ namespace MapEditor2
 		private System.Windows.Forms.Button bNext;
 		private unsafe std.LevelList* m;
 		/// <summary>
-		/// Native lists allocated in __Init; selPerks is freed and replaced on every level change.
+		/// Native lists allocated in CreatePerkListsAndImages; selPerks is freed and replaced on every level change.
 		/// </summary>
-		private unsafe CommandBase* havePerks;
-		private unsafe CommandBase* addedPerks;
+		private unsafe StringVector* havePerks;
+		private unsafe StringVector* addedPerks;
 		private Int32 curLevel;
 		private System.Windows.Forms.ImageList allImgs;
 		/// <summary>
@@ -35,7 +35,7 @@ namespace MapEditor2
 		private int perksCount;
 		private System.Windows.Forms.GroupBox gbDesc;
 		private System.Windows.Forms.TextBox tbDesc;
-		private unsafe CommandBase* selPerks;
+		private unsafe StringVector* selPerks;
 		private System.Windows.Forms.Button bSel2;
 		private System.Windows.Forms.Button bSel3;
 		private System.Windows.Forms.Label lSel1;
@@ -49,7 +49,7 @@ namespace MapEditor2
 			// Required for Windows Form Designer support
 			//
 			this.InitializeComponent();
-			this.__Init();
+			this.CreatePerkListsAndImages();
 
 			MapEditor2.Localization.EditorLocManager.Get.LocalizeForm(this, null);
 		}
@@ -336,12 +336,12 @@ namespace MapEditor2
 		}
 		#endregion
 
-		private unsafe void __Init()
+		private unsafe void CreatePerkListsAndImages()
 		{
 			MapEditor.Get.UserCfg.LoadForm(this);
 			curLevel = 0;
 
-			this.havePerks = (CommandBase*)Module1.@new((uint)sizeof(CommandBase));
+			this.havePerks = (StringVector*)Module1.@new((uint)sizeof(StringVector));
 			if( this.havePerks != null)
 			{
 				this.havePerks->_First = null;
@@ -349,7 +349,7 @@ namespace MapEditor2
 				this.havePerks->_End = null;
 			}
 
-			this.addedPerks = (CommandBase*)Module1.@new((uint)sizeof(CommandBase));
+			this.addedPerks = (StringVector*)Module1.@new((uint)sizeof(StringVector));
 			if( this.addedPerks != null)
 			{
 				this.addedPerks->_First = null;
@@ -357,7 +357,7 @@ namespace MapEditor2
 				this.addedPerks->_End = null;
 			}
 
-			this.selPerks = (CommandBase*)Module1.@new((uint)sizeof(CommandBase));
+			this.selPerks = (StringVector*)Module1.@new((uint)sizeof(StringVector));
 			if( this.selPerks != null)
 			{
 				this.selPerks->_First = null;
@@ -529,7 +529,7 @@ namespace MapEditor2
 		}
 
 		/// <summary>
-		/// Pairs with LoadForm in __Init so the window layout is kept between uses.
+		/// Pairs with LoadForm in CreatePerkListsAndImages so the window layout is kept between uses.
 		/// </summary>
 		private void OnClosed(object sender, System.EventArgs e)
 		{
@@ -541,13 +541,13 @@ namespace MapEditor2
 	public unsafe partial class LevelUpF
 	{
 		// Perks the unit has before the first level-up (not owned).
-		private CommandBase* unitPerks;
+		private StringVector* unitPerks;
 
 		/// <summary>
 		/// Walks through the level-up table m of a unit that starts with the perks unitPerks: at
 		/// each level the user picks one of the offered perks or spells.
 		/// </summary>
-		public static void ShowLevelUp(std.LevelList* m, CommandBase* unitPerks, Form owner)
+		public static void ShowLevelUp(std.LevelList* m, StringVector* unitPerks, Form owner)
 		{
 			if (m == null)
 				return;
@@ -565,9 +565,9 @@ namespace MapEditor2
 		{
 			Module1.FreeEntries28(havePerks);
 			for (uint i = 0; unitPerks != null && i < unitPerks->size(); i++)
-				Module1.StringVector_push(havePerks, unitPerks->_First + i);
+				Module1.StringVector_push_back(havePerks, unitPerks->_First + i);
 			for (uint i = 0; i < addedPerks->size(); i++)
-				Module1.StringVector_push(havePerks, addedPerks->_First + i);
+				Module1.StringVector_push_back(havePerks, addedPerks->_First + i);
 
 			lvUnitPerks.BeginUpdate();
 			lvUnitPerks.Items.Clear();
@@ -603,7 +603,7 @@ namespace MapEditor2
 		{
 			if (selPerks == null || selIdx < 0 || (uint)selIdx >= selPerks->size())
 				return;
-			Module1.StringVector_push(addedPerks, selPerks->_First + selIdx);
+			Module1.StringVector_push_back(addedPerks, selPerks->_First + selIdx);
 			curLevel++;
 			GoToLevel();
 		}

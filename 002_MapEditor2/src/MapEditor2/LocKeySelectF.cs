@@ -194,7 +194,7 @@ namespace MapEditor2
 		private System.Windows.Forms.Button bCancel;
 		private System.Windows.Forms.Button bAccept;
 
-        private unsafe std.CommandBase* keyList;
+        private unsafe std.StringVector* keyList;
 
 		private System.Windows.Forms.GroupBox gbList;
 		private System.Windows.Forms.GroupBox gbLoc;
@@ -216,7 +216,7 @@ namespace MapEditor2
         // Fills the list with every key of the localization table (kept in keyList too).
         private unsafe void FillKeys()
         {
-            keyList = (std.CommandBase*)Module1.@new( (uint)sizeof(std.CommandBase) );
+            keyList = (std.StringVector*)Module1.@new( (uint)sizeof(std.StringVector) );
             *(int*)((byte*)keyList + 4) = *(int*)((byte*)keyList + 8) = *(int*)((byte*)keyList + 12) = 0;
             string[] keys = Localization.EditorLocManager.Get.GetKeys();
             std.NativeString* s = (std.NativeString*)Module1.@new( (uint)sizeof(std.NativeString) );
@@ -224,7 +224,7 @@ namespace MapEditor2
             foreach( string key in keys )
             {
                 Module1.AssignString( s, key );
-                Module1.StringVector_push( keyList, s );
+                Module1.StringVector_push_back( keyList, s );
             }
             Module1.DestroyString( s );
             Module1.delete( s );

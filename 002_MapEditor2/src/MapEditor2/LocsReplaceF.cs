@@ -45,7 +45,7 @@ namespace MapEditor2
 		public LocsReplaceF()
 		{
 			// Runs before InitializeComponent so the fields are set before any control exists.
-			__LocsReplaceF();
+			LoadReplacementChoices();
 			//
 			// Required for Windows Form Designer support
 			//
@@ -151,7 +151,7 @@ namespace MapEditor2
 			this.ShowInTaskbar = false;
 			this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
 			this.Text = "#locsCaption";
-			this.Load += new System.EventHandler(this.__Load);
+			this.Load += new System.EventHandler(this.LocsReplaceF_Load);
 			this.ResumeLayout(false);
 
 		}
@@ -159,7 +159,7 @@ namespace MapEditor2
 
 		#region Load
 
-		private void __Load(object sender, EventArgs e)
+		private void LocsReplaceF_Load(object sender, EventArgs e)
 		{
 			grid.Selection.EnableMultiSelection = false;
 			grid.Selection.SelectionMode = SourceGrid2.GridSelectionMode.Row;
@@ -219,7 +219,7 @@ namespace MapEditor2
 		}
 
 		// Replacement choices per kind: no change, remove, then the known types.
-		private void __LocsReplaceF()
+		private void LoadReplacementChoices()
 		{
 			sNoChange = Localization.EditorLocManager.Get.LocalizeEditorUI("#locsNoChange");
 			sRemove = Localization.EditorLocManager.Get.LocalizeEditorUI("#locsRemove");

@@ -197,7 +197,7 @@ namespace MapEditor2
         public MainF()
         {
             this.InitializeComponent();
-            this.__MainF();
+            this.SetUpMainWindow();
         }
 
         protected override unsafe void Dispose(bool disposing)
@@ -1233,7 +1233,7 @@ namespace MapEditor2
         private unsafe void RebuildMRUList(object sender, EventArgs e)
         {
             this.mnMRUList.MenuItems.Clear();
-            CommandBase* mruList = (CommandBase*) (((IntPtr) MapEditor.Get.AppMRUList) + 4);
+            StringVector* mruList = (StringVector*) (((IntPtr) MapEditor.Get.AppMRUList) + 4);
             MenuItem item = null;
             uint first = (uint) *(((int*) mruList) + 1);
             if ((first == 0) || (((*(((int*) mruList) + 2) - ((int) first)) / sizeof(NativeString)) == 0))
@@ -1293,11 +1293,11 @@ namespace MapEditor2
 
         private unsafe void MenuEditOptions(object sender, EventArgs e)
         {
-            CommandBase* listBefore = (CommandBase*) (((IntPtr) MapEditor.Get.AppMRUList) + 4);
+            StringVector* listBefore = (StringVector*) (((IntPtr) MapEditor.Get.AppMRUList) + 4);
             int firstBefore = *(((int*) listBefore) + 1);
             uint countBefore = firstBefore == 0 ? 0 : (uint) ((*(((int*) listBefore) + 2) - firstBefore) / sizeof(NativeString));
             SettingsF.ShowSettings();
-            CommandBase* listAfter = (CommandBase*) (((IntPtr) MapEditor.Get.AppMRUList) + 4);
+            StringVector* listAfter = (StringVector*) (((IntPtr) MapEditor.Get.AppMRUList) + 4);
             int firstAfter = *(((int*) listAfter) + 1);
             uint countAfter = firstAfter == 0 ? 0 : (uint) ((*(((int*) listAfter) + 2) - firstAfter) / sizeof(NativeString));
             if (countBefore != countAfter)
@@ -1485,7 +1485,7 @@ namespace MapEditor2
 
         private void MainF_Load(object sender, EventArgs e)
         {
-            this.__OnLoad();
+            this.FinishStartup();
         }
 
         private void MainF_Closing(object sender, CancelEventArgs e)

@@ -11,7 +11,7 @@ namespace MapEditor2
     {
         private Index msHex;
 
-        private unsafe void __MainF()
+        private unsafe void SetUpMainWindow()
         {
             this.document = Module1.GetMapDocument();
             this.autoRestore = new DotNetLib.FormRestore(this);
@@ -54,7 +54,7 @@ namespace MapEditor2
             }
         }
 
-        private void __OnLoad()
+        private void FinishStartup()
         {
             this.ShowPalette(true);
             this.OnBorderChanged(MapEditor.Get.BorderMode);
@@ -122,7 +122,7 @@ namespace MapEditor2
             MenuItem item = sender as MenuItem;
             string name = item != null ? item.Text : null;
             // the toolbar button opens the most recent map
-            if (name == null && Module1.CountEntries28((std.CommandBase*)((byte*)MapEditor.Get.AppMRUList + 4)) > 0)
+            if (name == null && Module1.CountEntries28((std.StringVector*)((byte*)MapEditor.Get.AppMRUList + 4)) > 0)
                 name = new string(Module1.GetCString((std.NativeString*)*(int*)((byte*)MapEditor.Get.AppMRUList + 8)));
             if (name != null && MapEditor.Get.CheckSave() != 2)
                 this.OpenMap(name);

@@ -81,12 +81,8 @@ namespace MapEditor2
 		}
 
 		[FieldOffset(0)] public MapSize mapSize;
-		[FieldOffset(0)] public uint FieldWidth;
-		[FieldOffset(4)] public uint FieldHeight;
 		[FieldOffset(8)] public int mapBorderWidth;
-		[FieldOffset(8)] public int MapLeft;
 		[FieldOffset(12)] public int mapBorderHeight;
-		[FieldOffset(12)] public int MapTop;
 		[FieldOffset(16)] public std.NativeString preset;
 		[FieldOffset(44)] public std.NativeString image;
 		[FieldOffset(72)] public std.NativeString description;
@@ -168,8 +164,6 @@ namespace MapEditor2
 		[FieldOffset(340)] public int quality;
 		[FieldOffset(344)] public std.NativeString name;
 		[FieldOffset(372)] public int map;
-		/// <summary>The user areas live in the map: GetUAList takes the Logic::Map* slot.</summary>
-		[FieldOffset(372)] public int UserAreaList;
 		[FieldOffset(376)] public int unitManager;
 		[FieldOffset(380)] public RawVector wrongMoves;
 		[FieldOffset(396)] public Logic.Scenario scenario;

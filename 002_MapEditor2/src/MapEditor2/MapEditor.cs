@@ -553,7 +553,7 @@ partial class MapEditor : IDisposable {
 			OnUndoChanged();
 	}
 
-	public unsafe void ChangeProperties(ZoneListPairB* props)
+	public unsafe void ChangeProperties(LocationPropsChange* props)
 	{
 		// create properties change action
 		ActionLocationProps *act = (ActionLocationProps*)Module1.@new((uint)sizeof(ActionLocationProps));
@@ -566,7 +566,7 @@ partial class MapEditor : IDisposable {
 			OnUndoChanged();
 	}
 
-	public unsafe void ChangeProperties(ZoneListPairA* props)
+	public unsafe void ChangeProperties(BuildingPropsChange* props)
 	{
 		// create properties change action
 		ActionBuildingProps *act = (ActionBuildingProps*)Module1.@new((uint)sizeof(ActionBuildingProps));
@@ -768,7 +768,7 @@ partial class MapEditor : IDisposable {
 		Module1.SetUndoCount(undoStack, count);
 	}
 
-	public unsafe void FillGameDialogNames(std.CommandBase* dialogNames)
+	public unsafe void FillGameDialogNames(std.StringVector* dialogNames)
 	{
 		dialogEditor.FillGameDialogNames(dialogNames);
 	}
@@ -906,7 +906,7 @@ partial class MapEditor : IDisposable {
 		scaleInfo[0].scaleCoeff = 1.0f;
 		scaleInfo[0].riverWidth = 14;
 		scaleInfo[0].roadWidth = 10;
-		scaleInfo[0].impasableWidth = 3;
+		scaleInfo[0].impassableWidth = 3;
 		scaleInfo[0].fontSize = 8.0f;
 		scaleInfo[0].nameOffs = new Point(16, 38);
 
@@ -918,7 +918,7 @@ partial class MapEditor : IDisposable {
 		scaleInfo[1].scaleCoeff = 0.5f;
 		scaleInfo[1].riverWidth = 7;
 		scaleInfo[1].roadWidth = 5;
-		scaleInfo[1].impasableWidth = 2;
+		scaleInfo[1].impassableWidth = 2;
 		scaleInfo[1].fontSize = 8.0f;
 		scaleInfo[1].nameOffs = new Point(8, 19);
 

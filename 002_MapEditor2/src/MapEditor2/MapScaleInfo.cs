@@ -27,7 +27,7 @@ namespace MapEditor2
         public Bitmap selectionMask;
         public int riverWidth;
         public int roadWidth;
-        public int impasableWidth;
+        public int impassableWidth;
     }
 
     #endregion // VCBridge

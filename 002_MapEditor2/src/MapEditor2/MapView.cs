@@ -54,7 +54,7 @@ namespace MapEditor2
             drawControl.TabIndex = 2;
             drawControl.Visible = false;
             drawControl.OnDraw += new FastDrawControl.DrawHandler(OnMapDraw);
-            drawControl.OnParitalDraw += new FastDrawControl.ParitalDrawHandler(OnParitalDraw);
+            drawControl.OnPartialDraw += new FastDrawControl.PartialDrawHandler(OnPartialDraw);
             rebuildLocked = false;
             isMapChanged = true;
             isAllUnitsUpdated = false;
@@ -72,7 +72,7 @@ namespace MapEditor2
             MapEditor.Get.OnShowDeployChanged += new ShowItemsChangedEvent(OnShowDeployChanged);
 
             // create draw structures		
-            delayedStack = (std.DelayedDrawVector*)Module1.new_cppmem((uint)sizeof(std.DelayedDrawVector));
+            delayedStack = (std.DelayedDrawVector*)Module1.@new((uint)sizeof(std.DelayedDrawVector));
             if (delayedStack != null)
             {
                 *(int*)((byte*)delayedStack + 4) = 0;
@@ -164,7 +164,7 @@ namespace MapEditor2
 			if (updatedRectR > left && bottom > top) 
             {
                 Rectangle rect = new Rectangle(left, top, width, height);
-                drawControl.ParitalDraw(rect);
+                drawControl.PartialDraw(rect);
 			}
 		}
 
@@ -258,7 +258,7 @@ namespace MapEditor2
             }
         }
 
-        unsafe void OnParitalDraw(Graphics g_front, Graphics g_back)
+        unsafe void OnPartialDraw(Graphics g_front, Graphics g_back)
         {
             // While a full rebuild is pending, queued hexes are not drawn; the next full draw
             // covers them.
@@ -300,10 +300,10 @@ namespace MapEditor2
         {
             MapInfo* a = &Module1.GetMapDocument()->MapInfo;
             bool border = MapEditor.Get.BorderMode != 0;
-            left = border ? 0 : a->MapLeft;
-            top = border ? 0 : a->MapTop;
-            width = border ? (int)a->FieldWidth + 2 * a->MapLeft : (int)a->FieldWidth;
-            height = border ? (int)a->FieldHeight + 2 * a->MapTop : (int)a->FieldHeight;
+            left = border ? 0 : a->mapBorderWidth;
+            top = border ? 0 : a->mapBorderHeight;
+            width = border ? (int)a->mapSize.width + 2 * a->mapBorderWidth : (int)a->mapSize.width;
+            height = border ? (int)a->mapSize.height + 2 * a->mapBorderHeight : (int)a->mapSize.height;
         }
 
         // flat-topped hexes: columns hexRowDist apart, odd columns half a hex lower
@@ -351,7 +351,7 @@ namespace MapEditor2
             riverBorderPen = new Pen(Color.FromArgb(255, 20, 40, 100), info.riverWidth + 2);
             roadPen = new Pen(Color.FromArgb(255, 170, 130, 80), info.roadWidth);
             roadBorderPen = new Pen(Color.FromArgb(255, 90, 60, 30), info.roadWidth + 2);
-            impassablePen = new Pen(Color.FromArgb(255, 200, 0, 0), info.impasableWidth);
+            impassablePen = new Pen(Color.FromArgb(255, 200, 0, 0), info.impassableWidth);
             riverPen.StartCap = riverPen.EndCap = roadPen.StartCap = roadPen.EndCap = System.Drawing.Drawing2D.LineCap.Round;
 
             Module1.clear_DelayedStack(delayedStack);
@@ -598,7 +598,7 @@ namespace MapEditor2
             n->x = hex->x + dx[dir];
             n->y = hex->y + dy[dir];
             MapInfo* a = &Module1.GetMapDocument()->MapInfo;
-            return n->x >= 0 && n->y >= 0 && n->x < (int)a->FieldWidth + 2 * a->MapLeft && n->y < (int)a->FieldHeight + 2 * a->MapTop;
+            return n->x >= 0 && n->y >= 0 && n->x < (int)a->mapSize.width + 2 * a->mapBorderWidth && n->y < (int)a->mapSize.height + 2 * a->mapBorderHeight;
         }
 
         static void DrawMarker(Graphics g, Bitmap marker, Rectangle r, Point[] poly, Color tint)

@@ -533,7 +533,7 @@ public partial class MissionCompleteF : Form
       rbCheckTask.Checked = !missionType->startTask.empty;
       cbCheckTask.Enabled = rbCheckTask.Checked;
 
-      string currentTaskName = new string(missionType->startTask.name);
+      string currentTaskName = new string(missionType->startTask.c_str());
       int index = cbCheckTask.Items.IndexOf(currentTaskName);
       // SelectedIndex is set only when the name is in the list and differs from the current one.
       // This avoids a redundant selection event, and an unknown name leaves the current selection
@@ -585,7 +585,7 @@ public partial class MissionCompleteF : Form
       {
         std.NativeString* l_CutSceneName = &l_CompleteCutScene->cutSceneName;
 
-        String cutSceneName = new string(l_CutSceneName->name);
+        String cutSceneName = new string(l_CutSceneName->c_str());
         String townName = TriggerTownF.GetUIValue(&l_CompleteCutScene->issueTown);
 
 
@@ -816,7 +816,7 @@ public partial class MissionCompleteF : Form
       TriggerSystem.MissionCompleteCutScene* cutScene = &missionType->completeCutScene;
       using (TriggerVideoF f = new TriggerVideoF())
       {
-        f.SetItems(ParamEditorInfo.VideoNames(), new string(cutScene->cutSceneName.name));
+        f.SetItems(ParamEditorInfo.VideoNames(), new string(cutScene->cutSceneName.c_str()));
         if (f.ShowDialog(this) != DialogResult.OK)
           return;
         Module1.AssignString(&cutScene->cutSceneName, f.Value);

@@ -192,7 +192,7 @@ namespace MapEditor2
 
         // Включает/Выключает возможность дублирования выбранных элементов.
         // Последующие изменения не действуют, только пока компонент не был создан.
-        public void SetDublicateEnabled(bool enabled)
+        public void SetDuplicatesEnabled(bool enabled)
         {
             if (!initialized)
                 enableDuplicates = enabled;
@@ -654,7 +654,7 @@ namespace MapEditor2
         {
             Module1.FreeEntries28(&target->perks);
             for (int i = 0; i < GetSelectedItemsCount(); i++)
-                Module1.StringVector_push(&target->perks, &PerkList.Get.GetInfo(GetSelectedTag(i))->name);
+                Module1.StringVector_push_back(&target->perks, &PerkList.Get.GetInfo(GetSelectedTag(i))->name);
         }
 
     }
@@ -815,7 +815,7 @@ namespace MapEditor2
             }
 
             // Fills the list with every spell and selects those named in `have`.
-            protected unsafe void FillSpells(CommandBase* have)
+            protected unsafe void FillSpells(StringVector* have)
             {
                 SetImages(SpellList.Get.GetSmallImages());
                 for (int i = 0; i < SpellList.Get.GetInfoCount(); i++)
@@ -844,11 +844,11 @@ namespace MapEditor2
             }
 
             // Writes the names of the selected spells into v.
-            public unsafe void Apply(CommandBase* v)
+            public unsafe void Apply(StringVector* v)
             {
                 Module1.FreeEntries28(v);
                 for (int i = 0; i < GetSelectedItemsCount(); i++)
-                    Module1.StringVector_push(v, &SpellList.Get.GetInfo(GetSelectedTag(i))->name);
+                    Module1.StringVector_push_back(v, &SpellList.Get.GetInfo(GetSelectedTag(i))->name);
             }
 
          }           
@@ -884,9 +884,9 @@ namespace MapEditor2
 
     public partial class SpellsSelectBox : AbstractSpellsSelectBox
     {        
-        private unsafe std.CommandBase* spells;
+        private unsafe std.StringVector* spells;
 
-        public unsafe SpellsSelectBox(std.CommandBase* spells)
+        public unsafe SpellsSelectBox(std.StringVector* spells)
         {
             // The pointer is stored before InitItems, which runs right after it.
             this.spells = spells;
@@ -986,7 +986,7 @@ namespace MapEditor2
         {
             Module1.FreeEntries28(&target->artefacts);
             for (int i = 0; i < GetSelectedItemsCount(); i++)
-                Module1.StringVector_push(&target->artefacts, names[GetSelectedTag(i)]);
+                Module1.StringVector_push_back(&target->artefacts, names[GetSelectedTag(i)]);
         }
 
     }

@@ -110,7 +110,7 @@ namespace MapEditor2
 				removeFromReserve=enabled;
 		}
 
-		public void SetDublicateEnabled(bool enabled)
+		public void SetDuplicatesEnabled(bool enabled)
 		{
 			if(!initialized)
 				enableDuplicates=enabled;

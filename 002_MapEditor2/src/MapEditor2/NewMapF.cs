@@ -52,7 +52,7 @@ namespace MapEditor2
         private System.ComponentModel.Container components = null;
 
         /// <summary>
-        /// Set only through ShowForm; __Load dereferences it on form Load, so it must point to a
+        /// Set only through ShowForm; ShowMapInfo dereferences it on form Load, so it must point to a
         /// live MapInfo before the form is shown.
         /// </summary>
         unsafe private MapInfo* mapInfo = null;
@@ -64,7 +64,7 @@ namespace MapEditor2
             //
             InitializeComponent();
             // Must run after InitializeComponent so the controls it uses already exist.
-            __Init();
+            AddAnchorBoxAndFillLists();
 
             // Replaces the "#..." placeholder texts set in InitializeComponent with localized
             // strings.
@@ -657,7 +657,7 @@ namespace MapEditor2
         }
         #endregion
 
-        unsafe private void __Load()
+        unsafe private void ShowMapInfo()
         {
             Logic.Extention.PresetManager* mngr = TheEditor.PresetManager();
             // Selects the preset that matches the map's stored preset; this raises
@@ -732,7 +732,7 @@ namespace MapEditor2
         #region Events
         private void NewMapF_Load(object sender, System.EventArgs e)
         {
-            __Load();
+            ShowMapInfo();
         }
 
         /// <summary>
@@ -763,7 +763,7 @@ namespace MapEditor2
         // callers of the static ChangeMapProps.
         public static int LastResizeAnchor;
 
-        private unsafe void __Init()
+        private unsafe void AddAnchorBoxAndFillLists()
         {
             ab = new AnchorBox();
             ab.Location = new System.Drawing.Point(2, 2);
@@ -791,7 +791,7 @@ namespace MapEditor2
             FillCombo(cbPlaylist, Names(sounds->secondary.size() != 0 ? &sounds->secondary : &sounds->primary));
         }
 
-        private static unsafe string[] Names(CommandBase* v)
+        private static unsafe string[] Names(StringVector* v)
         {
             string[] names = new string[v->size()];
             for (uint i = 0; i < v->size(); i++)

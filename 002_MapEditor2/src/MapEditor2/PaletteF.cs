@@ -79,8 +79,8 @@ namespace MapEditor2
 		private System.ComponentModel.IContainer components;
 
 		private System.Windows.Forms.ImageList imgTabs;
-		private unsafe StdLib.IndexRemapper* unitsRemaper;
-		private unsafe StdLib.IndexRemapper* birdsRemaper;
+		private unsafe StdLib.IndexRemapper* unitsRemapper;
+		private unsafe StdLib.IndexRemapper* birdsRemapper;
 		private unsafe std.IndexVector* uaIndices;
 		private bool addingUA;
 		private bool toolChanging;
@@ -91,7 +91,7 @@ namespace MapEditor2
 			// Required for Windows Form Designer support
 			//
 			InitializeComponent();
-			__PaletteF();
+			SetUpPalette();
 		}
 
 		/// <summary>
@@ -960,7 +960,7 @@ namespace MapEditor2
 
 		private void PaletteF_Load(object sender, System.EventArgs e)
 		{
-			__Load();
+			RestoreLayoutAndBuildLists();
 		}
 
 		private void PaletteF_Closing(object sender, System.ComponentModel.CancelEventArgs e)
@@ -1072,12 +1072,12 @@ namespace MapEditor2
 					// Ground units are counted from the faction index list, not the whole
 					// collection. Button i therefore matches the i-th faction entry, the same
 					// order BuildUnits uses.
-					int units_size = unitsRemaper->Count;
+					int units_size = unitsRemapper->Count;
 
 					for(int i=0;i!=units_size;++i)
 					{
 						// if it is available selected tool
-						if(Module1.GetResourceField48((DocResource*)unitsRemaper->At(i)) == uid)
+						if(Module1.GetResourceUid((DocResource*)unitsRemapper->At(i)) == uid)
 						{
 							PushUnitButton(i);
 							MapEditor.Get.SetToolItem((int)t_tool.UNIT, i+1);
@@ -1089,12 +1089,12 @@ namespace MapEditor2
 					// The count comes from the list GetUnitCollectionList returns, but entries are
 					// read from c->Birds. Both use the 4-byte >> 2 span rule.
 					uint p0 = birds->Size==0 ? 0 : ((uint)(((birds->Last - birds->First)) >> 2));
-					int birds_size = birdsRemaper->Count;
+					int birds_size = birdsRemapper->Count;
 
 					for(int i=0;i!=birds_size;++i)
 					{
 						// if it is available selected tool
-						if(((DocResource_Unit*)birdsRemaper->At(i))->UID == uid)
+						if(((DocResource_Unit*)birdsRemapper->At(i))->UID == uid)
 						{
 							PushBirdButton(i);
 							MapEditor.Get.SetToolItem((int)t_tool.BIRD, i+1);
@@ -1373,7 +1373,7 @@ namespace MapEditor2
 			{
 				DocResource_TerrainExtra* t = c->View(i);
 				ToolBarButton tbb = new ToolBarButton();
-				tbb.ToolTipText = EditorLocManager.Get.LocalizeEditorUI(String.Format("#res{0}",new string(t->Name.C_Str)));
+				tbb.ToolTipText = EditorLocManager.Get.LocalizeEditorUI(String.Format("#res{0}",new string(t->Name.c_str())));
 				tbb.ImageIndex = t->ExtrasImageIndex;
 				tbb.Style = ToolBarButtonStyle.PushButton;
 
@@ -1443,7 +1443,7 @@ namespace MapEditor2
 			{
 				DocResource_Building* t = c->View(i);
 				ToolBarButton tbb = new ToolBarButton();
-				tbb.ToolTipText = new string(t->Name.C_Str);
+				tbb.ToolTipText = new string(t->Name.c_str());
 				tbb.ImageIndex = t->ImageIndex;
 				tbb.Style = ToolBarButtonStyle.PushButton;
 
@@ -1515,7 +1515,7 @@ namespace MapEditor2
 			{
 				DocResource_Location* t = c->View(i);
 				ToolBarButton tbb = new ToolBarButton();
-				tbb.ToolTipText = new string(t->Name.C_Str);
+				tbb.ToolTipText = new string(t->Name.c_str());
 				tbb.ImageIndex = t->ImageIndex;
 				tbb.Style = ToolBarButtonStyle.PushButton;
 
@@ -1580,23 +1580,23 @@ namespace MapEditor2
 			if(l0 != tbUnits.ImageList) tbUnits.ImageList = l0;
 
 			// BUILD FILTERED LIST
-			StdLib.IndexRemapper* remap = unitsRemaper;
-			// The remapper is reset before each rebuild. FindIndexic(t) != -1 decides which units
+			StdLib.IndexRemapper* remap = unitsRemapper;
+			// The remapper is reset before each rebuild. AddIfMatches(t) != -1 decides which units
 			// get a button, so the button index can differ from the faction index whenever entries
 			// are filtered out.
 			remap->Clear();
 			remap->Count = 0;
 
 			DocResource_UnitCollection* c = MapEditor.Get.GetUnitsResources();
-			int size = (int)Module1.CountEntries4Fr(&c->Faction);
+			int size = (int)Module1.GetIndexVectorCount(&c->Faction);
 
 			for(int i=0;i!=size;++i)
 			{
 				DocResource_Unit* t = c->ViewFaction(i);
-				if(unitsRemaper->FindIndexic(t) != -1)
+				if(unitsRemapper->AddIfMatches(t) != -1)
 				{
 					ToolBarButton tbb = new ToolBarButton();
-					tbb.ToolTipText = EditorLocManager.Get.GetLocalized(String.Format("#{0}_name",new string(t->Name.C_Str)), false, false);
+					tbb.ToolTipText = EditorLocManager.Get.GetLocalized(String.Format("#{0}_name",new string(t->Name.c_str())), false, false);
 					tbb.ImageIndex = t->ImageIndex;
 					tbb.Style = ToolBarButtonStyle.PushButton;
 
@@ -1630,7 +1630,7 @@ namespace MapEditor2
 			if(l0 != tbBirds.ImageList) tbBirds.ImageList = l0;
 
 			// BUILD FILTERED LIST
-			StdLib.IndexRemapper* remap = birdsRemaper;
+			StdLib.IndexRemapper* remap = birdsRemapper;
 			remap->Clear();
 			remap->Count = 0;
 
@@ -1642,10 +1642,10 @@ namespace MapEditor2
 			for(int i=0;i!=size;++i)
 			{
 				DocResource_Unit* t = c->ViewBird(i);
-				if(birdsRemaper->FindIndexic(t) != -1)
+				if(birdsRemapper->AddIfMatches(t) != -1)
 				{
 					ToolBarButton tbb = new ToolBarButton();
-					tbb.ToolTipText = EditorLocManager.Get.GetLocalized(String.Format("#{0}_name",new string(t->Name.C_Str)), false, false);
+					tbb.ToolTipText = EditorLocManager.Get.GetLocalized(String.Format("#{0}_name",new string(t->Name.c_str())), false, false);
 					tbb.ImageIndex = t->ImageIndex;
 					tbb.Style = ToolBarButtonStyle.PushButton;
 
@@ -1687,7 +1687,7 @@ namespace MapEditor2
 			{
 				DocResource_Deploy* t = c->View(i);
 				ToolBarButton tbb = new ToolBarButton();
-				tbb.ToolTipText = Module1.LocalizeUI(new string(t->Name.C_Str));
+				tbb.ToolTipText = Module1.LocalizeUI(new string(t->Name.c_str()));
 				tbb.ImageIndex = t->ImageIndex;
 				tbb.Style = ToolBarButtonStyle.PushButton;
 
@@ -1757,7 +1757,7 @@ namespace MapEditor2
 			{
 				DocResource_UAZone* t = c->View(i);
 				ToolBarButton tbb = new ToolBarButton();
-				tbb.ToolTipText = Module1.LocalizeUI(new string(t->Name.C_Str));
+				tbb.ToolTipText = Module1.LocalizeUI(new string(t->Name.c_str()));
 				tbb.ImageIndex = t->ImageIndex;
 				tbb.Style = ToolBarButtonStyle.PushButton;
 
@@ -1818,7 +1818,7 @@ namespace MapEditor2
 
 				// we are choosing an area tool.
 				// all public ares needs to be deselected
-				if(lbUAs.SelectedIndex>=0 && lbUAs.SelectedIndex<Module1.CountEntries4Fr(uaIndices))
+				if(lbUAs.SelectedIndex>=0 && lbUAs.SelectedIndex<Module1.GetIndexVectorCount(uaIndices))
 				{
 					// Only button 0 (new) clears the list selection. Other tools keep the selected
 					// area for editing.
@@ -1848,7 +1848,7 @@ namespace MapEditor2
 
 			// Returns to the new-area tool only when the document still has areas available to
 			// add.
-			if(Module1.UnitAttributeCount( Module1.GetUAList( Module1.GetMapDocument()->UserAreaList ) ) > 0) // we have area for adding
+			if(Module1.CountUserAreas( Module1.GetUserAreaVector( Module1.GetMapDocument()->map ) ) > 0) // we have area for adding
 			{
 				addingUA = false; // it will be a new (single or multi)
 				MapEditor.Get.SetToolItem((int)t_tool.USER_AREA,0);
@@ -1864,7 +1864,7 @@ namespace MapEditor2
 			// Any point in the temporary outline counts as an outline.
 			bool hasOutlnie = pointCount > 0;
 
-			bool hasIndex = lbUAs.SelectedIndex>=0 && lbUAs.SelectedIndex < Module1.CountEntries4Fr(uaIndices);
+			bool hasIndex = lbUAs.SelectedIndex>=0 && lbUAs.SelectedIndex < Module1.GetIndexVectorCount(uaIndices);
 		
 			if(hasOutlnie==false) // no outline! FORGET
 			{
@@ -1905,7 +1905,7 @@ namespace MapEditor2
 		
 		unsafe void UASelectedIndexChanged(object sender, System.EventArgs e)
 		{
-			if(lbUAs.SelectedIndex>=0 && lbUAs.SelectedIndex<Module1.CountEntries4Fr(uaIndices))
+			if(lbUAs.SelectedIndex>=0 && lbUAs.SelectedIndex<Module1.GetIndexVectorCount(uaIndices))
 			{
 				// get UA
 				int* i = &uaIndices->First[ lbUAs.SelectedIndex ];
@@ -1936,7 +1936,7 @@ namespace MapEditor2
 
 		unsafe void UpdateUAsVisibility()
 		{
-			bool selected = this.lbUAs.SelectedIndex >= 0 && this.lbUAs.SelectedIndex < Module1.CountEntries4Fr(uaIndices);
+			bool selected = this.lbUAs.SelectedIndex >= 0 && this.lbUAs.SelectedIndex < Module1.GetIndexVectorCount(uaIndices);
 			AreaOutline* o = &Module1.GetMapDocument()->UserAreas;
 			uint pointCount = o->Points.Size==0 ? 0 : ((uint)(((o->Points.Last - o->Points.First)) >> 4));
 			bool hasOutline = pointCount > 0;
@@ -1947,7 +1947,7 @@ namespace MapEditor2
 			bUARemove.Visible = selected && !addingUA;
 			// Cancel is shown while creating if there is an outline to drop, or areas remain
 			// available to start over with.
-			bUACancel.Visible = addingUA && (hasOutline || Module1.UnitAttributeCount( Module1.GetUAList( Module1.GetMapDocument()->UserAreaList ) ) > 0) ;
+			bUACancel.Visible = addingUA && (hasOutline || Module1.CountUserAreas( Module1.GetUserAreaVector( Module1.GetMapDocument()->map ) ) > 0) ;
 			bUAAccept.Visible = hasOutline && addingUA;
 		}
 			
@@ -1991,17 +1991,17 @@ namespace MapEditor2
 		// Start-up
 		//
 
-		private unsafe void __PaletteF()
+		private unsafe void SetUpPalette()
 		{
-			unitsRemaper = (StdLib.IndexRemapper*)Module1.@new((uint)sizeof(StdLib.IndexRemapper));
-			birdsRemaper = (StdLib.IndexRemapper*)Module1.@new((uint)sizeof(StdLib.IndexRemapper));
-			*unitsRemaper = new StdLib.IndexRemapper();
-			*birdsRemaper = new StdLib.IndexRemapper();
+			unitsRemapper = (StdLib.IndexRemapper*)Module1.@new((uint)sizeof(StdLib.IndexRemapper));
+			birdsRemapper = (StdLib.IndexRemapper*)Module1.@new((uint)sizeof(StdLib.IndexRemapper));
+			*unitsRemapper = new StdLib.IndexRemapper();
+			*birdsRemapper = new StdLib.IndexRemapper();
 			unitsFilter = NewFilter<UnitsFilter>();
 			birdsFilter = NewFilter<BirdsFilter>();
 			allFilter = NewFilter<UnitsTrueFilter>();
-			unitsRemaper->SetFilter(unitsFilter);
-			birdsRemaper->SetFilter(birdsFilter);
+			unitsRemapper->SetFilter(unitsFilter);
+			birdsRemapper->SetFilter(birdsFilter);
 			uaIndices = (std.IndexVector*)Module1.@new((uint)sizeof(std.IndexVector));
 			*(int*)((byte*)uaIndices + 4) = *(int*)((byte*)uaIndices + 8) = *(int*)((byte*)uaIndices + 12) = 0;
 
@@ -2067,7 +2067,7 @@ namespace MapEditor2
 			tb.Buttons.Add(b);
 		}
 
-		private void __Load()
+		private void RestoreLayoutAndBuildLists()
 		{
 			isLoaded = MapEditor.Get.UserCfg.LoadForm(this);
 			if (!isLoaded && Owner != null)
@@ -2125,7 +2125,7 @@ namespace MapEditor2
 
 		unsafe void KeepToolUnit(bool air, DocResource_Unit* u)
 		{
-			StdLib.IndexRemapper* remap = air ? birdsRemaper : unitsRemaper;
+			StdLib.IndexRemapper* remap = air ? birdsRemapper : unitsRemapper;
 			int item = 0;
 			for(int i=0;i<remap->Count;++i)
 				if((DocResource_Unit*)remap->At(i) == u)
@@ -2151,7 +2151,7 @@ namespace MapEditor2
 			{
 				DocResource_Terrain* t = c->View(i);
 				ToolBarButton tbb = new ToolBarButton();
-				tbb.ToolTipText = EditorLocManager.Get.LocalizeEditorUI(String.Format("#res{0}",new string(t->Name.C_Str)));
+				tbb.ToolTipText = EditorLocManager.Get.LocalizeEditorUI(String.Format("#res{0}",new string(t->Name.c_str())));
 				tbb.ImageIndex = t->ImageIndex;
 				tbb.Style = ToolBarButtonStyle.PushButton;
 				tbTerrain.Buttons.Add( tbb );
@@ -2192,7 +2192,7 @@ namespace MapEditor2
 				if(i == id)
 					UpdateUnitInfo( b.ToolTipText );
 			}
-			tbUnitInfo.Text = id < 0 ? "" : UnitDescription(unitsRemaper, id);
+			tbUnitInfo.Text = id < 0 ? "" : UnitDescription(unitsRemapper, id);
 		}
 
 		unsafe void PushBirdButton(int id)
@@ -2209,22 +2209,22 @@ namespace MapEditor2
 				if(i == id)
 					UpdateBirdInfo( b.ToolTipText );
 			}
-			tbBirdInfo.Text = id < 0 ? "" : UnitDescription(birdsRemaper, id);
+			tbBirdInfo.Text = id < 0 ? "" : UnitDescription(birdsRemapper, id);
 		}
 
 		// the unit type of a unit/bird button (the remapper keeps the shown types in button order)
 		public unsafe DocResource_Unit* GetToolUnit(bool air, int id)
 		{
-			StdLib.IndexRemapper* remap = air ? birdsRemaper : unitsRemaper;
+			StdLib.IndexRemapper* remap = air ? birdsRemapper : unitsRemapper;
 			return id >= 0 && id < remap->Count ? (DocResource_Unit*)remap->At(id) : null;
 		}
 
 		unsafe string UnitDescription(StdLib.IndexRemapper* remap, int id)
 		{
-			DocResource_Unit* t = GetToolUnit(remap == birdsRemaper, id);
+			DocResource_Unit* t = GetToolUnit(remap == birdsRemapper, id);
 			if(t == null)
 				return "";
-			return EditorLocManager.Get.GetLocalized(String.Format("#{0}_desc",new string(t->Name.C_Str)), false, false);
+			return EditorLocManager.Get.GetLocalized(String.Format("#{0}_desc",new string(t->Name.c_str())), false, false);
 		}
 
 		// the erase picture selects item 0 (erase) of the current tool
@@ -2248,7 +2248,7 @@ namespace MapEditor2
 		{
 			lbUAs.Items.Clear();
 			*(int*)((byte*)uaIndices + 8) = *(int*)((byte*)uaIndices + 4);
-			UAList* list = Module1.GetUAList(Module1.GetMapDocument()->UserAreaList);
+			UserAreaVector* list = Module1.GetUserAreaVector(Module1.GetMapDocument()->map);
 			for(int i=0;i<list->Count;++i)
 			{
 				UserArea* ua = list->At(i);
@@ -2286,7 +2286,7 @@ namespace MapEditor2
 		// takes the selected area's hexes into the outline for editing
 		unsafe void OnUAEdit(object sender, System.EventArgs e)
 		{
-			if(lbUAs.SelectedIndex>=0 && lbUAs.SelectedIndex<Module1.CountEntries4Fr(uaIndices))
+			if(lbUAs.SelectedIndex>=0 && lbUAs.SelectedIndex<Module1.GetIndexVectorCount(uaIndices))
 			{
 				int i = uaIndices->First[lbUAs.SelectedIndex];
 				MapEditor.Get.SetUAZone(Module1.GetUserArea(Module1.GetMapDocument(), i));
@@ -2296,7 +2296,7 @@ namespace MapEditor2
 
 		unsafe void OnUARemove(object sender, System.EventArgs e)
 		{
-			if(lbUAs.SelectedIndex>=0 && lbUAs.SelectedIndex<Module1.CountEntries4Fr(uaIndices))
+			if(lbUAs.SelectedIndex>=0 && lbUAs.SelectedIndex<Module1.GetIndexVectorCount(uaIndices))
 			{
 				int i = uaIndices->First[lbUAs.SelectedIndex];
 				MapEditor.Get.ClearUAZone();
@@ -2357,9 +2357,9 @@ namespace MapEditor2
 			for(int i=0;i!=tbUnitsFilters.Buttons.Count;++i)
 				tbUnitsFilters.Buttons[i].Pushed = i == id;
 			if(id == 0)
-				unitsRemaper->SetFilter(unitsFilter);
+				unitsRemapper->SetFilter(unitsFilter);
 			else
-				unitsRemaper->SetFilter(allFilter);
+				unitsRemapper->SetFilter(allFilter);
 			BuildUnits();
 			MapEditor.Get.SetToolItem((int)t_tool.UNIT, 0);
 		}
@@ -2370,9 +2370,9 @@ namespace MapEditor2
 			for(int i=0;i!=tbBirdFilters.Buttons.Count;++i)
 				tbBirdFilters.Buttons[i].Pushed = i == id;
 			if(id == 0)
-				birdsRemaper->SetFilter(birdsFilter);
+				birdsRemapper->SetFilter(birdsFilter);
 			else
-				birdsRemaper->SetFilter(allFilter);
+				birdsRemapper->SetFilter(allFilter);
 			BuildBirds();
 			MapEditor.Get.SetToolItem((int)t_tool.BIRD, 0);
 		}

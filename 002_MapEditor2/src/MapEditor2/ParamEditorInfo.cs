@@ -272,7 +272,7 @@ namespace MapEditor2
 
         private static string[] UserAreaNames()
         {
-            UAList* list = Module1.GetUAList(Module1.GetMapDocument()->map);
+            UserAreaVector* list = Module1.GetUserAreaVector(Module1.GetMapDocument()->map);
             string[] names = new string[list->Count];
             for (int i = 0; i < names.Length; i++)
                 names[i] = Str(&list->At(i)->name);
@@ -302,7 +302,7 @@ namespace MapEditor2
 
         internal static string[] GameDialogNames()
         {
-            CommandBase* list = (CommandBase*)Module1.@new((uint)sizeof(CommandBase));
+            StringVector* list = (StringVector*)Module1.@new((uint)sizeof(StringVector));
             *(int*)((byte*)list + 4) = *(int*)((byte*)list + 8) = *(int*)((byte*)list + 12) = 0;
             MapEditor.Get.FillGameDialogNames(list);
             string[] names = new string[list->size()];

@@ -33,7 +33,7 @@ namespace MapEditor2
         public PoliciesF()
         {
             InitializeComponent();
-            __Init();
+            BuildPolicyMatrix();
         }
 
         /// <summary>
@@ -131,7 +131,7 @@ namespace MapEditor2
         /// The policy matrix of the scenario's factions: row faction towards column faction, one
         /// of policyNames (relation 0..2 of the engine).
         /// </summary>
-        private void __Init()
+        private void BuildPolicyMatrix()
         {
             policyNames = new string[] { "#polWar", "#polNeutral", "#polAlliance" };
             for (int i = 0; i < policyNames.Length; i++)

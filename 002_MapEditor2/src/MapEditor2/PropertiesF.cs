@@ -70,7 +70,7 @@ namespace MapEditor2
         bool ignoreNeutralFraction;
 
         int perFigureHitPoints;
-        unsafe CommandBase* divNameList;
+        unsafe StringVector* divNameList;
         int selectedDivision;
 
         UnitPerksSelectBox perksBox;
@@ -87,7 +87,7 @@ namespace MapEditor2
 		public PropertiesF()
 		{
 			InitializeComponent();
-			__Init();
+			SetUpPagesAndLists();
 			EditorLocManager.Get.LocalizeForm(this, null);
 		}
 
@@ -743,9 +743,9 @@ namespace MapEditor2
         }
         #endregion
 
-        unsafe private void __Init()
+        unsafe private void SetUpPagesAndLists()
 		{
-            CommandBase* divNames;
+            StringVector* divNames;
             int i;
             int spellCount;
             string[] upgradeNames;
@@ -778,7 +778,7 @@ namespace MapEditor2
 			// Only offsets 4, 8 and 12 of the 16-byte block are zeroed here; offset 0 is left as
 			// the allocator returns it. If anything throws before the pointer is stored, the block
 			// is freed and the exception is rethrown.
-			divNames = (CommandBase*)Module1.@new((uint)sizeof(CommandBase)); 
+			divNames = (StringVector*)Module1.@new((uint)sizeof(StringVector)); 
             try
 			{
 				if (divNames != null)
@@ -1102,8 +1102,8 @@ namespace MapEditor2
                     Module1.AssignString(name, f.eName.Text);
                     Module1.AssignString(locName, f.eLocName.Text);
                     *orient = f.orient;
-                    ZoneListPairA a = new ZoneListPairA();
-                    ZoneListPairB p = new ZoneListPairB();
+                    BuildingPropsChange a = new BuildingPropsChange();
+                    LocationPropsChange p = new LocationPropsChange();
                     a.props = (int)b;
                     p.props = (int)l;
                     if (b != null)
@@ -1226,7 +1226,7 @@ namespace MapEditor2
             for (int i = 0; i <= 8; i++)
             {
                 string name = i == 0 ? "-" : i.ToString();
-                Module1.StringVector_push(divNameList, name);
+                Module1.StringVector_push_back(divNameList, name);
                 cbDivision.Items.Add(name);
             }
         }
@@ -1270,7 +1270,7 @@ namespace MapEditor2
             {
                 gb.NewRow();
                 gb.AddFixedCell(l.ToString());
-                CommandBase* offered = UpgradeInfo.Get.Level(m, l);
+                StringVector* offered = UpgradeInfo.Get.Level(m, l);
                 for (uint i = 0; i < offered->size(); i++)
                     gb.AddFixedCell(UpgradeName(offered->_First + i));
             }
@@ -1300,10 +1300,10 @@ namespace MapEditor2
         // Tries the level-up table with the perks chosen on the Perks tab.
         private unsafe void OnTest(object sender, EventArgs e)
         {
-            CommandBase* perks = (CommandBase*)Module1.@new((uint)sizeof(CommandBase));
+            StringVector* perks = (StringVector*)Module1.@new((uint)sizeof(StringVector));
             *(int*)((byte*)perks + 4) = *(int*)((byte*)perks + 8) = *(int*)((byte*)perks + 12) = 0;
             for (int i = 0; i < perksBox.GetSelectedItemsCount(); i++)
-                Module1.StringVector_push(perks, &PerkList.Get.GetInfo(perksBox.GetSelectedTag(i))->name);
+                Module1.StringVector_push_back(perks, &PerkList.Get.GetInfo(perksBox.GetSelectedTag(i))->name);
             LevelUpF.ShowLevelUp(UpgradeInfo.Get.Find(upgradeTableName), perks, this);
             Module1.FreeEntries28(perks);
             Module1.delete(perks);

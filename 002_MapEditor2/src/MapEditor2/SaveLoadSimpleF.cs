@@ -17,7 +17,7 @@ namespace MapEditor2
 		private System.Windows.Forms.RadioButton rbMultiplayer;
 		private System.Windows.Forms.RadioButton rbSingle;
 		private System.Windows.Forms.TextBox eName;
-		private System.Windows.Forms.ListBox lbMssions;
+		private System.Windows.Forms.ListBox lbMissions;
 		private System.Windows.Forms.Panel pIcon;
 		private System.Windows.Forms.Button bOk;
 		private System.Windows.Forms.Button bCancel;
@@ -39,13 +39,13 @@ namespace MapEditor2
 		private NativeString* campaignName;
 		private NativeString* missionsPath;
 		private bool tryingToSelectMission = false;
-		private bool changingMisionType = false;
+		private bool changingMissionType = false;
 
 		public SaveLoadSimpleF( bool save)
 		{
 			// Runs before InitializeComponent because it only resets fields and creates native
 			// strings, so no control is needed yet.
-			__Init();
+			CreateNativeStrings();
 			InitializeComponent();
 
 			// Mode texts replace the designer captions with "#" keys that LocalizeForm then
@@ -96,7 +96,7 @@ namespace MapEditor2
 			System.Resources.ResourceManager resources = new System.Resources.ResourceManager(typeof(SaveLoadSimpleF));
 			this.pMissions = new System.Windows.Forms.Panel();
 			this.gbMissions = new System.Windows.Forms.GroupBox();
-			this.lbMssions = new System.Windows.Forms.ListBox();
+			this.lbMissions = new System.Windows.Forms.ListBox();
 			this.gbName = new System.Windows.Forms.GroupBox();
 			this.eName = new System.Windows.Forms.TextBox();
 			this.gbType = new System.Windows.Forms.GroupBox();
@@ -129,7 +129,7 @@ namespace MapEditor2
 			// 
 			// gbMissions
 			// 
-			this.gbMissions.Controls.Add(this.lbMssions);
+			this.gbMissions.Controls.Add(this.lbMissions);
 			this.gbMissions.Dock = System.Windows.Forms.DockStyle.Fill;
 			this.gbMissions.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
 			this.gbMissions.Location = new System.Drawing.Point(0, 108);
@@ -139,17 +139,17 @@ namespace MapEditor2
 			this.gbMissions.TabStop = false;
 			this.gbMissions.Text = "Список ранее созданных миссий";
 			// 
-			// lbMssions
+			// lbMissions
 			// 
-			this.lbMssions.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
-			this.lbMssions.Dock = System.Windows.Forms.DockStyle.Fill;
-			this.lbMssions.Font = new System.Drawing.Font("Microsoft Sans Serif", 9.75F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((System.Byte)(204)));
-			this.lbMssions.ItemHeight = 16;
-			this.lbMssions.Location = new System.Drawing.Point(3, 16);
-			this.lbMssions.Name = "lbMssions";
-			this.lbMssions.Size = new System.Drawing.Size(194, 194);
-			this.lbMssions.TabIndex = 0;
-			this.lbMssions.SelectedIndexChanged += new System.EventHandler(this.lbMssions_SelectedIndexChanged);
+			this.lbMissions.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
+			this.lbMissions.Dock = System.Windows.Forms.DockStyle.Fill;
+			this.lbMissions.Font = new System.Drawing.Font("Microsoft Sans Serif", 9.75F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((System.Byte)(204)));
+			this.lbMissions.ItemHeight = 16;
+			this.lbMissions.Location = new System.Drawing.Point(3, 16);
+			this.lbMissions.Name = "lbMissions";
+			this.lbMissions.Size = new System.Drawing.Size(194, 194);
+			this.lbMissions.TabIndex = 0;
+			this.lbMissions.SelectedIndexChanged += new System.EventHandler(this.lbMissions_SelectedIndexChanged);
 			// 
 			// gbName
 			// 
@@ -307,10 +307,10 @@ namespace MapEditor2
 		#endregion
 
 		//инициализация
-		private void __Init()
+		private void CreateNativeStrings()
 		{
 			tryingToSelectMission=false;
-			changingMisionType=false;
+			changingMissionType=false;
 			isLoaded=false;
 
 			// 28 raw bytes per native string. If ConstructString throws, the finally frees them;
@@ -448,14 +448,14 @@ namespace MapEditor2
 		/// </summary>
 		private void FillMissions(int type)
 		{
-			changingMisionType = true;
+			changingMissionType = true;
 			Module1.AssignString(missionsPath, MissionsFolder(type));
-			lbMssions.Items.Clear();
+			lbMissions.Items.Clear();
 			string folder = MissionsFolder(type);
 			if (System.IO.Directory.Exists(folder))
 				foreach (string file in System.IO.Directory.GetFiles(folder, "*.xml", type == 2 ? System.IO.SearchOption.AllDirectories : System.IO.SearchOption.TopDirectoryOnly))
-					lbMssions.Items.Add(System.IO.Path.GetFileNameWithoutExtension(file));
-			changingMisionType = false;
+					lbMissions.Items.Add(System.IO.Path.GetFileNameWithoutExtension(file));
+			changingMissionType = false;
 			eName_TextChanged(null, null);
 		}
 
@@ -465,19 +465,19 @@ namespace MapEditor2
 			if (tryingToSelectMission)
 				return;
 			tryingToSelectMission = true;
-			lbMssions.SelectedIndex = lbMssions.Items.IndexOf(eName.Text);
+			lbMissions.SelectedIndex = lbMissions.Items.IndexOf(eName.Text);
 			tryingToSelectMission = false;
 			lError.Text = "";
 		}
 
 		// Picking a mission takes its name and shows its picture (<name>.png/.bmp beside it).
-		private void lbMssions_SelectedIndexChanged(object sender, System.EventArgs e)
+		private void lbMissions_SelectedIndexChanged(object sender, System.EventArgs e)
 		{
-			string name = lbMssions.SelectedIndex >= 0 ? (string)lbMssions.SelectedItem : null;
+			string name = lbMissions.SelectedIndex >= 0 ? (string)lbMissions.SelectedItem : null;
 			imgPreview.Image = null;
 			if (name == null)
 				return;
-			if (!tryingToSelectMission && !changingMisionType)
+			if (!tryingToSelectMission && !changingMissionType)
 			{
 				tryingToSelectMission = true;
 				eName.Text = name;

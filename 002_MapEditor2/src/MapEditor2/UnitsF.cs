@@ -30,7 +30,7 @@ namespace MapEditor2
 			InitializeComponent();
 			// Runs after InitializeComponent because it fills lv and restores the saved form
 			// layout, and before localization so the "#" keys on the controls get translated.
-			__Init();
+			SetUpUnitList();
 			Localization.EditorLocManager.Get.LocalizeForm(this, null);
 		}
 
@@ -180,7 +180,7 @@ namespace MapEditor2
 		}
 
 		#region Init and events
-		private void __Init()
+		private void SetUpUnitList()
 		{
 			lv.SmallImageList = DocResourceRepository.Get.GetSmallImages();
 			lv.LargeImageList = DocResourceRepository.Get.GetBigImages();
@@ -346,7 +346,7 @@ namespace MapEditor2
 
 		private void OnClosed(object sender, System.EventArgs e)
 		{
-			// Pairs with LoadForm in __Init so the layout persists between openings.
+			// Pairs with LoadForm in SetUpUnitList so the layout persists between openings.
 			MapEditor.Get.UserCfg.SaveForm(this);
 		}
 		#endregion

@@ -36,9 +36,9 @@ namespace MapEditor2
             foreach (KeyValuePair<string, List<string[]>> table in rows)
             {
                 int* list = (int*)Module1.@new((uint)sizeof(std.LevelList));
-                int* buffer = (int*)Module1.@new((uint)(sizeof(CommandBase) * table.Value.Count));
+                int* buffer = (int*)Module1.@new((uint)(sizeof(StringVector) * table.Value.Count));
                 for (int i = 0; i < table.Value.Count; i++)
-                    FillStrings((CommandBase*)(buffer + 4 * i), table.Value[i]);
+                    FillStrings((StringVector*)(buffer + 4 * i), table.Value[i]);
                 list[1] = (int)buffer;
                 list[2] = list[3] = (int)(buffer + 4 * table.Value.Count);
                 tables[table.Key] = (IntPtr)list;
@@ -46,7 +46,7 @@ namespace MapEditor2
         }
 
         // Makes v (16 bytes) a vector holding copies of the names.
-        private static void FillStrings(CommandBase* v, string[] names)
+        private static void FillStrings(StringVector* v, string[] names)
         {
             int* header = (int*)v;
             header[1] = header[2] = header[3] = 0;
@@ -72,18 +72,18 @@ namespace MapEditor2
         }
 
         // Level entries (vector<string>) of a table.
-        public CommandBase* Level(std.LevelList* m, int level)
+        public StringVector* Level(std.LevelList* m, int level)
         {
-            return (CommandBase*)(*(int*)((byte*)m + 4) + 16 * (level - 1));
+            return (StringVector*)(*(int*)((byte*)m + 4) + 16 * (level - 1));
         }
 
         // New vector (arena; the caller frees it with FreeEntries28 + delete) of the names offered
         // at `level` (1-based) that are not in havePerks yet.
-        public CommandBase* PerkRequest(std.LevelList* m, CommandBase* havePerks, int level)
+        public StringVector* PerkRequest(std.LevelList* m, StringVector* havePerks, int level)
         {
             if (m == null || level < 1 || level > m->size())
                 return null;
-            CommandBase* offered = Level(m, level);
+            StringVector* offered = Level(m, level);
             List<string> names = new List<string>();
             for (uint i = 0; i < offered->size(); i++)
             {
@@ -93,7 +93,7 @@ namespace MapEditor2
                 if (!have)
                     names.Add(new string(Module1.GetCString(offered->_First + i)));
             }
-            CommandBase* result = (CommandBase*)Module1.@new((uint)sizeof(CommandBase));
+            StringVector* result = (StringVector*)Module1.@new((uint)sizeof(StringVector));
             FillStrings(result, names.ToArray());
             return result;
         }

@@ -64,7 +64,7 @@ namespace MapEditor2
             edTime.Enabled = lbTasks.Enabled = edGold.Enabled = tbArtefacts.Enabled = tbUnits.Enabled = cbEnabled.Checked;
         }
 
-        private static string Join(CommandBase* v)
+        private static string Join(StringVector* v)
         {
             string[] names = new string[v->size()];
             for (uint i = 0; i < v->size(); i++)
@@ -72,12 +72,12 @@ namespace MapEditor2
             return String.Join(", ", names);
         }
 
-        private static void Split(CommandBase* v, string text)
+        private static void Split(StringVector* v, string text)
         {
             Module1.FreeEntries28(v);
             foreach (string part in text.Split(','))
                 if (part.Trim().Length != 0)
-                    Module1.StringVector_push(v, part.Trim());
+                    Module1.StringVector_push_back(v, part.Trim());
         }
 
         // Shows the victory level vt (title: #key); taskNames are the tasks of the triggers.
@@ -113,7 +113,7 @@ namespace MapEditor2
             victory->time = (int)edTime.Value;
             Module1.FreeEntries28(&victory->tasks);
             foreach (object task in lbTasks.CheckedItems)
-                Module1.StringVector_push(&victory->tasks, (string)task);
+                Module1.StringVector_push_back(&victory->tasks, (string)task);
             victory->reward.gold = (int)edGold.Value;
             Split(&victory->reward.artefacts, tbArtefacts.Text);
             Split(&victory->reward.units, tbUnits.Text);

@@ -258,7 +258,7 @@ namespace TriggerEditor
 			Task* task_context = TryGetTask();
 			if( task_context != null )
 			{
-				Logic.Scenario* scenarioParams = &Module1.GetMainParams()->scenario;
+				Logic.Scenario* scenarioParams = &Module1.GetMapDocument()->scenario;
 				// Maps the current player type to the head team's relation type in the scenario
 				// fractions. If the result is unchanged, the views are not told.
 				int new_player_type = Module1.ScenarioTeam_get_head_team_rel_type( Module1.GetScenarioFractions( scenarioParams ), task_context->playerType );
@@ -399,30 +399,30 @@ namespace TriggerEditor
 		public unsafe void OnParamRemove( TaskParamTree.ItemHolder item_info, TaskParamTree.ItemHolder root_info )
 		{
 			// A remove needs both the item and its parent list; the top-level header is passed
-			// with a null uid and does nothing.
-			if( item_info.uid != null &&
-				root_info != null && root_info.uid != null )
+			// with a null paramList and does nothing.
+			if( item_info.paramList != null &&
+				root_info != null && root_info.paramList != null )
 			{
 				// Views are told before the native node is freed, because DoParamAction reads
-				// item_info.uid to build the caption and image.
+				// item_info.paramList to build the caption and image.
 				DoParamAction( PARAM_ACTION_REMOVE, root_info, item_info );
 
 				// Remove item from parameters list
-				int pos = Module1.ParameterValueList_indexOf( root_info.uid, item_info.uid );
-				Module1.ParameterValueList_remove( root_info.uid, item_info.uid );
-				ParameterValueList* removed_item = item_info.uid;
+				int pos = Module1.ParameterValueList_indexOf( root_info.paramList, item_info.paramList );
+				Module1.ParameterValueList_remove( root_info.paramList, item_info.paramList );
+				ParameterValueList* removed_item = item_info.paramList;
 				if( removed_item != null )
 				{
 					Module1.ParameterValueList_destroy( removed_item );
-					// After this, item_info.uid points at freed memory and must not be read again.
+					// After this, item_info.paramList points at freed memory and must not be read again.
 					Module1.delete( removed_item );
 				}
 
 				// Try select next item
-				ParameterValueList* new_item = Module1.ParameterValueList_get( root_info.uid, pos ); 
+				ParameterValueList* new_item = Module1.ParameterValueList_get( root_info.paramList, pos ); 
 				if( new_item == null )
 				{
-					new_item = Module1.ParameterValueList_get( root_info.uid, pos - 1 );
+					new_item = Module1.ParameterValueList_get( root_info.paramList, pos - 1 );
 					if( new_item == null )
 					{
 						// The list is now empty, so the selection falls back to the parent header.
@@ -437,7 +437,7 @@ namespace TriggerEditor
 				// A holder copied from the root is still flagged top level, so the flag is
 				// cleared. Otherwise DoActiveParamChanged would refuse edit, remove and move.
 				new_selected.isTopLevel = false;	// because detected child item
-				new_selected.uid = new_item;
+				new_selected.paramList = new_item;
 				OnParamSelected( new_selected );
 			}
 		}
@@ -449,10 +449,10 @@ namespace TriggerEditor
 		/// <param name="root_info">Root item</param>
 		public unsafe void OnParamMoveUp( TaskParamTree.ItemHolder item_info, TaskParamTree.ItemHolder root_info )
 		{
-			ParameterValueList* child = item_info.uid;
+			ParameterValueList* child = item_info.paramList;
 			if( child != null && root_info != null )
 			{
-				ParameterValueList* root_pvl = root_info.uid;
+				ParameterValueList* root_pvl = root_info.paramList;
 				// Views are told only if the native list really moved the item, for example not
 				// when it is already first.
 				if( root_pvl != null && Module1.ParameterValueList_moveItemUp( root_pvl, child ) )
@@ -471,10 +471,10 @@ namespace TriggerEditor
 		/// <param name="root_info">Root item</param>
 		public unsafe void OnParamMoveDown( TaskParamTree.ItemHolder item_info, TaskParamTree.ItemHolder root_info )
 		{
-			ParameterValueList* child = item_info.uid;
+			ParameterValueList* child = item_info.paramList;
 			if( child != null && root_info != null )
 			{
-				ParameterValueList* root_pvl = root_info.uid;
+				ParameterValueList* root_pvl = root_info.paramList;
 				if( root_pvl != null && Module1.ParameterValueList_moveItemDown( root_pvl, child ) )
 				{
 					DoParamAction( PARAM_ACTION_MOVE_DOWN, root_info, item_info );
@@ -668,7 +668,7 @@ namespace TriggerEditor
 				selectedParamDesc.isTopLevel = true;
 				selectedParamDesc.listType = LIST_CONDITIONS;
 				selectedParamDesc.completeType = COMPLETE_SUCCESS;
-				selectedParamDesc.uid = task_context->compldPVL[ COMPLETE_SUCCESS ];
+				selectedParamDesc.paramList = task_context->compldPVL[ COMPLETE_SUCCESS ];
 				DoActiveParamChanged();
 			}
 		}
@@ -697,7 +697,7 @@ namespace TriggerEditor
 			if( task_context != null )
 			{
 				TaskParamTree.ItemHolder info = this.selectedParamDesc;
-				if( info.uid != null )
+				if( info.paramList != null )
 				{
 					actions_enabled = PARAM_CAN_ADD;
 
@@ -717,14 +717,14 @@ namespace TriggerEditor
 						// The index listType * 2 + completeType covers 0 to 3. With LIST_ACTIONS
 						// it goes past the two-element conditions index into what follows
 						// compldPVL.
-						ParameterValueList* grp_pvl = Module1.ParameterValueList_findParent( task_context->compldPVL[ info.listType * 2 + info.completeType ], info.uid );
+						ParameterValueList* grp_pvl = Module1.ParameterValueList_findParent( task_context->compldPVL[ info.listType * 2 + info.completeType ], info.paramList );
 						if( grp_pvl != null )
 						{
-							if( Module1.ParameterValueList_canMoveItemUp( grp_pvl, this.selectedParamDesc.uid ) )
+							if( Module1.ParameterValueList_canMoveItemUp( grp_pvl, this.selectedParamDesc.paramList ) )
 							{
 								actions_enabled |= PARAM_CAN_MOVE_UP;
 							}
-							if( Module1.ParameterValueList_canMoveItemDown( grp_pvl, this.selectedParamDesc.uid ) )
+							if( Module1.ParameterValueList_canMoveItemDown( grp_pvl, this.selectedParamDesc.paramList ) )
 							{
 								actions_enabled |= PARAM_CAN_MOVE_DOWN;
 							}
@@ -733,7 +733,7 @@ namespace TriggerEditor
 				}
 				else
 				{
-					// A holder with a list and branch but no uid is an empty header, and items can
+					// A holder with a list and branch but no paramList is an empty header, and items can
 					// still be added to it.
 					if( info.completeType != -1 &&
 						info.listType != -1 )
@@ -757,7 +757,7 @@ namespace TriggerEditor
 			item_info.itemHolder = this.selectedParamDesc;
 
 			TaskParamTree.ItemHolder info = this.selectedParamDesc;
-			if( info.uid != null )
+			if( info.paramList != null )
 			{
 				// The top-level actions header has no info string of its own, so its caption is
 				// fixed as in FillTaskActions.
@@ -767,10 +767,10 @@ namespace TriggerEditor
 				}
 				else
 				{
-					item_info.caption = MapEditor2.ParamEditorInfo.CreateInfoString( info.uid, true );
+					item_info.caption = MapEditor2.ParamEditorInfo.CreateInfoString( info.paramList, true );
 				}
 
-				item_info.imageIndex = GetTaskParamImageIndex( info.uid, info.listType );
+				item_info.imageIndex = GetTaskParamImageIndex( info.paramList, info.listType );
 			}
 
 			// Process list
@@ -784,8 +784,8 @@ namespace TriggerEditor
 		{
 			TaskParamTree.TreeItemInfo item_info = new TaskParamTree.TreeItemInfo();
 			item_info.itemHolder = item;
-			item_info.caption = MapEditor2.ParamEditorInfo.CreateInfoString( item.uid, true );
-			item_info.imageIndex = GetTaskParamImageIndex( item.uid, item.listType );
+			item_info.caption = MapEditor2.ParamEditorInfo.CreateInfoString( item.paramList, true );
+			item_info.imageIndex = GetTaskParamImageIndex( item.paramList, item.listType );
 
 			// Process list
 			for( int i = 0; i < viewList.Count; i++ )
@@ -979,12 +979,12 @@ namespace TriggerEditor
 		/// </summary>
 		public unsafe void OnParamEdit( TaskParamTree.ItemHolder item_info )
 		{
-			if( item_info.uid == null )
+			if( item_info.paramList == null )
 			{
 				return;
 			}
 			SelectParam( item_info );
-			ParameterValue* value = &item_info.uid->value;
+			ParameterValue* value = &item_info.paramList->value;
 			if( MapEditor2.ParamEditorInfo.EditParameter( (int)value->type, value, triggerSystem ) )
 			{
 				RefreshParamTree( item_info );
@@ -1012,11 +1012,11 @@ namespace TriggerEditor
 			// New items go into a list header or a Logic group: the item itself if it is one,
 			// else the list holding it; never among the parameters of a condition or action.
 			TaskParamTree.ItemHolder list_info = null;
-			if( item_info.uid != null && ( item_info.isTopLevel || item_info.uid->value.type == ParameterType.Logic ) )
+			if( item_info.paramList != null && ( item_info.isTopLevel || item_info.paramList->value.type == ParameterType.Logic ) )
 			{
 				list_info = item_info;
 			}
-			else if( root_info != null && root_info.uid != null && ( root_info.isTopLevel || root_info.uid->value.type == ParameterType.Logic ) )
+			else if( root_info != null && root_info.paramList != null && ( root_info.isTopLevel || root_info.paramList->value.type == ParameterType.Logic ) )
 			{
 				list_info = root_info;
 			}
@@ -1032,7 +1032,7 @@ namespace TriggerEditor
 				Module1.delete( item );
 				return;
 			}
-			Module1.ParameterValueList_add( list_info.uid, item );
+			Module1.ParameterValueList_add( list_info.paramList, item );
 			RefreshParamTree( TaskParamTree.ItemHolder.CreateItem( item_info.listType, item_info.completeType, item ) );
 		}
 

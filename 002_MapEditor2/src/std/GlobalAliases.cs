@@ -1,6 +1,6 @@
 // Unqualified names of the native std types used by files outside namespace std (one definition each, in std).
 global using NativeString = std.NativeString;
-global using CommandBase = std.CommandBase;
+global using StringVector = std.StringVector;
 global using ResourceVectorBase = std.ResourceVectorBase;
 global using UidListBase = std.UidListBase;
 global using UidVectorBase = std.UidVectorBase;
@@ -14,7 +14,7 @@ global using random_access_iterator_tag = std.random_access_iterator_tag;
 global using UnitList = std.UnitList;
 global using ResourceAllocator = std.ResourceAllocator;
 global using ChangeItemAllocator = std.ChangeItemAllocator;
-global using CommandStringBase = std.CommandStringBase;
-global using ConfigNameBase = std.ConfigNameBase;
-global using ConfigPathBase = std.ConfigPathBase;
-global using ConfigStringBase = std.ConfigStringBase;
+global using RoadList = std.RoadList;
+global using SettlementList = std.SettlementList;
+global using AltLocationList = std.AltLocationList;
+global using RiverList = std.RiverList;

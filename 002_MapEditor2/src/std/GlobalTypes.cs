@@ -16,7 +16,3 @@ public struct FolderConstIterator { public int _Ptr; }
 public struct HistoryIterator { public int _Ptr; }
 public struct NodePointer { public int _Ptr; }
 [StructLayout(LayoutKind.Explicit, Size = 12)] public struct UidRange { [FieldOffset(0)] public int start; [FieldOffset(4)] public int current; [FieldOffset(8)] public int end; }
-[StructLayout(LayoutKind.Explicit, Size = 28)] public struct StringSlotA { [FieldOffset(0)] public std.NativeString s; }
-[StructLayout(LayoutKind.Explicit, Size = 28)] public struct StringSlotB { [FieldOffset(0)] public std.NativeString s; }
-[StructLayout(LayoutKind.Explicit, Size = 28)] public struct StringSlotC { [FieldOffset(0)] public std.NativeString s; }
-[StructLayout(LayoutKind.Explicit, Size = 28)] public struct StringSlotD { [FieldOffset(0)] public std.NativeString s; }

@@ -15,8 +15,6 @@ namespace std
 		{
 			fixed (NativeString* s = &this) return Module1.GetCString(s);
 		}
-		public sbyte* name { get { return c_str(); } }
-		public sbyte* C_Str { get { return c_str(); } }
 		public bool empty { get { return _Mysize == 0; } }
 		public bool Equals(NativeString* other)
 		{
@@ -30,7 +28,7 @@ namespace std
 
 	/// <summary>vector&lt;std::string&gt; (16 bytes): first 4, last 8, end 12 as 4-byte slots.</summary>
 	[StructLayout(LayoutKind.Explicit, Size = 16)]
-	public unsafe struct CommandBase
+	public unsafe struct StringVector
 	{
 		[FieldOffset(4)] int first;
 		[FieldOffset(8)] int last;
@@ -81,7 +79,7 @@ namespace std
 	/// <summary>Managed owner of a native vector of 4-byte item pointers (16-byte arena header).</summary>
 	public unsafe class PointerList
 	{
-		public byte* v = (byte*)Module1.new_cppmem(16u);
+		public byte* v = (byte*)Module1.@new(16u);
 		~PointerList() { if (v != null) { TriggerSystem.NativeVector.Free(v); Module1.delete(v); v = null; } }
 		public int size() { return TriggerSystem.NativeVector.Count(v, 4); }
 		public int this[int i] { get { return *(int*)TriggerSystem.NativeVector.At(v, 4, i); } set { *(int*)TriggerSystem.NativeVector.At(v, 4, i) = value; } }

@@ -24,9 +24,9 @@ namespace std
 	public struct SelectedItemAllocator { }
 	public struct StringMapNodeAllocator { }
 	public struct UintAllocator { }
-	public struct NativeBlockOne { }
-	public struct NativeBlockTwo { }
-	public struct NativeSlot { }
+	public struct DialogSlotAllocator { }
+	public struct DialogMessageAllocator { }
+	public struct TuvItemAllocator { }
 	public struct XmlValueAllocator { }
 	public struct PerkPropertyAllocator { }
 	public struct LoadResultAllocator { }
@@ -34,7 +34,7 @@ namespace std
 	public struct CategoryInfoAllocator { }
 	public struct DialogAllocator { }
 	public struct UserAreaAllocator { }
-	public struct NativeValue { }
+	public struct TaskGroupPointerAllocator { }
 	[StructLayout(LayoutKind.Explicit, Size = 16)] public struct AttackInfoVector { [FieldOffset(4)] public int _Myfirst; [FieldOffset(8)] public int _Mylast; [FieldOffset(12)] public int _Myend; }
 	[StructLayout(LayoutKind.Explicit, Size = 16)] public struct ChangeItemVectorBase { [FieldOffset(4)] public int _Myfirst; [FieldOffset(8)] public int _Mylast; [FieldOffset(12)] public int _Myend; }
 	[StructLayout(LayoutKind.Explicit, Size = 16)] public struct DelayedDrawVector { [FieldOffset(4)] public int _Myfirst; [FieldOffset(8)] public int _Mylast; [FieldOffset(12)] public int _Myend; }
@@ -75,22 +75,22 @@ namespace std
 		public struct iterator { public int _Ptr; }
 		public struct const_iterator { public int _Ptr; }
 	}
-	[StructLayout(LayoutKind.Explicit, Size = 12)] public struct CommandStringBase
+	[StructLayout(LayoutKind.Explicit, Size = 12)] public struct RoadList
 	{
 		[FieldOffset(4)] public int _Myhead; [FieldOffset(8)] public uint _Mysize;
 		public struct ListNodeLink { public int _Ptr; }
 	}
-	[StructLayout(LayoutKind.Explicit, Size = 12)] public struct ConfigNameBase
+	[StructLayout(LayoutKind.Explicit, Size = 12)] public struct SettlementList
 	{
 		[FieldOffset(4)] public int _Myhead; [FieldOffset(8)] public uint _Mysize;
 		public struct SettlementIterator { public int _Ptr; }
 	}
-	[StructLayout(LayoutKind.Explicit, Size = 12)] public struct ConfigPathBase
+	[StructLayout(LayoutKind.Explicit, Size = 12)] public struct AltLocationList
 	{
 		[FieldOffset(4)] public int _Myhead; [FieldOffset(8)] public uint _Mysize;
 		public struct MapIterator { public int _Ptr; }
 	}
-	[StructLayout(LayoutKind.Explicit, Size = 12)] public struct ConfigStringBase
+	[StructLayout(LayoutKind.Explicit, Size = 12)] public struct RiverList
 	{
 		[FieldOffset(4)] public int _Myhead; [FieldOffset(8)] public uint _Mysize;
 		public struct TreeIterator { public int _Ptr; }

@@ -3,13 +3,13 @@ namespace std
     #region VCBridge
     //----------------------------------------------------------------------
     //--------------------------------------------------------------------------------
-    unsafe struct NativeBlockA
+    unsafe struct StringAllocator
     {
         /// <summary>
         /// These assign helpers have empty bodies, so calling them copies nothing and leaves dest
         /// unchanged.
         /// </summary>
-        public static void AssignBlockA( NativeBlockA* dest, NativeBlockA* src ) { }
+        public static void AssignBlockA( StringAllocator* dest, StringAllocator* src ) { }
     }
 
     //----------------------------------------------------------------------
@@ -49,21 +49,21 @@ namespace std
     }
 
     //----------------------------------------------------------------------
-    unsafe struct NativeBlockT
+    unsafe struct HexIndexAllocator
     {
         /// <summary>
         /// Empty body; dest is not changed.
         /// </summary>
-        public static void AssignBlockT( NativeBlockT* dest, NativeBlockT* src ) { }
+        public static void AssignBlockT( HexIndexAllocator* dest, HexIndexAllocator* src ) { }
     }
 
     //----------------------------------------------------------------------
-    unsafe struct NativeBlockV
+    unsafe struct StringVectorAllocator
     {
         /// <summary>
         /// Empty body; dest is not changed.
         /// </summary>
-        public static void AssignBlockV( NativeBlockV* dest, NativeBlockV* src ) { }
+        public static void AssignBlockV( StringVectorAllocator* dest, StringVectorAllocator* src ) { }
     }
 
     //----------------------------------------------------------------------
@@ -76,21 +76,21 @@ namespace std
     }
 
     //----------------------------------------------------------------------
-    unsafe struct NativeBlockE
+    unsafe struct PlainIntAllocator
     {
         /// <summary>
         /// Empty body; dest is not changed.
         /// </summary>
-        public static void AssignBlockE( NativeBlockE* dest, NativeBlockE* src ) { }
+        public static void AssignBlockE( PlainIntAllocator* dest, PlainIntAllocator* src ) { }
     }
 
     //----------------------------------------------------------------------
-    unsafe struct NativeBlockF
+    unsafe struct IndexVectorAllocator
     {
         /// <summary>
         /// Empty body; dest is not changed.
         /// </summary>
-        public static void AssignBlockF( NativeBlockF* dest, NativeBlockF* src ) { }
+        public static void AssignBlockF( IndexVectorAllocator* dest, IndexVectorAllocator* src ) { }
     }
 
     #endregion // VCBridge

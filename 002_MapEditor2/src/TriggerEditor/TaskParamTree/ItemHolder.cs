@@ -9,7 +9,7 @@ namespace TriggerEditor.TaskParamTree
 		public bool isTopLevel;
 		public int listType = -1;
 		public int completeType = -1;
-		public TriggerSystem.ParameterValueList* uid;
+		public TriggerSystem.ParameterValueList* paramList;
 
 		public ItemHolder()
 		{
@@ -40,7 +40,7 @@ namespace TriggerEditor.TaskParamTree
 			ItemHolder holder = new ItemHolder();
 			holder.listType = list_type;
 			holder.completeType = complete_type;
-			holder.uid = item;
+			holder.paramList = item;
 			return holder;
 		}
 
@@ -49,13 +49,13 @@ namespace TriggerEditor.TaskParamTree
 			isTopLevel = other.isTopLevel;
 			listType = other.listType;
 			completeType = other.completeType;
-			uid = other.uid;
+			paramList = other.paramList;
 		}
 
 		public bool IsEqualTo( ItemHolder other )
 		{
 			return other != null && isTopLevel == other.isTopLevel && listType == other.listType &&
-				completeType == other.completeType && uid == other.uid;
+				completeType == other.completeType && paramList == other.paramList;
 		}
 	}
 }
