@@ -40,7 +40,7 @@ internal unsafe partial class Module1
 			for (int i = 0; i < values.Length; i++)
 			{
 				ConstructString((std.NativeString*)(g_config + 28 * i));
-				SetString((std.NativeString*)(g_config + 28 * i), values[i]);
+				AssignString((std.NativeString*)(g_config + 28 * i), values[i]);
 			}
 		}
 		return g_config;
@@ -336,8 +336,8 @@ internal unsafe partial class Module1
 		if (g_layerNames == null)
 		{
 			g_layerNames = (std.NativeString*)@new(56);
-			SetString(ConstructString(g_layerNames), "ground");
-			SetString(ConstructString(g_layerNames + 1), "air");
+			AssignString(ConstructString(g_layerNames), "ground");
+			AssignString(ConstructString(g_layerNames + 1), "air");
 		}
 		return g_layerNames + (air ? 1 : 0);
 	}

@@ -207,7 +207,6 @@ internal partial class Module1
 			return AssignChars(s, (sbyte*)p, (uint)bytes.Length);
 	}
 
-	internal static unsafe void SetString(std.NativeString* s, string text) { AssignString(s, text); }
 
 	/// <summary>A new string in the arena holding text.</summary>
 	internal static unsafe std.NativeString* NewNativeString(string text)

@@ -41,7 +41,7 @@ namespace FormUtils
 					if (string.Equals(this[i], path, StringComparison.OrdinalIgnoreCase)) RemoveAt(i);
 				std.NativeString* s = (std.NativeString*)NativeVector.InsertAt(vec, sizeof(std.NativeString), 0);
 				Module1.ConstructString(s);
-				Module1.SetString(s, path);
+				Module1.AssignString(s, path);
 				while (maxCount > 0 && Count > maxCount) RemoveAt(Count - 1);
 			}
 		}

@@ -39,7 +39,7 @@ namespace TXML
 			n->item.kind = 1;
 			Module1.ConstructString(&n->item.name);
 			Module1.ConstructString(&n->text);
-			Module1.SetString(&n->item.name, name);
+			Module1.AssignString(&n->item.name, name);
 			return n;
 		}
 
@@ -134,17 +134,17 @@ namespace TXML
 				v->item.kind = 2;
 				Module1.ConstructString(&v->item.name);
 				Module1.ConstructString(&v->value);
-				Module1.SetString(&v->item.name, name);
+				Module1.AssignString(&v->item.name, name);
 				NativeVector.AddPtr(&n->valuesVec, v);
 			}
-			Module1.SetString(&v->value, value ?? "");
+			Module1.AssignString(&v->value, value ?? "");
 		}
 
 		public static int AttrCount(Node* n) { return NativeVector.Count(&n->valuesVec, 4); }
 		public static IValue* AttrAt(Node* n, int i) { return (IValue*)NativeVector.PtrAt(&n->valuesVec, i); }
 
 		public static string GetText(Node* n) { return new string(Module1.GetCString(&n->text)); }
-		public static void SetText(Node* n, string text) { Module1.SetString(&n->text, text ?? ""); }
+		public static void SetText(Node* n, string text) { Module1.AssignString(&n->text, text ?? ""); }
 
 		internal static Node* FromXml(XmlElement e)
 		{

@@ -21,7 +21,7 @@ internal sealed partial class Module1
 	{
 		std.NativeString* s = (std.NativeString*)NativeVector.Append(vec, sizeof(std.NativeString));
 		ConstructString(s);
-		SetString(s, text);
+		AssignString(s, text);
 	}
 
 	// ---- parameter values and parameter trees ----

@@ -36,7 +36,7 @@ internal sealed partial class Module1
 
 	static string IStr(int v) { return v.ToString(CultureInfo.InvariantCulture); }
 
-	static unsafe void XSet(std.NativeString* s, XmlElement e, string name) { SetString(s, e.GetAttribute(name)); }
+	static unsafe void XSet(std.NativeString* s, XmlElement e, string name) { AssignString(s, e.GetAttribute(name)); }
 
 	// ---- parameter trees ----
 
@@ -242,7 +242,7 @@ internal sealed partial class Module1
 		ConstructString(s);
 		for (int n = 2; ; n++)
 		{
-			SetString(s, candidate);
+			AssignString(s, candidate);
 			bool taken = group ? EditorTriggerSystem_findGroup(&ts->triggers, s) != null : EditorTriggerSystem_findTask(&ts->triggers, s) != null;
 			if (!taken) break;
 			candidate = name + " (" + IStr(n) + ")";
@@ -264,15 +264,15 @@ internal sealed partial class Module1
 		if (e.Name == "Group")
 		{
 			TaskGroup* g = GroupFromXml(e);
-			SetString(&g->item.name, UniqueName(ts, ToStringFromEntry(&g->item.name), true));
+			AssignString(&g->item.name, UniqueName(ts, ToStringFromEntry(&g->item.name), true));
 			for (int i = 0; i < g->TaskCount; i++)
-				SetString(&g->GetTask(i)->item.name, UniqueName(ts, ToStringFromEntry(&g->GetTask(i)->item.name), false));
+				AssignString(&g->GetTask(i)->item.name, UniqueName(ts, ToStringFromEntry(&g->GetTask(i)->item.name), false));
 			NativeVector.AddPtr(&ts->triggers.groupsVec, g);
 			return &g->item;
 		}
 		if (e.Name != "Task" || target == null) return null;
 		Task* t = TaskFromXml(e);
-		SetString(&t->item.name, UniqueName(ts, ToStringFromEntry(&t->item.name), false));
+		AssignString(&t->item.name, UniqueName(ts, ToStringFromEntry(&t->item.name), false));
 		t->item.parent = target;
 		NativeVector.AddPtr(&target->tasksVec, t);
 		return &t->item;

@@ -109,7 +109,7 @@ namespace TriggerSystem
 		/// </summary>
 		public static void SetFunction(ParameterValueList* node, TriggerFunctionInfo f)
 		{
-			Module1.SetString(&node->value.name, f.name);
+			Module1.AssignString(&node->value.name, f.name);
 			node->value.type = f.type;
 			if (f.type == ParameterType.Logic) return;
 			int n = Module1.ParameterValueList_count(node);
@@ -129,7 +129,7 @@ namespace TriggerSystem
 				if (c == null)
 				{
 					c = Module1.ParameterValueList_new(p.type);
-					Module1.SetString(&c->value.name, p.name);
+					Module1.AssignString(&c->value.name, p.name);
 				}
 				Module1.ParameterValueList_add(node, c);
 			}

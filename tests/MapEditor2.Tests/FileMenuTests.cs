@@ -75,7 +75,7 @@ public unsafe class FileMenuTests : IDisposable
         var name = Module1.NewNativeString("area6");
         Module1.AddUserArea(doc, Module1.CreateUserAreaFromOutline(doc, name));
         Module1.ClearAreaOutline(doc);
-        Module1.SetString(&doc->MapInfo.description, "map six");
+        Module1.AssignString(&doc->MapInfo.description, "map six");
         Assert.True(Module1.EditorTriggerSystem_fromText(&doc->triggers, "<Triggers><Group name=\"group6\" /></Triggers>"));
         Assert.True(Module1.DialogsList_fromText(&doc->dialogs, "<Dialogs><Dialog name=\"dialog6\" /></Dialogs>"));
     }
@@ -193,7 +193,7 @@ public unsafe class FileMenuTests : IDisposable
         Assert.Equal(new[] { b, a }, new[] { (*MapEditor.Get.AppMRUList)[0], (*MapEditor.Get.AppMRUList)[1] });
 
         // the toolbar's Open Recent opens the newest
-        Module1.SetString(&doc->name, a);
+        Module1.AssignString(&doc->name, a);
         Press(F<ToolBar>("tbMain"), F<ToolBarButton>("tbOpenRecent"));
         Assert.Equal(b, S(&doc->name));
     }

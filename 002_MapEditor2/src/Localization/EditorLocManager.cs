@@ -198,31 +198,3 @@ static class LocExtensions
 		return Localization.EditorLocManager.Get.LocalizeEditorUI(s);
 	}
 }
-
-namespace MapEditor2.Localization
-{
-	/// <summary>MapEditor2.Localization.EditorLocManager names the one manager in namespace Localization.</summary>
-	static class EditorLocManager
-	{
-		public static global::Localization.EditorLocManager Get
-		{
-			get { return global::Localization.EditorLocManager.Get; }
-		}
-	}
-
-	/// <summary>Wraps a handler for global::Localization.LocManagerEvent (Localization.LocManagerEvent inside MapEditor2).</summary>
-	sealed class LocManagerEvent
-	{
-		readonly global::Localization.LocManagerEvent handler;
-
-		public LocManagerEvent(global::Localization.LocManagerEvent handler)
-		{
-			this.handler = handler;
-		}
-
-		public static implicit operator global::Localization.LocManagerEvent(LocManagerEvent e)
-		{
-			return e.handler;
-		}
-	}
-}

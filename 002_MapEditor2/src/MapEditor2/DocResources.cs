@@ -359,7 +359,7 @@ namespace MapEditor2
 			DocResourceCollection* c = (DocResourceCollection*)Module1.@new((uint)size);
 			RawVector.Zero(c, size);
 			Module1.ConstructString(&c->drNode.caption);
-			Module1.SetString(&c->drNode.caption, caption);
+			Module1.AssignString(&c->drNode.caption, caption);
 			Module1.ConstructString(&c->root.drNode.caption);
 			Module1.ConstructString(&c->root.key);
 			c->drNode.icon.imageIndex = c->drNode.icon.selectedImageIndex = DocResourceRepository.Get.FolderImage;
@@ -405,9 +405,9 @@ namespace MapEditor2
 			RawVector.Zero(r, size);
 			r->drNode.kind = DocResourceNode.KindResource;
 			Module1.ConstructString(&r->drNode.caption);
-			Module1.SetString(&r->drNode.caption, caption);
+			Module1.AssignString(&r->drNode.caption, caption);
 			Module1.ConstructString(&r->Name);
-			Module1.SetString(&r->Name, name);
+			Module1.AssignString(&r->Name, name);
 			r->drLayer.EditorLayer = layer;
 			r->drNode.icon.imageIndex = r->drNode.icon.selectedImageIndex = image;
 			r->UID = nextUid++;
@@ -430,9 +430,9 @@ namespace MapEditor2
 			DocResourceFolder* n = (DocResourceFolder*)Module1.@new((uint)sizeof(DocResourceFolder));
 			RawVector.Zero(n, sizeof(DocResourceFolder));
 			Module1.ConstructString(&n->drNode.caption);
-			Module1.SetString(&n->drNode.caption, caption);
+			Module1.AssignString(&n->drNode.caption, caption);
 			Module1.ConstructString(&n->key);
-			Module1.SetString(&n->key, key);
+			Module1.AssignString(&n->key, key);
 			n->drLayer.EditorLayer = layer;
 			n->drNode.icon.imageIndex = n->drNode.icon.selectedImageIndex = DocResourceRepository.Get.FolderImage;
 			n->drNode.parent = (int)&c->root;
@@ -491,7 +491,7 @@ namespace MapEditor2
 					DocResource_Terrain* t = (DocResource_Terrain*)ResourceBuilder.Add(&self->Base, sizeof(DocResource_Terrain), type,
 						sub.Length != 0 ? sub : "#res" + type, type, "#res" + type, image, 0);
 					Module1.ConstructString(&t->SubType);
-					Module1.SetString(&t->SubType, sub);
+					Module1.AssignString(&t->SubType, sub);
 					t->flags = ResourceBuilder.Int(row, 2);
 					t->colour = argb;
 				}
@@ -557,7 +557,7 @@ namespace MapEditor2
 				u->isAir = (byte)(air ? 1 : 0);
 				Module1.ConstructUnitInfo2(&u->info);
 				Module1.SetUnitLayer(&u->info, air);
-				Module1.SetString(&u->info.fraction, fraction);
+				Module1.AssignString(&u->info.fraction, fraction);
 				(air ? &c->birdIdx : &c->factionIdx)->Push(u->res.id);
 			}
 			return c;

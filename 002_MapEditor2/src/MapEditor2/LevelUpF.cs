@@ -51,7 +51,7 @@ namespace MapEditor2
 			this.InitializeComponent();
 			this.CreatePerkListsAndImages();
 
-			MapEditor2.Localization.EditorLocManager.Get.LocalizeForm(this, null);
+			Localization.EditorLocManager.Get.LocalizeForm(this, null);
 		}
 
 		/// <summary>

@@ -315,8 +315,8 @@ namespace MapEditor2
 			mi->mapBorderHeight = Attr(info, "borderHeight");
 			mi->flags = Attr(info, "flags");
 			for (int i = 0; i < InfoStrings.Length; i++)
-				Module1.SetString((std.NativeString*)((byte*)mi + InfoStringOffsets[i]), info.GetAttribute(InfoStrings[i]));
-			Module1.SetString(&doc->name, pendingPath);
+				Module1.AssignString((std.NativeString*)((byte*)mi + InfoStringOffsets[i]), info.GetAttribute(InfoStrings[i]));
+			Module1.AssignString(&doc->name, pendingPath);
 			doc->docReadOnly = (byte)((File.GetAttributes(pendingPath) & FileAttributes.ReadOnly) != 0 ? 1 : 0);
 			Module1.ClearAreaOutline(doc);
 			XmlElement engine = root["Engine"];
@@ -346,7 +346,7 @@ namespace MapEditor2
 			MapLoadResultInfo* r = (MapLoadResultInfo*)((RawVector*)results)->Push((uint)sizeof(MapLoadResultInfo));
 			Module1.InitLoadResult(r);
 			r->code = code;
-			Module1.SetString(&r->message, text);
+			Module1.AssignString(&r->message, text);
 		}
 
 		// shows the load messages, then frees them
@@ -398,7 +398,7 @@ namespace MapEditor2
 			{
 				return e.Message;
 			}
-			Module1.SetString(&doc->name, path);
+			Module1.AssignString(&doc->name, path);
 			Module1.SetModified(doc, false);
 			return null;
 		}

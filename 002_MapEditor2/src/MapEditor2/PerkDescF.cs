@@ -35,7 +35,7 @@ namespace MapEditor2
 
 			// Localization runs after InitializeComponent so the controls and their captions
 			// already exist.
-			MapEditor2.Localization.EditorLocManager.Get.LocalizeForm(this, null);
+			Localization.EditorLocManager.Get.LocalizeForm(this, null);
 		}
 
 		/// <summary>
