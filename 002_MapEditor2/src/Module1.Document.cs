@@ -230,12 +230,6 @@ internal unsafe partial class Module1
 
 	// ---- map file
 
-	/// <summary>Reads a map file; the load results for ReLoadMap, or null when it could not be read.</summary>
-	internal static std.LoadResultVector* LoadMapFile(MapDocument* document, std.NativeString* path)
-	{
-		return MapFile.Read(new string(GetCString(path)));
-	}
-
 	/// <summary>Writes the document; null when saved, else the error text.</summary>
 	internal static string SaveMapFile(MapDocument* document, string path)
 	{

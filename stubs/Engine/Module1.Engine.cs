@@ -61,7 +61,6 @@ internal unsafe partial class Module1
 		return p;
 	}
 
-	static string EngStr(std.NativeString* s) { return new string(GetCString(s)); }
 
 	/// <summary>Count of a vector whose first/last/end slots start at f.</summary>
 	static int VecCount(int* f, int elemSize) { return f[0] == 0 ? 0 : (f[1] - f[0]) / elemSize; }
@@ -193,7 +192,7 @@ internal unsafe partial class Module1
 	static string[] DefaultTerrain(Map* m)
 	{
 		Preset* preset = FindPresetByName(GetPresetManager(), &m->preset);
-		return FindTerrainRow(preset != null ? EngStr(&preset->terrain) : "");
+		return FindTerrainRow(preset != null ? ToStringFromEntry(&preset->terrain) : "");
 	}
 
 	/// <summary>The terrain.txt row of that type (its first sub type), else the first row.</summary>
@@ -1174,7 +1173,7 @@ internal unsafe partial class Module1
 	{
 		Fraction* f = FindFraction(ScenarioOf(doc), id);
 		if (f == null) return "";
-		return GetStringLength(&f->locName) != 0 ? LocalizeUI(EngStr(&f->locName)) : EngStr(&f->name);
+		return GetStringLength(&f->locName) != 0 ? LocalizeUI(ToStringFromEntry(&f->locName)) : ToStringFromEntry(&f->name);
 	}
 
 	/// <summary>The colour of a faction; neutral (no faction) is gray.</summary>
@@ -1239,7 +1238,7 @@ internal unsafe partial class Module1
 	/// <summary>Splits text at the separator characters into the parts (empty parts skipped).</summary>
 	internal static void SeparateString(StdLib.StringSeparator* self, sbyte* text, int length)
 	{
-		string seps = EngStr(&self->separators);
+		string seps = ToStringFromEntry(&self->separators);
 		string s = new string(text, 0, length);
 		FreeStrings(&self->parts);
 		foreach (string part in s.Split(seps.ToCharArray()))
@@ -1273,7 +1272,7 @@ internal unsafe partial class Module1
 		return b.ToString();
 	}
 
-	static string S(std.NativeString* s) { return Esc(EngStr(s)); }
+	static string S(std.NativeString* s) { return Esc(ToStringFromEntry(s)); }
 
 	static string Hexes(Index* first, int count)
 	{
@@ -1288,7 +1287,7 @@ internal unsafe partial class Module1
 		StringBuilder b = new StringBuilder();
 		int* f = (int*)((byte*)v + 4);
 		for (int i = 0; i < VecCount(f, sizeof(std.NativeString)); i++)
-			b.Append(i == 0 ? "" : ",").Append(EngStr((std.NativeString*)(f[0] + sizeof(std.NativeString) * i)));
+			b.Append(i == 0 ? "" : ",").Append(ToStringFromEntry((std.NativeString*)(f[0] + sizeof(std.NativeString) * i)));
 		return Esc(b.ToString());
 	}
 

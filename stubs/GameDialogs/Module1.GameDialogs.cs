@@ -13,11 +13,6 @@ internal sealed partial class Module1
 		DestroyString(&dialog->nameID);
 	}
 
-	internal static unsafe DialogsList* DialogsList_create()
-	{
-		return DialogsList.Create();
-	}
-
 	/// <summary>Builds an empty list in raw memory of 16 bytes (e.g. inside the document).</summary>
 	internal static unsafe DialogsList* DialogsList_construct(DialogsList* list)
 	{

@@ -43,11 +43,6 @@ internal sealed partial class Module1
 		return p;
 	}
 
-	internal static unsafe ParameterValue* ParameterValueList_getValue(ParameterValueList* pvl)
-	{
-		return &pvl->value;
-	}
-
 	internal static unsafe int ParameterValueList_count(ParameterValueList* pvl)
 	{
 		return pvl == null ? 0 : NativeVector.Count(&pvl->childrenVec, 4);

@@ -232,7 +232,7 @@ namespace MapEditor2
 		}
 
 		/// <summary>
-		/// Puts the map file read by LoadMapFile into the document, reports the load results and
+		/// Puts the map file read by MapFile.Read into the document, reports the load results and
 		/// frees them.
 		/// </summary>
 		public void LoadMapData(std.LoadResultVector loadResults)
