@@ -811,16 +811,11 @@ internal partial class Module1
 		*(int*)((nint)buffer + 12L) = 0;
 	}
 
-
-
-
 	internal static unsafe std.SettlementList.SettlementIterator* ReadSettlementListHead(std.SettlementList* list, std.SettlementList.SettlementIterator* iterator)
 	{
 		*(int*)iterator = *(int*)((nint)list + 4L);
 		return iterator;
 	}
-
-
 
 	internal static unsafe std.PairVector* CopyAssignIndexList(std.PairVector* target, std.PairVector* source)
 	{
@@ -911,8 +906,6 @@ internal partial class Module1
 	{
 		ReleaseGameUnits(list);
 	}
-
-
 
 	internal static unsafe void ClearWrongMoveBuffer(std.WrongMoveVector* buffer)
 	{

@@ -103,8 +103,6 @@ internal partial class Module1
 
 	internal static unsafe void delete(uint p) { delete((void*)p); }
 
-
-
 	/// <summary>memmove_s: 0 on success, EINVAL (22) for a null pointer, ERANGE (34) when count exceeds the destination.</summary>
 	internal static unsafe int memmove_s(void* dest, uint destSize, void* src, uint count)
 	{
@@ -207,7 +205,6 @@ internal partial class Module1
 			return AssignChars(s, (sbyte*)p, (uint)bytes.Length);
 	}
 
-
 	/// <summary>A new string in the arena holding text.</summary>
 	internal static unsafe std.NativeString* NewNativeString(string text)
 	{
@@ -253,7 +250,6 @@ internal partial class Module1
 	{
 		ConstructString((std.NativeString*)NativeVector.Append(v, 28), s);
 	}
-
 
 	/// <summary>vector&lt;string&gt;::push_back of a copy of a managed string.</summary>
 	internal static unsafe void StringVector_push_back(std.StringVector* v, string text)

@@ -492,11 +492,7 @@ internal unsafe partial class Module1
         // Elements here are 16 bytes, so the span is shifted right by 4.
         return (uint) ((*((int*) ((byte*) vector + 8)) - (int) first) >> 4);
     }
-    
-    
-    
-    
-    
+
     /// <summary>
     /// Plain fields are copied as ints. The strings go through AssignString one by one, so each keeps its
     /// own storage. The string at 72 is copied last.

@@ -364,7 +364,6 @@ internal partial class Module1
 		return self;
 	}
 
-
 	internal static unsafe bool IsEmptyEntries28(std.StringVector* self)
 	{
 		uint first = (uint)(*(int*)((long)self + 4L));
@@ -431,7 +430,6 @@ internal partial class Module1
 			return true;
 		}
 	}
-
 
 	internal static unsafe int* FillInts(std.IndexVector* self, int* _Ptr, uint _Count, int* _Val)
 	{

@@ -61,7 +61,6 @@ internal unsafe partial class Module1
 		return p;
 	}
 
-
 	/// <summary>Count of a vector whose first/last/end slots start at f.</summary>
 	static int VecCount(int* f, int elemSize) { return f[0] == 0 ? 0 : (f[1] - f[0]) / elemSize; }
 
@@ -775,7 +774,6 @@ internal unsafe partial class Module1
 		return false;
 	}
 
-
 	/// <summary>Whether the hex is outside the drawn area but next to it.</summary>
 	internal static bool IsHexBesideOutline(MapEditor2.AreaOutline* o, Index* hex)
 	{
@@ -799,7 +797,6 @@ internal unsafe partial class Module1
 		}
 		return false;
 	}
-
 
 	// ---------------------------------------------------------------- deploy zones
 
